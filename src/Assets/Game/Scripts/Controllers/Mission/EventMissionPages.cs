@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EventMissionPages : MonoBehaviour 
+{
+    public GameObject curMissionPointerPrefab;
+    public GameObject[] orderedPages;
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using BehaviourMachine;
+
+namespace BehaviourMachine.Project
+{
+[NodeInfo(category = "*Project/Actions/")]
+public class Tank_AutoFire : ActionNode {
+
+    public GenericWeaponController weaponController;
+    public bool stop;
+
+    public override void Reset () {
+        stop = false;
+    }
+
+    public override void Awake () {
+    }
+
+    public override void Start () {
+        if(stop)
+        {
+            weaponController.SendMessageUpwards("StopAutoFire");
+        }
+        else
+        {
+            weaponController.SendMessageUpwards("AutoFire");
+        }
+    }
+
+    public override Status Update () {
+        return Status.Success;
+    }
+}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class NewsReciever : MonoBehaviour {
+
+	public virtual void RefreshContents()
+	{
+	}
+
+}

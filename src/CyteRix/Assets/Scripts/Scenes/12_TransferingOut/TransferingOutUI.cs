@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TransferingOutUI : MonoBehaviour 
+{
+	void Start () 
+	{
+		
+	}
+
+	void Update () 
+	{
+		
+	}
+}

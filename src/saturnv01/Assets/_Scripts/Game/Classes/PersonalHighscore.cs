@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+[System.Serializable]
+public class PersonalHighscore
+{
+	public int mapAreaIx;
+	public int difficulty;
+	public int score;
+	public int stars;
+}
