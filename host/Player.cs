@@ -1,0 +1,122 @@
+// The host's player: starts the game in "LoginGUI" and carries out the typed commands that stand in for touches and the screen.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Player
+{
+	public const string FirstScene = "LoginGUI";
+
+	public const string Help = @"Commands:
+  frames N            run N frames (50 a second)
+  click PATH          tap the button, toggle or object at PATH (a name, or a path from a root object: Canvas/Panel/Button)
+  type PATH TEXT      type TEXT into the input field at PATH and end editing
+  toggle PATH on|off  set the toggle at PATH
+  show                print the active objects, with their texts and controls
+  scene               print the active scene
+  help                print this
+  quit                stop";
+
+	/// Resets the engine into the data folder, registers the scenes and loads the first one.
+	public static void Start(string dataPath)
+	{
+		Engine.Reset(dataPath);
+		Scenes.Register();
+		if (Engine.HasScene(FirstScene)) Engine.LoadSceneNow(FirstScene);
+		else SceneManager.LoadScene(FirstScene);
+		Engine.Step();
+	}
+
+	/// Carries out one typed command; false when the command is quit.
+	public static bool Command(string line, TextWriter output)
+	{
+		string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length == 0) return true;
+		try
+		{
+			switch (parts[0])
+			{
+				case "quit": case "exit": return false;
+				case "help": output.WriteLine(Help); break;
+				case "frames": case "f": Engine.Run(parts.Length > 1 ? int.Parse(parts[1]) : 1); break;
+				case "scene": output.WriteLine(SceneManager.GetActiveScene().name); break;
+				case "show": output.Write(Show()); break;
+				case "click": Click(Find(Rest(parts, 1))); Engine.Step(); break;
+				case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); Engine.Step(); break;
+				case "toggle": Toggle(Find(parts[1]), parts.Length < 3 || parts[2] != "off"); Engine.Step(); break;
+				default: output.WriteLine("Unknown command '" + parts[0] + "'. Type 'help'."); break;
+			}
+		}
+		catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+		{
+			output.WriteLine(e.Message);
+		}
+		return true;
+	}
+
+	static string Rest(string[] parts, int from) => string.Join(" ", parts.Skip(from));
+
+	/// The active object at a path from a root, or else the first active object with that name.
+	public static GameObject Find(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		if (go == null) go = Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).FirstOrDefault(g => g.name == path && g.activeInHierarchy);
+		if (go == null) throw new ArgumentException("No active object '" + path + "'.");
+		return go;
+	}
+
+	/// A tap: pointer down, up and click, each sent to the nearest handler from the object upwards, as the EventSystem does.
+	public static void Click(GameObject go)
+	{
+		var data = new PointerEventData(EventSystem.current) { pointerPress = go, pointerEnter = go };
+		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+		if (ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler) == null)
+			throw new ArgumentException("Nothing to tap at '" + go.name + "'.");
+	}
+
+	public static void Type(GameObject go, string text)
+	{
+		InputField field = go.GetComponent<InputField>() ?? throw new ArgumentException("'" + go.name + "' is no input field.");
+		field.Type(text);
+	}
+
+	public static void Toggle(GameObject go, bool on)
+	{
+		UnityEngine.UI.Toggle toggle = go.GetComponent<UnityEngine.UI.Toggle>() ?? throw new ArgumentException("'" + go.name + "' is no toggle.");
+		if (toggle.isOn != on) Click(go);
+	}
+
+	/// The screen as text: every active object, indented by depth, with its texts and controls.
+	public static string Show()
+	{
+		var sb = new StringBuilder();
+		sb.AppendLine("[scene " + SceneManager.GetActiveScene().name + "]");
+		foreach (GameObject root in Engine.RootObjects().Where(g => g.activeInHierarchy)) Show(root.transform, 0, sb);
+		return sb.ToString();
+	}
+
+	static void Show(Transform t, int depth, StringBuilder sb)
+	{
+		if (!t.gameObject.activeInHierarchy) return;
+		sb.Append(new string(' ', depth * 2)).Append(t.name);
+		foreach (Component c in t.GetComponents<Component>())
+		{
+			switch (c)
+			{
+				case Text text when text.enabled: sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"'); break;
+				case Button button: sb.Append(button.IsInteractable() ? " [button]" : " [button, off]"); break;
+				case UnityEngine.UI.Toggle toggle: sb.Append(toggle.isOn ? " [toggle on]" : " [toggle off]"); break;
+				case InputField field: sb.Append(" [input \"").Append(field.text).Append("\"]"); break;
+				case Slider slider: sb.Append(" [slider ").Append(slider.value).Append(']'); break;
+			}
+		}
+		sb.AppendLine();
+		foreach (Transform child in t) Show(child, depth + 1, sb);
+	}
+}
