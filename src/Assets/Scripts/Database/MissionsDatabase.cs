@@ -108,6 +108,7 @@ public class MissionsDatabase
 			Debug.LogWarning("Initialization failed for MissionsDatabase. " + e.Message);
 		}
 
+		didCacheGroupReferences = false;
 		TryToCacheGroupReferences();
 	}
 	void InitializeMissionsDict()
@@ -126,6 +127,7 @@ public class MissionsDatabase
 			Debug.LogWarning("Initialization failed for MissionsDatabase. " + e.Message);
 		}
 
+		didCacheGroupReferences = false;
 		TryToCacheGroupReferences();
 	}
 	void TryToCacheGroupReferences()

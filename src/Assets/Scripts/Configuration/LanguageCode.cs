@@ -1,0 +1,5 @@
+public enum LanguageCode
+{
+	EN,
+	JA
+}

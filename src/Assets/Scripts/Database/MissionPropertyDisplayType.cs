@@ -1,0 +1,5 @@
+public enum MissionPropertyDisplayType
+{
+	progressbar,
+	toggle
+}

@@ -1,0 +1,4 @@
+// NewsItem.categoryIx cast to this; the news feed keeps categories 1..3.
+public enum NewsItemCategory
+{
+}

@@ -1,0 +1,6 @@
+public enum SkillCategoryType
+{
+	offensive,
+	defensive,
+	utility
+}

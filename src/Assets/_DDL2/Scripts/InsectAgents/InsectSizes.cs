@@ -1,0 +1,8 @@
+public enum InsectSizes
+{
+	Unchanged,
+	Small,
+	Normal,
+	Large,
+	Swarmer
+}
