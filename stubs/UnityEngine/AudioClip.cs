@@ -1,0 +1,7 @@
+// Part of the Unity engine stand-in: AudioClip, a sound asset. There is no sound here: a blank placeholder that keeps its name.
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+	}
+}
