@@ -1,6 +1,7 @@
 // Stand-in for the GameSparks Unity SDK's GameSparks.Core.GSData: a JSON object held as a Dictionary<string, object>.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -25,6 +26,16 @@ namespace GameSparks.Core
 			get { return JsonConvert.SerializeObject(_data); }
 		}
 
+		public IDictionary<string, object> BaseData
+		{
+			get { return _data; }
+		}
+
+		public bool ContainsKey(string name)
+		{
+			return _data.ContainsKey(name);
+		}
+
 		public string GetString(string name)
 		{
 			object o;
@@ -39,12 +50,48 @@ namespace GameSparks.Core
 			return null;
 		}
 
+		public int? GetInt(string name)
+		{
+			long? l = GetLong(name);
+			return l == null ? (int?)null : (int)l.Value;
+		}
+
+		public bool? GetBoolean(string name)
+		{
+			object o;
+			return _data.TryGetValue(name, out o) && o is bool ? (bool)o : (bool?)null;
+		}
+
 		public GSData GetGSData(string name)
 		{
 			object o;
 			if (_data.TryGetValue(name, out o) && o is IDictionary<string, object>)
 				return new GSData((IDictionary<string, object>)o);
 			return null;
+		}
+
+		List<object> GetList(string name)
+		{
+			object o;
+			return _data.TryGetValue(name, out o) ? o as List<object> : null;
+		}
+
+		public List<GSData> GetGSDataList(string name)
+		{
+			List<object> list = GetList(name);
+			return list == null ? null : list.OfType<IDictionary<string, object>>().Select(d => new GSData(d)).ToList();
+		}
+
+		public List<string> GetStringList(string name)
+		{
+			List<object> list = GetList(name);
+			return list == null ? null : list.Select(o => o as string).ToList();
+		}
+
+		public List<int> GetIntList(string name)
+		{
+			List<object> list = GetList(name);
+			return list == null ? null : list.Select(o => Convert.ToInt32(o)).ToList();
 		}
 
 		/// <summary> Parses a JSON object into the nested dictionaries, lists, strings, longs, doubles and bools GSData holds. </summary>

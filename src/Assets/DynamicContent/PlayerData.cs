@@ -1,4 +1,3 @@
-using Facebook.Unity;
 using GameSparks.Core;
 using LitJson;
 using System.Collections.Generic;

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using GameSparks.Core;
 using UnityEngine;
 
 // The localised texts, read from Resources/Languages/<LanguageCode>: one "sheet<TAB>key<TAB>text" a line, "\n" in a text is a line break.
 public static class Language
 {
 	public const string resourcesPath = "Languages/";
+	const string cacheKey = "DB-Lang";
 
 	static LanguageCode currentLanguage = LanguageCode.EN;
 	static Dictionary<string, Dictionary<string, string>> sheets;
@@ -37,9 +39,35 @@ public static class Language
 						sheets[cols[0]] = new Dictionary<string, string>();
 					sheets[cols[0]][cols[1]] = cols[2].Replace("\\n", "\n");
 				}
+				if(PlayerPrefs.HasKey(cacheKey))
+					LoadFromGSJsons(PlayerPrefs.GetString(cacheKey).LoadFromBase64String<string[]>());
 			}
 			return sheets;
 		}
+	}
+
+	/// <summary> The server's Localization collection, one {"sheet", "key", "<LanguageCode>": text} document a text, over the shipped texts; kept for the next start. </summary>
+	public static void LoadFromGSJsons(string[] jsons)
+	{
+		PlayerPrefs.SetString(cacheKey, jsons.SaveToBase64String());
+		foreach(string json in jsons)
+		{
+			GSData document = new GSRequestData(json);
+			string sheet = document.GetString("sheet");
+			string text = document.GetString(currentLanguage.ToString());
+			if(sheet == null || text == null)
+				continue;
+
+			if(!Sheets.ContainsKey(sheet))
+				Sheets[sheet] = new Dictionary<string, string>();
+			Sheets[sheet][document.GetString("key")] = text;
+		}
+	}
+
+	/// <summary> The value of the player's GameSparks segment "LANGUAGE". </summary>
+	public static string GetSegmentName()
+	{
+		return currentLanguage.ToString();
 	}
 
 	/// <summary> Looks the key up in every sheet. </summary>

@@ -350,6 +350,7 @@ public class GameSparksManager : MonoBehaviour
                 databaseListToUpdate.Add(new KeyValuePair<CollectionNames, int>(databaseName, serverVersion));
             }
         }
+        InitializeAllDatabasesFromCache();
         instance.StartCoroutine(instance.IEWaitTillAllDatabaseUpdate(databaseListToUpdate, serverDataVersions, OnSuccess, OnFailed));
     }
 
@@ -394,6 +395,19 @@ public class GameSparksManager : MonoBehaviour
             instance.databaseVersions[databaseName] = PlayerPrefs.GetInt("databaseVersion_" + databaseName, 0);
         }
         instance.isDatabaseVersionLoaded = true;
+    }
+
+    // What is up to date comes from the cache, or else the shipped data; the downloads then replace what changed.
+    static void InitializeAllDatabasesFromCache()
+    {
+        if (!TankSkinDatabase.instance.InitializeFromCache()) TankSkinDatabase.instance.InitializeFromJson();
+        if (!LevelsDatabase.instance.InitializeFromCache()) LevelsDatabase.instance.InitializeFromJson();
+        if (!MissionsDatabase.instance.InitializeFromCache()) MissionsDatabase.instance.InitializeFromJson();
+        if (!StagesDatabase.instance.InitializeFromCache()) StagesDatabase.instance.InitializeFromJson();
+        if (!UnitSettingsDatabase.instance.InitializeFromCache()) UnitSettingsDatabase.instance.InitializeFromJson();
+        if (!PromoEventsDatabase.instance.InitializeFromCache()) PromoEventsDatabase.instance.InitializeFromJson();
+        if (!LoginBonusDatabase.instance.InitializeFromCache()) LoginBonusDatabase.instance.InitializeFromJson();
+        VirtualGoodDatabase.instance.InitializeFromCache();
     }
 
     static void InitializeAllDatabasesFromGSJsons(List<KeyValuePair<CollectionNames, int>> databaseNamesAndVersions, List<GSData> allDownloadedDatabases)

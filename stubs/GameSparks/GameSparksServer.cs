@@ -1,0 +1,329 @@
+// Stand-in for the GameSparks backend (the service and the game's cloud code; not part of the SDK): one in-process server that keeps the
+// accounts and each player's saved data in GameSparksServer.json under Application.persistentDataPath, answers each request and event key
+// that the game sends in the plainest form its callback reads, applies the values the game sends and invents no game rules.
+// Its server-side state (server status, data versions, collections, constants, account status) is `state`, which tests and the host may set.
+// It is one server for the process, so another data folder (another device) reaches the same accounts; Reset starts it again from the file
+// in the current data folder, or empty.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameSparks.Core;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+public static class GameSparksServer
+{
+	public class Account
+	{
+		public string userId, userName, password, displayName;
+		public Dictionary<string, string> segments = new Dictionary<string, string>();
+		/// <summary> "Active", or "InTransfer" from the device lockoutDeviceID until another device sets its id. </summary>
+		public string accountStatus = "Active";
+		public string currentDeviceID, lockoutDeviceID;
+		/// <summary> The player's saved data, as JSON. </summary>
+		public string playerData;
+	}
+
+	public class State
+	{
+		public bool isMaintenancing;
+		/// <summary> The game version the server asks for (x.y.z); an older game is told to update. </summary>
+		public string gameVersion = "1.0.0";
+		/// <summary> "&lt;Collection&gt;Version", "VirtualGoodVersion" and "ConstantVersion"; a version above the one the game has cached makes it download. </summary>
+		public Dictionary<string, int> dataVersion = shipped.Keys.Concat(new[] { "VirtualGood", "Constant" }).ToDictionary(name => name + "Version", name => 1);
+		/// <summary> Documents (JSON) of a collection, served instead of the shipped Resources data. </summary>
+		public Dictionary<string, string[]> collections = new Dictionary<string, string[]>();
+		public string[] virtualGoods =
+		{
+			"{\"shortCode\":\"DART\",\"name\":\"Dart\",\"type\":\"VGOOD\",\"currency1Cost\":100,\"currency2Cost\":0,\"propertySet\":{\"data\":{\"icon\":\"dart\"}}}",
+			"{\"shortCode\":\"CONTINUE\",\"name\":\"Continue ticket\",\"type\":\"VGOOD\",\"currency1Cost\":0,\"currency2Cost\":10,\"propertySet\":{\"data\":{\"icon\":\"continue\"}}}",
+		};
+		public Dictionary<string, int> constants = new Dictionary<string, int> { { "maxStamina", 5 }, { "staminaRestoreTime", 600 } };
+		public List<string> runningPromoEventIds = new List<string>();
+		public List<string> essentialBundles = new List<string>();
+		/// <summary> {"shortCode":"android_&lt;bundle&gt;","version":n} documents. </summary>
+		public string[] assetBundleVersions = new string[0];
+		public List<string> promoCodes = new List<string>();
+		/// <summary> The saved data a registered player starts with. </summary>
+		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"ant\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[]}";
+		/// <summary> By userId. </summary>
+		public Dictionary<string, Account> accounts = new Dictionary<string, Account>();
+	}
+
+	/// <summary> The collections served from the shipped data: "Resources path/array field". </summary>
+	static readonly Dictionary<string, string> shipped = new Dictionary<string, string>
+	{
+		{ "TankSkins", "DB/TankSkinDatabase/skins" }, { "Levels", "DB/LevelsDatabase/levels" },
+		{ "Missions", "DB/MissionsDatabase/missions" }, { "MissionGroups", "DB/MissionsDatabase/groups" },
+		{ "Stages", "DB/StagesDatabase/stages" }, { "Enemies", "DB/UnitSettingsDatabase/enemies" },
+		{ "Tanks", "DB/UnitSettingsDatabase/tanks" }, { "Skills", "DB/UnitSettingsDatabase/skills" },
+		{ "SkillGroups", "DB/UnitSettingsDatabase/skillgroups" }, { "PromoEvents", "DB/PromoEventsDatabase/events" },
+		{ "LoginBonuses", "DB/LoginBonusDatabase/bonuses" }, { "LoginBonusGroups", "DB/LoginBonusDatabase/groups" },
+	};
+
+	static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace, Formatting = Formatting.Indented };
+	static State current;
+
+	static string FilePath
+	{
+		get { return Path.Combine(Application.persistentDataPath, "GameSparksServer.json"); }
+	}
+
+	public static State state
+	{
+		get
+		{
+			if (current == null)
+				current = File.Exists(FilePath) ? JsonConvert.DeserializeObject<State>(File.ReadAllText(FilePath), settings) : new State();
+			return current;
+		}
+	}
+
+	public static void Reset()
+	{
+		current = null;
+	}
+
+	static void Save()
+	{
+		File.WriteAllText(FilePath, JsonConvert.SerializeObject(state, settings));
+	}
+
+	internal static bool IsPlayer(string userId)
+	{
+		return userId != null && state.accounts.ContainsKey(userId);
+	}
+
+	/// <summary> Answers a request of the session of userId (null before authentication) in GameSparks' JSON form. </summary>
+	internal static GSData Handle(GSData request, string userId)
+	{
+		string type = request.GetString("@class");
+		Dictionary<string, object> response = new Dictionary<string, object> { { "@class", type.Replace("Request", "Response") } };
+		Account player = IsPlayer(userId) ? state.accounts[userId] : null;
+		if (type == ".RegistrationRequest")
+			Register(request, response);
+		else if (type == ".AuthenticationRequest")
+			Authenticate(request, response);
+		else if (player == null)
+			response["error"] = Obj("authentication", "NOTAUTHORIZED");
+		else if (type == ".LogEventRequest")
+			LogEvent(request, player, response);
+		else if (type == ".ListVirtualGoodsRequest")
+			response["virtualGoods"] = state.virtualGoods.Select(Parse).ToList<object>();
+		else if (type == ".ListLeaderboardsRequest")
+			response["leaderboards"] = new List<object>();
+		else if (type == ".LeaderboardDataRequest" || type == ".AroundMeLeaderboardRequest")
+			response["data"] = new List<object>();
+		else
+			response["error"] = Obj("verificationError", 1L); // the stores answer unpaid, so no purchase is verified
+		Save();
+		return new GSData(response);
+	}
+
+	static void Register(GSData request, Dictionary<string, object> response)
+	{
+		string userName = request.GetString("userName");
+		if (state.accounts.Values.Any(a => a.userName == userName))
+		{
+			response["error"] = Obj("USERNAME", "TAKEN");
+			return;
+		}
+		Account account = new Account
+		{
+			userId = Guid.NewGuid().ToString("N"),
+			userName = userName,
+			password = request.GetString("password"),
+			displayName = request.GetString("displayName"),
+			playerData = state.newPlayerData,
+		};
+		GSData segments = request.GetGSData("segments");
+		if (segments != null)
+			foreach (KeyValuePair<string, object> segment in segments.BaseData)
+				account.segments[segment.Key] = segment.Value as string;
+		state.accounts[account.userId] = account;
+		SignIn(account, true, response);
+	}
+
+	static void Authenticate(GSData request, Dictionary<string, object> response)
+	{
+		Account account = state.accounts.Values.FirstOrDefault(a => a.userName == request.GetString("userName"));
+		if (account == null || account.password != request.GetString("password"))
+			response["error"] = Obj("DETAILS", "UNRECOGNISED");
+		else
+			SignIn(account, false, response);
+	}
+
+	static void SignIn(Account account, bool newPlayer, Dictionary<string, object> response)
+	{
+		response["authToken"] = account.userId;
+		response["userId"] = account.userId;
+		response["displayName"] = account.displayName;
+		response["newPlayer"] = newPlayer;
+		response["scriptData"] = Obj(
+			"serverStatus", Obj("isMaintenancing", state.isMaintenancing, "gameVersion", state.gameVersion),
+			"playerData", Parse(account.playerData),
+			"runningPromoEventIds", state.runningPromoEventIds.ToList<object>(),
+			"essentialBundles", state.essentialBundles.ToList<object>(),
+			"dataVersion", state.dataVersion.ToDictionary(v => v.Key, v => (object)(long)v.Value),
+			"assetBundleVersions", state.assetBundleVersions.Select(Parse).ToList<object>(),
+			"AccountStatus", account.accountStatus,
+			"LockoutDeviceID", account.lockoutDeviceID,
+			"CurrentDeviceID", account.currentDeviceID);
+	}
+
+	static void LogEvent(GSData request, Account player, Dictionary<string, object> response)
+	{
+		Dictionary<string, object> data = Parse(player.playerData);
+		Dictionary<string, object> scriptData = new Dictionary<string, object>();
+		switch (request.GetString("eventKey"))
+		{
+			case "GetMetadata":
+				scriptData["collections"] = request.GetStringList("collectionNames")
+					.Select(name => (object)Obj("collectionName", name, "data", Documents(name).Select(Parse).ToList<object>())).ToList();
+				break;
+			case "GetConstants":
+				scriptData["data"] = state.constants.ToDictionary(c => c.Key, c => (object)(long)c.Value);
+				break;
+			case "SavePlayerData":
+				foreach (KeyValuePair<string, object> value in request.GetGSData("data").BaseData)
+					data[value.Key] = value.Value;
+				break;
+			case "ChangeSegment":
+				player.segments[request.GetString("segmentKey")] = request.GetString("segmentValue");
+				break;
+			case "GetPlayerData":
+				scriptData["runningPromoEventIds"] = state.runningPromoEventIds.ToList<object>();
+				scriptData["playerData"] = data;
+				break;
+			case "WatchVideoAd":
+				scriptData["newStamina"] = Value(data, "Stamina");
+				break;
+			case "SetDeviceID":
+				player.currentDeviceID = request.GetString("deviceID");
+				player.accountStatus = "Active";
+				player.lockoutDeviceID = null;
+				break;
+			case "SetTransferringDevice":
+				player.accountStatus = "InTransfer";
+				player.lockoutDeviceID = request.GetString("DeviceID");
+				scriptData["success"] = true;
+				break;
+			case "CancelTransferring":
+				// once another device has taken the account, this one has nothing to cancel
+				bool cancelled = player.accountStatus == "InTransfer" && player.lockoutDeviceID == request.GetString("DeviceID");
+				if (cancelled)
+				{
+					player.accountStatus = "Active";
+					player.lockoutDeviceID = null;
+				}
+				scriptData["success"] = cancelled;
+				scriptData["result"] = cancelled ? "" : "CurrentDeviceIDNotFound";
+				break;
+			case "GetAccountStatus":
+				scriptData["AccountStatus"] = player.accountStatus;
+				break;
+			case "CreateIngameSession":
+				scriptData["newCoin"] = Value(data, "Coins");
+				scriptData["newPremium"] = Value(data, "PremiumCurrency");
+				scriptData["newStamina"] = Value(data, "Stamina");
+				scriptData["result"] = Obj("sessionId", Guid.NewGuid().ToString("N"), "sessionStartTime", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+				break;
+			case "ChargePlayerOnEnteredStage":
+			case "UpdateIngameSession":
+				scriptData["playerData"] = data;
+				break;
+			case "EndIngameSession":
+				scriptData["playerData"] = data;
+				scriptData["result"] = Obj();
+				break;
+			case "IncreaseInsectEXP":
+				scriptData["insect"] = List(data, "Insect").OfType<Dictionary<string, object>>().FirstOrDefault(i => (i["id"] as string) == request.GetString("id"));
+				break;
+			case "AcceptGift":
+				// an accepted present leaves the inbox for the inventory
+				List<object> inbox = List(data, "Inbox");
+				foreach (GSData gift in request.GetGSDataList("idAndParameters"))
+					foreach (Dictionary<string, object> item in inbox.OfType<Dictionary<string, object>>().Where(i => Convert.ToInt64(i["id"]) == gift.GetLong("id")).ToList())
+					{
+						Dictionary<string, object> inventory = Inventory(data);
+						inventory[(string)item["giftCode"]] = Convert.ToInt64(Value(inventory, (string)item["giftCode"])) + Convert.ToInt64(Value(item, "amount"));
+						inbox.Remove(item);
+					}
+				scriptData["playerData"] = data;
+				break;
+			case "ConsumeItems":
+				List<GSData> items = request.GetGSDataList("codesAndQuantities");
+				bool enough = items.All(i => Convert.ToInt64(Value(Inventory(data), i.GetString("shortCode"))) >= i.GetLong("quantity"));
+				if (enough)
+					foreach (GSData item in items)
+						Inventory(data)[item.GetString("shortCode")] = Convert.ToInt64(Value(Inventory(data), item.GetString("shortCode"))) - item.GetLong("quantity").Value;
+				scriptData["result"] = Obj("success", enough);
+				break;
+			case "GetEventRankingRewards":
+				scriptData["inbox"] = List(data, "Inbox");
+				break;
+			case "PromoCode":
+				bool known = state.promoCodes.Contains(request.GetString("code"));
+				scriptData["success"] = known;
+				scriptData["result"] = known ? "" : "InvalidPromoCode";
+				break;
+			case "buyShopItem":
+				scriptData["success"] = 0L;
+				break;
+			default:
+				response["error"] = Obj("eventKey", "INVALID");
+				return;
+		}
+		player.playerData = JsonConvert.SerializeObject(data);
+		response["scriptData"] = scriptData;
+	}
+
+	/// <summary> The documents of a collection: those set in the state, else the shipped data's. </summary>
+	static string[] Documents(string collection)
+	{
+		string[] documents;
+		if (state.collections.TryGetValue(collection, out documents))
+			return documents;
+		string source;
+		if (!shipped.TryGetValue(collection, out source))
+			return new string[0];
+		TextAsset asset = Resources.Load<TextAsset>(source.Substring(0, source.LastIndexOf('/')));
+		JToken array = JObject.Parse(asset.text)[source.Substring(source.LastIndexOf('/') + 1)];
+		return array.Select(document => document.ToString(Formatting.None)).ToArray();
+	}
+
+	static Dictionary<string, object> Obj(params object[] keysAndValues)
+	{
+		Dictionary<string, object> obj = new Dictionary<string, object>();
+		for (int i = 0; i < keysAndValues.Length; i += 2)
+			obj[(string)keysAndValues[i]] = keysAndValues[i + 1];
+		return obj;
+	}
+
+	static Dictionary<string, object> Parse(string json)
+	{
+		return (Dictionary<string, object>)new GSRequestData(json).BaseData;
+	}
+
+	static object Value(Dictionary<string, object> obj, string key)
+	{
+		object value;
+		return obj.TryGetValue(key, out value) && value != null ? value : 0L;
+	}
+
+	static List<object> List(Dictionary<string, object> data, string key)
+	{
+		if (!(Value(data, key) is List<object>))
+			data[key] = new List<object>();
+		return (List<object>)data[key];
+	}
+
+	static Dictionary<string, object> Inventory(Dictionary<string, object> data)
+	{
+		if (!(Value(data, "Inventory") is Dictionary<string, object>))
+			data["Inventory"] = new Dictionary<string, object>();
+		return (Dictionary<string, object>)data["Inventory"];
+	}
+}

@@ -1,0 +1,17 @@
+// Stand-in for the GameSparks Unity SDK's GameSparks.Api.Messages.NewHighScoreMessage (the backend posts no scores, so none arrives).
+namespace GameSparks.Api.Messages
+{
+	public class NewHighScoreMessage
+	{
+		public static System.Action<NewHighScoreMessage> Listener;
+
+		public string LeaderboardShortCode { get; set; }
+		public _LeaderboardRankDetails RankDetails { get; set; }
+
+		public class _LeaderboardRankDetails
+		{
+			public long? GlobalFrom { get; set; }
+			public long? GlobalTo { get; set; }
+		}
+	}
+}

@@ -1,0 +1,22 @@
+// Part of the Unity engine stand-in: Caching, the asset bundles that UnityWebRequest.GetAssetBundle has downloaded while the program runs.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class Caching
+	{
+		static readonly Dictionary<string, List<Hash128>> cached = new Dictionary<string, List<Hash128>>();
+
+		internal static void Add(string assetBundleName, uint version)
+		{
+			if (!cached.ContainsKey(assetBundleName)) cached[assetBundleName] = new List<Hash128>();
+			cached[assetBundleName].Add(new Hash128(0, 0, 0, version));
+		}
+
+		public static void GetCachedVersions(string assetBundleName, List<Hash128> outCachedVersions)
+		{
+			outCachedVersions.Clear();
+			if (cached.TryGetValue(assetBundleName, out List<Hash128> versions)) outCachedVersions.AddRange(versions);
+		}
+	}
+}
