@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using E7.Introloop;
+using UnityEngine;
+using Xunit;
+
+// The title scene's jobs, run as the program runs them: the host's scenes and typed commands.
+public class LoginTests : IDisposable
+{
+	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
+
+	public LoginTests()
+	{
+		GameSparksServer.Reset();
+	}
+
+	public void Dispose()
+	{
+		GameSparksServer.Reset();
+		Directory.Delete(root, true);
+	}
+
+	/// A start of the program on the device (data folder) of this name; what a new process would not keep is dropped.
+	void Start(string device = "A")
+	{
+		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
+			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Player.Start(Path.Combine(root, device));
+		Engine.Run(5);
+	}
+
+	static string Do(params string[] commands)
+	{
+		var output = new StringWriter();
+		foreach (string command in commands)
+			Player.Command(command, output);
+		Engine.Run(5);
+		return output + Player.Show();
+	}
+
+	static void RunUntilScene(string scene)
+	{
+		Assert.True(Engine.RunUntil(() => Engine.sceneRequests.Contains(scene)), Player.Show() + string.Join("\n", Engine.errors));
+	}
+
+	static void NewGame(string nickname)
+	{
+		Do("click StartButton", "click Button1", "type Input " + nickname, "click Button1");
+	}
+
+	[Fact]
+	public void TheTitleConnectsAndTheServerStatusStopsMaintenanceAndOutdatedClients()
+	{
+		Start();
+		string screen = Do();
+		Assert.Contains("StartButton [button]\n    Text \"New game\"", screen.Replace("\r", ""));
+		Assert.True(GameSparksManager.IsGameSparkReady());
+		Assert.Equal("MainTheme", IntroloopPlayer.Instance.playing.name);
+
+		GameSparksServer.state.isMaintenancing = true;
+		NewGame("Alice");
+		Assert.Contains(Language.Get("ServerUnderMaintenance"), Do());
+
+		GameSparksServer.state.isMaintenancing = false;
+		GameSparksServer.state.gameVersion = "1.1.0";
+		Do("click Button1");
+		NewGame("Alice");
+		Assert.Contains(Language.Get("GameVersionIsOutdated"), Do());
+		Do("click Button1");
+		Assert.Equal("https://play.google.com/store/apps/details?id=jp.co.zenlara.PRJ006", Application.lastOpenedURL);
+		Assert.DoesNotContain("Prologue", Engine.sceneRequests);
+	}
+
+	[Fact]
+	public void ANewPlayerIsRegisteredWithAGeneratedNameAndGoesToThePrologue()
+	{
+		Start();
+		NewGame("Alice");
+		RunUntilScene("Prologue");
+		Assert.Matches("^[a-hjkmnp-z1-9]{8}[0-9a-f]{4}$", PlayerData.Instance.GamesparksUsername);
+		Assert.Equal("Alice", PlayerData.Instance.NickName);
+		Assert.Equal(1, PlayerData.Instance.CapturedInsectCount());
+		Assert.Contains("Scene 'Prologue' couldn't be loaded", Assert.Single(Engine.errors));
+	}
+
+	[Fact]
+	public void AReturningPlayerGetsTheirSavedDataBackAndGoesToTheMenu()
+	{
+		Start();
+		NewGame("Alice");
+		RunUntilScene("Prologue");
+		PlayerData.Instance.DoneTutorial = true;
+		PlayerData.Instance.SaveToServer();
+		Engine.Run(5);
+
+		GameSparksServer.Reset();
+		Start();
+		Assert.Contains("Nickname \"Alice\"", Do());
+		Assert.False(PlayerData.Instance.DoneTutorial);
+		Do("click StartButton");
+		RunUntilScene("menu");
+		Assert.True(PlayerData.Instance.DoneTutorial);
+	}
+
+	[Fact]
+	public void DataChangedOnTheServerIsDownloadedTheRestComesFromTheCacheOrTheShippedData()
+	{
+		GameSparksServer.state.dataVersion.Remove("LevelsVersion");
+		GameSparksServer.state.collections["Levels"] = new[] { "{\"id\":\"level_served\"}" };
+		Start();
+		NewGame("Alice");
+		RunUntilScene("Prologue");
+		Assert.NotNull(LevelsDatabase.instance.GetLevel("level_area2"));
+		Assert.Null(LevelsDatabase.instance.GetLevel("level_served"));
+
+		GameSparksServer.state.dataVersion["StagesVersion"] = 2;
+		GameSparksServer.state.collections["Stages"] = new[] { "{\"id\":\"stage_new\",\"baseLevelID\":\"level_area1\",\"mapAreaIx\":1}" };
+		GameSparksServer.state.collections["Tanks"] = new[] { "{\"id\":\"Tank_NotDownloaded\"}" };
+		Start();
+		Do("click StartButton");
+		RunUntilScene("menu");
+		Assert.NotNull(StagesDatabase.instance.GetStage("stage_new"));
+		Assert.Null(StagesDatabase.instance.GetStage("stage_area1"));
+		Assert.NotNull(UnitSettingsDatabase.instance.GetTank(Constants.defaultTankID));
+		Assert.Null(UnitSettingsDatabase.instance.GetTank("Tank_NotDownloaded"));
+	}
+
+	[Fact]
+	public void AnAccountMovesToANewDeviceWithItsCredentials()
+	{
+		Start("old");
+		NewGame("Alice");
+		RunUntilScene("Prologue");
+		Start("old");
+		string user = PlayerData.Instance.GamesparksUsername, password = PlayerData.Instance.GamesparksPassword;
+		Assert.Contains("User name: " + user + "\\nPassword: " + password, Do("click DeviceTransferButton", "click Button1"));
+		Assert.DoesNotContain("User name:", Do("click Button1"));
+		Assert.Equal(0, PlayerPrefs.GetInt(LoginController.IsInDeviceTransferingModeKey));
+		Do("click DeviceTransferButton", "click Button1");
+
+		Start("new");
+		Assert.Contains("\"" + Language.Get("Wrong email or password") + "\"",
+			Do("click DeviceTransferButton", "type UserName " + user, "type Password wrong", "click Button1"));
+		Do("click Button1", "click DeviceTransferButton", "type UserName " + user, "type Password " + password, "click Button1");
+		RunUntilScene("menu");
+		Assert.Equal("Alice", PlayerData.Instance.NickName);
+	}
+}
