@@ -34,7 +34,7 @@ namespace UnityEngine
 		/// Points PlayerPrefs and Application.persistentDataPath at a folder, destroys every object and starts time again.
 		public static void Reset(string dataPath)
 		{
-			foreach (GameObject go in objects.ToArray()) go.destroyed = true;
+			foreach (GameObject go in objects.ToArray()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			objects.Clear(); toDestroy.Clear(); timedDestroy.Clear(); pendingLoads.Clear();
 			coroutines.Clear(); invokes.Clear(); prefabs.Clear();
 			sceneRequests.Clear(); errors.Clear();
