@@ -1,12 +1,8 @@
-// Part of the Unity engine stand-in: SystemInfo. The device is the data folder: another folder is another device.
-using System.Security.Cryptography;
-using System.Text;
-
+// Part of the Unity engine stand-in: SystemInfo. As with the GameSparks stand-in's device id, each start of the program is a device of its own.
 namespace UnityEngine
 {
 	public static class SystemInfo
 	{
-		public static string deviceUniqueIdentifier
-			=> System.Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(Application.persistentDataPath))).ToLowerInvariant();
+		public static string deviceUniqueIdentifier { get; } = System.Guid.NewGuid().ToString("N");
 	}
 }
