@@ -33,8 +33,11 @@ namespace GameSparks.Core
 			get { return authToken; }
 		}
 
-		/// <summary> Each start of the game is a device of its own; the game keeps the id it was given in PlayerPrefs. </summary>
-		internal static string DeviceId { get; private set; }
+		/// <summary> The device's id (each start of the game is a device of its own); the game keeps the id it was given in PlayerPrefs. </summary>
+		internal static string DeviceId
+		{
+			get { return SystemInfo.deviceUniqueIdentifier; }
+		}
 
 		public static void Reconnect()
 		{
@@ -55,7 +58,6 @@ namespace GameSparks.Core
 				return;
 			connection = unity;
 			GSPlatform = platform;
-			DeviceId = Guid.NewGuid().ToString("N");
 			pending.Clear();
 			connected = false;
 			authToken = null;

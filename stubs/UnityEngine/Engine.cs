@@ -42,6 +42,7 @@ namespace UnityEngine
 			deferredAwake = null;
 			Time.Reset();
 			Application.SetDataPath(dataPath);
+			SystemInfo.deviceUniqueIdentifier = Guid.NewGuid().ToString("N");
 			PlayerPrefs.Load();
 		}
 
@@ -203,7 +204,6 @@ namespace UnityEngine
 				Scene old = SceneManager.GetActiveScene();
 				foreach (GameObject go in RootObjects().Where(g => !g.dontDestroyOnLoad).ToArray()) DestroyNow(go);
 				SceneManager.RaiseUnloaded(old);
-				activeScene = name;
 				Time.timeSinceLevelLoadStart = Time.time;
 			}
 			string previous = activeScene;

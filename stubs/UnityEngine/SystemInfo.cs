@@ -1,8 +1,8 @@
-// Part of the Unity engine stand-in: SystemInfo. As with the GameSparks stand-in's device id, each start of the program is a device of its own.
+// Part of the Unity engine stand-in: SystemInfo. Each start of the program (Engine.Reset) is a device of its own.
 namespace UnityEngine
 {
 	public static class SystemInfo
 	{
-		public static string deviceUniqueIdentifier { get; } = System.Guid.NewGuid().ToString("N");
+		public static string deviceUniqueIdentifier { get; internal set; } = System.Guid.NewGuid().ToString("N");
 	}
 }
