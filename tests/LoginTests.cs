@@ -86,6 +86,22 @@ public class LoginTests : IDisposable
 	}
 
 	[Fact]
+	public void TwoFreshInstallsGetTheirOwnGeneratedNamesAndPasswords()
+	{
+		UnityEngine.Random.InitState(1); // as a new process finds it, before the start
+		Start("first");
+		NewGame("Alice");
+		RunUntilScene("Prologue");
+		string user = PlayerData.Instance.GamesparksUsername, password = PlayerData.Instance.GamesparksPassword;
+		UnityEngine.Random.InitState(1);
+		Start("second");
+		NewGame("Bob");
+		RunUntilScene("Prologue");
+		Assert.NotEqual(user.Substring(0, 8), PlayerData.Instance.GamesparksUsername.Substring(0, 8));
+		Assert.NotEqual(password, PlayerData.Instance.GamesparksPassword);
+	}
+
+	[Fact]
 	public void AReturningPlayerGetsTheirSavedDataBackAndGoesToTheMenu()
 	{
 		Start();

@@ -43,6 +43,7 @@ namespace UnityEngine
 			Time.Reset();
 			Application.SetDataPath(dataPath);
 			SystemInfo.deviceUniqueIdentifier = Guid.NewGuid().ToString("N");
+			Random.InitState(Guid.NewGuid().GetHashCode());
 			PlayerPrefs.Load();
 		}
 

@@ -1,9 +1,9 @@
-// Part of the Unity engine stand-in: Random, seeded so that runs repeat exactly.
+// Part of the Unity engine stand-in: Random, from a new seed on each start (Engine.Reset), as the engine does; InitState repeats a run.
 namespace UnityEngine
 {
 	public static class Random
 	{
-		static System.Random rng = new System.Random(12345);
+		static System.Random rng = new System.Random();
 
 		public static void InitState(int seed) { rng = new System.Random(seed); }
 		public static float value => (float)rng.NextDouble();
