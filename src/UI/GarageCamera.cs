@@ -5,6 +5,8 @@ public partial class GarageCamera : MonoBehaviour {
 	public GameObject target;
 	float angle;
 	float lookAtDistance;
+	Vector3 lookAtRotation;
+	Vector3 lookAtOffset;
 	public float speed = 2.0f;
 	public float rotationSpeed = 2.0f;
 	public float aspectRatio = 1.5f;

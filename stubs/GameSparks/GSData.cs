@@ -50,6 +50,14 @@ namespace GameSparks.Core
 			return null;
 		}
 
+		public float? GetFloat(string name)
+		{
+			object o;
+			if (_data.TryGetValue(name, out o) && (o is long || o is int || o is double || o is float))
+				return Convert.ToSingle(o);
+			return null;
+		}
+
 		public int? GetInt(string name)
 		{
 			long? l = GetLong(name);

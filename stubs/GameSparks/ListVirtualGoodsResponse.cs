@@ -32,6 +32,43 @@ namespace GameSparks.Api.Responses
 				get { return response.GetString("name"); }
 			}
 
+			public string Description
+			{
+				get { return response.GetString("description"); }
+			}
+
+			public string GooglePlayProductId
+			{
+				get { return response.GetString("googlePlayProductId"); }
+			}
+
+			public bool? Disabled
+			{
+				get { return response.GetBoolean("disabled"); }
+			}
+
+			public long? Currency1Cost
+			{
+				get { return response.GetLong("currency1Cost"); }
+			}
+
+			public List<_BundledGood> BundledGoods
+			{
+				get { return (response.GetGSDataList("bundledGoods") ?? new List<GSData>()).Select(d => new _BundledGood(d)).ToList(); }
+			}
+
+			public class _BundledGood : GSTypedResponse
+			{
+				public _BundledGood(GSData data) : base(data)
+				{
+				}
+
+				public long? Qty
+				{
+					get { return response.GetLong("qty"); }
+				}
+			}
+
 			public long? Currency2Cost
 			{
 				get { return response.GetLong("currency2Cost"); }

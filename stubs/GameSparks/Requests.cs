@@ -35,6 +35,15 @@ namespace GameSparks.Api.Requests
 	public class ListVirtualGoodsRequest : GSTypedRequest<ListVirtualGoodsRequest, ListVirtualGoodsResponse>
 	{
 		public ListVirtualGoodsRequest() : base(".ListVirtualGoodsRequest", d => new ListVirtualGoodsResponse(d)) { }
+		public ListVirtualGoodsRequest SetTags(List<string> tags) { return Set("tags", tags); }
+	}
+
+	public class BuyVirtualGoodsRequest : GSTypedRequest<BuyVirtualGoodsRequest, BuyVirtualGoodResponse>
+	{
+		public BuyVirtualGoodsRequest() : base(".BuyVirtualGoodsRequest", d => new BuyVirtualGoodResponse(d)) { }
+		public BuyVirtualGoodsRequest SetShortCode(string shortCode) { return Set("shortCode", shortCode); }
+		public BuyVirtualGoodsRequest SetQuantity(long quantity) { return Set("quantity", quantity); }
+		public BuyVirtualGoodsRequest SetCurrencyType(long currencyType) { return Set("currencyType", currencyType); }
 	}
 
 	public class ListLeaderboardsRequest : GSTypedRequest<ListLeaderboardsRequest, ListLeaderboardsResponse>

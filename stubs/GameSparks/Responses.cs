@@ -40,11 +40,29 @@ namespace GameSparks.Api.Responses
 	public class LeaderboardDataResponse : GSTypedResponse
 	{
 		public LeaderboardDataResponse(GSData data) : base(data) { }
+
+		public List<_LeaderboardData> Data
+		{
+			get { return (response.GetGSDataList("data") ?? new List<GSData>()).Select(d => new _LeaderboardData(d)).ToList(); }
+		}
+
+		public class _LeaderboardData : GSTypedResponse
+		{
+			public _LeaderboardData(GSData data) : base(data) { }
+			public long? Rank { get { return response.GetLong("rank"); } }
+			public string UserId { get { return response.GetString("userId"); } }
+			public string UserName { get { return response.GetString("userName"); } }
+		}
 	}
 
 	public class AroundMeLeaderboardResponse : GSTypedResponse
 	{
 		public AroundMeLeaderboardResponse(GSData data) : base(data) { }
+
+		public List<LeaderboardDataResponse._LeaderboardData> Data
+		{
+			get { return (response.GetGSDataList("data") ?? new List<GSData>()).Select(d => new LeaderboardDataResponse._LeaderboardData(d)).ToList(); }
+		}
 	}
 
 	public class BuyVirtualGoodResponse : GSTypedResponse

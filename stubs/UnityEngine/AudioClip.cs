@@ -3,5 +3,6 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
+		public float length;
 	}
 }

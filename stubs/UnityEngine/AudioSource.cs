@@ -6,6 +6,7 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool isPlaying { get; private set; }
 
+		public void Play() { isPlaying = clip != null; }
 		public void Stop() { isPlaying = false; }
 		public void PlayOneShot(AudioClip clip) { this.clip = clip; isPlaying = clip != null; }
 	}

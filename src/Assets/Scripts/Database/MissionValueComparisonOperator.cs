@@ -1,3 +1,6 @@
 public enum MissionValueComparisonOperator
 {
+	GreaterOrEqual,
+	Equal,
+	LessOrEqual
 }

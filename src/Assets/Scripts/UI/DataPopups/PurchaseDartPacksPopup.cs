@@ -5,7 +5,6 @@ using GameSparks;
 using GameSparks.Api;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
 
 using GameSparks.Core;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
 using DG.Tweening;
 using UnityEngine.Events;
 using System;
@@ -112,7 +111,7 @@ public class EventMissionsController : NavigationPage
         
         bool userRefused = false;
         // Load bundle
-        ServerPopup.Create(bWaitInTop: true, OnServerPopupCancel);
+        ServerPopup.Create(true, OnServerPopupCancel);
         AssetBundleManager.LoadAssetBundle(_runningEvent.bundle, 
             LoadPageObjectsFromDownloadedBundle,
             () =>

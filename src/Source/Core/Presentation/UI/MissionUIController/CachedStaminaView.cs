@@ -47,21 +47,20 @@ public class CachedStaminaView : MonoBehaviour
             UnityAdManager.ShowRewardedAd(
                 onAdCompleted: ()=>{
                     GameSparksManager.WatchVideoAd(
-                        staminaToGiveFromAds:1,
-                        onSuccess: (sEffects, dEffects, msgs)=>{
+                        OnSuccess: (sEffects, dEffects, msgs)=>{
                             DialogPopup.Create(
                                 Language.Get("Advertisement", LocalizationSheet.MenuUnity),
                                 Language.Get("AdvertisementResult", LocalizationSheet.MenuUnity),
                                 Language.Get("Ok", LocalizationSheet.CommonStrings),
-                                modal:true,
-                                onDissmissed:(popup) => {
+                                autoDismiss:true,
+                                btn1callback:(popup) => {
                                     int staminaToAdd = sEffects[0];
                                     PlayerData.Instance.AddStamina(staminaToAdd - PlayerData.Instance.Stamina);
                                 }
                             );
                             
                         }, 
-                        onFail: null
+                        OnFailed: null
                     );
                 },
                 onAdFailed: null
@@ -71,7 +70,7 @@ public class CachedStaminaView : MonoBehaviour
 
     void OnPlusBtnTap()
     {
-        PremiumToStaminaPopup.Create(onConfirm:null);
+        PremiumToStaminaPopup.Create(null, true);
         if (FindObjectOfType<UISound>() != null)
         {
             FindObjectOfType<UISound>().PlaySound(UISFX.ScreenChange);
