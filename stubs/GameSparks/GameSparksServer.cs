@@ -47,7 +47,7 @@ public static class GameSparksServer
 		public string[] assetBundleVersions = new string[0];
 		public List<string> promoCodes = new List<string>();
 		/// <summary> The saved data a registered player starts with. </summary>
-		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"ant\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[]}";
+		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"ant\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[],\"LoginBonus\":{\"achievedOrder\":0,\"loginBonusEvents\":[],\"hasAwardedGroupIds\":[]}}";
 		/// <summary> By userId. </summary>
 		public Dictionary<string, Account> accounts = new Dictionary<string, Account>();
 	}

@@ -8,4 +8,9 @@ public class SettingsController : NavigationPage
 		Vector2 resolution = Constants.resolutionOptions[resolutionIx];
 		Screen.SetResolution((int)resolution.x, (int)resolution.y, true);
 	}
+
+	protected override void NavigateToSelf()
+	{
+		MenusManager.instance.DisplayPopupPage(gameObject);
+	}
 }

@@ -1,0 +1,191 @@
+// The scene "menu", built from the game's real components as the Unity editor's scene file would hold them: MenusManager with
+// every page it names, the counters in the header, and the prefabs that the pages' lists instantiate.
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class MenuScene
+{
+	public static void Register()
+	{
+		Engine.RegisterScene("menu", Menu);
+		Engine.RegisterPrefab("NewsPopup", () => Wire(Scenes.Make("NewsPopup", null, ui: true).AddComponent<NewsPopup>()).gameObject);
+	}
+
+	static void Menu()
+	{
+		Scenes.Make("EventSystem", null).AddComponent<EventSystem>();
+		GameObject canvas = Scenes.Make("Canvas", null, ui: true);
+		canvas.AddComponent<Canvas>();
+		Transform t = canvas.transform;
+
+		// The header's counters.
+		GameObject header = Scenes.Make("Header", t, ui: true);
+		Wire(Scenes.Make("Nickname", header.transform, ui: true).AddComponent<CachedNicknameView>());
+		Wire(Scenes.Make("Exp", header.transform, ui: true).AddComponent<CachedExpView>());
+		Wire(Scenes.Make("Coins", header.transform, ui: true).AddComponent<CachedCoinsView>());
+		Wire(Scenes.Make("Premium", header.transform, ui: true).AddComponent<CachedPreiumCurrencyView>());
+		var darts = Scenes.Make("Darts", header.transform, ui: true).AddComponent<CachedDartCountView>();
+		Scenes.Set(darts, "formatString", "DartCountFormat");
+		Scenes.Set(darts, "localizationSheet", LocalizationSheet.MenuUnity);
+		Wire(darts);
+		var stamina = Scenes.Make("Stamina", header.transform, ui: true).AddComponent<CachedStaminaView>();
+		Scenes.Set(stamina, "animatorBoolKeyName", "On");
+		Scenes.Set(stamina, "staminaGraphics", Many<Animator>("StaminaGraphic", stamina.transform, 5));
+		Wire(stamina);
+		Wire(Scenes.Make("Tank", header.transform, ui: true).AddComponent<CachedSelectedTankView>());
+		Scenes.ButtonLabel("BackButton", t, NavigationPage.NavigateBackStatic).text = "Back";
+
+		MenusManager menus = Scenes.Make("Menus", t, ui: true).AddComponent<MenusManager>();
+		Transform m = menus.transform;
+		menus.home = Home(m);
+		menus.gameStart = GameStart(m);
+		menus.garage = Garage(m);
+		menus.changeSkill = ChangeSkill(m);
+		menus.missions = Missions(m);
+		menus.difficultySelect = DifficultySelect(m);
+		Wire(menus);
+		// The pages are saved switched off, but for home; the menu switches them on.
+		foreach (NavigationPage page in m.GetComponentsInChildren<NavigationPage>().Where(p => p != menus.home)) page.gameObject.SetActive(false);
+	}
+
+	// --- Pages ---
+
+	static HomeController Home(Transform parent)
+	{
+		HomeController home = Scenes.Make("home", parent, ui: true).AddComponent<HomeController>();
+		GameObject map = Scenes.Make("mapContentTransform", home.transform, ui: true);
+		map.AddComponent<ToggleGroup>();
+		Scenes.Set(home, "mapContentTransform", map.GetComponent<RectTransform>());
+		// One row an area of the stage-select map.
+		foreach (int area in StagesDatabase.instance.stages.Select(s => s.mapAreaIx).Distinct().OrderBy(a => a))
+		{
+			StageSelectListRow row = Scenes.Make("Area" + area, map.transform, ui: true).AddComponent<StageSelectListRow>();
+			row.areaIx = area;
+			Wire(row);
+		}
+		var stats = Scenes.Make("selectedStageDetail", home.transform, ui: true).AddComponent<SelectedStageStatsView>();
+		Scenes.Set(stats, "difficultyToggles", Many<Toggle>("DifficultyToggle", stats.transform, 5));
+		Scenes.Set(stats, "difficultyDisps", Many<RectTransform>("DifficultyDisp", stats.transform, 5).Select(d => DifficultyDisp(d, "ScoreText")).ToArray());
+		home.selectedStageDetail = Wire(stats);
+		var tips = Scenes.Make("Tips", home.transform, ui: true).AddComponent<HomeTips>();
+		tips.tips = new[] { "Tip1", "Tip2", "Tip3" }.Select(k => new HomeTip { localizationKey = k, audio = Scenes.Asset<AudioClip>(k) }).ToArray();
+		Wire(tips);
+		return Wire(home);
+	}
+
+	static GameStartController GameStart(Transform parent)
+	{
+		GameStartController page = Scenes.Make("gameStart", parent, ui: true).AddComponent<GameStartController>();
+		Scenes.Set(page, "boostPrefab", Prefab("menu/BoostItem", () => Wire(Scenes.Make("BoostItem", null, ui: true).AddComponent<BoostItemDisplay>())));
+		Wire(Scenes.Make("SelectedMission", page.transform, ui: true).AddComponent<CachedSelectedMissionView>());
+		return Wire(page);
+	}
+
+	static GarageController Garage(Transform parent)
+	{
+		GarageController garage = Scenes.Make("garage", parent, ui: true).AddComponent<GarageController>();
+		string[] tanks = UnitSettingsDatabase.instance.tanks.Select(tank => tank.id).ToArray();
+		garage.targetButtons = tanks.Select(id => Scenes.ButtonLabel(id, garage.transform, null).GetComponentInParent<Button>()).ToArray();
+		var preview = Scenes.Make("previewController", garage.transform).AddComponent<GarageTankPreviewController>();
+		preview.previewTanks = tanks.Select(id => Prefab("menu/preview/" + id, () => Scenes.Make(id, null).transform).gameObject).ToArray();
+		Wire(preview);
+		Scenes.Set(garage, "previewController", preview);
+		Wire(Scenes.Make("radarGraph", garage.transform, ui: true).AddComponent<RadarGraph>());
+		return Wire(garage);
+	}
+
+	static ChangeSkillController ChangeSkill(Transform parent)
+	{
+		ChangeSkillController page = Scenes.Make("changeSkill", parent, ui: true).AddComponent<ChangeSkillController>();
+		Scenes.Set(page, "cellPrefab", Prefab("menu/SkillCell", () => Wire(Scenes.Make("SkillCell", null, ui: true).AddComponent<ChangeSkillCell>())).gameObject);
+		return Wire(page);
+	}
+
+	static MissionsController Missions(Transform parent)
+	{
+		MissionsController page = Scenes.Make("missions", parent, ui: true).AddComponent<MissionsController>();
+		Scenes.Set(page, "missionBtnPrefab", Prefab("menu/MissionBtn", () => Wire(Scenes.Make("MissionBtn", null, ui: true).AddComponent<MissionSelectListBtn>())).gameObject);
+		Scenes.Set(page, "chainRowPrefab", Prefab("menu/ChainRow", () => Wire(Scenes.Make("ChainRow", null, ui: true).AddComponent<MissionChainSelectRow>())).gameObject);
+		Scenes.Set(page, "groupBtnPrefab", Prefab("menu/GroupBtn", () => Wire(Scenes.Make("GroupBtn", null, ui: true).AddComponent<Toggle>())).gameObject);
+		return Wire(page);
+	}
+
+	static DifficultySelectController DifficultySelect(Transform parent)
+	{
+		DifficultySelectController page = Scenes.Make("difficultySelect", parent, ui: true).AddComponent<DifficultySelectController>();
+		Scenes.Set(page, "difficultyToggleBtns", Enum.GetNames(typeof(DifficultyLevel)).Where(n => n != "Undefined")
+			.Select(n => DifficultyDisp(Scenes.Make(n, page.transform, ui: true).AddComponent<Toggle>(), "Score")).ToArray());
+		return Wire(page);
+	}
+
+	/// A difficulty's button or display, with its grids of stars on and off and its score.
+	static GameObject DifficultyDisp(Component d, string scoreName)
+	{
+		Scenes.Make("StarsOn", d.transform, ui: true);
+		Scenes.Make("StarsOff", d.transform, ui: true);
+		Scenes.Label(scoreName, d.transform, "");
+		return d.gameObject;
+	}
+
+	// --- Builder helpers ---
+
+	static T[] Many<T>(string name, Transform parent, int count) where T : Component
+	{
+		return Enumerable.Range(0, count).Select(i => Scenes.Make(name + i, parent, ui: true).AddComponent<T>()).ToArray();
+	}
+
+	/// A prefab the scene refers to: an asset object, built once, that the code instantiates.
+	static T Prefab<T>(string path, Func<T> build) where T : Component
+	{
+		Engine.RegisterPrefab(path, () => build().gameObject);
+		return (T)Resources.Load<GameObject>(path).GetComponent(typeof(T));
+	}
+
+	/// Fills each empty serialized reference of the component as the scene file would: a child named after the field with the
+	/// object or component it names (a button with its label, a page or view of the game wired the same way in turn), or a prefab
+	/// for a field named …Prefab or …Sample. Arrays and values are left to the builders.
+	static readonly System.Collections.Generic.List<Type> wiring = new System.Collections.Generic.List<Type>();
+
+	public static T Wire<T>(T c) where T : Component
+	{
+		Assembly game = typeof(MenusManager).Assembly;
+		wiring.Add(c.GetType());
+		try { WireFields(c, game); }
+		finally { wiring.RemoveAt(wiring.Count - 1); }
+		return c;
+	}
+
+	static void WireFields(Component c, Assembly game)
+	{
+		for (Type type = c.GetType(); type != null && type.Assembly == game; type = type.BaseType)
+		{
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.GetValue(c) as UnityEngine.Object != null) continue;
+				Type ft = f.FieldType;
+				bool isPrefab = f.Name.EndsWith("Prefab") || f.Name.EndsWith("Sample");
+				if (ft == typeof(GameObject))
+					f.SetValue(c, isPrefab ? Prefab(c.name + "/" + f.Name, () => Scenes.Make(f.Name, null, ui: true).AddComponent<Image>()).gameObject : Scenes.Make(f.Name, c.transform, ui: true));
+				else if (ft == typeof(Transform) || ft == typeof(RectTransform))
+					f.SetValue(c, Scenes.Make(f.Name, c.transform, ui: true).transform);
+				else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(UISound) && !wiring.Contains(ft))
+				{
+					if (isPrefab) { f.SetValue(c, Prefab(c.name + "/" + f.Name, () => Make(f.Name, null, ft, game)).gameObject.GetComponent(ft)); continue; }
+					f.SetValue(c, Make(f.Name, c.transform, ft, game));
+				}
+			}
+		}
+	}
+
+	static Component Make(string name, Transform parent, Type type, Assembly game)
+	{
+		GameObject go = Scenes.Make(name, parent, ui: true);
+		if (type == typeof(Button)) Scenes.Label("Text", go.transform, "");
+		Component component = go.AddComponent(type);
+		return type.Assembly == game ? Wire(component) : component;
+	}
+}
