@@ -90,18 +90,34 @@ public static class MenuScene
 		GarageController garage = Scenes.Make("garage", parent, ui: true).AddComponent<GarageController>();
 		string[] tanks = UnitSettingsDatabase.instance.tanks.Select(tank => tank.id).ToArray();
 		garage.targetButtons = tanks.Select(id => Scenes.ButtonLabel(id, garage.transform, null).GetComponentInParent<Button>()).ToArray();
+		foreach (Button target in garage.targetButtons) target.onClick.AddListener(() => garage.ChangeTarget(target));
+		Scenes.ButtonLabel("TankLeft", garage.transform, garage.ChangeTargetLeft).text = "<";
+		Scenes.ButtonLabel("TankRight", garage.transform, garage.ChangeTargetRight).text = ">";
+		foreach (string skillButton in new[] { "attackSkillButton", "defenseSkillButton", "utilitySkillButton" })
+		{
+			Button button = Scenes.ButtonLabel(skillButton, garage.transform, null).GetComponentInParent<Button>();
+			Scenes.Make("icon_skill", button.transform, ui: true).AddComponent<RawImage>();
+			Scenes.Make("icon_insect", button.transform, ui: true).AddComponent<RawImage>();
+			Scenes.Label("skill_detail", button.transform, "");
+			Scenes.Label("skill_levels", button.transform, "");
+			Scenes.Set(garage, skillButton, button);
+		}
 		var preview = Scenes.Make("previewController", garage.transform).AddComponent<GarageTankPreviewController>();
 		preview.previewTanks = tanks.Select(id => Prefab("menu/preview/" + id, () => Scenes.Make(id, null).transform).gameObject).ToArray();
 		Wire(preview);
 		Scenes.Set(garage, "previewController", preview);
-		Wire(Scenes.Make("radarGraph", garage.transform, ui: true).AddComponent<RadarGraph>());
 		return Wire(garage);
 	}
 
 	static ChangeSkillController ChangeSkill(Transform parent)
 	{
 		ChangeSkillController page = Scenes.Make("changeSkill", parent, ui: true).AddComponent<ChangeSkillController>();
-		Scenes.Set(page, "cellPrefab", Prefab("menu/SkillCell", () => Wire(Scenes.Make("SkillCell", null, ui: true).AddComponent<ChangeSkillCell>())).gameObject);
+		Scenes.Set(page, "cellPrefab", Prefab("menu/SkillCell", () =>
+		{
+			GameObject cell = Scenes.Make("SkillCell", null, ui: true);
+			cell.AddComponent<Button>();
+			return Wire(cell.AddComponent<ChangeSkillCell>());
+		}).gameObject);
 		return Wire(page);
 	}
 
@@ -110,7 +126,13 @@ public static class MenuScene
 		MissionsController page = Scenes.Make("missions", parent, ui: true).AddComponent<MissionsController>();
 		Scenes.Set(page, "missionBtnPrefab", Prefab("menu/MissionBtn", () => Wire(Scenes.Make("MissionBtn", null, ui: true).AddComponent<MissionSelectListBtn>())).gameObject);
 		Scenes.Set(page, "chainRowPrefab", Prefab("menu/ChainRow", () => Wire(Scenes.Make("ChainRow", null, ui: true).AddComponent<MissionChainSelectRow>())).gameObject);
-		Scenes.Set(page, "groupBtnPrefab", Prefab("menu/GroupBtn", () => Wire(Scenes.Make("GroupBtn", null, ui: true).AddComponent<Toggle>())).gameObject);
+		Scenes.Set(page, "groupBtnPrefab", Prefab("menu/GroupBtn", () =>
+		{
+			Toggle group = Scenes.Make("GroupBtn", null, ui: true).AddComponent<Toggle>();
+			Scenes.Make("GroupImage", group.transform, ui: true).AddComponent<Image>();
+			Scenes.Label("Number", group.transform, "");
+			return group;
+		}).gameObject);
 		return Wire(page);
 	}
 

@@ -39,6 +39,8 @@ public static class GameSparksServer
 		{
 			"{\"shortCode\":\"DART\",\"name\":\"Dart\",\"type\":\"VGOOD\",\"currency1Cost\":100,\"currency2Cost\":0,\"propertySet\":{\"data\":{\"icon\":\"dart\"}}}",
 			"{\"shortCode\":\"CONTINUE\",\"name\":\"Continue ticket\",\"type\":\"VGOOD\",\"currency1Cost\":0,\"currency2Cost\":10,\"propertySet\":{\"data\":{\"icon\":\"continue\"}}}",
+			"{\"shortCode\":\"BOOST_EXP\",\"name\":\"EXP +50%\",\"tags\":[\"BOOSTER\"],\"currency1Cost\":300,\"propertySet\":{\"data\":{\"icon\":\"boost_exp\",\"boostType\":\"EXPPercentBoost\",\"boostValue\":50},\"dispIx\":{\"dispIx\":1}}}",
+			"{\"shortCode\":\"BOOST_COINS\",\"name\":\"Bolts +100\",\"tags\":[\"BOOSTER\"],\"currency1Cost\":200,\"propertySet\":{\"data\":{\"icon\":\"boost_coins\",\"boostType\":\"CoinsFlatBoost\",\"boostValue\":100},\"dispIx\":{\"dispIx\":0}}}",
 		};
 		public Dictionary<string, int> constants = new Dictionary<string, int> { { "maxStamina", 5 }, { "staminaRestoreTime", 600 } };
 		public List<string> runningPromoEventIds = new List<string>();
@@ -111,7 +113,11 @@ public static class GameSparksServer
 		else if (type == ".LogEventRequest")
 			LogEvent(request, player, response);
 		else if (type == ".ListVirtualGoodsRequest")
-			response["virtualGoods"] = state.virtualGoods.Select(Parse).ToList<object>();
+		{
+			List<string> tags = request.GetStringList("tags");
+			response["virtualGoods"] = state.virtualGoods.Select(Parse)
+				.Where(g => tags == null || g.TryGetValue("tags", out object t) && ((IEnumerable<object>)t).Any(tags.Contains)).ToList<object>();
+		}
 		else if (type == ".ListLeaderboardsRequest")
 			response["leaderboards"] = new List<object>();
 		else if (type == ".LeaderboardDataRequest" || type == ".AroundMeLeaderboardRequest")

@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The main menu's jobs, run as the program runs them: a returning player logs in to the host's "menu" scene and taps.
+public class MenuTests : IDisposable
+{
+	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
+
+	public MenuTests()
+	{
+		GameSparksServer.Reset();
+		Start();
+		Do("click StartButton", "click Button1", "type Input Alice", "click Button1");
+		Assert.True(Engine.RunUntil(() => Engine.sceneRequests.Contains("Prologue")));
+		PlayerData.Instance.DoneTutorial = true;
+		PlayerData.Instance.SaveToServer();
+		Engine.Run(5);
+		Start();
+		Do("click StartButton");
+		Assert.True(Engine.RunUntil(() => MenusManager.instance != null), Player.Show() + string.Join("\n", Engine.errors));
+		Engine.Run(20);
+		foreach (NewsPopup news in UnityEngine.Object.FindObjectsOfType<NewsPopup>()) UnityEngine.Object.Destroy(news.gameObject);
+		Engine.Run(1);
+	}
+
+	/// A start of the program; what a new process would not keep is dropped.
+	void Start()
+	{
+		typeof(PlayerData).GetField("_singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		Player.Start(Path.Combine(root, "device"));
+		Engine.Run(5);
+	}
+
+	public void Dispose()
+	{
+		GameSparksServer.Reset();
+		Directory.Delete(root, true);
+	}
+
+	static string Do(params string[] commands)
+	{
+		var output = new StringWriter();
+		foreach (string command in commands)
+			Assert.True(Player.Command(command, output));
+		Engine.Run(5);
+		Assert.DoesNotContain("No active object", output.ToString());
+		return output + Player.Show();
+	}
+
+	static bool Shown(string name) => GameObject.Find("Canvas/Menus/" + name) != null;
+
+	static void Tap(Component c) { Player.Click(c.gameObject); Engine.Run(5); }
+
+	[Fact]
+	public void TheConstantButtonsOpenTheirPagesOverlaysOpenOverThemAndBackReturns()
+	{
+		Assert.True(Shown("home"));
+		Do("click constantBtnGarage");
+		Assert.True(Shown("garage"));
+		Assert.False(Shown("home"));
+		Do("click constantBtnGameStart");
+		Assert.True(Shown("gameStart"));
+		Assert.False(Shown("garage"));
+
+		Do("click constantBtnHome", "click selectDifficultyBtn");
+		Assert.True(Shown("home") && Shown("difficultySelect"));
+		Do("click closeBtn");
+		Assert.False(Shown("difficultySelect"));
+
+		Do("click BackButton", "click BackButton");
+		Assert.True(Shown("gameStart"));
+		Do("click BackButton");
+		Assert.True(Shown("garage"));
+	}
+
+	[Fact]
+	public void HomeShowsEachAreaWithThePlayersStarsAndRotatesTheTips()
+	{
+		string screen = Do();
+		Assert.Contains("label \"Training Ground\"", screen);
+		Assert.Contains("label \"Forest\"", screen);
+		Assert.Contains("stageTitle \"Training Ground\"", screen);
+
+		Text tip = GameObject.Find("Canvas/Menus/home/Tips/txt").GetComponent<Text>();
+		string[] seen = Enumerable.Range(0, 8).Select(i => { Engine.Run(1100); return tip.text; }).Distinct().ToArray();
+		Assert.True(seen.Length > 1, string.Join(" | ", seen));
+	}
+
+	[Fact]
+	public void GameStartRefusesBoostsBeyondThePlayersBoltsAndStartsTheChosenStage()
+	{
+		Do("click Canvas/Menus/home/mapContentTransform/Area1/toggle", "click constantBtnGameStart");
+		Engine.Run(10);
+		BoostItemDisplay[] boosts = UnityEngine.Object.FindObjectsOfType<BoostItemDisplay>();
+		Assert.Equal(2, boosts.Length);
+
+		Player.Toggle(boosts[0].GetComponentInChildren<Toggle>().gameObject, true);
+		Engine.Run(5);
+		Assert.False(boosts[0].IsOn());
+		Assert.Contains("Body \"" + Language.Get("NotEnoughCoinsForBoost", LocalizationSheet.MenuUnity) + "\"", Do());
+		Do("click Button1");
+
+		PlayerData.Instance.AddCoins(250);
+		Player.Toggle(boosts.Single(b => b.coinCost == 200).GetComponentInChildren<Toggle>().gameObject, true);
+		Do("click startStageBtn");
+		Assert.Equal("stage_area1", GameManager.instance.activeStageData.id);
+		Assert.Equal(DifficultyLevel.Easy, GameManager.instance.activeDifficultyLevel);
+		Assert.Equal("BOOST_COINS", Assert.Single(GameManager.instance.activeBoosts).shortCode);
+	}
+
+	[Fact]
+	public void TheGarageSavesTheChosenTankAndEquipsASkillThroughTheChangeSkillPopup()
+	{
+		Do("click constantBtnGarage", "click Tank_Type61");
+		Assert.Equal("Tank_Type61", PlayerData.Instance.TankConfig);
+		Assert.Contains("tankName \"" + UnitSettingsDatabase.instance.GetTank("Tank_Type61").GetLocalizedName() + "\"", Do());
+
+		Do("click attackSkillButton");
+		Assert.True(Shown("changeSkill"));
+		ChangeSkillCell cell = UnityEngine.Object.FindObjectsOfType<ChangeSkillCell>().First();
+		Assert.Equal(SkillCategoryType.offensive, cell.skillGroup.skillCategory);
+		Tap(cell);
+		Do("click selectThisSkillBtn");
+		Assert.False(Shown("changeSkill"));
+		Assert.Equal(cell.skillGroup.id, PlayerData.Instance.AttackSkillGrp);
+	}
+
+	[Fact]
+	public void MissionsListTheGroupsAndChainsAndTheChosenMissionBecomesActive()
+	{
+		Do("click selectMissionBtn");
+		Assert.True(Shown("missions"));
+		MissionChainSelectRow row = UnityEngine.Object.FindObjectsOfType<MissionChainSelectRow>().First();
+		Assert.NotEqual("", row.currentMissionName.text);
+		Player.Toggle(row.toggle.gameObject, true);
+		Engine.Run(5);
+		Assert.Same(row.activeMission, GameManager.instance.activeMissionConfigData);
+		Assert.Equal(row.activeMission.id, PlayerPrefs.GetString("ActiveMissionID"));
+	}
+
+	[Fact]
+	public void DifficultySelectOffersTheUnlockedLevelsAndHandsBackTheChosenOne()
+	{
+		Do("click selectDifficultyBtn");
+		Toggle[] toggles = Enum.GetNames(typeof(DifficultyLevel)).Where(n => n != "Undefined").Select(n => GameObject.Find("Canvas/Menus/difficultySelect/" + n).GetComponent<Toggle>()).ToArray();
+		DifficultyLevel unlocked = PlayerData.Instance.GetMaxDifficultyUnlocked(HomeController.lastUISelectedAreaIX);
+		for (int d = 0; d < toggles.Length; d++)
+			Assert.Equal(d <= (int)unlocked, toggles[d].interactable);
+		Do("click acceptBtn");
+		Assert.Equal(unlocked >= DifficultyLevel.Easy ? HomeController.lastUISelectedDifficulty : DifficultyLevel.Easy, (DifficultyLevel)PlayerPrefs.GetInt("LastUISelectedDifficulty"));
+	}
+
+	[Fact]
+	public void TheCountersFollowThePlayersValues()
+	{
+		string screen = Do().Replace("\r", "");
+		Assert.Contains("Nickname\n      txt \"Alice\"", screen);
+		Assert.Contains("Stamina\n", screen);
+		PlayerData.Instance.AddCoins(120);
+		PlayerData.Instance.AddPremiumCurrency(7);
+		screen = Do().Replace("\r", "");
+		Assert.Contains("Coins\n      txt \"120\"", screen);
+		Assert.Contains("Premium\n      txt \"7\"", screen);
+	}
+}
