@@ -166,4 +166,19 @@ public class MenuTests : IDisposable
 		Assert.Contains("Coins\n      txt \"120\"", screen);
 		Assert.Contains("Premium\n      txt \"7\"", screen);
 	}
+
+	[Fact]
+	public void StaminaRefillsOneAPeriodUpToTheMaximumAndTheNextPeriodStartsWhereThatOneEnded()
+	{
+		long now = UnixTimeConverter.ToUnixTime(DateTime.UtcNow);
+		PlayerData.Instance.Stamina = 1;
+		PlayerData.Instance.StaminaStartRestoringTime = now - 2 * Constants.staminaRestoreTime - 5;
+		Engine.Run(1);
+		Assert.Equal(3, PlayerData.Instance.Stamina);
+		Assert.Equal(now - 5, PlayerData.Instance.StaminaStartRestoringTime);
+
+		PlayerData.Instance.StaminaStartRestoringTime = now - 10 * Constants.staminaRestoreTime;
+		Engine.Run(1);
+		Assert.Equal(Constants.maxStamina, PlayerData.Instance.Stamina);
+	}
 }

@@ -622,7 +622,7 @@ public abstract class PlayerDataBase
             {
                 int energyMissing = Mathf.Max(0, maxSpecificEnergy - specificEnergy);
                 int energyToAdd = Mathf.Clamp(Mathf.FloorToInt(energyRestoreTimeSpan / timeToIncreaseEnergy), 0, energyMissing);
-                specificEnergyStartRestoringTime = specificEnergyStartRestoringTime + energyToAdd * timeToIncreaseEnergy * 1000;
+                specificEnergyStartRestoringTime = specificEnergyStartRestoringTime + energyToAdd * timeToIncreaseEnergy;
                 specificEnergy = specificEnergy + energyToAdd;
                 return true;
             }

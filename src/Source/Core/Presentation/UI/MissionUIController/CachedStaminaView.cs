@@ -92,6 +92,7 @@ public class CachedStaminaView : MonoBehaviour
         }
         else
         {
+            PlayerData.Instance.UpdateStamina();
             int s = PlayerData.Instance.Stamina;
             if (s != _lastseen)
             {
