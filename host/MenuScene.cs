@@ -12,11 +12,19 @@ public static class MenuScene
 	public static void Register()
 	{
 		Engine.RegisterScene("menu", Menu);
+		// The spring event's bundle: its event missions' pages, two missions a page.
+		AssetBundle.Register("event_spring", Prefab("event_spring/mission_pages", () =>
+		{
+			EventMissionPages pages = Scenes.Make("mission_pages", null, ui: true).AddComponent<EventMissionPages>();
+			pages.orderedPages = new[] { EventMissionPage(pages.transform, 0), EventMissionPage(pages.transform, 1) };
+			return pages;
+		}).gameObject);
 		Engine.RegisterPrefab("NewsPopup", () => Wire(Scenes.Make("NewsPopup", null, ui: true).AddComponent<NewsPopup>()).gameObject);
 	}
 
 	static void Menu()
 	{
+		Scenes.Make("AssetBundleManager", null).AddComponent<AssetBundleManager>();
 		Scenes.Make("EventSystem", null).AddComponent<EventSystem>();
 		GameObject canvas = Scenes.Make("Canvas", null, ui: true);
 		canvas.AddComponent<Canvas>();
@@ -142,6 +150,18 @@ public static class MenuScene
 		Scenes.Set(page, "difficultyToggleBtns", Enum.GetNames(typeof(DifficultyLevel)).Where(n => n != "Undefined")
 			.Select(n => DifficultyDisp(Scenes.Make(n, page.transform, ui: true).AddComponent<Toggle>(), "Score")).ToArray());
 		return Wire(page);
+	}
+
+	static GameObject EventMissionPage(Transform parent, int ix)
+	{
+		EventMissionPage page = Scenes.Make("Page" + ix, parent, ui: true).AddComponent<EventMissionPage>();
+		page.orderedMissionButtons = Enumerable.Range(0, 2).Select(i =>
+		{
+			Button button = Scenes.ButtonLabel("Mission" + (ix * 2 + i), page.transform, null).GetComponentInParent<Button>();
+			foreach (string state in new[] { "Complete", "Incomplete", "Current" }) Scenes.Make(state, button.transform, ui: true);
+			return button.transform;
+		}).ToArray();
+		return Wire(page).gameObject;
 	}
 
 	/// A difficulty's button or display, with its grids of stars on and off and its score.

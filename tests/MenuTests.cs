@@ -143,6 +143,19 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void ARunningEventsMissionsAreShownFromItsBundleWithTheFirstNotCompletedOneActive()
+	{
+		GameManager.instance.runningPromoEventIds.Add("spring_event");
+		Do("click selectMissionBtn", "click Button1");
+		Engine.Run(20);
+		Assert.True(Shown("eventMissions"));
+		EventMissionPage page = UnityEngine.Object.FindObjectOfType<EventMissionPage>();
+		Assert.True(page != null, Player.Show() + string.Join("\n", Engine.errors));
+		Assert.Equal(MissionsDatabase.instance.GetMission("m_event_1").LocalizedName, page.missionName.text);
+		Assert.Equal("m_event_1", GameManager.instance.activeMissionConfigData.id);
+	}
+
+	[Fact]
 	public void DifficultySelectOffersTheUnlockedLevelsAndHandsBackTheChosenOne()
 	{
 		Do("click selectDifficultyBtn");
