@@ -123,8 +123,10 @@ public static class MenuScene
 		Scenes.Set(page, "cellPrefab", Prefab("menu/SkillCell", () =>
 		{
 			GameObject cell = Scenes.Make("SkillCell", null, ui: true);
-			cell.AddComponent<Button>();
-			return Wire(cell.AddComponent<ChangeSkillCell>());
+			Button button = cell.AddComponent<Button>();
+			ChangeSkillCell skillCell = cell.AddComponent<ChangeSkillCell>();
+			Scenes.Set(skillCell, "btn", button);
+			return Wire(skillCell);
 		}).gameObject);
 		return Wire(page);
 	}
