@@ -33,12 +33,12 @@ public static class MenuScene
 		// The header's counters.
 		GameObject header = Scenes.Make("Header", t, ui: true);
 		Wire(Scenes.Make("Nickname", header.transform, ui: true).AddComponent<CachedNicknameView>());
-		Wire(Scenes.Make("Exp", header.transform, ui: true).AddComponent<CachedExpView>());
+		Transform exp = Wire(Scenes.Make("Exp", header.transform, ui: true).AddComponent<CachedExpView>()).transform;
+		Wire(Scenes.Make("ExpDetail", exp, ui: true).AddComponent<DetailPopover_EXP>());
+		Wire(Scenes.Make("ScoreBonusDetail", exp, ui: true).AddComponent<DetailPopover_BonusScore>());
 		Wire(Scenes.Make("Coins", header.transform, ui: true).AddComponent<CachedCoinsView>());
 		Wire(Scenes.Make("Premium", header.transform, ui: true).AddComponent<CachedPreiumCurrencyView>());
 		var darts = Scenes.Make("Darts", header.transform, ui: true).AddComponent<CachedDartCountView>();
-		Scenes.Set(darts, "formatString", "DartCountFormat");
-		Scenes.Set(darts, "localizationSheet", LocalizationSheet.MenuUnity);
 		Wire(darts);
 		var stamina = Scenes.Make("Stamina", header.transform, ui: true).AddComponent<CachedStaminaView>();
 		Scenes.Set(stamina, "animatorBoolKeyName", "On");
@@ -56,6 +56,8 @@ public static class MenuScene
 		menus.missions = Missions(m);
 		menus.difficultySelect = DifficultySelect(m);
 		Wire(menus);
+		Wire(menus.constantBtnPresentBox.gameObject.AddComponent<NewPresentIndicator>());
+		Wire(Scenes.Make("FeatureEventBanner", menus.home.transform, ui: true).AddComponent<FeatureEventBanner>());
 		// The pages are saved switched off, but for home; the menu switches them on.
 		foreach (NavigationPage page in m.GetComponentsInChildren<NavigationPage>().Where(p => p != menus.home)) page.gameObject.SetActive(false);
 	}
@@ -111,9 +113,17 @@ public static class MenuScene
 			Scenes.Set(garage, skillButton, button);
 		}
 		var preview = Scenes.Make("previewController", garage.transform).AddComponent<GarageTankPreviewController>();
+		Scenes.Set(preview, "previewCamsParent", Scenes.Make("previewCamsParent", preview.transform));
+		foreach (string id in tanks) Scenes.Make("Camera_" + id, preview.previewCamsParent.transform).AddComponent<Camera>();
 		preview.previewTanks = tanks.Select(id => Prefab("menu/preview/" + id, () => Scenes.Make(id, null).transform).gameObject).ToArray();
 		Wire(preview);
 		Scenes.Set(garage, "previewController", preview);
+		GameObject camera = Scenes.Make("GarageCamera", garage.transform);
+		camera.AddComponent<Camera>();
+		camera.AddComponent<GarageCamera>().target = preview.currentTankParent;
+		Wire(Scenes.Make("StatusView", garage.transform, ui: true).AddComponent<GarageStatusView>());
+		Scenes.Make("ColorPicker", garage.transform, ui: true).AddComponent<ColorPicker>();
+		Wire(Scenes.Make("TankList", garage.transform, ui: true).AddComponent<ScrollableList>());
 		return Wire(garage);
 	}
 
