@@ -13,6 +13,7 @@ public static class MenuScene
 	{
 		Engine.RegisterScene("menu", Menu);
 		Engine.RegisterPrefab("NewsPopup", () => Wire(Scenes.Make("NewsPopup", null, ui: true).AddComponent<NewsPopup>()).gameObject);
+		MenuPopups.Register();
 	}
 
 	static void Menu()
@@ -47,6 +48,7 @@ public static class MenuScene
 		menus.changeSkill = ChangeSkill(m);
 		menus.missions = Missions(m);
 		menus.difficultySelect = DifficultySelect(m);
+		MenuPopups.Build(menus);
 		Wire(menus);
 		// The pages are saved switched off, but for home; the menu switches them on.
 		foreach (NavigationPage page in m.GetComponentsInChildren<NavigationPage>().Where(p => p != menus.home)) page.gameObject.SetActive(false);

@@ -39,6 +39,10 @@ public static class GameSparksServer
 		{
 			"{\"shortCode\":\"DART\",\"name\":\"Dart\",\"type\":\"VGOOD\",\"currency1Cost\":100,\"currency2Cost\":0,\"propertySet\":{\"data\":{\"icon\":\"dart\"}}}",
 			"{\"shortCode\":\"CONTINUE\",\"name\":\"Continue ticket\",\"type\":\"VGOOD\",\"currency1Cost\":0,\"currency2Cost\":10,\"propertySet\":{\"data\":{\"icon\":\"continue\"}}}",
+			"{\"shortCode\":\"PREMIUM_100\",\"name\":\"100 gems\",\"description\":\"100 gems\",\"type\":\"VGOOD\",\"tags\":\"IAP\",\"googlePlayProductId\":\"premium_100\",\"bundledGoods\":[{\"shortCode\":\"PremiumCurrency\",\"qty\":100}],\"propertySet\":{\"dispIx\":{\"dispIx\":1},\"data\":{\"icon\":\"premium_100\"}}}",
+			"{\"shortCode\":\"COIN_PACK_1\",\"name\":\"Coin pack\",\"description\":\"1000 coins\",\"type\":\"VGOOD\",\"tags\":\"COIN_PACK\",\"currency2Cost\":10,\"bundledGoods\":[{\"shortCode\":\"Coins\",\"qty\":1000}],\"propertySet\":{\"dispIx\":{\"dispIx\":1},\"data\":{\"icon\":\"coin_pack\"}}}",
+			"{\"shortCode\":\"STAMINA_PACK_1\",\"name\":\"Stamina pack\",\"description\":\"5 stamina\",\"type\":\"VGOOD\",\"tags\":\"STAMINA_PACK\",\"currency2Cost\":5,\"bundledGoods\":[{\"shortCode\":\"Stamina\",\"qty\":5}],\"propertySet\":{\"dispIx\":{\"dispIx\":1},\"data\":{\"icon\":\"stamina_pack\"}}}",
+			"{\"shortCode\":\"DART_PACK_1\",\"name\":\"Dart pack\",\"description\":\"10 darts\",\"type\":\"VGOOD\",\"tags\":\"DART_PACK\",\"currency1Cost\":500,\"bundledGoods\":[{\"shortCode\":\"DART\",\"qty\":10}],\"propertySet\":{\"dispIx\":{\"dispIx\":1},\"data\":{\"icon\":\"dart_pack\"}}}",
 		};
 		public Dictionary<string, int> constants = new Dictionary<string, int> { { "maxStamina", 5 }, { "staminaRestoreTime", 600 } };
 		public List<string> runningPromoEventIds = new List<string>();
@@ -46,6 +50,10 @@ public static class GameSparksServer
 		/// <summary> {"shortCode":"android_&lt;bundle&gt;","version":n} documents. </summary>
 		public string[] assetBundleVersions = new string[0];
 		public List<string> promoCodes = new List<string>();
+		/// <summary> The stamina a watched ad gives. </summary>
+		public int adStamina = 1;
+		/// <summary> Each leaderboard by its short code: the userIds from the first rank down. </summary>
+		public Dictionary<string, List<string>> leaderboards = new Dictionary<string, List<string>>();
 		/// <summary> The saved data a registered player starts with. </summary>
 		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"ant\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[],\"LoginBonus\":{\"achievedOrder\":0,\"loginBonusEvents\":[],\"hasAwardedGroupIds\":[]}}";
 		/// <summary> By userId. </summary>
@@ -111,11 +119,14 @@ public static class GameSparksServer
 		else if (type == ".LogEventRequest")
 			LogEvent(request, player, response);
 		else if (type == ".ListVirtualGoodsRequest")
-			response["virtualGoods"] = state.virtualGoods.Select(Parse).ToList<object>();
+			response["virtualGoods"] = state.virtualGoods.Select(Parse).Where(g => !request.ContainsKey("tags") || request.GetStringList("tags")
+				.Intersect(((Value(g, "tags") as string) ?? "").Split(',')).Any()).ToList<object>();
+		else if (type == ".BuyVirtualGoodsRequest")
+			BuyVirtualGoods(request, player, response);
 		else if (type == ".ListLeaderboardsRequest")
-			response["leaderboards"] = new List<object>();
+			response["leaderboards"] = state.leaderboards.Keys.Select(code => (object)Obj("shortCode", code)).ToList();
 		else if (type == ".LeaderboardDataRequest" || type == ".AroundMeLeaderboardRequest")
-			response["data"] = new List<object>();
+			response["data"] = Leaderboard(request, userId, type == ".AroundMeLeaderboardRequest");
 		else
 			response["error"] = Obj("verificationError", 1L); // the stores answer unpaid, so no purchase is verified
 		Save();
@@ -198,7 +209,8 @@ public static class GameSparksServer
 				scriptData["playerData"] = data;
 				break;
 			case "WatchVideoAd":
-				scriptData["newStamina"] = Value(data, "Stamina");
+				data["Stamina"] = Convert.ToInt64(Value(data, "Stamina")) + state.adStamina;
+				scriptData["newStamina"] = data["Stamina"];
 				break;
 			case "SetDeviceID":
 				player.currentDeviceID = request.GetString("deviceID");
@@ -278,6 +290,47 @@ public static class GameSparksServer
 		}
 		player.playerData = JsonConvert.SerializeObject(data);
 		response["scriptData"] = scriptData;
+	}
+
+	/// <summary> A good bought with currency 1 (coins) or 2 (premium currency) from the player's saved balance; each good it bundles
+	/// adds to the saved value of that name (coins, premium currency, stamina) or else to the inventory. </summary>
+	static void BuyVirtualGoods(GSData request, Account player, Dictionary<string, object> response)
+	{
+		Dictionary<string, object> data = Parse(player.playerData);
+		Dictionary<string, object> good = state.virtualGoods.Select(Parse).FirstOrDefault(g => (string)g["shortCode"] == request.GetString("shortCode"));
+		long quantity = request.GetLong("quantity") ?? 1, currencyType = request.GetLong("currencyType") ?? 1;
+		string currency = currencyType == 1 ? "Coins" : "PremiumCurrency";
+		long cost = good == null ? 0 : Convert.ToInt64(Value(good, "currency" + currencyType + "Cost")) * quantity;
+		if (good == null || Convert.ToInt64(Value(data, currency)) < cost)
+		{
+			response["error"] = Obj("currency" + currencyType, "INSUFFICIENT_FUNDS");
+			return;
+		}
+		data[currency] = Convert.ToInt64(Value(data, currency)) - cost;
+		foreach (Dictionary<string, object> bundled in List(good, "bundledGoods").OfType<Dictionary<string, object>>())
+		{
+			string code = (string)bundled["shortCode"];
+			Dictionary<string, object> to = new[] { "Coins", "PremiumCurrency", "Stamina" }.Contains(code) ? data : Inventory(data);
+			to[code] = Convert.ToInt64(Value(to, code)) + Convert.ToInt64(Value(bundled, "qty")) * quantity;
+		}
+		player.playerData = JsonConvert.SerializeObject(data);
+	}
+
+	/// <summary> A leaderboard's entries from the top, or those around the player's (none when the player is not on it). </summary>
+	static List<object> Leaderboard(GSData request, string userId, bool aroundMe)
+	{
+		List<string> ranked;
+		if (!state.leaderboards.TryGetValue(request.GetString("leaderboardShortCode"), out ranked))
+			return new List<object>();
+		int count = (int)(request.GetLong("entryCount") ?? 50), from = 0;
+		if (aroundMe)
+		{
+			if (!ranked.Contains(userId))
+				return new List<object>();
+			from = Math.Max(0, ranked.IndexOf(userId) - count / 2);
+		}
+		return ranked.Skip(from).Take(count).Select((id, i) => (object)Obj("rank", (long)(from + i + 1), "userId", id,
+			"userName", state.accounts.ContainsKey(id) ? state.accounts[id].displayName : id)).ToList();
 	}
 
 	/// <summary> The documents of a collection: those set in the state, else the shipped data's. </summary>

@@ -136,7 +136,7 @@ namespace UnityEngine
 			if (obj.destroyed) return;
 			if (obj is GameObject go)
 			{
-				foreach (GameObject g in go.SelfAndDescendants(true).Reverse().ToArray())
+				foreach (GameObject g in go.SelfAndDescendants(true).ToArray()) // the parent first, as the engine calls OnDestroy
 				{
 					bool active = g.activeInHierarchy;
 					foreach (Component c in g.components.ToArray()) DestroyComponent(c, active);

@@ -384,12 +384,17 @@ public class MenusManager : MonoBehaviour
 		}
 		else
 		{
-			OnClosed.Invoke();
+			CheckToShowNextLoginBonusEvent(playerLoginBonusData, OnClosed);
 		}
     }
 
 	private void CheckToShowNextLoginBonusEvent(PlayerLoginBonusData playerLoginBonusData, System.Action OnClosed)
     {
+		if (playerLoginBonusData.HasBonusEventToShow)
+		{
+			PopupLoginBonusEvent(playerLoginBonusData.GetFirstUnShownEvent(), () => CheckToShowNextLoginBonusEvent(playerLoginBonusData, OnClosed));
+			return;
+		}
 		OnClosed.Invoke();
     }
 
