@@ -38,6 +38,10 @@ public static class MenuPopups
 		menus.loginBonus = LoginBonus("loginBonus", m);
 		menus.loginBonusEvent = LoginBonus("loginBonusEvent", m);
 		menus.presentBox = PresentBox(m);
+		// The present box's button carries the badge of new presents.
+		menus.constantBtnPresentBox = Button("constantBtnPresentBox", m, "Presents");
+		NewPresentIndicator badge = Scenes.Make("NewPresents", menus.constantBtnPresentBox.transform, ui: true).AddComponent<NewPresentIndicator>();
+		menus.constantBtnPresentBox.onClick.AddListener(MenuScene.Wire(badge).OnPresentBoxClicked);
 		menus.emblem = Emblem(m);
 		menus.insectCollection = Collection(m);
 		menus.credits = MenuScene.Wire(Scenes.Make("credits", m, ui: true).AddComponent<CreditsController>());
