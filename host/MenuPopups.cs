@@ -35,6 +35,8 @@ public static class MenuPopups
 	public static void Build(MenusManager menus)
 	{
 		Transform m = menus.transform;
+		// The emblems and the events' ribbons come from asset bundles, which the menu's own manager loads.
+		Scenes.Make("AssetBundleManager", null).AddComponent<AssetBundleManager>();
 		menus.loginBonus = LoginBonus("loginBonus", m);
 		menus.loginBonusEvent = LoginBonus("loginBonusEvent", m);
 		menus.presentBox = PresentBox(m);

@@ -132,4 +132,96 @@ public class MenuPopupsTests : IDisposable
 		Assert.Equal(0, Shown("NewsPopup", screen) + Shown("LevelUpPopup", screen) + Shown("DialogPopup", screen) + Shown("loginBonus", screen));
 		Assert.Null(GameSparksManager.RankChangeDetail);
 	}
+
+	[Fact]
+	public void TheLoginBonusCalendarStampsTheDaysReachedAndTheEventCalendarShowsOnlyItsOwnDays()
+	{
+		EnterMenu(data => data["LoginBonus"] = JObject.Parse(Bonuses));
+		LoginBonusCell[] days = Find<LoginBonusController>("loginBonus").GetComponentsInChildren<LoginBonusCell>(true);
+		string screen = Do();
+		Assert.Contains("itemNameText \"Continue ticket\"", screen);
+		Assert.Equal(3, Shown("dayNoText \"", screen));
+		Assert.Equal(new[] { true, true, false, false, false, false, false }, days.Select(d => d.transform.Find("stampObj").gameObject.activeSelf));
+		Assert.True(Find<LoginBonusController>("loginBonus").transform.Find("stampObj").gameObject.activeSelf);
+
+		screen = Do("click closeBtn");
+		LoginBonusController events = Find<LoginBonusController>("loginBonusEvent");
+		Assert.Equal(new[] { true, true, false, false, false, false, false }, events.GetComponentsInChildren<LoginBonusCell>(true).Select(d => d.gameObject.activeSelf));
+		Assert.Contains("quantityText \"10\"", screen);
+		Assert.False(events.transform.Find("stampObj").gameObject.activeSelf);
+	}
+
+	const string Inbox = "[{'id':1,'giftCode':'DART','amount':5,'message':'Welcome','expiredDate':'2030-01-31'},"
+		+ "{'id':2,'giftCode':'CONTINUE','amount':1,'message':'Sorry','expiredDate':'2030-01-31'},"
+		+ "{'id':3,'giftCode':'DART','amount':2,'message':'Thanks','expiredDate':'2030-01-31'},"
+		+ "{'id':4,'giftCode':'INSECTEXP','amount':1,'message':'Level up','expiredDate':'2030-01-31'}]";
+
+	[Fact]
+	public void APresentAcceptedAloneOrWithAllTheOthersReachesThePlayersDataAndTheBadgeCountFalls()
+	{
+		EnterMenu(data => data["Inbox"] = JArray.Parse(Inbox));
+		Assert.Contains("presentCountText \"4\"", Do("click closeBtn"));
+		string screen = Do("click constantBtnPresentBox");
+		Assert.Equal(4, Shown("AcceptButton", screen));
+		Assert.Contains("dateText \"Expires 1/31/2030\"", screen);
+		Assert.Contains("descriptionText \"Welcome\"", screen);
+
+		Do("click AcceptButton");
+		Assert.True(Engine.RunUntil(() => PlayerData.Instance.GetInbox().Count == 3));
+		Assert.Equal(5, (long)Saved["Inventory"]["DART"]);
+		Assert.Equal(5, PlayerData.Instance.GetDartCount());
+		Assert.Contains("presentCountText \"3\"", Do());
+
+		// All but the insect tickets, which ask for an insect each.
+		Do("click AcceptAllButton");
+		Assert.True(Engine.RunUntil(() => PlayerData.Instance.GetInbox().Count == 1));
+		Assert.Equal(7, (long)Saved["Inventory"]["DART"]);
+		Assert.Equal(1, (long)Saved["Inventory"]["CONTINUE"]);
+		Assert.Equal("INSECTEXP", (string)Saved["Inbox"].Single()["giftCode"]);
+		screen = Do();
+		Assert.Contains("presentCountText \"1\"", screen);
+		Assert.Equal(1, Shown("AcceptButton", screen));
+		Assert.Contains("descriptionText \"Level up\"", screen);
+	}
+
+	[Fact]
+	public void TheEmblemGalleryShowsEachOfThePlayersEmblemsFromItsBundle()
+	{
+		EnterMenu(data => data["EmblemList"] = new JArray("EMBLEM_star"));
+		Do("click closeBtn", "click constantBtnEmblem");
+		Engine.Run(20);
+		EmblemListCell cell = Find<EmblemController>("emblem").GetComponentsInChildren<EmblemListCell>().Single();
+		Assert.Equal("EMBLEM_star", cell.image.texture.name);
+		Assert.True(cell.image.enabled);
+		Assert.False(cell.loadingGO.activeSelf);
+	}
+
+	[Fact]
+	public void TheInsectCollectionOpensTheDetailOfACapturedInsectOnly()
+	{
+		EnterMenu();
+		Do("click closeBtn", "click constantBtnHamburger", "click collectionsBtn");
+		CollectionCell[] cells = Find<CollectionPopup>("insectCollection").GetComponentsInChildren<CollectionCell>();
+		Assert.Equal(new[] { "ant", "grasshopper", "beetle", "hornet" }, cells.Select(c => c.enemyData.id));
+		Assert.Equal(new[] { Color.white, Color.black, Color.black, Color.black }, cells.Select(c => c.transform.Find("thumbnailImage").GetComponent<Image>().color));
+
+		Player.Click(cells[1].gameObject);
+		Assert.Equal(0, Shown("detailView", Do()));
+		Player.Click(cells[0].gameObject);
+		string screen = Do();
+		Assert.Contains("insectName \"Ant\"", screen);
+		Assert.Contains("insectSkillDetail \"Fires much faster for a while.\"", screen);
+		Assert.Contains("insectOtherDetail \"Weak alone, dangerous in numbers.\"", screen);
+		screen = Do("click ImageButton");
+		Assert.Equal(1, Shown("imageView", screen));
+		Assert.Equal(0, Shown("insectCollection", Do("click DetailButton", "click ListButton", "click CloseButton")));
+	}
+
+	[Fact]
+	public void TheCreditsOpenFromTheSideMenuAndClose()
+	{
+		EnterMenu();
+		Assert.Equal(1, Shown("credits", Do("click closeBtn", "click constantBtnHamburger", "click creditsBtn")));
+		Assert.Equal(0, Shown("credits", Do("click closeBtn")));
+	}
 }

@@ -39,6 +39,7 @@ public static class GameSparksServer
 		{
 			"{\"shortCode\":\"DART\",\"name\":\"Dart\",\"type\":\"VGOOD\",\"currency1Cost\":100,\"currency2Cost\":0,\"propertySet\":{\"data\":{\"icon\":\"dart\"}}}",
 			"{\"shortCode\":\"CONTINUE\",\"name\":\"Continue ticket\",\"type\":\"VGOOD\",\"currency1Cost\":0,\"currency2Cost\":10,\"propertySet\":{\"data\":{\"icon\":\"continue\"}}}",
+			"{\"shortCode\":\"INSECTEXP\",\"name\":\"Insect EXP ticket\",\"type\":\"VGOOD\",\"propertySet\":{\"data\":{\"icon\":\"insectexp\"}}}",
 			"{\"shortCode\":\"PREMIUM_100\",\"name\":\"100 gems\",\"description\":\"100 gems\",\"type\":\"VGOOD\",\"tags\":\"IAP\",\"googlePlayProductId\":\"premium_100\",\"bundledGoods\":[{\"shortCode\":\"PremiumCurrency\",\"qty\":100}],\"propertySet\":{\"dispIx\":{\"dispIx\":1},\"data\":{\"icon\":\"premium_100\"}}}",
 			"{\"shortCode\":\"COIN_PACK_1\",\"name\":\"Coin pack\",\"description\":\"1000 coins\",\"type\":\"VGOOD\",\"tags\":\"COIN_PACK\",\"currency2Cost\":10,\"bundledGoods\":[{\"shortCode\":\"Coins\",\"qty\":1000}],\"propertySet\":{\"dispIx\":{\"dispIx\":1},\"data\":{\"icon\":\"coin_pack\"}}}",
 			"{\"shortCode\":\"STAMINA_PACK_1\",\"name\":\"Stamina pack\",\"description\":\"5 stamina\",\"type\":\"VGOOD\",\"tags\":\"STAMINA_PACK\",\"currency2Cost\":5,\"bundledGoods\":[{\"shortCode\":\"Stamina\",\"qty\":5}],\"propertySet\":{\"dispIx\":{\"dispIx\":1},\"data\":{\"icon\":\"stamina_pack\"}}}",
