@@ -224,4 +224,53 @@ public class MenuPopupsTests : IDisposable
 		Assert.Equal(1, Shown("credits", Do("click closeBtn", "click constantBtnHamburger", "click creditsBtn")));
 		Assert.Equal(0, Shown("credits", Do("click closeBtn")));
 	}
+
+	[Fact]
+	public void ThePromoEventsListTheRunningAndPastEventsAndAnEventsLeaderboardsWithThePlayersRank()
+	{
+		GameSparksServer.state.runningPromoEventIds.AddRange(new[] { "spring_event", "winter_event" });
+		EnterMenu(data =>
+		{
+			GameSparksServer.state.accounts["bob"] = new GameSparksServer.Account { userId = "bob", userName = "bob", displayName = "Bob" };
+			GameSparksServer.state.leaderboards[Constants.EventLeaderboardShortcode("spring_event", "Tank_Type10")] = new System.Collections.Generic.List<string> { "bob", Account.userId };
+		});
+		string screen = Do("click closeBtn", "click constantBtnHamburger", "click promoEventsBtn");
+		Assert.Contains("startDateText \"Starts 4/1/2024\"", screen);
+		Assert.DoesNotContain("Starts 12/1/2023", screen);
+		Assert.Contains("startDateText \"Starts 12/1/2023\"", Do("toggle PastEvents on"));
+		Do("toggle CurrentEvents on", "click LeaderboardButton");
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("rankingByTankParentObj")));
+		screen = Do();
+		// The player's rank with each tank that has a leaderboard in the event.
+		Assert.Contains("Text \"Type 10  #2\"", screen);
+		Assert.DoesNotContain("Type 61", screen);
+		screen = Do("click RankingRow(Clone)");
+		Assert.Contains("Text \"1. Bob\"", screen);
+		Assert.Contains("Text \"2. Alice\"", screen);
+		Assert.Equal(0, Shown("rankingByTankParentObj", screen));
+		Assert.Equal(1, Shown("rankingByTankParentObj", Do("click CloseButton")));
+		Assert.Equal(1, Shown("eventListParentObj", Do("click CloseButton")));
+		Assert.Equal(0, Shown("promoEvents", Do("click CloseButton")));
+	}
+
+	[Fact]
+	public void TheSideMenuSendsPromoCodesAsTheBackendAnswersAndOpensTheSettingsTheNewsAndTheTitle()
+	{
+		GameSparksServer.state.promoCodes.Add("spring2026");
+		EnterMenu();
+		Do("click closeBtn", "click constantBtnHamburger", "click promoCodeBtn", "type Input SPRING2026", "click Button1");
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("Promo code accepted")));
+		Do("click Button1", "click constantBtnHamburger", "click promoCodeBtn", "type Input spring2025", "click Button1");
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("Promo code refused")));
+		Assert.Contains("\"This promo code is not valid.\"", Do());
+
+		Assert.Equal(1, Shown("settings", Do("click Button1", "click constantBtnHamburger", "click optionsBtn")));
+		string screen = Do("click constantBtnHamburger", "click newsBtn", "click rowPrefab(Clone)");
+		Assert.Contains("bodyTxt \"Capture the spring insects for a new emblem.\"", screen);
+		Assert.Equal(2, Shown("rowPrefab", Do("click backBtn")));
+		Assert.Equal(0, Shown("NewsPopup", Do("click closeBtn")));
+
+		Do("click constantBtnHamburger", "click backToTitleBtn");
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("[scene LoginGUI]")));
+	}
 }
