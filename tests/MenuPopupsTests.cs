@@ -273,4 +273,87 @@ public class MenuPopupsTests : IDisposable
 		Do("click constantBtnHamburger", "click backToTitleBtn");
 		Assert.True(Engine.RunUntil(() => Player.Show().Contains("[scene LoginGUI]")));
 	}
+
+	[Fact]
+	public void ThePremiumStoreListsItsGoodsAtTheStoresPricesAndAnUnpaidPurchaseGivesNothing()
+	{
+		AppStore.products.Add(new StoreProduct { productId = "premium_100", price = "120", currencyCode = "JPY" });
+		EnterMenu();
+		Do("click closeBtn", "click Canvas/Header/Premium/plusButton");
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("nameTxt \"100 gems\"")));
+		Assert.Contains("costTxt \"¥120\"", Do());
+		Do("click btn");
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("\"The purchase could not be completed.\"")));
+		Assert.Equal(0, PlayerData.Instance.PremiumCurrency);
+		Assert.Equal(0, (int)Saved["PremiumCurrency"]);
+		Assert.Contains("\"Specified commercial transactions\"", Do("click Button1", "click LegalButton1"));
+	}
+
+	static void Buy(string opener, string result)
+	{
+		Do(opener);
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("costTxt")));
+		Do("click btn");
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains(result)), Player.Show());
+		Do("click Button1", "click CloseButton");
+	}
+
+	[Fact]
+	public void PremiumCurrencyBuysCoinsAndStaminaAndCoinsBuyDartsEachRefusedWhenThePlayerHasTooLittle()
+	{
+		EnterMenu(data => data["PremiumCurrency"] = 15);
+		Do("click closeBtn");
+		const string Coins = "Canvas/Header/Coins/plusButton", Stamina = "Canvas/Header/Stamina/plusButton", Success = "Thank you for your purchase.";
+		Buy("click " + Coins, Success);
+		Assert.Equal(new[] { 1000, 5 }, new[] { PlayerData.Instance.Coins, PlayerData.Instance.PremiumCurrency });
+		Assert.Equal(new[] { 1000, 5 }, new[] { (int)Saved["Coins"], (int)Saved["PremiumCurrency"] });
+		Buy("click " + Coins, "You do not have enough gems.");
+
+		Buy("click " + Stamina, Success);
+		Assert.Equal(new[] { 10, 0 }, new[] { PlayerData.Instance.Stamina, PlayerData.Instance.PremiumCurrency });
+		Assert.Equal(new[] { 10, 0 }, new[] { (int)Saved["Stamina"], (int)Saved["PremiumCurrency"] });
+		Buy("click " + Stamina, "You do not have enough gems.");
+
+		Do("click constantBtnGameStart");
+		Buy("click buyDartsBtn", Success);
+		Buy("click buyDartsBtn", Success);
+		Assert.Equal(0, PlayerData.Instance.Coins);
+		Assert.Equal(20, PlayerData.Instance.GetDartCount());
+		Assert.Equal(new[] { 0, 20 }, new[] { (int)Saved["Coins"], (int)Saved["Inventory"]["DART"] });
+		Buy("click buyDartsBtn", "You do not have enough bolts.");
+		Assert.Equal(20, PlayerData.Instance.GetDartCount());
+	}
+
+	[Fact]
+	public void TheBackendRefusesAnExchangeTheSavedBalanceCannotPayAndNothingChanges()
+	{
+		EnterMenu(data => data["PremiumCurrency"] = 5);
+		PlayerData.Instance.PremiumCurrency = 50;
+		Do("click closeBtn");
+		Buy("click Canvas/Header/Coins/plusButton", "The purchase failed.");
+		Assert.Equal(new[] { 0, 50 }, new[] { PlayerData.Instance.Coins, PlayerData.Instance.PremiumCurrency });
+		Assert.Equal(5, (int)Saved["PremiumCurrency"]);
+	}
+
+	[Fact]
+	public void ARewardedAdGivesStaminaOnlyWhenWatchedAndThenCoolsDown()
+	{
+		EnterMenu();
+		const string View = "click Canvas/Header/Stamina/viewAdButton";
+		string screen = Do("click closeBtn", View);
+		Engine.Run(20);
+		Assert.Equal(0, Shown("DialogPopup", Player.Show()));
+		Assert.Equal(5, PlayerData.Instance.Stamina);
+		Assert.False(Find<Transform>("adCoolingDownObj").gameObject.activeSelf);
+
+		Advertisement.nextResult = ShowResult.Finished;
+		Do(View);
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("\"You received stamina.\"")));
+		Assert.Equal(5, PlayerData.Instance.Stamina);
+		screen = Do("click Button1");
+		Assert.Equal(6, PlayerData.Instance.Stamina);
+		Assert.Equal(6, (int)Saved["Stamina"]);
+		Assert.True(Find<Transform>("adCoolingDownObj").gameObject.activeSelf);
+		Assert.Matches("adCoolingDownText \"(30:00|29:59)\"", screen);
+	}
 }
