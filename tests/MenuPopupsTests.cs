@@ -356,4 +356,23 @@ public class MenuPopupsTests : IDisposable
 		Assert.True(Find<Transform>("adCoolingDownObj").gameObject.activeSelf);
 		Assert.Matches("adCoolingDownText \"(30:00|29:59)\"", screen);
 	}
+
+	[Fact]
+	public void TheNewsShowTheSitesErrorWithARetryThatLoadsThemOnceTheSiteAnswers()
+	{
+		string url = "http://localhost/news";
+		Func<string> site = null;
+		EnterMenu(beforeMenu: () =>
+		{
+			site = UnityEngine.Networking.UnityWebRequest.servers[url];
+			UnityEngine.Networking.UnityWebRequest.servers.Remove(url);
+		});
+		string screen = Do();
+		Assert.Contains("errorText \"HTTP/1.1 404 Not Found\"", screen);
+		Assert.Equal(0, Shown("rowPrefab", screen));
+		UnityEngine.Networking.UnityWebRequest.servers[url] = site;
+		screen = Do("click retryButton");
+		Assert.Equal(2, Shown("rowPrefab", screen));
+		Assert.DoesNotContain("errorText", screen);
+	}
 }
