@@ -77,8 +77,7 @@ public static class MenuPopups
 		Text acceptAll = Scenes.ButtonLabel("AcceptAllButton", page.transform, page.OnClickAcceptAllGifts);
 		acceptAll.text = "Accept all";
 		Scenes.Set(page, "acceptAllButtonObj", acceptAll.transform.parent.gameObject);
-		Scenes.Label("boxIsEmptyLbl", page.transform, "No presents");
-		Scenes.Set(page, "boxIsEmptyLbl", page.transform.Find("boxIsEmptyLbl").gameObject);
+		Scenes.Set(page, "boxIsEmptyLbl", Scenes.Label("boxIsEmptyLbl", page.transform, "No presents").gameObject);
 		return MenuScene.Wire(page);
 	}
 

@@ -136,7 +136,7 @@ namespace UnityEngine
 			if (obj.destroyed) return;
 			if (obj is GameObject go)
 			{
-				foreach (GameObject g in go.SelfAndDescendants(true).ToArray()) // the parent first, as the engine calls OnDestroy
+				foreach (GameObject g in go.SelfAndDescendants(true).ToArray()) // the parent first: its OnDestroy still finds its children's components, as in the engine
 				{
 					bool active = g.activeInHierarchy;
 					foreach (Component c in g.components.ToArray()) DestroyComponent(c, active);
