@@ -375,4 +375,18 @@ public class MenuPopupsTests : IDisposable
 		Assert.Equal(2, Shown("rowPrefab", screen));
 		Assert.DoesNotContain("errorText", screen);
 	}
+
+	[Fact]
+	public void AFirstRankInAnEventIsShownAsAchievedOnEnteringTheMenu()
+	{
+		EnterMenu(beforeMenu: () => NewHighScoreMessage.Listener(new NewHighScoreMessage
+		{
+			LeaderboardShortCode = Constants.EventLeaderboardShortcode("spring_event", "Tank_Type10"),
+			RankDetails = new NewHighScoreMessage._LeaderboardRankDetails { GlobalTo = 3 },
+		}));
+		string screen = Do();
+		Assert.Contains("Header \"Ranked!\"", screen);
+		Assert.Contains("\"Spring Event: your Type 10 is ranked #3.\"", screen);
+		Assert.Contains("Title \"Spring event\"", Do("click Button1"));
+	}
 }
