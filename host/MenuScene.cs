@@ -20,6 +20,7 @@ public static class MenuScene
 			return pages;
 		}).gameObject);
 		Engine.RegisterPrefab("NewsPopup", () => Wire(Scenes.Make("NewsPopup", null, ui: true).AddComponent<NewsPopup>()).gameObject);
+		MenuPopups.Register();
 	}
 
 	static void Menu()
@@ -55,6 +56,7 @@ public static class MenuScene
 		menus.changeSkill = ChangeSkill(m);
 		menus.missions = Missions(m);
 		menus.difficultySelect = DifficultySelect(m);
+		MenuPopups.Build(menus);
 		Wire(menus);
 		Wire(menus.constantBtnPresentBox.gameObject.AddComponent<NewPresentIndicator>());
 		Wire(Scenes.Make("FeatureEventBanner", menus.home.transform, ui: true).AddComponent<FeatureEventBanner>());
