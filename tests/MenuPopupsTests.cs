@@ -185,6 +185,24 @@ public class MenuPopupsTests : IDisposable
 	}
 
 	[Fact]
+	public void AnInsectEXPTicketOpensTheChangeSkillPopupWithTheInsectsThatCanLevelUpAndGoesToTheChosenOne()
+	{
+		EnterMenu(data =>
+		{
+			data["Inbox"] = JArray.Parse("[{'id':4,'giftCode':'INSECTEXP','amount':1,'message':'Level up','expiredDate':'2030-01-31'}]");
+			data["Insect"] = JArray.Parse("[{'id':'ant','level':3,'skillLevel':1},{'id':'beetle','level':50,'skillLevel':1}]");
+		});
+		Do("click closeBtn", "click constantBtnPresentBox", "click AcceptButton");
+		ChangeSkillCell[] cells = Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<ChangeSkillCell>()).ToArray();
+		Assert.Equal(new[] { "ant" }, cells.Select(c => c.skillGroup.insectID));
+
+		Player.Click(cells[0].gameObject);
+		Do("click increaseThisSkillEXPBtn");
+		Assert.True(Engine.RunUntil(() => PlayerData.Instance.GetInbox().Count == 0));
+		Assert.Empty(Saved["Inbox"]);
+	}
+
+	[Fact]
 	public void TheEmblemGalleryShowsEachOfThePlayersEmblemsFromItsBundle()
 	{
 		EnterMenu(data => data["EmblemList"] = new JArray("EMBLEM_star"));
