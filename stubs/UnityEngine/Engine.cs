@@ -36,7 +36,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in objects.ToArray()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			objects.Clear(); toDestroy.Clear(); timedDestroy.Clear(); pendingLoads.Clear();
-			coroutines.Clear(); invokes.Clear(); prefabs.Clear();
+			coroutines.Clear(); invokes.Clear(); prefabs.Clear(); Physics.Reset();
 			sceneRequests.Clear(); errors.Clear();
 			activeScene = "";
 			deferredAwake = null;
@@ -229,6 +229,8 @@ namespace UnityEngine
 			RunStarts();
 			ForEachBehaviour("FixedUpdate");
 			coroutines.Resume(Coroutines.Phase.Fixed);
+			foreach (AI.NavMeshAgent agent in SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<AI.NavMeshAgent>()).Where(a => a.enabled).ToArray()) agent.Step(FrameStep);
+			Physics.Simulate(FrameStep);
 			ForEachBehaviour("Update");
 			invokes.Run();
 			coroutines.Resume(Coroutines.Phase.Update);

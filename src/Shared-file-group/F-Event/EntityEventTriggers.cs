@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SerializableCollections;
 using System.Text;
 using System.Collections.Generic;
 using System;

@@ -20,6 +20,7 @@ public class Agent : GameEntity, ITargettable, IDamager {
 	protected BehaviourMachine.Blackboard blackboard;
 	protected BehaviourMachine.StateMachine statemachine;
 	protected NavMeshAgent navAgent;
+	protected Vector3 lastPos;
 
 	protected int _disableAI;
 	protected string _currentMainHandItem;

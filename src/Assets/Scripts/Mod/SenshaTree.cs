@@ -6,6 +6,7 @@ public partial class SenshaTree : MonoBehaviour {
 
     [SerializeField] private Rigidbody rb;
 	[SerializeField] private GameObject instantiateOnDelete;
+	[SerializeField] private Vector3 instantiateLocalPos;
 	private float deleteTime = 0;
 	
 	private EnvSound snd;

@@ -6,6 +6,9 @@ public partial class RepositionerPoint
 {
     public static RepositionerPoint zero { get { return new RepositionerPoint() { localScale = Vector3.one }; } }
     public bool editorFlag;
+    public Vector3 position;
+    public Vector3 rotation;
+    public Vector3 localScale;
 
     public RepositionerPoint()
     {

@@ -6,6 +6,9 @@ public partial class NavAgentGroundOrienter : MonoBehaviour {
 	public float OrientationSpeed;
 	
 	NavMeshAgent navAgent;
+	Vector3 worldUp;
+	Vector3 lastPosition;
+	Vector3 direction;
 	float reEnableDelay;
 	float reEnableCountdown;
 

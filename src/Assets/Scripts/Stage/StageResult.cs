@@ -1,0 +1,6 @@
+// How a stage ended.
+public enum StageResult
+{
+	win,
+	tank_dead
+}

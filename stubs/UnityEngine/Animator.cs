@@ -1,0 +1,36 @@
+// Part of the Unity engine stand-in: Animator, holding its parameters and the state it was told to play; nothing is animated.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		[System.NonSerialized] readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+		[System.NonSerialized] readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+		[System.NonSerialized] readonly HashSet<int> triggers = new HashSet<int>();
+		public float speed = 1f;
+		/// The state last played, and the triggers set since (not Unity API: what the stand-in reports).
+		[System.NonSerialized] public string playingState;
+		[System.NonSerialized] public readonly List<string> triggered = new List<string>();
+		static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+
+		public static int StringToHash(string name) { int hash = name.GetHashCode(); names[hash] = name; return hash; }
+
+		public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
+		public void SetFloat(int id, float value) => floats[id] = value;
+		public float GetFloat(string name) => GetFloat(StringToHash(name));
+		public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0f;
+		public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
+		public void SetBool(int id, bool value) => bools[id] = value;
+		public bool GetBool(string name) => GetBool(StringToHash(name));
+		public bool GetBool(int id) => bools.TryGetValue(id, out bool v) && v;
+		public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+		public void SetTrigger(int id) { triggers.Add(id); triggered.Add(names.TryGetValue(id, out string n) ? n : id.ToString()); }
+		public void ResetTrigger(string name) => triggers.Remove(StringToHash(name));
+		public void ResetTrigger(int id) => triggers.Remove(id);
+		public void Play(string stateName) { playingState = stateName; }
+		public void Play(string stateName, int layer) => Play(stateName);
+		public void Play(string stateName, int layer, float normalizedTime) => Play(stateName);
+		public void StopPlayback() { }
+	}
+}
