@@ -6,6 +6,10 @@ namespace BehaviourMachine
 	[System.Serializable]
 	public class ConcreteVector3Var : Vector3Var
 	{
+		public ConcreteVector3Var()
+		{
+		}
+
 		public ConcreteVector3Var(Vector3 value)
 		{
 			Value = value;

@@ -1,5 +1,4 @@
 // Part of the Unity engine stand-in: GUIStyle, the immediate-mode GUI's text style, held; nothing is drawn.
-using UnityEngine.UI;
 namespace UnityEngine
 {
 	public class GUIStyle

@@ -1,4 +1,4 @@
-// Stand-in for iTween (a tweening plug-in): MoveBy moves an object by an offset over a time, looping as asked, until Stop.
+// Stand-in for iTween (a tweening plug-in): MoveBy moves an object by an offset, ScaleTo scales it to a scale, over a time, looping as asked, until Stop.
 using System.Collections;
 using UnityEngine;
 
@@ -8,6 +8,7 @@ public class iTween : MonoBehaviour
 	public enum EaseType { linear, easeInOutQuart }
 
 	Vector3 start, offset;
+	bool scaling;
 	float time, elapsed;
 	LoopType loopType;
 	Space space;
@@ -29,6 +30,16 @@ public class iTween : MonoBehaviour
 		tween.start = target.transform.localPosition;
 	}
 
+	public static void ScaleTo(GameObject target, Hashtable args)
+	{
+		iTween tween = target.AddComponent<iTween>();
+		tween.scaling = true;
+		tween.start = target.transform.localScale;
+		tween.offset = (Vector3)args["scale"] - tween.start;
+		tween.time = args.ContainsKey("time") ? (float)args["time"] : 1f;
+		tween.loopType = args.ContainsKey("looptype") ? (LoopType)args["looptype"] : LoopType.none;
+	}
+
 	public static void Stop(GameObject target)
 	{
 		foreach (iTween tween in target.GetComponents<iTween>()) Destroy(tween);
@@ -46,8 +57,8 @@ public class iTween : MonoBehaviour
 		if (loopType == LoopType.pingPong) t = Mathf.PingPong(t, 1f);
 		else if (loopType == LoopType.loop) t = t % 1f;
 		else t = Mathf.Min(t, 1f);
-		Vector3 by = space == Space.Self ? transform.localRotation * offset : offset;
-		transform.localPosition = start + by * t;
+		if (scaling) transform.localScale = start + offset * t;
+		else transform.localPosition = start + (space == Space.Self ? transform.localRotation * offset : offset) * t;
 		if (loopType == LoopType.none && elapsed >= time) Destroy(this);
 	}
 }

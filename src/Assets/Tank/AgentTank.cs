@@ -5,6 +5,9 @@ using com.ootii.Actors;
 
 public class AgentTank : Agent
 {
+	private Vector3 _checkPoint;
+	private Vector3 localRightFlankAttackPoint;
+	private Vector3 localLeftFlankAttackPoint;
 	[Header("AgentTank properties")]
 	public Transform pt_CamRoot;
 	public Transform pt_CamRootLookAtTarget; //used on end scene

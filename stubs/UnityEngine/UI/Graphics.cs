@@ -24,7 +24,6 @@ namespace UnityEngine.UI
 
 	public class Font : Object { }
 
-	public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
 	public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
 	public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
 
@@ -72,6 +71,8 @@ namespace UnityEngine.UI
 
 namespace UnityEngine
 {
+	public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
+
 	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
 
 	public class Material : Object
@@ -82,6 +83,11 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 		public Color color { get; set; } = Color.white;
 		public Texture mainTexture { get; set; }
+		readonly System.Collections.Generic.Dictionary<string, object> values = new System.Collections.Generic.Dictionary<string, object>();
+		public void SetColor(string name, Color value) => values[name] = value;
+		public Color GetColor(string name) => values.TryGetValue(name, out object v) ? (Color)v : Color.white;
+		public void SetTextureOffset(string name, Vector2 value) => values[name + "_ST"] = value;
+		public Vector2 GetTextureOffset(string name) => values.TryGetValue(name + "_ST", out object v) ? (Vector2)v : Vector2.zero;
 	}
 
 	public class Shader : Object

@@ -5,6 +5,8 @@ public partial class InstantBulletParticlePair : MonoBehaviour
     [SerializeField] protected ParticleAndSoundReplayer fire;
     [SerializeField] protected ParticleAndSoundReplayer hit;
     public bool autoDestroy = true;
+    private Vector3 hitPos;
+    private Quaternion hitRot;
 
     public void FireFromLocalPos(float hitDist)
     {

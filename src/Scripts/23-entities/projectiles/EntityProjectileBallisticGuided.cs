@@ -1,8 +1,9 @@
 using System; using System.Collections.Generic; using System.Linq; using System.Text; using System.Collections; using UnityEngine; using System.Threading;
-using com.ootii.Messages;
 
 public partial class EntityProjectileBallisticGuided : EntityProjectile
 {
+    private Vector3 shootPos;
+    private Vector3 targetPos;
 
     public EntityProjectileBallisticGuided()
     {

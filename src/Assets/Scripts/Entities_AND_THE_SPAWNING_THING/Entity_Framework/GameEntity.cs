@@ -360,7 +360,7 @@ public class GameEntity : Photon.MonoBehaviour // I would otherwise just use a r
     /// </summary>
     /// <param name="resourcePath"></param>
     /// <returns></returns>
-    public static GameEntity Instantiate(string resourcePath, Actor owner, GameEntity sender, Vector3? pos = null, Quaternion? rot = null, object[] extraData = null)
+    public static GameEntity Instantiate(string resourcePath, Actor owner, GameEntity sender, Vector3? pos = null, Quaternion? rot = null, params object[] extraData)
     {
         GameObject obj;
 

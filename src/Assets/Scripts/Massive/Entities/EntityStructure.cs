@@ -7,6 +7,7 @@ using UnityEngine.AI;
 
 
 public abstract class EntityStructure : GameEntity, ITargettable {
+    private Vector3 _centerOffset;
 
     [Header("EntityStructure")]
     public NavMeshObstacle navObstacle;

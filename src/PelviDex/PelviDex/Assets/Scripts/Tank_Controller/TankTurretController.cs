@@ -2,6 +2,7 @@ using UnityEngine;
 
 public partial class TankTurretController : MonoBehaviour
 {
+	Vector3 upVec;
     public TankTurretPart[] turretParts;
 
     public TankTurretController()

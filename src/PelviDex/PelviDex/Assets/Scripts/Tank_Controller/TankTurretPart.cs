@@ -4,6 +4,10 @@ using UnityEngine;
 [System.Serializable]
 public partial class TankTurretPart
 {
+	public Vector3 targetDir;
+	public Vector3 targetDirTransformed;
+	public Quaternion targetRotate;
+	public Quaternion bestConstrainedRotate;
     public Transform transform;
 
 

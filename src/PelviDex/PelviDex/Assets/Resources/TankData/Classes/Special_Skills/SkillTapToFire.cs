@@ -3,6 +3,7 @@ using UnityEngine;
 public partial class SkillTapToFire : Skill
 {
 	public IWeaponController[] weapons;
+	private Vector3 _fireAtNonTargetPos;
 
     [Tooltip("Whether or not this tapToFire is allowed to lock-on to a target. This means it will keep firing at it without further input.")]
     public bool canLockOn = false;

@@ -1,0 +1,186 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// The stage being played: its data, its actors and the entity GUIDs and targets they make, the stage's clock,
+// and its end. On Start it hands each actor of GameManager's player configs to a spawner that can spawn it.
+public class Stage : MonoBehaviour
+{
+	public static Stage instance;
+
+	public bool isTutorial;
+	public Camera gameCamera;
+	public CameraShaker gameCameraShaker;
+	public float mapZoom = 2f;
+
+	[System.NonSerialized] public StageData StageData;
+	[System.NonSerialized] public StagePlayerRecord FinalPlayerRecord = new StagePlayerRecord();
+	[System.NonSerialized] public List<Actor> Actors = new List<Actor>();
+	[System.NonSerialized] public Actor localHumanActor;
+	[System.NonSerialized] public MinimapArea currentMinimapArea;
+	[System.NonSerialized] public StageResult stageResult;
+
+	private List<ITargettable> targettables = new List<ITargettable>();
+	private int entityCount;
+	private bool stageActive;
+	private bool timeLimitTimerActive;
+	private float timeLimitStartTime;
+
+	public bool StageActive
+	{
+		get { return stageActive; }
+	}
+
+	void Awake()
+	{
+		instance = this;
+		if (GameManager.instance != null)
+		{
+			StageData = GameManager.instance.activeStageData;
+		}
+	}
+
+	void Start()
+	{
+		if (GameManager.instance != null && GameManager.instance.activeStagePlayerConfig != null)
+		{
+			List<EntitySpawnAutoActor> spawners = new List<EntitySpawnAutoActor>(FindObjectsOfType<EntitySpawnAutoActor>());
+			foreach (StagePlayerConfigs config in GameManager.instance.activeStagePlayerConfig)
+			{
+				EntitySpawnAutoActor spawner = spawners.Find(s => s.CanSpawnActorType(config.actorType));
+				if (spawner == null)
+				{
+					Debug.LogError("No spawner in this stage can spawn the actor type " + config.actorType);
+					continue;
+				}
+				spawners.Remove(spawner);
+				spawner.SetupAndTurnOn(config);
+			}
+		}
+
+		stageActive = true;
+		StageEvents.BroadcastStageEvent(SFEvent.OnStageStarted, this, StageData == null ? string.Empty : StageData.id);
+		timeLimitTimerActive = true;
+		timeLimitStartTime = Time.time;
+		StageEvents.BroadcastStageEvent(SFEvent.OnStageTimerStarted, this, StageData == null ? string.Empty : StageData.id);
+	}
+
+	void OnDestroy()
+	{
+		if (instance != this)
+		{
+			return;
+		}
+		instance = null;
+		// leaving the level: flush what the entities of this stage registered
+		GameEntity.ResetEntityReferenceCache();
+		Agent.ResetAgentReferenceCache();
+		EntityEvents.ResetListenerCache();
+	}
+
+	#region Entities and targets
+	public string GetNewEntityGUID()
+	{
+		entityCount++;
+		return PhotonNetwork.player.ID + "-" + entityCount;
+	}
+
+	public void CacheITargettable(ITargettable targettable)
+	{
+		if (!targettables.Contains(targettable))
+		{
+			targettables.Add(targettable);
+		}
+	}
+
+	public void RemoveITargettable(ITargettable targettable)
+	{
+		targettables.Remove(targettable);
+	}
+
+	public IList<ITargettable> GetAllITargettables(TargettableType type = TargettableType.Unknown)
+	{
+		targettables.RemoveAll(t => t == null || (t as Object) == null);
+		if (type == TargettableType.Unknown)
+		{
+			return targettables.AsReadOnly();
+		}
+		return targettables.FindAll(t => t.targettableType == type).AsReadOnly();
+	}
+
+	public void OnActorSpawned(Actor actor)
+	{
+		while (Actors.Count <= actor.actorID)
+		{
+			Actors.Add(null);
+		}
+		Actors[actor.actorID] = actor;
+		if (actor.actorType == ActorType.localHuman)
+		{
+			localHumanActor = actor;
+		}
+	}
+
+	public void OnAgentSpawned(Agent agent)
+	{
+		CacheITargettable(agent);
+	}
+
+	public void OnInsectCollected(AgentInsect insect)
+	{
+		FinalPlayerRecord.insectTypesCaptured.Add(insect.GetUnitID());
+	}
+
+	public void OnLocalPlayerDartFired()
+	{
+		long fired;
+		FinalPlayerRecord.consumedItems.TryGetValue("DART", out fired);
+		FinalPlayerRecord.consumedItems["DART"] = fired + 1;
+	}
+
+	/// A CPU tank that dies is removed; the local player's tank stays for the respawn, and its death is told to the stage's UI.
+	public bool ShouldDeleteDeadTank(AgentTank tank)
+	{
+		if (localHumanActor != null && tank.owner == localHumanActor)
+		{
+			StageEvents.BroadcastStageEvent(SFEvent.OnLocalTankDied, this, tank.GUID);
+			return false;
+		}
+		return true;
+	}
+
+	public void ChangeMinimapArea(MinimapArea area)
+	{
+		currentMinimapArea = area;
+	}
+	#endregion
+
+	#region Stage clock and end
+	public bool IsStageUpdateRunning()
+	{
+		return stageActive;
+	}
+
+	public bool IsTimeLimitTimerActive()
+	{
+		return timeLimitTimerActive;
+	}
+
+	/// Whole seconds since the stage's timer started.
+	public int GetTimeLimitElapsed()
+	{
+		return timeLimitTimerActive ? Mathf.FloorToInt(Time.time - timeLimitStartTime) : 0;
+	}
+
+	public void StageEnded(StageResult result)
+	{
+		if (!stageActive)
+		{
+			return;
+		}
+		stageActive = false;
+		timeLimitTimerActive = false;
+		stageResult = result;
+		StageEvents.BroadcastStageEvent(SFEvent.OnStageEnd, this, result.ToString());
+	}
+	#endregion
+}

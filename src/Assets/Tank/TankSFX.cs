@@ -1,0 +1,5 @@
+// The tank's own sounds.
+public enum TankSFX
+{
+	Turn180
+}

@@ -1,0 +1,5 @@
+// An insect's sounds.
+public enum InsectSFX
+{
+	Death
+}
