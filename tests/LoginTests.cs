@@ -27,6 +27,8 @@ public class LoginTests : IDisposable
 	{
 		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
 			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameEntity.ResetEntityReferenceCache();
+		EntityEvents.ResetListenerCache();
 		Player.Start(Path.Combine(root, device));
 		Engine.Run(5);
 	}
@@ -82,7 +84,9 @@ public class LoginTests : IDisposable
 		Assert.Matches("^[a-hjkmnp-z1-9]{8}[0-9a-f]{4}$", PlayerData.Instance.GamesparksUsername);
 		Assert.Equal("Alice", PlayerData.Instance.NickName);
 		Assert.Equal(1, PlayerData.Instance.CapturedInsectCount());
-		Assert.Contains("Scene 'Prologue' couldn't be loaded", Assert.Single(Engine.errors));
+		Engine.Run(1);
+		Assert.Equal("Prologue", Engine.activeScene);
+		Assert.Empty(Engine.errors);
 	}
 
 	[Fact]

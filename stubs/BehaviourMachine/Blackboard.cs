@@ -1,4 +1,5 @@
-// Stand-in for BehaviourMachine (a behaviour-tree and state-machine plug-in): Blackboard, the named variables of a tree, looked up by name.
+// Stand-in for BehaviourMachine (a behaviour-tree and state-machine plug-in): Blackboard, the named variables of a tree, looked up
+// by name. As in the plug-in, each kind of variable is serialized in its own array; variables lists them all.
 using System.Linq;
 using UnityEngine;
 
@@ -6,24 +7,31 @@ namespace BehaviourMachine
 {
 	public class Blackboard : MonoBehaviour
 	{
-		public Variable[] variables = new Variable[0];
+		public FloatVar[] floatVars = new FloatVar[0];
+		public Vector3Var[] vector3Vars = new Vector3Var[0];
+		public GameObjectVar[] gameObjectVars = new GameObjectVar[0];
 
-		T Get<T>(string name, bool createIfNotExist) where T : Variable, new()
+		public Variable[] variables => floatVars.Cast<Variable>().Concat(vector3Vars).Concat(gameObjectVars).ToArray();
+
+		public FloatVar GetFloatVar(string name) => GetFloatVar(name, false);
+		public FloatVar GetFloatVar(string name, bool createIfNotExist)
 		{
-			T found = variables.OfType<T>().FirstOrDefault(v => v.name == name);
-			if (found == null && createIfNotExist)
-			{
-				found = new T { name = name };
-				variables = variables.Concat(new Variable[] { found }).ToArray();
-			}
+			FloatVar found = floatVars.FirstOrDefault(v => v.name == name);
+			if (found == null && createIfNotExist) floatVars = floatVars.Concat(new[] { found = new FloatVar { name = name } }).ToArray();
 			return found;
 		}
 
-		public FloatVar GetFloatVar(string name) => Get<FloatVar>(name, false);
-		public FloatVar GetFloatVar(string name, bool createIfNotExist) => Get<FloatVar>(name, createIfNotExist);
-		public GameObjectVar GetGameObjectVar(string name) => Get<GameObjectVar>(name, false);
-		public Vector3Var GetVector3Var(string name) => Get<Vector3Var>(name, false);
-		public void SetFloatVar(string name, float value) => Get<FloatVar>(name, true).Value = value;
-		public void SetGameObjectVar(string name, GameObject value) => Get<GameObjectVar>(name, true).Value = value;
+		public Vector3Var GetVector3Var(string name) => vector3Vars.FirstOrDefault(v => v.name == name);
+
+		public GameObjectVar GetGameObjectVar(string name) => GetGameObjectVar(name, false);
+		public GameObjectVar GetGameObjectVar(string name, bool createIfNotExist)
+		{
+			GameObjectVar found = gameObjectVars.FirstOrDefault(v => v.name == name);
+			if (found == null && createIfNotExist) gameObjectVars = gameObjectVars.Concat(new[] { found = new GameObjectVar { name = name } }).ToArray();
+			return found;
+		}
+
+		public void SetFloatVar(string name, float value) => GetFloatVar(name, true).Value = value;
+		public void SetGameObjectVar(string name, GameObject value) => GetGameObjectVar(name, true).Value = value;
 	}
 }

@@ -27,13 +27,7 @@ public class GameManager : MonoBehaviour
 			activeBoosts = boosts ?? new BoostItemData[0];
 
 		if (!multiplayerMode)
-		{
-			PlayerData player = PlayerData.Instance;
-			activeStagePlayerConfig = new StagePlayerConfigs[] {
-				new StagePlayerConfigs(ActorType.localHuman, player.TankConfig, SkillID(player.GetAttackSkill()), SkillID(player.GetDefenseSkill()), SkillID(player.GetUtilitySkill()), 0, activeBoosts),
-				new StagePlayerConfigs(ActorType.localCPUInsects, string.Empty, string.Empty, string.Empty, string.Empty, 1, new BoostItemData[0])
-			};
-		}
+			SetSinglePlayerConfigs(activeBoosts);
 
 		string sceneName = activeStageData.GetLogicLevelData().levelFilename;
 		GameSparksManager.CreateIngameSession(activeStageData, activeBoosts, (currencies, sessionID, startTime) =>
@@ -44,6 +38,16 @@ public class GameManager : MonoBehaviour
 		{
 			DialogPopup.Create(error);
 		});
+	}
+
+	/// The actors of a single-player stage: the local player's, with their tank, skills and the boosts, and the CPU insects.
+	public void SetSinglePlayerConfigs(BoostItemData[] boosts)
+	{
+		PlayerData player = PlayerData.Instance;
+		activeStagePlayerConfig = new StagePlayerConfigs[] {
+			new StagePlayerConfigs(ActorType.localHuman, player.TankConfig, SkillID(player.GetAttackSkill()), SkillID(player.GetDefenseSkill()), SkillID(player.GetUtilitySkill()), 0, boosts),
+			new StagePlayerConfigs(ActorType.localCPUInsects, string.Empty, string.Empty, string.Empty, string.Empty, 1, new BoostItemData[0])
+		};
 	}
 
 	static string SkillID(SkillData skill)

@@ -7,6 +7,8 @@ public class Stage : MonoBehaviour
 {
 	public static Stage instance;
 
+	[Tooltip("The stage that a scene opened directly (the prologue) plays; else GameManager's active stage is played")]
+	public string stageID;
 	public bool isTutorial;
 	public Camera gameCamera;
 	public CameraShaker gameCameraShaker;
@@ -33,15 +35,19 @@ public class Stage : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
-		if (GameManager.instance != null)
+		GameManager game = GameManager.instance;
+		if (!string.IsNullOrEmpty(stageID) && (game.activeStageData == null || game.activeStageData.id != stageID))
 		{
-			StageData = GameManager.instance.activeStageData;
+			game.activeStageData = StagesDatabase.instance.GetStage(stageID);
+			game.multiplayerMode = false;
+			game.SetSinglePlayerConfigs(new BoostItemData[0]);
 		}
+		StageData = game.activeStageData;
 	}
 
 	void Start()
 	{
-		if (GameManager.instance != null && GameManager.instance.activeStagePlayerConfig != null)
+		if (GameManager.instance.activeStagePlayerConfig != null)
 		{
 			List<EntitySpawnAutoActor> spawners = new List<EntitySpawnAutoActor>(FindObjectsOfType<EntitySpawnAutoActor>());
 			foreach (StagePlayerConfigs config in GameManager.instance.activeStagePlayerConfig)

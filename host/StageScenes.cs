@@ -1,0 +1,291 @@
+// The stage scenes that the stage data names (each level's file name, and "Prologue", the tutorial stage that a new player
+// is sent to), built from the game's real components as the editor's scene files would hold them, and the prefabs a stage
+// spawns by path. Each stage has the actors' spawn points (the local player's tank, the CPU insects with their nest), a
+// trigger of each kind, responders with their actions, the map zones and the counters, selectors and repositioners.
+// The tank and the insects here carry only what their classes need to start; their own issues bring their full prefabs.
+using System;
+using System.Linq;
+using System.Reflection;
+using BehaviourMachine;
+using com.ootii.Actors;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+
+public static class StageScenes
+{
+	public static void Register()
+	{
+		Engine.RegisterScene(Constants.PrologueSceneName, () => Stage(Constants.TutorialStageID));
+		TextAsset levels = Resources.Load<TextAsset>("DB/LevelsDatabase");
+		foreach (JToken level in JObject.Parse(levels.text)["levels"])
+			Engine.RegisterScene((string)level["levelFilename"], () => Stage(null));
+
+		Engine.RegisterPrefab("prefabs/" + EntitySpawnAutoActor.localHuman, () => Actor<ActorHuman>(EntitySpawnAutoActor.localHuman));
+		Engine.RegisterPrefab("prefabs/" + EntitySpawnAutoActor.localCPUInsects, () => Actor<ActorCPULocalInsects>(EntitySpawnAutoActor.localCPUInsects));
+		Engine.RegisterPrefab("prefabs/Tank_Type10", () => Tank("Tank_Type10"));
+		Engine.RegisterPrefab("prefabs/Tank_Type61", () => Tank("Tank_Type61"));
+		Engine.RegisterPrefab("skills/default_missiles0", () => TapToFireSkill("default_missiles0"));
+		Engine.RegisterPrefab("skills/default_darts0", () => TapToFireSkill("default_darts0"));
+		Engine.RegisterPrefab("prefabs/ant0", () => Insect("ant0"));
+		Engine.RegisterPrefab("prefabs/Marker", () => Make("Marker", null));
+	}
+
+	/// A stage scene. A scene opened directly (the prologue) names its stage; the others play GameManager's active stage.
+	static void Stage(string stageID)
+	{
+		GameObject stageGO = Make("Stage", null);
+		Stage stage = stageGO.AddComponent<Stage>();
+		stageGO.AddComponent<StageManager>();
+		stage.isTutorial = stageID == Constants.TutorialStageID;
+		Set(stage, "stageID", stageID);
+		GameObject camera = Make("GameCamera", stageGO.transform);
+		stage.gameCamera = camera.AddComponent<Camera>();
+		stage.gameCameraShaker = camera.AddComponent<CameraShaker>();
+
+		GameObject sounds = Make("Sounds", null);
+		sounds.AddComponent<EnvSoundList>().clips = Enum.GetNames(typeof(EnvSFX)).Select(Asset<AudioClip>).ToArray();
+		sounds.AddComponent<MixerController>().SoundEffect = Asset<AudioMixerGroup>("SoundEffect");
+		sounds.AddComponent<WeaponSoundList>();
+
+		// The local player's actor: its tank spawns at the start point.
+		GameObject playerEntities;
+		EntitySpawnAutoActor player = ActorSpawn("PlayerSpawn", ActorType.localHuman, out playerEntities);
+		EntitySpawnAutoTank tankSpawn = Entity<EntitySpawnAutoTank>("TankSpawn", playerEntities.transform, Vector3.zero);
+		tankSpawn.startTimerBeforeStage = true;
+		tankSpawn.maxTotalSpawns = 1;
+
+		// The CPU insects' actor: a nest with its insect spawner, and a spawner in the open.
+		GameObject insectEntities;
+		ActorSpawn("InsectsSpawn", ActorType.localCPUInsects, out insectEntities);
+		EntityStructureNest nest = Entity<EntityStructureNest>("Nest", insectEntities.transform, new Vector3(0f, 0f, 60f));
+		nest.gameObject.AddComponent<BoxCollider>().size = new Vector3(6f, 6f, 6f);
+		nest.agitateProximityRadius = 25f;
+		EntitySpawnAutoInsect nestSpawn = Entity<EntitySpawnAutoInsect>("NestSpawn", nest.transform, new Vector3(0f, 0f, 60f));
+		nestSpawn.prefabName = "ant0";
+		nestSpawn.secondsUntilSpawn = 5f;
+		nestSpawn.continuallySpawn = true;
+		nestSpawn.maxCoexistingSpawns = 2;
+		nestSpawn.maxTotalSpawns = 4;
+		nestSpawn.onAgitatedSpawnImmediate = 2;
+		nestSpawn.agitatedSecondsUntilSpawn = 3f;
+		nestSpawn.agitatedMaxCoexistingSpawns = 4;
+		nestSpawn.agitatedMaxTotalSpawns = 8;
+		EntitySpawnAutoInsect fieldSpawn = Entity<EntitySpawnAutoInsect>("FieldSpawn", insectEntities.transform, new Vector3(-30f, 0f, 30f));
+		fieldSpawn.prefabName = "ant0";
+		fieldSpawn.secondsUntilSpawn = 2f;
+		fieldSpawn.continuallySpawn = true;
+		fieldSpawn.maxCoexistingSpawns = 1;
+		fieldSpawn.maxTotalSpawns = 3;
+
+		// The map's zones: out of bounds (KO), a teleport back to the checkpoint, the destination waypoint, fog and minimap areas.
+		Zone<EntityKOZone>("KOZone", new Vector3(0f, -30f, 0f), new Vector3(400f, 10f, 400f));
+		Zone<EntityTeleToCheckpointZone>("TeleportZone", new Vector3(60f, 0f, 0f), new Vector3(10f, 10f, 10f));
+		Entity<EntityPlayerDestWaypoint>("Waypoint", null, new Vector3(0f, 0f, 100f)).specialFXResourceToDisplay = "prefabs/Marker";
+		FogArea fog = Zone<FogArea>("FogArea", new Vector3(0f, 0f, 30f), new Vector3(20f, 10f, 10f));
+		fog.fogColor = Color.gray;
+		fog.fogStart = 10f;
+		fog.fogEnd = 80f;
+		fog.updateCameraFarClip = true;
+		MinimapArea minimap = Zone<MinimapArea>("MinimapArea", Vector3.zero, new Vector3(30f, 10f, 30f));
+		minimap.mapTexture = new Texture2D(256, 256) { name = "Minimap" };
+		Set(minimap, "MapWidth", 200f);
+		Set(minimap, "MapHeight", 200f);
+
+		// The triggers: the start area, a fixed time, every tick, a timer shown on a text, and an NPC's chat along the road.
+		Zone<EntityTriggerArea>("StartArea", Vector3.zero, new Vector3(10f, 10f, 10f));
+		Entity<EntityTriggerAtFixedTime>("AtOneMinute", null, Vector3.zero).triggerTimeSecondsElapsed = 60;
+		Entity<EntityTriggerEveryGameTick>("EveryTick", null, Vector3.zero);
+		EntityTriggerTimer timer = Entity<EntityTriggerTimer>("StageTimer", null, Vector3.zero);
+		timer.timerDuration = 180f;
+		timer.timerDisplay = Make("TimerText", timer.transform).AddComponent<Text>();
+		EntityTriggerNPCChatBubble chat = Zone<EntityTriggerNPCChatBubble>("NPCChat", new Vector3(0f, 0f, 15f), new Vector3(10f, 10f, 10f));
+		GameObject bubble = Make("ChatBubble", chat.transform);
+		bubble.SetActive(false);
+		WorldChatBubble bubbleScript = bubble.AddComponent<WorldChatBubble>();
+		bubbleScript.bubbleText = Make("Text", bubble.transform).AddComponent<Text>();
+		chat.chatBubblePrefab = bubbleScript;
+		chat.lines = new[] {
+			new EntityTriggerNPCChatBubble.NPCChatBubbleLine { timeStart = 0f, timeEnd = 3f, textKey = "NPCLine1", transform = chat.transform },
+			new EntityTriggerNPCChatBubble.NPCChatBubbleLine { timeStart = 2f, timeEnd = 5f, textKey = "NPCLine2", transform = chat.transform },
+		};
+
+		// Counters, a random selector and a repositioner.
+		EntityNumberCounter counter = Entity<EntityNumberCounter>("Counter", null, Vector3.zero);
+		counter.counters = new[] { new EntityNumberCounter.EntityNumberCounterEntry { name = "Destroyed" }, new EntityNumberCounter.EntityNumberCounterEntry { name = "Captured" } };
+		EntityRandomSelector selector = Entity<EntityRandomSelector>("Selector", null, Vector3.zero);
+		selector.slots = new[] {
+			new EntityRandomSelectorSlot { obj = Make("RouteA", selector.transform), chance = 75f },
+			new EntityRandomSelectorSlot { obj = Make("RouteB", selector.transform), chance = 25f },
+		};
+		EntityRepositioner repositioner = Entity<EntityRepositioner>("Crate", null, Vector3.zero);
+		repositioner.positions = new System.Collections.Generic.List<RepositionerPoint> {
+			new RepositionerPoint { position = new Vector3(10f, 0f, 10f), rotation = new Vector3(0f, 90f, 0f), localScale = Vector3.one },
+			new RepositionerPoint { position = new Vector3(-10f, 0f, 10f), rotation = Vector3.zero, localScale = Vector3.one * 2f },
+		};
+
+		// Responders: what the stage does when entities are destroyed or insects captured.
+		GameObject responders = Make("Responders", null);
+		EntityEventResponder_Global onDestroyed = Responder(responders.transform, "OnEntityWillDestroy", EFEvent.OnEntityWillDestroy);
+		ActionIncreaseNumberCounter countDestroyed = onDestroyed.gameObject.AddComponent<ActionIncreaseNumberCounter>();
+		countDestroyed.target = counter;
+		countDestroyed.counterName = "Destroyed";
+		onDestroyed.actions = new EventResponderAction[] { countDestroyed };
+		EntityEventResponder_Global onCaptured = Responder(responders.transform, "OnCaptureInsect", EFEvent.OnCaptureInsect);
+		ActionIncreaseNumberCounter countCaptured = onCaptured.gameObject.AddComponent<ActionIncreaseNumberCounter>();
+		countCaptured.target = counter;
+		countCaptured.counterName = "Captured";
+		if (stage.isTutorial)
+		{
+			// the tutorial is cleared by capturing an insect
+			ActionStageCleared cleared = onCaptured.gameObject.AddComponent<ActionStageCleared>();
+			cleared.delay = 2f;
+			onCaptured.actions = new EventResponderAction[] { countCaptured, cleared };
+		}
+		else onCaptured.actions = new EventResponderAction[] { countCaptured };
+	}
+
+	// --- Stage parts ---
+
+	static EntitySpawnAutoActor ActorSpawn(string name, ActorType type, out GameObject entities)
+	{
+		GameObject go = Make(name, null);
+		entities = Make(name + "Entities", go.transform);
+		EntitySpawnAutoActor spawn = go.AddComponent<EntitySpawnAutoActor>();
+		Set(spawn, "_GUID", name);
+		spawn.canSpawnActorTypes = new[] { type };
+		Set(spawn, "entitiesToOwn", entities);
+		return spawn;
+	}
+
+	/// An entity placed at design time: it has its GUID (its name) in the scene file.
+	static T Entity<T>(string name, Transform parent, Vector3 position) where T : GameEntity
+	{
+		GameObject go = Make(name, parent);
+		go.transform.position = position;
+		T entity = go.AddComponent<T>();
+		Set(entity, "_GUID", name);
+		return entity;
+	}
+
+	/// A trigger zone: a component with its trigger box.
+	static T Zone<T>(string name, Vector3 position, Vector3 size) where T : Component
+	{
+		GameObject go = Make(name, null);
+		go.transform.position = position;
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = true;
+		T zone = go.AddComponent<T>();
+		if (zone is GameEntity) Set(zone, "_GUID", name);
+		return zone;
+	}
+
+	static EntityEventResponder_Global Responder(Transform parent, string name, EFEvent sfEvent)
+	{
+		EntityEventResponder_Global responder = Make(name, parent).AddComponent<EntityEventResponder_Global>();
+		responder.sfEvent = sfEvent;
+		return responder;
+	}
+
+	// --- Prefabs ---
+
+	static GameObject Actor<T>(string name) where T : Actor
+	{
+		GameObject go = Make(name, null);
+		go.AddComponent<PhotonView>();
+		go.AddComponent<T>();
+		return go;
+	}
+
+	/// A tank: its agent, driver and controller, its body, model, turret, fire point and camera dolly.
+	static GameObject Tank(string name)
+	{
+		GameObject go = Make(name, null);
+		go.tag = "Player";
+		go.AddComponent<PhotonView>();
+		go.AddComponent<Rigidbody>().isKinematic = true;
+		go.AddComponent<BoxCollider>().size = new Vector3(3f, 2f, 5f);
+		go.AddComponent<ColliderAgentReference>();
+		go.AddComponent<com.ootii.Input.UnityInputSource>();
+		go.AddComponent<ActorController>();
+		go.AddComponent<TankDriver>();
+		AgentTank tank = go.AddComponent<AgentTank>();
+		go.GetComponent<ColliderAgentReference>().agent = tank;
+		GameObject model = Make("Model", go.transform);
+		Set(tank, "modelAnimator", model.AddComponent<Animator>());
+		tank.centerOfGravity = Make("Center", go.transform).transform;
+		tank.tankSound = go.AddComponent<TankSound>();
+		tank.cameraDolley = Make("CameraDolley", go.transform).AddComponent<TankCameraDolley>();
+		GameObject turret = Make("Turret", model.transform);
+		tank.tapFireTurretCtrl = turret.AddComponent<TankTurretController>();
+		tank.tapFireTurretCtrl.turretParts = new TankTurretPart[0];
+		tank.cannonFirePt = Make("CannonFirePoint", turret.transform).transform;
+		tank.cannonFireAnim = turret.AddComponent<Animation>();
+		return go;
+	}
+
+	/// A tap-to-fire skill (the default missiles and darts): the skill and its weapon.
+	static GameObject TapToFireSkill(string name)
+	{
+		GameObject go = Make(name, null);
+		go.AddComponent<SkillTapToFire>();
+		GenericWeaponController weapon = go.AddComponent<GenericWeaponController>();
+		weapon.autoInitializeFromProperties = false;
+		weapon.firePoints = new WeaponFirePoint[0]; // the editor serializes an empty array, never null
+		return go;
+	}
+
+	/// An insect: its agent with the blackboard variables its class reads, its state machine, model, nav agent and body.
+	static GameObject Insect(string name)
+	{
+		GameObject go = Make(name, null);
+		go.AddComponent<PhotonView>();
+		go.AddComponent<Rigidbody>().isKinematic = true;
+		go.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 2f);
+		go.AddComponent<NavMeshAgent>();
+		Blackboard blackboard = go.AddComponent<Blackboard>();
+		blackboard.floatVars = new[] {
+			new FloatVar { name = "wander_speed_xz", Value = 2f }, new FloatVar { name = "wander_speed_y", Value = 0f },
+			new FloatVar { name = "pursue_speed_xz", Value = 4f }, new FloatVar { name = "pursue_speed_y", Value = 0f },
+			new FloatVar { name = "attack_distance", Value = 3f }, new FloatVar { name = "last_attacked_time" },
+		};
+		blackboard.vector3Vars = new[] { new Vector3Var { name = "wander_center" } };
+		blackboard.gameObjectVars = new[] { new GameObjectVar { name = "tank_target" }, new GameObjectVar { name = "attacking_enemy" } };
+		go.AddComponent<StateMachine>();
+		AgentInsect insect = go.AddComponent<AgentInsect>();
+		Set(insect, "modelAnimator", Make("Model", go.transform).AddComponent<Animator>());
+		insect.centerOfGravity = Make("Center", go.transform).transform;
+		insect.weapons = new GenericWeaponController[0];
+		return go;
+	}
+
+	// --- Builder helpers ---
+
+	static GameObject Make(string name, Transform parent)
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	static T Asset<T>(string name) where T : UnityEngine.Object
+	{
+		var asset = (T)Activator.CreateInstance(typeof(T), true);
+		asset.name = name;
+		return asset;
+	}
+
+	/// Sets a serialized field, public or private, as the editor's inspector does.
+	static void Set(object target, string field, object value)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f != null) { f.SetValue(target, value); return; }
+		}
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+}
