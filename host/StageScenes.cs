@@ -30,6 +30,7 @@ public static class StageScenes
 		Engine.RegisterPrefab("skills/default_missiles0", () => TapToFireSkill("default_missiles0"));
 		Engine.RegisterPrefab("skills/default_darts0", () => TapToFireSkill("default_darts0"));
 		Engine.RegisterPrefab("prefabs/ant0", () => Insect("ant0"));
+		Engine.RegisterPrefab("prefabs/insectCaptureEffect", () => Make("insectCaptureEffect", null));
 		Engine.RegisterPrefab("prefabs/Marker", () => Make("Marker", null));
 	}
 
@@ -53,7 +54,7 @@ public static class StageScenes
 		// The local player's actor: its tank spawns at the start point.
 		GameObject playerEntities;
 		EntitySpawnAutoActor player = ActorSpawn("PlayerSpawn", ActorType.localHuman, out playerEntities);
-		EntitySpawnAutoTank tankSpawn = Entity<EntitySpawnAutoTank>("TankSpawn", playerEntities.transform, Vector3.zero);
+		EntitySpawnAutoTank tankSpawn = Entity<EntitySpawnAutoTank>("TankSpawn", playerEntities.transform, new Vector3(0f, 0f, -5f));
 		tankSpawn.startTimerBeforeStage = true;
 		tankSpawn.maxTotalSpawns = 1;
 
@@ -62,6 +63,7 @@ public static class StageScenes
 		ActorSpawn("InsectsSpawn", ActorType.localCPUInsects, out insectEntities);
 		EntityStructureNest nest = Entity<EntityStructureNest>("Nest", insectEntities.transform, new Vector3(0f, 0f, 60f));
 		nest.gameObject.AddComponent<BoxCollider>().size = new Vector3(6f, 6f, 6f);
+		Set(nest, "modelAnimator", Make("Model", nest.transform).AddComponent<Animator>());
 		nest.agitateProximityRadius = 25f;
 		EntitySpawnAutoInsect nestSpawn = Entity<EntitySpawnAutoInsect>("NestSpawn", nest.transform, new Vector3(0f, 0f, 60f));
 		nestSpawn.prefabName = "ant0";
@@ -259,6 +261,7 @@ public static class StageScenes
 		Set(insect, "modelAnimator", Make("Model", go.transform).AddComponent<Animator>());
 		insect.centerOfGravity = Make("Center", go.transform).transform;
 		insect.weapons = new GenericWeaponController[0];
+		go.AddComponent<InsectSound>().source = go.AddComponent<AudioSource>();
 		return go;
 	}
 

@@ -48,7 +48,7 @@ public class EntityTriggerAtFixedTime : EntityTrigger {
         }
 
 		if (Stage.instance.GetTimeLimitElapsed() >= triggerTimeSecondsElapsed) {
-            if (_eventMayTrigger && onTimeElapsed != null) {
+            if (_eventMayTrigger && !_eventTriggered && onTimeElapsed != null) {
                 onTimeElapsed(this, new EntityEventArgs(
                     this,
                     EFEvent.Other));
