@@ -114,6 +114,35 @@ public static class StageScenes
 			new EntityTriggerNPCChatBubble.NPCChatBubbleLine { timeStart = 2f, timeEnd = 5f, textKey = "NPCLine2", transform = chat.transform },
 		};
 
+		// Props: a tree that falls when hit, a barrel that settles after a hit, a spotlight and a sign that turn to the tank
+		// and the camera, and the flyover over the stage.
+		GameObject tree = Make("Tree", null);
+		tree.transform.position = new Vector3(20f, 0f, 0f);
+		tree.AddComponent<Rigidbody>();
+		tree.AddComponent<BoxCollider>().size = new Vector3(2f, 10f, 2f);
+		SenshaTree senshaTree = tree.AddComponent<SenshaTree>();
+		Set(senshaTree, "instantiateOnDelete", Resources.Load<GameObject>("prefabs/Marker"));
+		GameObject barrel = Make("Barrel", null);
+		barrel.transform.position = new Vector3(-20f, 0f, 0f);
+		PhysicsSleep sleep = barrel.AddComponent<PhysicsSleep>();
+		sleep.sleepThing = barrel.AddComponent<Rigidbody>();
+		sleep.sleepDelay = 1f;
+		barrel.AddComponent<BoxCollider>();
+		GameObject spotlight = Make("Spotlight", null);
+		spotlight.transform.position = new Vector3(0f, 10f, 0f);
+		spotlight.AddComponent<Light>();
+		spotlight.AddComponent<EnvironmentSpotlight>();
+		Make("Sign", null).AddComponent<LookAtStageCamera>();
+		MedalBossPathFollower_StageFlyover flyover = Make("Flyover", null).AddComponent<MedalBossPathFollower_StageFlyover>();
+		flyover.speed = 50f;
+		Transform flyoverPath = Make("FlyoverPath", null).transform;
+		flyover.path = new[] { new Vector3(0f, 30f, 100f), new Vector3(0f, 30f, 0f) }.Select((p, i) =>
+		{
+			Transform point = Make("Point" + i, flyoverPath).transform;
+			point.position = p;
+			return point;
+		}).ToArray();
+
 		// Counters, a random selector and a repositioner.
 		EntityNumberCounter counter = Entity<EntityNumberCounter>("Counter", null, Vector3.zero);
 		counter.counters = new[] { new EntityNumberCounter.EntityNumberCounterEntry { name = "Destroyed" }, new EntityNumberCounter.EntityNumberCounterEntry { name = "Captured" } };

@@ -528,4 +528,37 @@ public class StageTests : IDisposable
 		Assert.True(crate.position == new Vector3(10f, 0f, 10f) && crate.localScale == Vector3.one
 			|| crate.position == new Vector3(-10f, 0f, 10f) && crate.localScale == Vector3.one * 2f, crate.position + " " + crate.localScale);
 	}
+
+	// --- Props ---
+
+	[Fact]
+	public void TheStagePropsReactToTheTankAndTheFlyoverTellsTheStageItHasFinished()
+	{
+		StartInPrologue();
+		Transform spotlight = Player.Find("Spotlight").transform;
+		MoveTank(new Vector3(5f, 0f, -5f));
+		RunSeconds(1f);
+		Assert.InRange(spotlight.localEulerAngles.z, 1f, 90f); // swung toward the tank
+		Assert.True(Engine.RunUntil(() => StageManager.instance.flyoverFinished, 300));
+
+		Stage.instance.gameCamera.transform.rotation = Quaternion.Euler(30f, 45f, 0f);
+		Engine.Run(1);
+		Assert.True(Vector3.Distance(Stage.instance.gameCamera.transform.forward, Player.Find("Sign").transform.forward) < 0.001f);
+
+		Rigidbody tree = Player.Find("Tree").GetComponent<Rigidbody>();
+		Assert.True(tree.IsSleeping());
+		MoveTank(tree.position);
+		Assert.False(tree.IsSleeping());
+		Engine.Run(3);
+		Assert.Contains(Engine.RootObjects(), g => g.GetComponent<AudioSource>()?.clip?.name == "TreeFall");
+		RunSeconds(4f);
+		Assert.True(tree == null);
+		Assert.Contains(Engine.RootObjects(), g => g.name == "Marker(Clone)" && g.transform.position == new Vector3(20f, 0f, 0f));
+
+		Rigidbody barrel = Player.Find("Barrel").GetComponent<Rigidbody>();
+		MoveTank(barrel.position);
+		Assert.False(barrel.isKinematic);
+		RunSeconds(1.1f);
+		Assert.True(barrel.isKinematic && barrel.IsSleeping());
+	}
 }

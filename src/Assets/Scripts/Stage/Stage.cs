@@ -26,6 +26,7 @@ public class Stage : MonoBehaviour
 	private bool stageActive;
 	private bool timeLimitTimerActive;
 	private float timeLimitStartTime;
+	private float timeLimitStopTime;
 
 	public bool StageActive
 	{
@@ -171,10 +172,10 @@ public class Stage : MonoBehaviour
 		return timeLimitTimerActive;
 	}
 
-	/// Whole seconds since the stage's timer started.
+	/// Whole seconds that the stage's timer has run.
 	public int GetTimeLimitElapsed()
 	{
-		return timeLimitTimerActive ? Mathf.FloorToInt(Time.time - timeLimitStartTime) : 0;
+		return Mathf.FloorToInt((timeLimitTimerActive ? Time.time : timeLimitStopTime) - timeLimitStartTime);
 	}
 
 	public void StageEnded(StageResult result)
@@ -185,6 +186,7 @@ public class Stage : MonoBehaviour
 		}
 		stageActive = false;
 		timeLimitTimerActive = false;
+		timeLimitStopTime = Time.time;
 		stageResult = result;
 		StageEvents.BroadcastStageEvent(SFEvent.OnStageEnd, this, result.ToString());
 	}
