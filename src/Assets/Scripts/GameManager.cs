@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GameSparks.Api.Responses;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 // The game's state that outlives the scenes: what the server says is running and the stage being played.
 public class GameManager : MonoBehaviour
@@ -10,6 +11,58 @@ public class GameManager : MonoBehaviour
 
 	public List<string> runningPromoEventIds = new List<string>();
 	public string ingameSessionID;
+	public bool multiplayerMode;
+	public StageData activeStageData;
+	public DifficultyLevel activeDifficultyLevel = DifficultyLevel.Easy;
+	public BoostItemData[] activeBoosts;
+	public StagePlayerConfigs[] activeStagePlayerConfig;
+
+	/// Opens an in-game session for the stage on the server and loads the stage's scene. With no stage, difficulty or boosts
+	/// given, the active ones are played again. A single-player stage has the local player's actor and the CPU insects.
+	public void LoadStage(StageData stageData, DifficultyLevel difficulty, BoostItemData[] boosts)
+	{
+		if (stageData != null)
+			activeStageData = stageData;
+		if (difficulty != DifficultyLevel.Undefined)
+			activeDifficultyLevel = difficulty;
+		if (stageData != null || boosts != null)
+			activeBoosts = boosts ?? new BoostItemData[0];
+
+		if (!multiplayerMode)
+			SetSinglePlayerConfigs(activeBoosts);
+
+		string sceneName = activeStageData.GetLogicLevelData().levelFilename;
+		GameSparksManager.CreateIngameSession(activeStageData, activeBoosts, (currencies, sessionID, startTime) =>
+		{
+			ingameSessionID = sessionID;
+			SceneManager.LoadScene(sceneName);
+		}, (error) =>
+		{
+			DialogPopup.Create(error);
+		});
+	}
+
+	/// The actors of a single-player stage: the local player's, with their tank, skills and the boosts, and the CPU insects.
+	public void SetSinglePlayerConfigs(BoostItemData[] boosts)
+	{
+		PlayerData player = PlayerData.Instance;
+		activeStagePlayerConfig = new StagePlayerConfigs[] {
+			new StagePlayerConfigs(ActorType.localHuman, player.TankConfig, SkillID(player.GetAttackSkill()), SkillID(player.GetDefenseSkill()), SkillID(player.GetUtilitySkill()), 0, boosts),
+			new StagePlayerConfigs(ActorType.localCPUInsects, string.Empty, string.Empty, string.Empty, string.Empty, 1, new BoostItemData[0])
+		};
+	}
+
+	static string SkillID(SkillData skill)
+	{
+		return skill == null ? string.Empty : skill.id;
+	}
+
+	public void ReturnToMainMenu()
+	{
+		multiplayerMode = false;
+		ingameSessionID = null;
+		SceneManager.LoadScene(Constants.MenuSceneName);
+	}
 
 	void Awake()
 	{
@@ -20,10 +73,6 @@ public class GameManager : MonoBehaviour
 	// --- What the menus choose for the next stage ---
 	const string ActiveMissionKey = "ActiveMissionID";
 
-	public bool multiplayerMode;
-	public StageData activeStageData;
-	public DifficultyLevel activeDifficultyLevel = DifficultyLevel.Undefined;
-	public BoostItemData[] activeBoosts;
 	public int[] lastBoostIxsSelected;
 	public MissionConfigData activeMissionConfigData { get; private set; }
 
@@ -38,13 +87,6 @@ public class GameManager : MonoBehaviour
 	public void ReloadActiveMissionConfigUISelection()
 	{
 		activeMissionConfigData = MissionsDatabase.instance.GetMission(PlayerPrefs.GetString(ActiveMissionKey));
-	}
-
-	public void LoadStage(StageData stageData, DifficultyLevel difficulty, BoostItemData[] boosts)
-	{
-		activeStageData = stageData;
-		activeDifficultyLevel = difficulty;
-		activeBoosts = boosts;
 	}
 
 	// --- Event leaderboards, cached per event, indexed like UnitSettingsDatabase's tanks ---
