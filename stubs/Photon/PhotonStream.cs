@@ -1,5 +1,6 @@
-// Stand-in for Photon Unity Networking (PUN classic): PhotonStream, the values a view writes and its copies read back in order.
+// Stand-in for Photon Unity Networking (PUN classic): PhotonStream, the values a view's owner writes and its copies read back in order.
 using System.Collections.Generic;
+using UnityEngine;
 
 public class PhotonStream
 {
@@ -9,6 +10,11 @@ public class PhotonStream
 	public PhotonStream(bool write)
 	{
 		isWriting = write;
+	}
+
+	internal PhotonStream(object[] incoming)
+	{
+		values.AddRange(incoming);
 	}
 
 	public bool isWriting { get; private set; }
@@ -23,5 +29,20 @@ public class PhotonStream
 	public object ReceiveNext()
 	{
 		return values[next++];
+	}
+
+	public void Serialize(ref Vector3 obj)
+	{
+		if (isWriting) SendNext(obj); else obj = (Vector3)ReceiveNext();
+	}
+
+	public void Serialize(ref Quaternion obj)
+	{
+		if (isWriting) SendNext(obj); else obj = (Quaternion)ReceiveNext();
+	}
+
+	internal object[] ToArray()
+	{
+		return values.ToArray();
 	}
 }

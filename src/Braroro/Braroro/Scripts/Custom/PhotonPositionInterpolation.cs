@@ -6,6 +6,14 @@ using System;
 public partial class PhotonPositionInterpolation : Photon.MonoBehaviour, IPunObservable {
 	private int m_TimestampCount;
 	public double InterpolationDelay = 0.15;
+	private State[] m_BufferedState;
+
+	// A received position and rotation, with the time it was sent.
+	struct State {
+		public double timestamp;
+		public Vector3 pos;
+		public Quaternion rot;
+	}
 
 	public PhotonPositionInterpolation() {
 		m_BufferedState = new State[20];
