@@ -21,6 +21,7 @@ public static class MenuScene
 		}).gameObject);
 		Engine.RegisterPrefab("NewsPopup", () => Wire(Scenes.Make("NewsPopup", null, ui: true).AddComponent<NewsPopup>()).gameObject);
 		MenuPopups.Register();
+		MultiplayerScenes.Register();
 	}
 
 	static void Menu()
@@ -56,6 +57,7 @@ public static class MenuScene
 		menus.changeSkill = ChangeSkill(m);
 		menus.missions = Missions(m);
 		menus.difficultySelect = DifficultySelect(m);
+		MultiplayerScenes.Build(menus);
 		MenuPopups.Build(menus);
 		Wire(menus);
 		Wire(menus.constantBtnPresentBox.gameObject.AddComponent<NewPresentIndicator>());

@@ -19,6 +19,7 @@ public static class Player
   toggle PATH on|off  set the toggle at PATH
   show                print the active objects, with their texts and controls
   scene               print the active scene
+  peer ...            a second device in the multiplayer room (peer help)
   help                print this
   quit                stop";
 
@@ -49,6 +50,7 @@ public static class Player
 				case "click": Click(Find(Rest(parts, 1))); Engine.Step(); break;
 				case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); Engine.Step(); break;
 				case "toggle": Toggle(Find(parts[1]), parts.Length < 3 || parts[2] != "off"); Engine.Step(); break;
+				case "peer": MultiplayerScenes.Peer(Rest(parts, 1), output); Engine.Step(); break;
 				default: output.WriteLine("Unknown command '" + parts[0] + "'. Type 'help'."); break;
 			}
 		}

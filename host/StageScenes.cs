@@ -37,6 +37,7 @@ public static class StageScenes
 	/// A stage scene. A scene opened directly (the prologue) names its stage; the others play GameManager's active stage.
 	static void Stage(string stageID)
 	{
+		sceneViewIDs = 0;
 		GameObject stageGO = Make("Stage", null);
 		Stage stage = stageGO.AddComponent<Stage>();
 		stageGO.AddComponent<StageManager>();
@@ -57,6 +58,13 @@ public static class StageScenes
 		EntitySpawnAutoTank tankSpawn = Entity<EntitySpawnAutoTank>("TankSpawn", playerEntities.transform, new Vector3(0f, 0f, -5f));
 		tankSpawn.startTimerBeforeStage = true;
 		tankSpawn.maxTotalSpawns = 1;
+		// A multiplayer stage's second player, with its tank; either player's actor may be this client's or a peer's.
+		GameObject secondEntities;
+		EntitySpawnAutoActor second = ActorSpawn("PlayerSpawn2", ActorType.remoteHuman, out secondEntities);
+		player.canSpawnActorTypes = second.canSpawnActorTypes = new[] { ActorType.localHuman, ActorType.remoteHuman };
+		EntitySpawnAutoTank tankSpawn2 = Entity<EntitySpawnAutoTank>("TankSpawn2", secondEntities.transform, new Vector3(10f, 0f, -5f));
+		tankSpawn2.startTimerBeforeStage = true;
+		tankSpawn2.maxTotalSpawns = 1;
 
 		// The CPU insects' actor: a nest with its insect spawner, and a spawner in the open.
 		GameObject insectEntities;
@@ -187,15 +195,19 @@ public static class StageScenes
 		EntitySpawnAutoActor spawn = go.AddComponent<EntitySpawnAutoActor>();
 		Set(spawn, "_GUID", name);
 		spawn.canSpawnActorTypes = new[] { type };
+		spawn.initiallyOn = false; // the stage turns it on when it gives it an actor
 		Set(spawn, "entitiesToOwn", entities);
 		return spawn;
 	}
+
+	static int sceneViewIDs;
 
 	/// An entity placed at design time: it has its GUID (its name) in the scene file.
 	static T Entity<T>(string name, Transform parent, Vector3 position) where T : GameEntity
 	{
 		GameObject go = Make(name, parent);
 		go.transform.position = position;
+		go.AddComponent<PhotonView>().viewID = ++sceneViewIDs; // a scene object's view, the same on every client
 		T entity = go.AddComponent<T>();
 		Set(entity, "_GUID", name);
 		return entity;

@@ -3,6 +3,7 @@
 // in the same process and sends what that device's client would send. A peer keeps a log of what the server sent it.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ExitGames.Client.Photon;
 using UnityEngine;
 
@@ -28,6 +29,12 @@ public class PhotonClient
 	{
 		isLocal = local;
 		player = new PhotonPlayer(this, 1);
+	}
+
+	/// The players in the room: this client's own player first, then the others in the order they came, as PUN lists them.
+	public PhotonPlayer[] playerList
+	{
+		get { return room == null ? new[] { player } : new[] { player }.Concat(room.clients.Select(c => c.player).Where(p => p != player)).ToArray(); }
 	}
 
 	// --- What a client sends ---

@@ -19,11 +19,7 @@ public static class PhotonNetwork
 	public static bool isMasterClient { get { return inRoom && player.IsMasterClient; } }
 	public static double time { get { return PhotonServer.time; } }
 
-	/// The players in the room: this client's own player first, then the others in the order they came, as PUN lists them.
-	public static PhotonPlayer[] playerList
-	{
-		get { return inRoom ? new[] { player }.Concat(room.clients.Select(c => c.player).Where(p => p != player)).ToArray() : new[] { player }; }
-	}
+	public static PhotonPlayer[] playerList { get { return client.playerList; } }
 
 	public static bool ConnectUsingSettings(string gameVersion)
 	{

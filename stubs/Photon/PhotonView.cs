@@ -39,7 +39,8 @@ public class PhotonView : UnityEngine.MonoBehaviour
 
 	internal static PhotonView Find(int viewID)
 	{
-		return FindObjectsOfType<PhotonView>().FirstOrDefault(v => v.viewID == viewID);
+		// a scene object's view is known while it is switched off
+		return Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<PhotonView>(true)).FirstOrDefault(v => v.viewID == viewID);
 	}
 
 	/// Calls the [PunRPC] method of that name on the view's scripts, with the parameters and, if it takes it, the message info.

@@ -64,6 +64,8 @@ public class Stage : MonoBehaviour
 			}
 		}
 
+		if (GameManager.instance.multiplayerMode)
+			NetworkInterface.instance.SendGameMessage(NetworkInterface.GameLevelMessage.stageLoaded);
 		stageActive = true;
 		StageEvents.BroadcastStageEvent(SFEvent.OnStageStarted, this, StageData == null ? string.Empty : StageData.id);
 		timeLimitTimerActive = true;

@@ -17,7 +17,7 @@ public class MultiplayerFlow2Controller : NavigationPage
 
 	protected override void NavigateToSelf()
 	{
-		base.NavigateToSelf();
+		gameObject.SetActive(true);
 		NetworkInterface.instance.OnLobbyMembersChanged -= new Action<NetworkLobbyMemberData[]>(UpdateLobbyMembers);
 		NetworkInterface.instance.OnLobbyMembersChanged += new Action<NetworkLobbyMemberData[]>(UpdateLobbyMembers);
 	}
@@ -25,6 +25,7 @@ public class MultiplayerFlow2Controller : NavigationPage
 	public override void NavigateBack()
 	{
 		NetworkInterface.instance.LeaveLobbySession();
+		gameObject.SetActive(false);
 		base.NavigateBack();
 	}
 

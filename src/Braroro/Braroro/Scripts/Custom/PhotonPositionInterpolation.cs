@@ -36,6 +36,7 @@ public partial class PhotonPositionInterpolation : Photon.MonoBehaviour, IPunObs
 
 			stream.Serialize(ref pos);
 			stream.Serialize(ref rot);
+			stream.ReceiveNext(); // the sender's tick count
 
 			for (int i = m_BufferedState.Length - 1; i >= 1; i--)
 			{

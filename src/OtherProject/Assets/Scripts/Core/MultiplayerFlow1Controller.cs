@@ -17,7 +17,15 @@ public class MultiplayerFlow1Controller : NavigationPage
 
     protected override void NavigateToSelf()
     {
-        base.NavigateToSelf();
+        gameObject.SetActive(true);
+        if (!NetworkInterface.instance.IsSignedIn) NetworkInterface.instance.SignIn();
+    }
+
+    public override void NavigateBack()
+    {
+        NetworkInterface.instance.CancelSignIn();
+        gameObject.SetActive(false);
+        base.NavigateBack();
     }
 
     private void Update()
@@ -51,7 +59,7 @@ public class MultiplayerFlow1Controller : NavigationPage
             return;
         }
 
-        DialogPopup.Create(Language.Get("Error", "CommonStrings"), (error == "fail") ? Language.Get("SmartMatchFail", "SelectStageUI") : error, Language.Get("Ok", "CommonStrings"), true, null);
+        DialogPopup.Create(Language.Get("Error", "CommonStrings"), (error == "Fail") ? Language.Get("SmartMatchFail", "SelectStageUI") : error, Language.Get("Ok", "CommonStrings"), true, null);
     }
 
     private bool DrawPlayerInfo()

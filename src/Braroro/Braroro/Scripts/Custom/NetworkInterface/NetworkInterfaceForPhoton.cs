@@ -219,9 +219,9 @@ public class NetworkInterfaceForPhoton : NetworkInterface, IPunCallbacks {
 		PhotonNetwork.playerName = PlayerData.Instance.NickName;
 		//add custom properties
 		PhotonNetwork.player.CustomProperties.Add("tank", PlayerData.Instance.TankConfig);
-		PhotonNetwork.player.CustomProperties.Add("s1", PlayerData.Instance.GetAttackSkill().id);
-		PhotonNetwork.player.CustomProperties.Add("s2", PlayerData.Instance.GetDefenseSkill().id);
-		PhotonNetwork.player.CustomProperties.Add("s3", PlayerData.Instance.GetUtilitySkill().id);
+		PhotonNetwork.player.CustomProperties.Add("s1", PlayerData.Instance.GetAttackSkill()?.id);
+		PhotonNetwork.player.CustomProperties.Add("s2", PlayerData.Instance.GetDefenseSkill()?.id);
+		PhotonNetwork.player.CustomProperties.Add("s3", PlayerData.Instance.GetUtilitySkill()?.id);
 
 		PhotonNetwork.ConnectUsingSettings("0.1");
 		DisplayName = PhotonNetwork.playerName;
@@ -363,13 +363,13 @@ public class NetworkInterfaceForPhoton : NetworkInterface, IPunCallbacks {
 		for (int i = 0; i < playerOrder.Length; ++i)
 		{
 			object tank;
-			PhotonNetwork.playerList[i].AllProperties.TryGetValue("tank", out tank);
+			PhotonPlayer.Find(playerOrder[i]).AllProperties.TryGetValue("tank", out tank);
 			object s1;
-			PhotonNetwork.playerList[i].AllProperties.TryGetValue("s1", out s1);
+			PhotonPlayer.Find(playerOrder[i]).AllProperties.TryGetValue("s1", out s1);
 			object s2;
-			PhotonNetwork.playerList[i].AllProperties.TryGetValue("s2", out s2);
+			PhotonPlayer.Find(playerOrder[i]).AllProperties.TryGetValue("s2", out s2);
 			object s3;
-			PhotonNetwork.playerList[i].AllProperties.TryGetValue("s3", out s3);
+			PhotonPlayer.Find(playerOrder[i]).AllProperties.TryGetValue("s3", out s3);
 			GameManager.instance.activeStagePlayerConfig[i] = new StagePlayerConfigs((playerOrder[i] == PhotonNetwork.player.ID) ? ActorType.localHuman : ActorType.remoteHuman, (string)tank, (string)s1, (string)s2, (string)s3, i, new BoostItemData[] { });
 		}
 		GameManager.instance.activeStagePlayerConfig[playerOrder.Length] = new StagePlayerConfigs(PhotonNetwork.isMasterClient ? ActorType.networkLocal : ActorType.networkRemote, string.Empty, string.Empty, string.Empty, string.Empty, playerOrder.Length, new BoostItemData[] { });
