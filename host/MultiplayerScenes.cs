@@ -1,7 +1,6 @@
 // The menu's multiplayer pages, as the scene "menu" would hold them (Build, before MenusManager is wired): the multiplayer page
 // (quick match, create a room) opened from home's multiplayerBtn, and the lobby page with its member list and start button; the
-// prefabs of a multiplayer stage (Register): the peer's actor and the tanks as the other clients make them, which follow their
-// owner through their views; and Peer, the typed command's second device, which sends to the Photon stand-in what its client sends.
+// prefab of a peer's actor in a multiplayer stage (Register), which follows its owner through its view; and Peer, the typed command's second device, which sends to the Photon stand-in what its client sends.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,16 +20,6 @@ public static class MultiplayerScenes
 			view.ObservedComponents.Add(go.AddComponent<ActorHumanRemote>());
 			return go;
 		});
-		// A tank as the other clients make it: its view sends its position (smoothed) and its health.
-		foreach (string tank in new[] { "Tank_Type10", "Tank_Type61" })
-			Engine.RegisterPrefab("prefabs/" + tank + "_remote", () =>
-			{
-				GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/" + tank));
-				PhotonView view = go.GetComponent<PhotonView>();
-				view.ObservedComponents.Add(go.AddComponent<PhotonPositionInterpolation>());
-				view.ObservedComponents.Add(go.GetComponent<AgentTank>());
-				return go;
-			});
 	}
 
 	public static void Build(MenusManager menus)
@@ -124,6 +113,7 @@ public static class MultiplayerScenes
 			case "":
 				output.WriteLine("[peer " + peer.player + (peer.room == null ? "" : " in " + peer.room) + "]");
 				foreach (string line in peer.received) output.WriteLine(line);
+				foreach (var view in peer.views) output.WriteLine("View " + view.Key + ": " + string.Join(" ", view.Value));
 				break;
 			default: throw new ArgumentException(PeerHelp);
 		}
@@ -145,7 +135,7 @@ public static class MultiplayerScenes
 		peerViews.Add(peer.Instantiate("prefabs/" + EntitySpawnAutoActor.remoteHuman, Vector3.zero, Quaternion.identity, new object[] { spawn.GUID }));
 		string path = "prefabs/" + UnitSettingsDatabase.instance.GetTank(peerTank).prefabName;
 		Hashtable p = peer.player.CustomProperties;
-		peerViews.Add(peer.Instantiate(path + "_remote", tankSpawn.transform.position, Quaternion.identity,
+		peerViews.Add(peer.Instantiate(path, tankSpawn.transform.position, Quaternion.identity,
 			new object[] { peer.player.ID + "-1", path, actorID, tankSpawn.GUID, peerTank, p["s1"], p["s2"], p["s3"] }));
 		Move(tankSpawn.transform.position);
 	}

@@ -267,6 +267,8 @@ public static class StageScenes
 		tank.tapFireTurretCtrl.turretParts = new TankTurretPart[0];
 		tank.cannonFirePt = Make("CannonFirePoint", turret.transform).transform;
 		tank.cannonFireAnim = turret.AddComponent<Animation>();
+		// in a multiplayer stage its view sends its position (smoothed on the other clients) and its health
+		go.GetComponent<PhotonView>().ObservedComponents = new System.Collections.Generic.List<Component> { go.AddComponent<PhotonPositionInterpolation>(), tank };
 		return go;
 	}
 

@@ -192,6 +192,9 @@ public class MultiplayerTests : IDisposable
 		Engine.Run(30);
 		Assert.True(Vector3.Distance(new Vector3(20f, 0f, 10f), tank.transform.position) < 0.01f, tank.transform.position.ToString());
 		Assert.Equal(1000f, tank.hp);
+		// and this client's tank goes to the peer the same way
+		Agent mine = Stage.instance.localHumanActor.mainAgent;
+		Assert.Contains("View " + mine.photonView.viewID + ": " + mine.transform.localPosition, Peer());
 	}
 
 	[Fact]
