@@ -1,13 +1,13 @@
-// A player's military rank, from the highest to none, as Ranking gives it from a rating and a leaderboard position.
+// The military ranks that Ranking gives from a rating and a leaderboard position, in the order it names them.
 public enum MilitaryRankingEnum
 {
 	GrandGeneral,
 	ColonelGeneral,
 	LieutenantGeneral,
 	LesserGeneral,
-	SeniorColonel,
-	Colonel,
 	Major,
+	Colonel,
+	SeniorColonel,
 	Captain,
 	Lieutenant,
 	Sergeant,
