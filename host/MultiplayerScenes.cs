@@ -1,6 +1,7 @@
 // The menu's multiplayer pages, as the scene "menu" would hold them (Build, before MenusManager is wired): the multiplayer page
 // (quick match, create a room) opened from home's multiplayerBtn, and the lobby page with its member list and start button; the
-// prefab of a peer's actor in a multiplayer stage (Register), which follows its owner through its view; and Peer, the typed command's second device, which sends to the Photon stand-in what its client sends.
+// prefab of a peer's actor in a multiplayer stage (Register), which follows its owner through its view; and Peer, the typed
+// command's second device, which sends to the Photon stand-in what its client sends.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -94,6 +95,7 @@ public static class MultiplayerScenes
 				else peer.CreateRoom(a[1], new RoomOptions { MaxPlayers = 4, CustomRoomProperties = new Hashtable { { "sID", a[2] } } });
 				break;
 			case "start":
+				if (peer.room == null) throw new ArgumentException("The peer is in no room.");
 				// what CreateGameSessionFromLobby sends: the players in the order of the peer's own list (itself first)
 				peer.room.IsOpen = false;
 				int[] order = peer.playerList.Select(p => p.ID).ToArray();
