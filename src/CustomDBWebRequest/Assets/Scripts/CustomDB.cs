@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using Lorvalio;
 
 public class CustomDB : MonoBehaviour {
 	private static CustomDB _instance;

@@ -8,7 +8,6 @@ using GameSparks.Api.Requests;
 using DG.Tweening;
 using UnityEngine.UI;
 using GameSparks.Api.Responses;
-using EasyMobile;
 using System.Linq;
 
 public class SyncManager : MonoBehaviour

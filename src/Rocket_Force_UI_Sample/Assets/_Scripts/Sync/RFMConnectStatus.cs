@@ -1,0 +1,7 @@
+// What SyncManager.CheckInternetConnection answers.
+public enum RFMConnectStatus
+{
+	notReachable,
+	maintenance,
+	success
+}
