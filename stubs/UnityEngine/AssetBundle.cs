@@ -1,4 +1,5 @@
-// Part of the Unity engine stand-in: AssetBundle. A bundle holds the assets that the host registers under its name; nothing is read from disk.
+// Part of the Unity engine stand-in: AssetBundle. A bundle holds the assets that the host registers under its name, and has the size
+// given in `sizes`; nothing is read from disk.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -11,6 +12,9 @@ namespace UnityEngine
 
 		/// Registers the assets (each by its name) that the bundle of this name holds.
 		public static void Register(string bundleName, params Object[] assets) => registered[bundleName] = assets;
+
+		/// The size in bytes of each bundle's download (none: an empty size, downloaded at once).
+		public static readonly Dictionary<string, long> sizes = new Dictionary<string, long>();
 
 		internal static AssetBundle Find(string bundleName)
 			=> registered.TryGetValue(bundleName, out Object[] assets) ? new AssetBundle { name = bundleName, assets = assets } : null;

@@ -48,8 +48,8 @@ namespace UnityEngine
 
 	public class AsyncOperation : YieldInstruction
 	{
-		public bool isDone { get; protected set; }
-		public float progress { get; protected set; }
+		public virtual bool isDone { get; protected set; }
+		public virtual float progress { get; protected set; }
 		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 		public event Action<AsyncOperation> completed;

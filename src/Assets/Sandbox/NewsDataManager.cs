@@ -16,7 +16,7 @@ public class NewsDataManager : MonoBehaviour
     {
         get
         {
-            return "http://file:///newstexta119.txt?nocache=" + (DateTime.Now.Ticks).ToString();
+            return "file:///newstexta119.txt?nocache=" + (DateTime.Now.Ticks).ToString();
         }
     }
 

@@ -121,6 +121,7 @@ public class SyncManager : MonoBehaviour
         {
             return;
         }
+        _isSyncing = true;
         StartCoroutine(SyncDBOnly(onSyncCompleteDelegate));
     }
 
@@ -130,6 +131,7 @@ public class SyncManager : MonoBehaviour
         {
             return;
         }
+        _isSyncing = true;
         StartCoroutine(Sync(onSyncCompleteDelegate));
     }
 

@@ -255,6 +255,7 @@ public class AssetBundleManager : MonoBehaviour
 						// action OnBundleLoaded is removed to prevent the callback is invoked whenever asset bundle download complete
 						// Eg: after clicking HQ -> player is asked if they want to download assets bundle 2 -> player ignores the download -> assetbundle downloads in background -> callback named OnBundleLoaded -> newly downloaded asset is visualized 
 						waitingActionOnURLReceived.Remove(bundleShortCode);
+						isDownloading = false;
 
 						if (waitingActionOnUserRefuse.ContainsKey(bundleShortCode))
 						{
@@ -352,7 +353,7 @@ public class AssetBundleManager : MonoBehaviour
 	private IEnumerator IERetryDownload(float waitTime, string bundleShortCode, Action<AssetBundle> OnBundleLoaded, Action OnUserRefuseToDownload = null)
 	{
 		yield return new WaitForSeconds(waitTime);
-		AssetBundleS3Version s3Data = S3BundleVersions.FirstOrDefault(obj => obj.shortCode == bundleShortCode);
+		AssetBundleS3Version s3Data = S3BundleVersions.FirstOrDefault(obj => obj.shortCode == (platformPrefix+bundleShortCode));
 		int s3Version = s3Data == null ? 1 : s3Data.version;
 		
 		currentDownloadOperationWebRequestMethod = null;
