@@ -1,6 +1,7 @@
 // The services as the scenes and Resources prefabs would hold them: the game's own web server (news feed, chat bubbles' texts, ping and
 // crash log) at the address of the game's setting Constants.serverURL, the prefab "DB/SyncManager" that SyncManager loads, the title's
-// news and chat-bubble managers (kept across scenes), the music manager of "Audio" with its list, and the essential bundle "base".
+// news and chat-bubble managers (kept across scenes), the music manager of "Audio" with its list, the essential bundle "base" and the
+// spring event's banners.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -32,6 +33,9 @@ public static class ServiceScenes
 		// The essential bundle that the server may name (essentialBundles, assetBundleVersions "android_base"): 3 MB, so its download asks first.
 		AssetBundle.Register("base", new Texture2D(64, 64) { name = "title_logo" });
 		AssetBundle.sizes["base"] = 3000000;
+		// The spring event's bundle (its mission pages, MenuScene) also holds the event's banners in English, which the title loads.
+		AssetBundle.Register("event_spring", new[] { "", "_wide", "_pregame" }.Select(kind => (UnityEngine.Object)new Texture2D(64, 64) { name = "banner_spring_event" + kind + "_en" })
+			.Prepend(Resources.Load<GameObject>("event_spring/mission_pages")).ToArray());
 		SceneManager.sceneLoaded -= OnSceneLoaded;
 		SceneManager.sceneLoaded += OnSceneLoaded;
 	}

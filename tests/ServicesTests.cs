@@ -144,6 +144,24 @@ public class ServicesTests : IDisposable
 		Assert.Equal(new[] { "event_spring" }, UnityWebRequest.downloads);
 	}
 
+	[Fact]
+	public void ARunningEventsBannersAndThePromoEventsEmblemsComeFromTheirBundles()
+	{
+		GameSparksServer.state.runningPromoEventIds.Add("spring_event");
+		NewGame();
+		RunUntilScene("Prologue");
+		PlayerData.Instance.DoneTutorial = true;
+		PlayerData.Instance.SaveToServer();
+		Engine.Run(5);
+		Start();
+		Do("click StartButton");
+		RunUntilScene("menu");
+		Engine.Run(20);
+		Do("click closeBtn", "click constantBtnHamburger", "click promoEventsBtn");
+		Assert.Equal("banner_spring_event_en", UnityEngine.Object.FindObjectOfType<PromoEventCell>().GetComponentInChildren<UnityEngine.UI.RawImage>().texture.name);
+		Assert.Equal("emblem_EMBLEM_star.png", UnityEngine.Object.FindObjectOfType<PromoEventsController>().GetEmblemTexture("EMBLEM_star").name);
+	}
+
 	// --- News, chat bubbles ---
 
 	[Fact]
