@@ -8,21 +8,22 @@ namespace UnityEngine
 		public bool loop;
 		public bool mute;
 		public bool isPlaying { get; private set; }
-		[System.NonSerialized] float m_Start, m_StartTime;
+		[System.NonSerialized] float m_PlayedAt, m_PlayedFrom;
+		[System.NonSerialized] bool m_Running;
 
 		/// The playing position in seconds: it runs on with the real time from where Play or a set left it, wrapping when looping.
 		public float time
 		{
 			get
 			{
-				float t = m_StartTime + (isPlaying ? Time.realtimeSinceStartup - m_Start : 0f);
+				float t = m_PlayedFrom + (m_Running ? Time.realtimeSinceStartup - m_PlayedAt : 0f);
 				return clip == null || clip.length <= 0f ? t : loop ? t % clip.length : Mathf.Min(t, clip.length);
 			}
-			set { m_StartTime = value; m_Start = Time.realtimeSinceStartup; }
+			set { m_PlayedFrom = value; m_PlayedAt = Time.realtimeSinceStartup; }
 		}
 
-		public void Play() { m_Start = Time.realtimeSinceStartup; isPlaying = clip != null; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { m_PlayedAt = Time.realtimeSinceStartup; m_Running = isPlaying = clip != null; }
+		public void Stop() { m_Running = isPlaying = false; }
 		public void PlayOneShot(AudioClip clip) { this.clip = clip; isPlaying = clip != null; }
 	}
 }
