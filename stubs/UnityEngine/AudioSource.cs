@@ -1,4 +1,5 @@
-// Part of the Unity engine stand-in: AudioSource holds what it would play; nothing is heard. A played clip is playing for its length.
+// Part of the Unity engine stand-in: AudioSource holds what it would play and where it is in the clip; nothing is heard.
+// A played clip is playing for its length.
 namespace UnityEngine
 {
 	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
@@ -16,11 +17,24 @@ namespace UnityEngine
 		public Audio.AudioMixerGroup outputAudioMixerGroup;
 		[System.NonSerialized] bool m_Playing;
 		[System.NonSerialized] float m_Start;
+		[System.NonSerialized] float m_PlayedAt, m_PlayedFrom;
+		[System.NonSerialized] bool m_Running;
 
 		public bool isPlaying { get => m_Playing && (loop || clip == null || Time.time - m_Start < clip.length); private set => m_Playing = value; }
 
-		public void Play() { m_Start = Time.time; isPlaying = clip != null; }
-		public void Stop() { isPlaying = false; }
+		/// The playing position in seconds: it runs on with the real time from where Play or a set left it, wrapping when looping.
+		public float time
+		{
+			get
+			{
+				float t = m_PlayedFrom + (m_Running ? Time.realtimeSinceStartup - m_PlayedAt : 0f);
+				return clip == null || clip.length <= 0f ? t : loop ? t % clip.length : Mathf.Min(t, clip.length);
+			}
+			set { m_PlayedFrom = value; m_PlayedAt = Time.realtimeSinceStartup; }
+		}
+
+		public void Play() { m_Start = Time.time; m_PlayedAt = Time.realtimeSinceStartup; m_Running = isPlaying = clip != null; }
+		public void Stop() { m_Running = isPlaying = false; }
 		public void PlayOneShot(AudioClip clip) { this.clip = clip; Play(); }
 	}
 }

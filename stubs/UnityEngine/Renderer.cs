@@ -10,5 +10,8 @@ namespace UnityEngine
 		public Material material { get => materials.Length > 0 ? materials[0] : null; set => materials = new[] { value }; }
 		public Material sharedMaterial { get => material; set => material = value; }
 		public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
+		public string sortingLayerName = "Default";
+		public int sortingLayerID;
+		public int sortingOrder;
 	}
 }

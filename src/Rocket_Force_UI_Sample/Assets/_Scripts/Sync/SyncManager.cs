@@ -8,7 +8,6 @@ using GameSparks.Api.Requests;
 using DG.Tweening;
 using UnityEngine.UI;
 using GameSparks.Api.Responses;
-using EasyMobile;
 using System.Linq;
 
 public class SyncManager : MonoBehaviour
@@ -122,6 +121,7 @@ public class SyncManager : MonoBehaviour
         {
             return;
         }
+        _isSyncing = true;
         StartCoroutine(SyncDBOnly(onSyncCompleteDelegate));
     }
 
@@ -131,6 +131,7 @@ public class SyncManager : MonoBehaviour
         {
             return;
         }
+        _isSyncing = true;
         StartCoroutine(Sync(onSyncCompleteDelegate));
     }
 
