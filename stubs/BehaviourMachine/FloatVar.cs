@@ -12,7 +12,7 @@ namespace BehaviourMachine
 			set { Value = System.Convert.ToSingle(value); }
 		}
 
-		public static explicit operator float(FloatVar variable)
+		public static implicit operator float(FloatVar variable)
 		{
 			return variable.Value;
 		}

@@ -13,5 +13,7 @@ namespace BehaviourMachine
 			get { return Value; }
 			set { Value = (GameObject)value; }
 		}
+
+		public Transform transform { get { return Value != null ? Value.transform : null; } }
 	}
 }

@@ -17,6 +17,7 @@ namespace UnityEngine.AI
 		public bool updateRotation = true;
 		public int areaMask = NavMesh.AllAreas;
 		public bool isStopped;
+		public float baseOffset;
 
 		[System.NonSerialized] bool hasPath;
 		[System.NonSerialized] Vector3 m_Destination;

@@ -23,6 +23,7 @@ namespace BehaviourMachine.Project
         NavMeshAgent navAgent;
 
         private float _timeoutTime = 0f;
+        private Vector3 _dest;
 
         public override void Reset()
         {
