@@ -1,5 +1,6 @@
 // The host's player: starts the game in "LoginGUI" and carries out the typed commands that stand in for touches and the screen.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -17,6 +18,7 @@ public static class Player
   click PATH          tap the button, toggle or object at PATH (a name, or a path from a root object: Canvas/Panel/Button)
   type PATH TEXT      type TEXT into the input field at PATH and end editing
   toggle PATH on|off  set the toggle at PATH
+  joystick X Y        hold the on-screen joystick at X (left -1 to right 1) and Y (back -1 to forward 1); 0 0 lets go
   show                print the active objects, with their texts and controls
   scene               print the active scene
   help                print this
@@ -26,6 +28,7 @@ public static class Player
 	public static void Start(string dataPath)
 	{
 		Engine.Reset(dataPath);
+		Joystick(0f, 0f);
 		Scenes.Register();
 		if (Engine.HasScene(FirstScene)) Engine.LoadSceneNow(FirstScene);
 		else SceneManager.LoadScene(FirstScene);
@@ -49,6 +52,7 @@ public static class Player
 				case "click": Click(Find(Rest(parts, 1))); Engine.Step(); break;
 				case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); Engine.Step(); break;
 				case "toggle": Toggle(Find(parts[1]), parts.Length < 3 || parts[2] != "off"); Engine.Step(); break;
+				case "joystick": Joystick(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture)); break;
 				default: output.WriteLine("Unknown command '" + parts[0] + "'. Type 'help'."); break;
 			}
 		}
@@ -57,6 +61,13 @@ public static class Player
 			output.WriteLine(e.Message);
 		}
 		return true;
+	}
+
+	/// Holds the joystick: its virtual axes, which the tank's input source reads.
+	public static void Joystick(float x, float y)
+	{
+		UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", x);
+		UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Vertical", y);
 	}
 
 	static string Rest(string[] parts, int from) => string.Join(" ", parts.Skip(from));
