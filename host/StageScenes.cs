@@ -32,6 +32,7 @@ public static class StageScenes
 		Engine.RegisterPrefab("prefabs/ant0", () => Insect("ant0"));
 		Engine.RegisterPrefab("prefabs/insectCaptureEffect", () => Make("insectCaptureEffect", null));
 		Engine.RegisterPrefab("prefabs/Marker", () => Make("Marker", null));
+		AgentPrefabs.Register();
 	}
 
 	/// A stage scene. A scene opened directly (the prologue) names its stage; the others play GameManager's active stage.

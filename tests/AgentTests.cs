@@ -62,4 +62,36 @@ public class AgentTests : IDisposable
 		RunSeconds(0.5f);
 		Assert.Equal(stopped, Tank.transform.position);
 	}
+
+	// --- Insect AI ---
+
+	static AgentInsect FirstInsect()
+	{
+		Assert.True(Engine.RunUntil(() => Insects().Any()), string.Join("\n", Engine.errors));
+		return Insects().First();
+	}
+
+	static System.Collections.Generic.List<AgentInsect> Insects() => Agent.GetAllAgents(AgentType.Insect).Where(a => a != null && a.on).Cast<AgentInsect>().ToList();
+	static Blackboard AI(AgentInsect insect) => insect.GetComponentInChildren<Blackboard>();
+
+	[Fact]
+	public void AnInsectWandersThenSeesATankWithinRangePursuesItAndBitesAfterItsCooldown()
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect();
+		Vector3 spawned = insect.transform.position;
+		RunSeconds(2f);
+		Assert.NotEqual(spawned, insect.transform.position);
+		Assert.Null(AI(insect).GetGameObjectVar("tank_target").Value);
+		Assert.InRange(Vector3.Distance(spawned, insect.transform.position), 0.5f, 8f);
+
+		Tank.transform.position = insect.transform.position + new Vector3(0f, 0f, 20f);
+		float hp = Tank.hp;
+		Engine.Run(2);
+		Assert.Same(Tank.gameObject, AI(insect).GetGameObjectVar("tank_target").Value);
+		float distance = Vector3.Distance(insect.transform.position, Tank.transform.position);
+		RunSeconds(1f);
+		Assert.True(Vector3.Distance(insect.transform.position, Tank.transform.position) < distance - 3f);
+		Assert.True(Engine.RunUntil(() => Tank.hp < hp, 500), string.Join("\n", Engine.errors));
+	}
 }

@@ -411,7 +411,8 @@ public class StageTests : IDisposable
 		StartInPrologue();
 		EntitySpawnAutoInsect spawner = Find<EntitySpawnAutoInsect>("FieldSpawn");
 		var spawned = new List<GameEntity>();
-		spawner.onSpawn += (s, e) => spawned.Add(GameEntity.EntityWithGUID(e.eventReceiverGUID));
+		var spawnedAt = new List<Vector3>(); // where each was spawned (insects wander off)
+		spawner.onSpawn += (s, e) => { spawned.Add(GameEntity.EntityWithGUID(e.eventReceiverGUID)); spawnedAt.Add(spawned[spawned.Count - 1].transform.position); };
 		Assert.True(Engine.RunUntil(() => spawned.Count == 1));
 		RunSeconds(5f);
 		Assert.Single(spawned); // one may live at a time
@@ -426,7 +427,7 @@ public class StageTests : IDisposable
 		RunSeconds(5f);
 		Assert.Equal(3, spawned.Count); // its total
 		Assert.True(spawner.IsDone());
-		Assert.All(spawned, e => Assert.Equal(spawner.transform.position, e.transform.position));
+		Assert.All(spawnedAt, p => Assert.Equal(spawner.transform.position, p));
 	}
 
 	[Fact]

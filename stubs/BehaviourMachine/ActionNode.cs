@@ -1,12 +1,14 @@
 // Stand-in for BehaviourMachine (a behaviour-tree and state-machine plug-in): ActionNode, a node of a BehaviourTree. Each tick
 // (OnTick) a node that is not running starts, then updates; a node that stops running ends. Awake runs once, when its tree
-// first ticks; Reset sets its defaults when it is added to a tree (as the editor does).
+// first ticks; Reset sets its defaults when it is added to a tree (as the editor does). A copied tree keeps the same nodes, which
+// each tree instance copies for itself when it first ticks.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
 namespace BehaviourMachine
 {
+	[System.Serializable]
 	public class ActionNode
 	{
 		public GameObject self;

@@ -18,7 +18,6 @@ namespace BehaviourMachine
 		{
 			var node = new T { tree = this, self = gameObject, blackboard = blackboard };
 			node.Reset();
-			if (root == null) root = node;
 			return node;
 		}
 

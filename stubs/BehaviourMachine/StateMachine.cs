@@ -1,6 +1,7 @@
 // Stand-in for BehaviourMachine (a behaviour-tree and state-machine plug-in): StateMachine, the component that runs one of its
 // states (StateBehaviours of its object) at a time: the start state is enabled on Start, and an event sent to it follows the
-// first transition from the current state (or from any state, "") named by that event. The events sent are kept in order.
+// first transition from the current state (or from any state, "") named by that event; while it is disabled, so is its state.
+// The events sent are kept in order.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,6 +26,16 @@ namespace BehaviourMachine
 		void Start()
 		{
 			if (enabledState == null && !string.IsNullOrEmpty(startState)) ChangeState(startState);
+		}
+
+		void OnEnable()
+		{
+			if (enabledState != null) enabledState.enabled = true;
+		}
+
+		void OnDisable()
+		{
+			if (enabledState != null) enabledState.enabled = false;
 		}
 
 		public bool SendEvent(string eventName)
