@@ -29,6 +29,7 @@ public static class AgentPrefabs
 		bite.initialSkillID = "rapidfire0";
 		bite.power = 10f;
 		bite.reloadTime = 2f;
+		bite.animationSyncDelay = 0.25f; // the bite lands with its animation
 		bite.firePoints = new WeaponFirePoint[0];
 		T insect = go.AddComponent<T>();
 		insect.weapons = new[] { bite };

@@ -50,7 +50,8 @@ public static class StageScenes
 		GameObject sounds = Make("Sounds", null);
 		sounds.AddComponent<EnvSoundList>().clips = Enum.GetNames(typeof(EnvSFX)).Select(Asset<AudioClip>).ToArray();
 		sounds.AddComponent<MixerController>().SoundEffect = Asset<AudioMixerGroup>("SoundEffect");
-		sounds.AddComponent<WeaponSoundList>();
+		WeaponSoundList weaponSounds = sounds.AddComponent<WeaponSoundList>(); // a clip of each kind, the insects' bites among them
+		foreach (FieldInfo f in typeof(WeaponSoundList).GetFields().Where(f => f.FieldType == typeof(AudioClip[]))) f.SetValue(weaponSounds, new[] { Asset<AudioClip>(f.Name) });
 
 		// The local player's actor: its tank spawns at the start point.
 		GameObject playerEntities;

@@ -94,4 +94,47 @@ public class AgentTests : IDisposable
 		Assert.True(Vector3.Distance(insect.transform.position, Tank.transform.position) < distance - 3f);
 		Assert.True(Engine.RunUntil(() => Tank.hp < hp, 500), string.Join("\n", Engine.errors));
 	}
+
+	static StateMachine Machine(AgentInsect insect) => insect.GetComponentInChildren<StateMachine>();
+
+	static void Place(AgentInsect insect, Vector3 position) => insect.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(position);
+
+	[Fact]
+	public void AnInsectAttackedRaisesTheAlarmAndItsAlliesGoForTheAttacker()
+	{
+		StartInPrologue();
+		Assert.True(Engine.RunUntil(() => Insects().Count >= 2), string.Join("\n", Engine.errors));
+		AgentInsect attacked = Insects()[0], ally = Insects()[1];
+		Place(attacked, new Vector3(-30f, 0f, 30f));
+		Place(ally, new Vector3(-40f, 0f, 30f));
+		Tank.transform.position = new Vector3(20f, 0f, -20f); // farther than they see
+		Engine.Run(2);
+		Assert.Null(AI(ally).GetGameObjectVar("tank_target").Value);
+
+		Tank.SendDamage(attacked, "default_missiles0", 1f);
+		Engine.Run(3);
+		Assert.Same(Tank.gameObject, AI(attacked).GetGameObjectVar("tank_target").Value);
+		Assert.Same(Tank.gameObject, AI(ally).GetGameObjectVar("tank_target").Value);
+		float distance = Vector3.Distance(ally.transform.position, Tank.transform.position);
+		RunSeconds(1f);
+		Assert.True(Vector3.Distance(ally.transform.position, Tank.transform.position) < distance - 3f);
+	}
+
+	[Fact]
+	public void AfterABiteAnInsectKeepsItsDistanceUntilItsBiteIsReadyThenBitesAgain()
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect();
+		Tank.transform.position = insect.transform.position + new Vector3(0f, 0f, 3f);
+		float hp = Tank.hp;
+		Assert.True(Engine.RunUntil(() => Tank.hp < hp, 200));
+		hp = Tank.hp;
+		Engine.Run(2);
+		Assert.Equal("KeepDistance", Machine(insect).enabledState.stateName);
+		RunSeconds(1f);
+		Assert.True(Vector3.Distance(insect.transform.position, Tank.transform.position) > 5f);
+		Assert.True(Engine.RunUntil(() => Tank.hp < hp, 300));
+		Assert.True(Engine.RunUntil(() => Machine(insect).enabledState.stateName == "KeepDistance", 50));
+		Assert.Equal(2, Machine(insect).sentEvents.Count(e => e == "JUST_ATTACK")); // once a bite
+	}
 }

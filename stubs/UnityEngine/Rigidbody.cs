@@ -53,6 +53,7 @@ namespace UnityEngine
 				{
 					Bounds b = c.bounds;
 					Vector3 d = direction.normalized;
+					if (b.Intersects(other.bounds)) continue; // as in Unity, a sweep does not report what it overlaps at its start
 					Bounds swept = b;
 					swept.Encapsulate(new Bounds(b.center + d * maxDistance, b.size));
 					if (!swept.Intersects(other.bounds)) continue;

@@ -476,6 +476,7 @@ public class AgentInsect : Agent
 
 	private void FireWeaponWithIx(ITargettable target, int weaponIx, EntityEvent onReloadStart, bool shouldChargeModelWhileAttack)
 	{
+		weapons[weaponIx].onReloadStart -= onReloadStart; // once a shot, not once for every shot so far
 		weapons[weaponIx].onReloadStart += onReloadStart;
 
 		if (shouldChargeModelWhileAttack)
