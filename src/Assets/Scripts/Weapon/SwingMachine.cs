@@ -7,6 +7,11 @@ public partial class SwingMachine : MonoBehaviour
     private float rotate;
     public float speed = 100f;
     private bool isStartRotation = true;
+    public Vector3 rotationStart;
+    public Vector3 rotationEnd;
+    private Quaternion defaultRotation;
+    private Quaternion q1;
+    private Quaternion q2;
 
     // Use this for initialization
     void Start()
