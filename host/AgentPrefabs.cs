@@ -35,6 +35,13 @@ public static class AgentPrefabs
 		insect.weapons = new[] { bite };
 		Set(insect, "modelAnimator", Make("Model", go.transform).AddComponent<Animator>());
 		insect.centerOfGravity = Make("Center", go.transform).transform;
+		insect.squishable = true;
+		insect.dmgSourceModifiers = new AgentInsect.DamageSourceModifier[0];
+		GameObject squish = Make("SquishTrigger", go.transform); // where a tank on top of it squishes it
+		BoxCollider squishBox = squish.AddComponent<BoxCollider>();
+		squishBox.size = new Vector3(1.5f, 2f, 2.5f);
+		squishBox.isTrigger = true;
+		Set(insect, "squishTrigger", squish.AddComponent<SimpleTriggerArea>());
 		go.AddComponent<InsectSound>().source = go.AddComponent<AudioSource>();
 		WalkerAI(Make("AI", go.transform));
 		return go;

@@ -137,4 +137,52 @@ public class AgentTests : IDisposable
 		Assert.True(Engine.RunUntil(() => Machine(insect).enabledState.stateName == "KeepDistance", 50));
 		Assert.Equal(2, Machine(insect).sentEvents.Count(e => e == "JUST_ATTACK")); // once a bite
 	}
+
+	// --- Insects' damage and effects ---
+
+	[Fact]
+	public void InsectsTakeDamageAreSquishedStunnedSlowedAndCapturedIntoTheStagesRecord()
+	{
+		StartInPrologue();
+		Assert.True(Engine.RunUntil(() => Insects().Count >= 2), string.Join("\n", Engine.errors));
+		AgentInsect insect = Insects()[0], other = Insects()[1];
+		Place(insect, new Vector3(-30f, 0f, 30f));
+		Place(other, new Vector3(30f, 0f, 40f));
+		Tank.transform.position = new Vector3(40f, 0f, -40f); // out of their sight
+		Engine.Run(2);
+
+		float hp = insect.hp;
+		Tank.SendDamage(insect, "default_missiles0", 1f);
+		Assert.Equal(hp - 1f, insect.hp);
+
+		// stunned: its AI stops and it stays where it is; then it moves again
+		insect.Stun(1f);
+		Engine.Run(2);
+		Vector3 at = insect.transform.position;
+		Assert.False(Machine(insect).enabled);
+		RunSeconds(0.8f);
+		Assert.Equal(at, insect.transform.position);
+		RunSeconds(1f);
+		Assert.True(Machine(insect).enabled);
+
+		// slowed: its speeds drop for the time, then come back
+		float pursue = AI(insect).GetFloatVar("pursue_speed_xz").Value;
+		insect.Slow(1f, 0.5f);
+		Engine.Run(1);
+		Assert.Equal(pursue * 0.5f, AI(insect).GetFloatVar("pursue_speed_xz").Value, 3);
+		RunSeconds(1.2f);
+		Assert.Equal(pursue, AI(insect).GetFloatVar("pursue_speed_xz").Value, 3);
+
+		// squished: the tank on top of it crushes it
+		Tank.transform.position = insect.transform.position;
+		hp = insect.hp;
+		Engine.Run(5);
+		Assert.True(insect.hp < hp);
+		Assert.Contains("SQUISHED", Machine(insect).sentEvents);
+
+		// captured by a drug dart: the stage records its kind and it goes
+		other.HitWithDrugDart(Tank.GUID);
+		Assert.Contains(other.GetUnitID(), Stage.instance.FinalPlayerRecord.insectTypesCaptured);
+		Assert.True(Engine.RunUntil(() => other == null, 500));
+	}
 }
