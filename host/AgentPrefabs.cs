@@ -38,6 +38,7 @@ public static class AgentPrefabs
 		insect.squishable = true;
 		insect.dmgSourceModifiers = new AgentInsect.DamageSourceModifier[0];
 		GameObject squish = Make("SquishTrigger", go.transform); // where a tank on top of it squishes it
+		squish.layer = 2; // Ignore Raycast: it blocks no one's sight
 		BoxCollider squishBox = squish.AddComponent<BoxCollider>();
 		squishBox.size = new Vector3(1.5f, 2f, 2.5f);
 		squishBox.isTrigger = true;
@@ -73,7 +74,7 @@ public static class AgentPrefabs
 		var allyAttacked = fight.AddNode<Bug_IsAllyBeingAttacked>();
 		var sees = fight.AddNode<Bug_HasEnemyNearby>();
 		sees.radius = bb.GetFloatVar("detect_radius");
-		sees.layers = -1;
+		sees.layers = Physics.DefaultRaycastLayers;
 		sees.storeGameObject = bb.GetGameObjectVar("tank_target");
 		var inReach = fight.AddNode<Bug_IsWithinAttackPosition>();
 		var bite = fight.AddNode<Bug_WalkAttack>();
