@@ -2,6 +2,7 @@
 // the blackboard, the state machine and its behaviour trees, built from the game's own nodes as the tree assets hold them) and
 // their weapon. StageScenes registers them after its own.
 using System;
+using System.Linq;
 using System.Reflection;
 using BehaviourMachine;
 using BehaviourMachine.Project;
@@ -12,13 +13,16 @@ public static class AgentPrefabs
 {
 	public static void Register()
 	{
-		Engine.RegisterPrefab("prefabs/ant0", () => Insect<AgentInsect>("ant0"));
+		Engine.RegisterPrefab("prefabs/ant0", () => Insect<AgentInsect>("ant0", Walker));
+		Engine.RegisterPrefab("prefabs/grasshopper0", () => Insect<AgentInsect>("grasshopper0", Leaper));
+		Engine.RegisterPrefab("prefabs/hornet0", () => Flier(Insect<AgentInsectFlying>("hornet0", Flier)));
+		Engine.RegisterPrefab("prefabs/beetle_boss0", () => Boss(Insect<AgentInsectBoss>("beetle_boss0", Walker)));
 	}
 
 	// --- Insects ---
 
-	/// An insect: its agent, nav agent, body, model, weapon (a bite that always hits) and its AI.
-	static GameObject Insect<T>(string name) where T : AgentInsect
+	/// An insect: its agent, nav agent, body, model, weapon (a bite that always hits) and its AI, whose pursuit is its kind's.
+	static GameObject Insect<T>(string name, Func<BehaviourTree, Blackboard, ActionNode> pursuit) where T : AgentInsect
 	{
 		GameObject go = Make(name, null);
 		go.AddComponent<PhotonView>();
@@ -44,19 +48,91 @@ public static class AgentPrefabs
 		squishBox.isTrigger = true;
 		Set(insect, "squishTrigger", squish.AddComponent<SimpleTriggerArea>());
 		go.AddComponent<InsectSound>().source = go.AddComponent<AudioSource>();
-		WalkerAI(Make("AI", go.transform));
+		InsectAI(Make("AI", go.transform), pursuit);
 		return go;
 	}
 
-	/// The walking insects' AI. "Fight": when attacked, or an ally is, or a tank is within sight, it raises the alarm and goes for
-	/// the tank, biting when in reach; else it wanders. After a bite with a long cooldown ("JUST_ATTACK") it keeps its distance
+	/// A flying insect: when it dies, its body falls with the collider it falls on.
+	static GameObject Flier(GameObject go)
+	{
+		GameObject fall = Make("FallFromSkyCollider", go.transform);
+		fall.AddComponent<BoxCollider>().enabled = false;
+		fall.SetActive(false);
+		go.GetComponent<AgentInsectFlying>().fallFromSkyCollider = fall;
+		Blackboard bb = go.GetComponentInChildren<Blackboard>(); // it wanders up to 4 m high
+		bb.GetFloatVar("wander_range_y").Value = 4f;
+		bb.GetFloatVar("wander_speed_y").Value = 2f;
+		return go;
+	}
+
+	/// A boss: its head, and two horns that break on their own; when one breaks it is dazed and only then takes damage.
+	static GameObject Boss(GameObject go)
+	{
+		AgentInsectBoss boss = go.GetComponent<AgentInsectBoss>();
+		boss.headCenter = Make("Head", go.transform).transform;
+		boss.headCenter.localPosition = new Vector3(0f, 1f, 1f);
+		boss.partsHP = 100;
+		boss.dazedDuration = 5f;
+		foreach (string part in new[] { "LeftHorn", "RightHorn" })
+		{
+			GameObject horn = Make(part, go.transform);
+			horn.transform.localPosition = new Vector3(part == "LeftHorn" ? -0.5f : 0.5f, 1f, 1.5f);
+			horn.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.6f);
+			horn.AddComponent<EntityBossPart>();
+		}
+		StateMachine machine = go.GetComponentInChildren<StateMachine>();
+		machine.transitions = machine.transitions.Concat(new[] {
+			new StateTransition { eventName = "DAZED", to = "Dazed" },
+			new StateTransition { from = "Dazed", eventName = "UNDAZED", to = "Fight" },
+		}).ToArray();
+		State(machine.gameObject, "Dazed"); // it does nothing while dazed
+		return go;
+	}
+
+	// --- Their pursuits ---
+
+	static ActionNode Walker(BehaviourTree tree, Blackboard bb)
+	{
+		var pursue = tree.AddNode<Bug_NavWalkToPoint>();
+		pursue.target = bb.GetGameObjectVar("tank_target");
+		pursue.speed = bb.GetFloatVar("pursue_speed_xz");
+		return pursue;
+	}
+
+	static ActionNode Leaper(BehaviourTree tree, Blackboard bb)
+	{
+		var leap = tree.AddNode<Bug_NavLeapFollow>();
+		leap.target = bb.GetGameObjectVar("tank_target");
+		leap.xz_speed = bb.GetFloatVar("pursue_speed_xz");
+		leap.y_speed = bb.GetFloatVar("pursue_speed_y");
+		leap.maxDuration.Value = 1.5f;
+		leap.maxLeapHeight.Value = 5f;
+		leap.cooldown = 3f;
+		leap.leapCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+		// on the ground, or too near to leap, it walks
+		return Node<Selector>(tree, leap, Walker(tree, bb));
+	}
+
+	static ActionNode Flier(BehaviourTree tree, Blackboard bb)
+	{
+		var fly = tree.AddNode<Bug_NavFlyFollow>();
+		fly.target = bb.GetGameObjectVar("tank_target");
+		fly.xz_speed = bb.GetFloatVar("pursue_speed_xz");
+		fly.y_speed = bb.GetFloatVar("pursue_speed_y");
+		fly.followDistance.Value = 1f;
+		fly.targetYOffset.Value = 2f;
+		return fly;
+	}
+
+	/// An insect's AI. "Fight": when attacked, or an ally is, or a tank is within sight, it raises the alarm and goes for the tank
+	/// its own way, biting when in reach; else it wanders. After a bite with a long cooldown ("JUST_ATTACK") it keeps its distance
 	/// until it can bite again.
-	static void WalkerAI(GameObject ai)
+	static void InsectAI(GameObject ai, Func<BehaviourTree, Blackboard, ActionNode> pursuit)
 	{
 		Blackboard bb = ai.AddComponent<Blackboard>();
 		bb.floatVars = new[] {
 			Float("wander_speed_xz", 2f), Float("wander_speed_y", 0f), Float("wander_range_xz", 8f), Float("wander_range_y", 0f),
-			Float("pursue_speed_xz", 4f), Float("pursue_speed_y", 0f), Float("detect_radius", 25f),
+			Float("pursue_speed_xz", 4f), Float("pursue_speed_y", 2f), Float("detect_radius", 25f),
 			Float("attack_distance", 3f), Float("minimum_kite_duration", 1f), Float("hostile_to_attacker_duration", 10f),
 			Float("alarm_radius", 20f), Float("keep_distance_max", 20f), Float("keep_distance_best", 8f),
 		};
@@ -79,15 +155,15 @@ public static class AgentPrefabs
 		var inReach = fight.AddNode<Bug_IsWithinAttackPosition>();
 		var bite = fight.AddNode<Bug_WalkAttack>();
 		bite.target = bb.GetGameObjectVar("tank_target");
-		var pursue = fight.AddNode<Bug_NavWalkToPoint>();
-		pursue.target = bb.GetGameObjectVar("tank_target");
-		pursue.speed = bb.GetFloatVar("pursue_speed_xz");
+		ActionNode pursue = pursuit(fight, bb);
 		var wander = fight.AddNode<Bug_Wander>();
 		wander.wander_center = bb.GetVector3Var("wander_center");
 		wander.speed_xz = bb.GetFloatVar("wander_speed_xz");
 		wander.speed_y = bb.GetFloatVar("wander_speed_y");
 		wander.range_xz = bb.GetFloatVar("wander_range_xz");
 		wander.range_y = bb.GetFloatVar("wander_range_y");
+		wander.isFlyingUnit = pursuit == Flier;
+		wander.isHoppingUnit = pursuit == Leaper;
 		fight.root = Node<Selector>(fight,
 			Node<Sequence>(fight,
 				Node<Selector>(fight, attacked, allyAttacked, sees),

@@ -185,4 +185,69 @@ public class AgentTests : IDisposable
 		Assert.Contains(other.GetUnitID(), Stage.instance.FinalPlayerRecord.insectTypesCaptured);
 		Assert.True(Engine.RunUntil(() => other == null, 500));
 	}
+
+	// --- Flying, leaping and boss insects ---
+
+	/// The field spawner spawns this kind of insect; runs until it is there.
+	AgentInsect SpawnKind(string prefab)
+	{
+		StartInPrologue();
+		Player.Find("FieldSpawn").GetComponent<EntitySpawnAutoInsect>().prefabName = prefab;
+		Assert.True(Engine.RunUntil(() => Insects().Any(i => i.name.StartsWith(prefab))), string.Join("\n", Engine.errors));
+		Tank.transform.position = new Vector3(40f, 0f, -40f); // out of sight
+		return Insects().First(i => i.name.StartsWith(prefab));
+	}
+
+	[Fact]
+	public void AFlyingInsectFliesAfterTheTankAndFallsWhenKilled()
+	{
+		AgentInsect hornet = SpawnKind("hornet0");
+		var nav = hornet.GetComponent<UnityEngine.AI.NavMeshAgent>();
+		Tank.transform.position = hornet.transform.position + new Vector3(0f, 0f, 20f);
+		Engine.Run(2);
+		float distance = Vector3.Distance(hornet.transform.position, Tank.transform.position);
+		RunSeconds(1.5f);
+		Assert.True(Vector3.Distance(hornet.transform.position, Tank.transform.position) < distance - 3f);
+		Assert.True(Engine.RunUntil(() => Mathf.Abs(nav.baseOffset - 2f) < 0.05f, 200)); // 2 m over the tank
+
+		Tank.SendDamage(hornet, "default_missiles0", hornet.hp);
+		Engine.Run(1);
+		Assert.False(hornet.GetRigidbody().isKinematic);
+		Assert.False(nav.enabled);
+		Assert.True(((AgentInsectFlying)hornet).fallFromSkyCollider.activeSelf);
+	}
+
+	[Fact]
+	public void ALeapingInsectLeapsTowardATankFartherThanItsTakeOffDistanceAndLands()
+	{
+		AgentInsect grasshopper = SpawnKind("grasshopper0");
+		var nav = grasshopper.GetComponent<UnityEngine.AI.NavMeshAgent>();
+		Tank.transform.position = grasshopper.transform.position + new Vector3(0f, 0f, 20f);
+		float distance = 20f, highest = 0f;
+		for (int i = 0; i < 50; i++) { Engine.Run(1); highest = Mathf.Max(highest, nav.baseOffset); }
+		Assert.True(highest > 1f);
+		Assert.True(Vector3.Distance(grasshopper.transform.position, Tank.transform.position) < distance - 3f);
+		Assert.True(Engine.RunUntil(() => nav.baseOffset == 0f, 100));
+	}
+
+	[Fact]
+	public void ABossTakesNoDamageUntilAPartBreaksThenIsDazedForItsTime()
+	{
+		var boss = (AgentInsectBoss)SpawnKind("beetle_boss0");
+		Assert.False(boss.isDamagable); // the tank cannot target it
+
+		EntityBossPart horn = boss.GetComponentsInChildren<EntityBossPart>()[0];
+		Tank.SendDamage(horn, "default_missiles0", horn.maxHP);
+		Engine.Run(2);
+		Assert.Equal("Dazed", Machine(boss).enabledState.stateName);
+		Assert.True(boss.isDamagable);
+		float hp = boss.hp;
+		Tank.SendDamage(boss, "default_missiles0", 10f);
+		Assert.Equal(hp - 10f, boss.hp);
+
+		RunSeconds(boss.dazedDuration);
+		Assert.Equal("Fight", Machine(boss).enabledState.stateName);
+		Assert.Equal(horn.maxHP, horn.hp);
+		Assert.False(boss.isDamagable);
+	}
 }

@@ -1,5 +1,6 @@
 // Part of the Unity engine stand-in: NavMeshAgent. No navmesh: the agent moves in a straight line toward its destination
-// at its speed each fixed step (its transform, or only nextPosition when updatePosition is off), stopping at stoppingDistance.
+// at its speed each fixed step (its transform, baseOffset above it, or only nextPosition when updatePosition is off), stopping at
+// stoppingDistance.
 namespace UnityEngine.AI
 {
 	public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
@@ -23,6 +24,7 @@ namespace UnityEngine.AI
 		[System.NonSerialized] Vector3 m_Destination;
 		[System.NonSerialized] Vector3 m_NextPosition;
 		[System.NonSerialized] bool placed;
+		[System.NonSerialized] float m_Offset;
 
 		public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
 		public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
@@ -47,6 +49,7 @@ namespace UnityEngine.AI
 		{
 			transform.position = newPosition;
 			m_NextPosition = newPosition;
+			m_Offset = 0f;
 			placed = true;
 			hasPath = false;
 			return true;
@@ -55,15 +58,18 @@ namespace UnityEngine.AI
 		internal void Step(float dt)
 		{
 			if (!placed) { m_NextPosition = transform.position; placed = true; }
-			if (updatePosition) m_NextPosition = transform.position;
+			if (updatePosition) m_NextPosition = transform.position - Vector3.up * m_Offset;
 			Vector3 v = desiredVelocity;
 			velocity = v;
-			if (v == Vector3.zero) return;
-			Vector3 next = Vector3.MoveTowards(m_NextPosition, m_Destination, speed * dt);
-			if (Vector3.Distance(next, m_Destination) < stoppingDistance) next = m_Destination + (next - m_Destination).normalized * stoppingDistance;
-			m_NextPosition = next;
-			if (updatePosition) transform.position = next;
-			if (updateRotation) { Vector3 flat = new Vector3(v.x, 0f, v.z); if (flat != Vector3.zero) transform.rotation = Quaternion.LookRotation(flat); }
+			if (v != Vector3.zero)
+			{
+				Vector3 next = Vector3.MoveTowards(m_NextPosition, m_Destination, speed * dt);
+				if (Vector3.Distance(next, m_Destination) < stoppingDistance) next = m_Destination + (next - m_Destination).normalized * stoppingDistance;
+				m_NextPosition = next;
+				if (updateRotation) { Vector3 flat = new Vector3(v.x, 0f, v.z); if (flat != Vector3.zero) transform.rotation = Quaternion.LookRotation(flat); }
+			}
+			// the transform stands baseOffset above the agent's place
+			if (updatePosition) { transform.position = m_NextPosition + Vector3.up * baseOffset; m_Offset = baseOffset; }
 		}
 	}
 }
