@@ -16,6 +16,7 @@ public static class AgentPrefabs
 		Engine.RegisterPrefab("prefabs/ant0", () => Insect<AgentInsect>("ant0", Walker));
 		Engine.RegisterPrefab("prefabs/grasshopper0", () => Insect<AgentInsect>("grasshopper0", Leaper));
 		Engine.RegisterPrefab("prefabs/hornet0", () => Flier(Insect<AgentInsectFlying>("hornet0", Flier)));
+		Engine.RegisterPrefab("prefabs/CPUTank", CPUTank);
 		Engine.RegisterPrefab("prefabs/beetle_boss0", () => Boss(Insect<AgentInsectBoss>("beetle_boss0", Walker)));
 	}
 
@@ -86,6 +87,39 @@ public static class AgentPrefabs
 			new StateTransition { from = "Dazed", eventName = "UNDAZED", to = "Fight" },
 		}).ToArray();
 		State(machine.gameObject, "Dazed"); // it does nothing while dazed
+		return go;
+	}
+
+	// --- CPU tanks ---
+
+	/// A CPU tank: it drives on its nav agent with its engine's sound, and its tree swings its gun at the nearest tank, or stops.
+	static GameObject CPUTank()
+	{
+		GameObject go = Make("CPUTank", null);
+		go.AddComponent<NavMeshAgent>();
+		go.AddComponent<AudioSource>();
+		go.AddComponent<TankSeController>();
+		GameObject gun = Make("Gun", go.transform);
+		SwingMachine swing = gun.AddComponent<SwingMachine>();
+		swing.speed = 2f;
+		swing.rotationStart = new Vector3(0f, -30f, 0f);
+		swing.rotationEnd = new Vector3(0f, 30f, 0f);
+		GenericWeaponController weapon = gun.AddComponent<GenericWeaponController>();
+		weapon.autoInitializeFromProperties = false;
+		weapon.firePoints = new WeaponFirePoint[0];
+		Blackboard bb = go.AddComponent<Blackboard>();
+		bb.gameObjectVars = new[] { new GameObjectVar { name = "target" } };
+		StateMachine machine = go.AddComponent<StateMachine>();
+		machine.startState = "Fight";
+		BehaviourTree fight = State(go, "Fight");
+		var nearest = fight.AddNode<Bug_GetNearestEnemy>();
+		nearest.target = bb.GetGameObjectVar("target");
+		var fire = fight.AddNode<Tank_AutoFire>();
+		fire.weaponController = weapon;
+		var stop = fight.AddNode<Tank_AutoFire>();
+		stop.weaponController = weapon;
+		stop.stop = true;
+		fight.root = Node<Selector>(fight, Node<Sequence>(fight, nearest, fire), stop);
 		return go;
 	}
 

@@ -250,4 +250,18 @@ public class AgentTests : IDisposable
 		Assert.Equal(horn.maxHP, horn.hp);
 		Assert.False(boss.isDamagable);
 	}
+
+	// --- CPU tanks ---
+
+	[Fact]
+	public void ACPUTanksTreeSwingsItsGunAtTheNearestTank()
+	{
+		StartInPrologue();
+		GameObject cpu = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/CPUTank"), new Vector3(0f, 0f, 20f), Quaternion.identity);
+		Transform gun = cpu.transform.Find("Gun");
+		var angles = new System.Collections.Generic.List<float>();
+		for (int i = 0; i < 60; i++) { Engine.Run(1); angles.Add(Mathf.DeltaAngle(0f, gun.localEulerAngles.y)); }
+		Assert.True(angles.Min() < -20f && angles.Max() > 20f, string.Join(" ", angles));
+		Assert.Same(Tank.gameObject, cpu.GetComponent<Blackboard>().GetGameObjectVar("target").Value);
+	}
 }

@@ -40,7 +40,8 @@ namespace BehaviourMachine
 			status = Status.Ready;
 		}
 
-		/// The node's copy for a tree instance: constants are copied, variables with a name are the blackboard's own.
+		/// The node's copy for a tree instance: constants are copied, variables with a name are the blackboard's own, and objects in
+		/// the hierarchy of the tree it was made in are the instance's own.
 		internal ActionNode CopyFor(BehaviourTree instance, Dictionary<ActionNode, ActionNode> copies)
 		{
 			ActionNode copy;
@@ -56,6 +57,7 @@ namespace BehaviourMachine
 				{
 					object value = f.GetValue(this);
 					if (value is Variable v) f.SetValue(copy, v.CopyFor(instance.blackboard));
+					else if (value is Object o && o != null && tree != null && tree != instance) f.SetValue(copy, instance.Counterpart(o, tree.transform.root));
 					else if (value is ActionNode n) f.SetValue(copy, n.CopyFor(instance, copies));
 					else if (value is ActionNode[] ns)
 					{

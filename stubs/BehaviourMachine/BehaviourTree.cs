@@ -21,6 +21,21 @@ namespace BehaviourMachine
 			return node;
 		}
 
+		/// The object at the same place under this tree's root as the given one is under the given root (itself if it is not there).
+		internal Object Counterpart(Object o, Transform root)
+		{
+			GameObject go = o is Component c ? c.gameObject : o as GameObject;
+			if (go == null || root == transform.root || !go.transform.IsChildOf(root)) return o;
+			var path = new List<string>();
+			for (Transform t = go.transform; t != root; t = t.parent) path.Insert(0, t.name);
+			Transform mine = path.Count == 0 ? transform.root : transform.root.Find(string.Join("/", path));
+			if (mine == null) return o;
+			if (o is GameObject) return mine.gameObject;
+			int index = System.Array.IndexOf(go.GetComponents(o.GetType()), o);
+			Component[] same = mine.GetComponents(o.GetType());
+			return index >= 0 && index < same.Length ? same[index] : o;
+		}
+
 		void Update()
 		{
 			if (root == null) return;

@@ -19,11 +19,11 @@ public class Tank_AutoFire : ActionNode {
     public override void Start () {
         if(stop)
         {
-            weaponController.SendMessageUpwards("StopAutoFire");
+            weaponController.SendMessageUpwards("OnStopAutoFire"); // SwingMachine's names
         }
         else
         {
-            weaponController.SendMessageUpwards("AutoFire");
+            weaponController.SendMessageUpwards("OnAutoFire");
         }
     }
 
