@@ -16,6 +16,7 @@ public static class AgentPrefabs
 		Engine.RegisterPrefab("prefabs/ant0", () => Insect<AgentInsect>("ant0", Walker));
 		Engine.RegisterPrefab("prefabs/grasshopper0", () => Insect<AgentInsect>("grasshopper0", Leaper));
 		Engine.RegisterPrefab("prefabs/hornet0", () => Flier(Insect<AgentInsectFlying>("hornet0", Flier)));
+		Engine.RegisterPrefab("prefabs/patrol_ant0", () => Patroller(Insect<AgentInsect>("patrol_ant0", Walker)));
 		Engine.RegisterPrefab("prefabs/CPUTank", CPUTank);
 		Engine.RegisterPrefab("prefabs/beetle_boss0", () => Boss(Insect<AgentInsectBoss>("beetle_boss0", Walker)));
 	}
@@ -87,6 +88,21 @@ public static class AgentPrefabs
 			new StateTransition { from = "Dazed", eventName = "UNDAZED", to = "Fight" },
 		}).ToArray();
 		State(machine.gameObject, "Dazed"); // it does nothing while dazed
+		return go;
+	}
+
+	/// A patrolling insect: instead of wandering, it follows the nearest of the stage's waypoint paths (end to end) on its nav agent.
+	static GameObject Patroller(GameObject go)
+	{
+		go.AddComponent<SWS.navMove>();
+		GameObject ai = go.transform.Find("AI").gameObject;
+		BehaviourTree fight = ai.GetComponent<BehaviourTree>();
+		var patrol = fight.AddNode<NaviMoveToPath>();
+		patrol.paths = new SWS.PathManager[0];
+		patrol.waypointManager = ai.AddComponent<SWS.WaypointManager>(); // the stage's paths
+		patrol.speed = 3f;
+		CompositeNode root = (CompositeNode)fight.root;
+		root.children = new[] { root.children[0], patrol };
 		return go;
 	}
 

@@ -188,10 +188,9 @@ public class AgentTests : IDisposable
 
 	// --- Flying, leaping and boss insects ---
 
-	/// The field spawner spawns this kind of insect; runs until it is there.
+	/// In the prologue, the field spawner spawns this kind of insect; runs until it is there.
 	AgentInsect SpawnKind(string prefab)
 	{
-		StartInPrologue();
 		Player.Find("FieldSpawn").GetComponent<EntitySpawnAutoInsect>().prefabName = prefab;
 		Assert.True(Engine.RunUntil(() => Insects().Any(i => i.name.StartsWith(prefab))), string.Join("\n", Engine.errors));
 		Tank.transform.position = new Vector3(40f, 0f, -40f); // out of sight
@@ -201,6 +200,7 @@ public class AgentTests : IDisposable
 	[Fact]
 	public void AFlyingInsectFliesAfterTheTankAndFallsWhenKilled()
 	{
+		StartInPrologue();
 		AgentInsect hornet = SpawnKind("hornet0");
 		var nav = hornet.GetComponent<UnityEngine.AI.NavMeshAgent>();
 		Tank.transform.position = hornet.transform.position + new Vector3(0f, 0f, 20f);
@@ -220,6 +220,7 @@ public class AgentTests : IDisposable
 	[Fact]
 	public void ALeapingInsectLeapsTowardATankFartherThanItsTakeOffDistanceAndLands()
 	{
+		StartInPrologue();
 		AgentInsect grasshopper = SpawnKind("grasshopper0");
 		var nav = grasshopper.GetComponent<UnityEngine.AI.NavMeshAgent>();
 		Tank.transform.position = grasshopper.transform.position + new Vector3(0f, 0f, 20f);
@@ -233,6 +234,7 @@ public class AgentTests : IDisposable
 	[Fact]
 	public void ABossTakesNoDamageUntilAPartBreaksThenIsDazedForItsTime()
 	{
+		StartInPrologue();
 		var boss = (AgentInsectBoss)SpawnKind("beetle_boss0");
 		Assert.False(boss.isDamagable); // the tank cannot target it
 
@@ -263,5 +265,31 @@ public class AgentTests : IDisposable
 		for (int i = 0; i < 60; i++) { Engine.Run(1); angles.Add(Mathf.DeltaAngle(0f, gun.localEulerAngles.y)); }
 		Assert.True(angles.Min() < -20f && angles.Max() > 20f, string.Join(" ", angles));
 		Assert.Same(Tank.gameObject, cpu.GetComponent<Blackboard>().GetGameObjectVar("target").Value);
+	}
+
+	[Fact]
+	public void APatrolFollowsTheNearestPathsWaypointsInTurn()
+	{
+		StartInPrologue();
+		var waypoints = new GameObject("Waypoints");
+		var path = new GameObject("PatrolPath").AddComponent<SWS.PathManager>();
+		path.transform.SetParent(waypoints.transform, false);
+		path.waypoints = new[] { new Vector3(-30f, 0f, 31f), new Vector3(-20f, 0f, 40f), new Vector3(-10f, 0f, 30f) }.Select((p, i) =>
+		{
+			var point = new GameObject("Waypoint" + i).transform;
+			point.SetParent(path.transform, false);
+			point.position = p;
+			return point;
+		}).ToArray();
+		waypoints.AddComponent<SWS.WaypointManager>();
+		AgentInsect patrol = SpawnKind("patrol_ant0");
+		var reached = new System.Collections.Generic.List<int>();
+		for (int frame = 0; frame < 600 && reached.Count < 2; frame++)
+		{
+			Engine.Run(1);
+			for (int i = 1; i < 3; i++) // from the end it stands at (the first waypoint) to the other
+				if (!reached.Contains(i) && Vector3.Distance(patrol.transform.position, path.waypoints[i].position) < 0.3f) reached.Add(i);
+		}
+		Assert.Equal(new[] { 1, 2 }, reached);
 	}
 }
