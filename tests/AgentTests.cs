@@ -63,6 +63,37 @@ public class AgentTests : IDisposable
 		Assert.Equal(stopped, Tank.transform.position);
 	}
 
+	[Fact]
+	public void TheTanksModesTakeOverFromTheJoystickInTheDriversOrder()
+	{
+		StartInPrologue();
+		var driver = Tank.GetComponent<com.ootii.Actors.TankDriver>();
+		float speed = driver.MovementSpeed;
+		Func<float, float> forward = seconds => { Vector3 from = Tank.transform.position; RunSeconds(seconds); return Vector3.Dot(Tank.transform.position - from, Tank.transform.forward); };
+
+		driver.Ram(0.5f); // rams ahead at ram speed, joystick or not
+		Assert.InRange(forward(0.5f), speed * driver.ramSpeed * 0.5f - 3f, speed * driver.ramSpeed * 0.5f + 3f);
+		driver.Sting(0.5f); // stings backwards
+		Assert.InRange(forward(0.5f), -speed * driver.stingSpeed * 0.5f - 3f, -speed * driver.stingSpeed * 0.5f + 3f);
+
+		Command("joystick 0 1");
+		driver.Boost(1f, 2f); // twice the speed for its time, then back
+		Assert.Equal(2f * speed, forward(1f), 0);
+		Command("joystick 0 0");
+		Engine.Run(2);
+		Assert.Equal(speed, driver.MovementSpeed);
+
+		driver.Ram(0.5f);
+		driver.Fly(0.5f); // flying comes before ramming: it flies first, then rams
+		Assert.InRange(forward(0.5f), speed * driver.flySpeedMultiplier * 0.5f - 1f, speed * driver.flySpeedMultiplier * 0.5f + 1f);
+		Assert.InRange(forward(0.5f), speed * driver.ramSpeed * 0.5f - 3f, speed * driver.ramSpeed * 0.5f + 3f);
+
+		float ground = Tank.transform.position.y;
+		driver.Hover(2f, 1f, 0.03f, -0.03f, 2.5f); // rises to its hover height
+		RunSeconds(1.5f);
+		Assert.InRange(Tank.transform.position.y - ground, 2.3f, 2.7f);
+	}
+
 	// --- Insect AI ---
 
 	static AgentInsect FirstInsect()
