@@ -126,6 +126,19 @@ public class AgentTests : IDisposable
 		Assert.True(Engine.RunUntil(() => Tank.hp < hp, 500), string.Join("\n", Engine.errors));
 	}
 
+	[Fact]
+	public void InsectsDoNotSeeACamouflagedTankUntilItsCamouflageEnds()
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect();
+		Tank.ActivateCamo(2f);
+		Tank.transform.position = insect.transform.position + new Vector3(0f, 0f, 15f);
+		RunSeconds(1f);
+		Assert.Null(AI(insect).GetGameObjectVar("tank_target").Value);
+		RunSeconds(1.5f);
+		Assert.Same(Tank.gameObject, AI(insect).GetGameObjectVar("tank_target").Value);
+	}
+
 	static StateMachine Machine(AgentInsect insect) => insect.GetComponentInChildren<StateMachine>();
 
 	static void Place(AgentInsect insect, Vector3 position) => insect.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(position);
