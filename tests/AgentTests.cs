@@ -94,6 +94,21 @@ public class AgentTests : IDisposable
 		Assert.InRange(Tank.transform.position.y - ground, 2.3f, 2.7f);
 	}
 
+	[Fact]
+	public void DrivingAtAWallTheTankJumpsOntoIt()
+	{
+		StartInPrologue();
+		var driver = Tank.GetComponent<com.ootii.Actors.TankDriver>();
+		driver.JumpToWallRaycastMask = 1 << 13; // as the tank's prefab holds it: walls are on the targettable layer
+		var wall = new GameObject("Wall") { layer = 13 };
+		wall.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 1f);
+		wall.transform.position = Tank.transform.position + Tank.transform.forward * 6f;
+		float ground = Tank.transform.position.y;
+		Command("joystick 0 1");
+		Assert.True(Engine.RunUntil(() => Tank.transform.position.y > ground + 1f, 150));
+		Assert.InRange(Vector3.Dot(wall.transform.position - Tank.transform.position, Tank.transform.forward), 0f, 2.5f); // at the wall
+	}
+
 	// --- Insect AI ---
 
 	static AgentInsect FirstInsect()
