@@ -200,7 +200,7 @@ public class AgentTests : IDisposable
 	// --- Insects' damage and effects ---
 
 	[Fact]
-	public void InsectsTakeDamageAreSquishedStunnedSlowedAndCapturedIntoTheStagesRecord()
+	public void InsectsTakeDamageAreStunnedSlowedSquishedKilledAndCapturedIntoTheStagesRecord()
 	{
 		StartInPrologue();
 		Assert.True(Engine.RunUntil(() => Insects().Count >= 2), string.Join("\n", Engine.errors));
@@ -238,6 +238,13 @@ public class AgentTests : IDisposable
 		Engine.Run(5);
 		Assert.True(insect.hp < hp);
 		Assert.Contains("SQUISHED", Machine(insect).sentEvents);
+
+		// killed: its AI stops, and it goes after its death, counted by the stage
+		EntityNumberCounter counter = Player.Find("Counter").GetComponent<EntityNumberCounter>();
+		Tank.SendDamage(insect, "default_missiles0", insect.hp);
+		Assert.False(insect.transform.Find("AI").gameObject.activeSelf);
+		Assert.Equal(1, counter.counters[0].count);
+		Assert.True(Engine.RunUntil(() => insect == null, 300));
 
 		// captured by a drug dart: the stage records its kind and it goes
 		other.HitWithDrugDart(Tank.GUID);
