@@ -109,6 +109,20 @@ public class AgentTests : IDisposable
 		Assert.InRange(Vector3.Dot(wall.transform.position - Tank.transform.position, Tank.transform.forward), 0f, 2.5f); // at the wall
 	}
 
+	[Fact]
+	public void FromAboveTheTankDiveBombsAnInsect()
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect();
+		var driver = Tank.GetComponent<com.ootii.Actors.TankDriver>();
+		Tank.transform.position = insect.transform.position + new Vector3(0f, 10f, -15f);
+		float distance = Vector3.Distance(Tank.transform.position, insect.transform.position);
+		driver.DiveBomb(Tank.transform, insect);
+		RunSeconds(0.5f);
+		Assert.True(Vector3.Distance(Tank.transform.position, insect.transform.position) < distance - 3f);
+		Assert.True(Vector3.Angle(Tank.transform.forward, insect.transform.position - Tank.transform.position) < 10f); // facing it
+	}
+
 	// --- Insect AI ---
 
 	static AgentInsect FirstInsect()
