@@ -173,13 +173,14 @@ public class AgentTests : IDisposable
 	static void Place(AgentInsect insect, Vector3 position) => insect.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(position);
 
 	[Fact]
-	public void AnInsectAttackedRaisesTheAlarmAndItsAlliesGoForTheAttacker()
+	public void AnInsectAttackedRaisesTheAlarmAndItsAlliesWithinItsRadiusGoForTheAttacker()
 	{
 		StartInPrologue();
-		Assert.True(Engine.RunUntil(() => Insects().Count >= 2), string.Join("\n", Engine.errors));
-		AgentInsect attacked = Insects()[0], ally = Insects()[1];
+		Assert.True(Engine.RunUntil(() => Insects().Count >= 3, 1000), string.Join("\n", Engine.errors));
+		AgentInsect attacked = Insects()[0], ally = Insects()[1], farAlly = Insects()[2];
 		Place(attacked, new Vector3(-30f, 0f, 30f));
 		Place(ally, new Vector3(-40f, 0f, 30f));
+		Place(farAlly, new Vector3(60f, 0f, 60f)); // beyond the alarm's radius
 		Tank.transform.position = new Vector3(20f, 0f, -20f); // farther than they see
 		Engine.Run(2);
 		Assert.Null(AI(ally).GetGameObjectVar("tank_target").Value);
@@ -188,6 +189,7 @@ public class AgentTests : IDisposable
 		Engine.Run(3);
 		Assert.Same(Tank.gameObject, AI(attacked).GetGameObjectVar("tank_target").Value);
 		Assert.Same(Tank.gameObject, AI(ally).GetGameObjectVar("tank_target").Value);
+		Assert.Null(AI(farAlly).GetGameObjectVar("tank_target").Value);
 		float distance = Vector3.Distance(ally.transform.position, Tank.transform.position);
 		RunSeconds(1f);
 		Assert.True(Vector3.Distance(ally.transform.position, Tank.transform.position) < distance - 3f);
