@@ -1,0 +1,377 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BehaviourMachine;
+using UnityEngine;
+using Xunit;
+
+// The tank, the insects and their AI, run in the prologue's stage scene as the program runs them.
+public class AgentTests : IDisposable
+{
+	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
+
+	public AgentTests()
+	{
+		GameSparksServer.Reset();
+	}
+
+	public void Dispose()
+	{
+		GameSparksServer.Reset();
+		Directory.Delete(root, true);
+	}
+
+	/// A new player on a fresh device registers and is sent into the prologue; runs until the player's tank is there.
+	void StartInPrologue()
+	{
+		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
+			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameEntity.ResetEntityReferenceCache();
+		EntityEvents.ResetListenerCache();
+		Agent.ResetAgentReferenceCache();
+		Player.Start(Path.Combine(root, "A"));
+		Engine.Run(5);
+		foreach (string command in new[] { "click StartButton", "click Button1", "type Input Alice", "click Button1" })
+			Player.Command(command, new StringWriter());
+		Assert.True(Engine.RunUntil(() => Stage.instance != null && Tank != null), Player.Show() + string.Join("\n", Engine.errors));
+		Engine.Run(2);
+	}
+
+	static AgentTank Tank => Stage.instance.localHumanActor == null ? null : (AgentTank)Stage.instance.localHumanActor.mainAgent;
+	static void RunSeconds(float seconds) => Engine.Run(Mathf.CeilToInt(seconds / Engine.FrameStep));
+	static void Command(string line) => Player.Command(line, new StringWriter());
+
+	// --- Driving the tank ---
+
+	[Fact]
+	public void TheJoysticksAxesMoveAndTurnTheTankAtItsTankTypesSpeed()
+	{
+		StartInPrologue();
+		TankBasicData data = UnitSettingsDatabase.instance.GetTank(Tank.owner.tankConfig);
+		Vector3 start = Tank.transform.position;
+		Command("joystick 0 1");
+		RunSeconds(1f);
+		Assert.Equal(data.speed, Vector3.Distance(start, Tank.transform.position), 1);
+		Command("joystick 1 0");
+		float yaw = Tank.transform.eulerAngles.y;
+		RunSeconds(0.5f);
+		Assert.Equal(data.rotationSpeed * 0.5f, Mathf.DeltaAngle(yaw, Tank.transform.eulerAngles.y), 0);
+		Command("joystick 0 0");
+		Vector3 stopped = Tank.transform.position;
+		RunSeconds(0.5f);
+		Assert.Equal(stopped, Tank.transform.position);
+	}
+
+	[Fact]
+	public void TheTanksModesTakeOverFromTheJoystickInTheDriversOrder()
+	{
+		StartInPrologue();
+		var driver = Tank.GetComponent<com.ootii.Actors.TankDriver>();
+		float speed = driver.MovementSpeed;
+		Func<float, float> forward = seconds => { Vector3 from = Tank.transform.position; RunSeconds(seconds); return Vector3.Dot(Tank.transform.position - from, Tank.transform.forward); };
+
+		driver.Ram(0.5f); // rams ahead at ram speed, joystick or not
+		Assert.InRange(forward(0.5f), speed * driver.ramSpeed * 0.5f - 3f, speed * driver.ramSpeed * 0.5f + 3f);
+		driver.Sting(0.5f); // stings backwards
+		Assert.InRange(forward(0.5f), -speed * driver.stingSpeed * 0.5f - 3f, -speed * driver.stingSpeed * 0.5f + 3f);
+
+		Command("joystick 0 1");
+		driver.Boost(1f, 2f); // twice the speed for its time, then back
+		Assert.Equal(2f * speed, forward(1f), 0);
+		Command("joystick 0 0");
+		Engine.Run(2);
+		Assert.Equal(speed, driver.MovementSpeed);
+
+		driver.Ram(0.5f);
+		driver.Fly(0.5f); // flying comes before ramming: it flies first, then rams
+		Assert.InRange(forward(0.5f), speed * driver.flySpeedMultiplier * 0.5f - 1f, speed * driver.flySpeedMultiplier * 0.5f + 1f);
+		Assert.InRange(forward(0.5f), speed * driver.ramSpeed * 0.5f - 3f, speed * driver.ramSpeed * 0.5f + 3f);
+
+		float ground = Tank.transform.position.y;
+		driver.Hover(2f, 1f, 0.03f, -0.03f, 2.5f); // rises to its hover height
+		RunSeconds(1.5f);
+		Assert.InRange(Tank.transform.position.y - ground, 2.3f, 2.7f);
+	}
+
+	[Fact]
+	public void DrivingAtAWallTheTankJumpsOntoIt()
+	{
+		StartInPrologue();
+		var driver = Tank.GetComponent<com.ootii.Actors.TankDriver>();
+		driver.JumpToWallRaycastMask = 1 << 13; // as the tank's prefab holds it: walls are on the targettable layer
+		var wall = new GameObject("Wall") { layer = 13 };
+		wall.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 1f);
+		wall.transform.position = Tank.transform.position + Tank.transform.forward * 6f;
+		float ground = Tank.transform.position.y;
+		Command("joystick 0 1");
+		Assert.True(Engine.RunUntil(() => Tank.transform.position.y > ground + 1f, 150));
+		Assert.InRange(Vector3.Dot(wall.transform.position - Tank.transform.position, Tank.transform.forward), 0f, 2.5f); // at the wall
+	}
+
+	[Fact]
+	public void FromAboveTheTankDiveBombsAnInsect()
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect();
+		var driver = Tank.GetComponent<com.ootii.Actors.TankDriver>();
+		Tank.transform.position = insect.transform.position + new Vector3(0f, 10f, -15f);
+		float distance = Vector3.Distance(Tank.transform.position, insect.transform.position);
+		driver.DiveBomb(Tank.transform, insect);
+		RunSeconds(0.5f);
+		Assert.True(Vector3.Distance(Tank.transform.position, insect.transform.position) < distance - 3f);
+		Assert.True(Vector3.Angle(Tank.transform.forward, insect.transform.position - Tank.transform.position) < 10f); // facing it
+	}
+
+	// --- Insect AI ---
+
+	static AgentInsect FirstInsect()
+	{
+		Assert.True(Engine.RunUntil(() => Insects().Any()), string.Join("\n", Engine.errors));
+		return Insects().First();
+	}
+
+	static System.Collections.Generic.List<AgentInsect> Insects() => Agent.GetAllAgents(AgentType.Insect).Where(a => a != null && a.on).Cast<AgentInsect>().ToList();
+	static Blackboard AI(AgentInsect insect) => insect.GetComponentInChildren<Blackboard>();
+
+	[Fact]
+	public void AnInsectWandersThenSeesATankWithinRangePursuesItAndBitesAfterItsCooldown()
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect();
+		Vector3 spawned = insect.transform.position;
+		RunSeconds(2f);
+		Assert.NotEqual(spawned, insect.transform.position);
+		Assert.Null(AI(insect).GetGameObjectVar("tank_target").Value);
+		Assert.InRange(Vector3.Distance(spawned, insect.transform.position), 0.5f, 8f);
+
+		Tank.transform.position = insect.transform.position + new Vector3(0f, 0f, 20f);
+		float hp = Tank.hp;
+		Engine.Run(2);
+		Assert.Same(Tank.gameObject, AI(insect).GetGameObjectVar("tank_target").Value);
+		float distance = Vector3.Distance(insect.transform.position, Tank.transform.position);
+		RunSeconds(1f);
+		Assert.True(Vector3.Distance(insect.transform.position, Tank.transform.position) < distance - 3f);
+		Assert.True(Engine.RunUntil(() => Tank.hp < hp, 500), string.Join("\n", Engine.errors));
+	}
+
+	[Fact]
+	public void InsectsDoNotSeeACamouflagedTankUntilItsCamouflageEnds()
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect();
+		Tank.ActivateCamo(2f);
+		Tank.transform.position = insect.transform.position + new Vector3(0f, 0f, 15f);
+		RunSeconds(1f);
+		Assert.Null(AI(insect).GetGameObjectVar("tank_target").Value);
+		RunSeconds(1.5f);
+		Assert.Same(Tank.gameObject, AI(insect).GetGameObjectVar("tank_target").Value);
+	}
+
+	static StateMachine Machine(AgentInsect insect) => insect.GetComponentInChildren<StateMachine>();
+
+	static void Place(AgentInsect insect, Vector3 position) => insect.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(position);
+
+	[Fact]
+	public void AnInsectAttackedRaisesTheAlarmAndItsAlliesWithinItsRadiusGoForTheAttacker()
+	{
+		StartInPrologue();
+		Assert.True(Engine.RunUntil(() => Insects().Count >= 3, 1000), string.Join("\n", Engine.errors));
+		AgentInsect attacked = Insects()[0], ally = Insects()[1], farAlly = Insects()[2];
+		Place(attacked, new Vector3(-30f, 0f, 30f));
+		Place(ally, new Vector3(-40f, 0f, 30f));
+		Place(farAlly, new Vector3(60f, 0f, 60f)); // beyond the alarm's radius
+		Tank.transform.position = new Vector3(20f, 0f, -20f); // farther than they see
+		Engine.Run(2);
+		Assert.Null(AI(ally).GetGameObjectVar("tank_target").Value);
+
+		Tank.SendDamage(attacked, "default_missiles0", 1f);
+		Engine.Run(3);
+		Assert.Same(Tank.gameObject, AI(attacked).GetGameObjectVar("tank_target").Value);
+		Assert.Same(Tank.gameObject, AI(ally).GetGameObjectVar("tank_target").Value);
+		Assert.Null(AI(farAlly).GetGameObjectVar("tank_target").Value);
+		float distance = Vector3.Distance(ally.transform.position, Tank.transform.position);
+		RunSeconds(1f);
+		Assert.True(Vector3.Distance(ally.transform.position, Tank.transform.position) < distance - 3f);
+	}
+
+	[Fact]
+	public void AfterABiteAnInsectKeepsItsDistanceUntilItsBiteIsReadyThenBitesAgain()
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect();
+		Tank.transform.position = insect.transform.position + new Vector3(0f, 0f, 3f);
+		float hp = Tank.hp;
+		Assert.True(Engine.RunUntil(() => Tank.hp < hp, 200));
+		hp = Tank.hp;
+		Engine.Run(2);
+		Assert.Equal("KeepDistance", Machine(insect).enabledState.stateName);
+		RunSeconds(1f);
+		Assert.True(Vector3.Distance(insect.transform.position, Tank.transform.position) > 5f);
+		Assert.True(Engine.RunUntil(() => Tank.hp < hp, 300));
+		Assert.True(Engine.RunUntil(() => Machine(insect).enabledState.stateName == "KeepDistance", 50));
+		Assert.Equal(2, Machine(insect).sentEvents.Count(e => e == "JUST_ATTACK")); // once a bite
+	}
+
+	// --- Insects' damage and effects ---
+
+	[Fact]
+	public void InsectsTakeDamageAreStunnedSlowedSquishedKilledAndCapturedIntoTheStagesRecord()
+	{
+		StartInPrologue();
+		Assert.True(Engine.RunUntil(() => Insects().Count >= 2), string.Join("\n", Engine.errors));
+		AgentInsect insect = Insects()[0], other = Insects()[1];
+		Place(insect, new Vector3(-30f, 0f, 30f));
+		Place(other, new Vector3(30f, 0f, 40f));
+		Tank.transform.position = new Vector3(40f, 0f, -40f); // out of their sight
+		Engine.Run(2);
+
+		float hp = insect.hp;
+		Tank.SendDamage(insect, "default_missiles0", 1f);
+		Assert.Equal(hp - 1f, insect.hp);
+
+		// stunned: its AI stops and it stays where it is; then it moves again
+		insect.Stun(1f);
+		Engine.Run(2);
+		Vector3 at = insect.transform.position;
+		Assert.False(Machine(insect).enabled);
+		RunSeconds(0.8f);
+		Assert.Equal(at, insect.transform.position);
+		RunSeconds(1f);
+		Assert.True(Machine(insect).enabled);
+
+		// slowed: its speeds drop for the time, then come back
+		float pursue = AI(insect).GetFloatVar("pursue_speed_xz").Value;
+		insect.Slow(1f, 0.5f);
+		Engine.Run(1);
+		Assert.Equal(pursue * 0.5f, AI(insect).GetFloatVar("pursue_speed_xz").Value, 3);
+		RunSeconds(1.2f);
+		Assert.Equal(pursue, AI(insect).GetFloatVar("pursue_speed_xz").Value, 3);
+
+		// squished: the tank on top of it crushes it
+		Tank.transform.position = insect.transform.position;
+		hp = insect.hp;
+		Engine.Run(5);
+		Assert.True(insect.hp < hp);
+		Assert.Contains("SQUISHED", Machine(insect).sentEvents);
+
+		// killed: its AI stops, and it goes after its death, counted by the stage
+		EntityNumberCounter counter = Player.Find("Counter").GetComponent<EntityNumberCounter>();
+		Tank.SendDamage(insect, "default_missiles0", insect.hp);
+		Assert.False(insect.transform.Find("AI").gameObject.activeSelf);
+		Assert.Equal(1, counter.counters[0].count);
+		Assert.True(Engine.RunUntil(() => insect == null, 300));
+
+		// captured by a drug dart: the stage records its kind and it goes
+		other.HitWithDrugDart(Tank.GUID);
+		Assert.Contains(other.GetUnitID(), Stage.instance.FinalPlayerRecord.insectTypesCaptured);
+		Assert.True(Engine.RunUntil(() => other == null, 500));
+	}
+
+	// --- Flying, leaping and boss insects ---
+
+	/// In the prologue, the field spawner spawns this kind of insect; runs until it is there.
+	AgentInsect SpawnKind(string prefab)
+	{
+		Player.Find("FieldSpawn").GetComponent<EntitySpawnAutoInsect>().prefabName = prefab;
+		Assert.True(Engine.RunUntil(() => Insects().Any(i => i.name.StartsWith(prefab))), string.Join("\n", Engine.errors));
+		Tank.transform.position = new Vector3(40f, 0f, -40f); // out of sight
+		return Insects().First(i => i.name.StartsWith(prefab));
+	}
+
+	[Fact]
+	public void AFlyingInsectFliesAfterTheTankAndFallsWhenKilled()
+	{
+		StartInPrologue();
+		AgentInsect hornet = SpawnKind("hornet0");
+		var nav = hornet.GetComponent<UnityEngine.AI.NavMeshAgent>();
+		Tank.transform.position = hornet.transform.position + new Vector3(0f, 0f, 20f);
+		Engine.Run(2);
+		float distance = Vector3.Distance(hornet.transform.position, Tank.transform.position);
+		RunSeconds(1.5f);
+		Assert.True(Vector3.Distance(hornet.transform.position, Tank.transform.position) < distance - 3f);
+		Assert.True(Engine.RunUntil(() => Mathf.Abs(nav.baseOffset - 2f) < 0.05f, 200)); // 2 m over the tank
+
+		Tank.SendDamage(hornet, "default_missiles0", hornet.hp);
+		Engine.Run(1);
+		Assert.False(hornet.GetRigidbody().isKinematic);
+		Assert.False(nav.enabled);
+		Assert.True(((AgentInsectFlying)hornet).fallFromSkyCollider.activeSelf);
+	}
+
+	[Fact]
+	public void ALeapingInsectLeapsTowardATankFartherThanItsTakeOffDistanceAndLands()
+	{
+		StartInPrologue();
+		AgentInsect grasshopper = SpawnKind("grasshopper0");
+		var nav = grasshopper.GetComponent<UnityEngine.AI.NavMeshAgent>();
+		Tank.transform.position = grasshopper.transform.position + new Vector3(0f, 0f, 20f);
+		float distance = 20f, highest = 0f;
+		for (int i = 0; i < 50; i++) { Engine.Run(1); highest = Mathf.Max(highest, nav.baseOffset); }
+		Assert.True(highest > 1f);
+		Assert.True(Vector3.Distance(grasshopper.transform.position, Tank.transform.position) < distance - 3f);
+		Assert.True(Engine.RunUntil(() => nav.baseOffset == 0f, 100));
+	}
+
+	[Fact]
+	public void ABossTakesNoDamageUntilAPartBreaksThenIsDazedForItsTime()
+	{
+		StartInPrologue();
+		var boss = (AgentInsectBoss)SpawnKind("beetle_boss0");
+		Assert.False(boss.isDamagable); // the tank cannot target it
+
+		EntityBossPart horn = boss.GetComponentsInChildren<EntityBossPart>()[0];
+		Tank.SendDamage(horn, "default_missiles0", horn.maxHP);
+		Engine.Run(2);
+		Assert.Equal("Dazed", Machine(boss).enabledState.stateName);
+		Assert.True(boss.isDamagable);
+		float hp = boss.hp;
+		Tank.SendDamage(boss, "default_missiles0", 10f);
+		Assert.Equal(hp - 10f, boss.hp);
+
+		RunSeconds(boss.dazedDuration);
+		Assert.Equal("Fight", Machine(boss).enabledState.stateName);
+		Assert.Equal(horn.maxHP, horn.hp);
+		Assert.False(boss.isDamagable);
+	}
+
+	// --- CPU tanks ---
+
+	[Fact]
+	public void ACPUTanksTreeSwingsItsGunAtTheNearestTank()
+	{
+		StartInPrologue();
+		GameObject cpu = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/CPUTank"), new Vector3(0f, 0f, 20f), Quaternion.identity);
+		Transform gun = cpu.transform.Find("Gun");
+		var angles = new System.Collections.Generic.List<float>();
+		for (int i = 0; i < 60; i++) { Engine.Run(1); angles.Add(Mathf.DeltaAngle(0f, gun.localEulerAngles.y)); }
+		Assert.True(angles.Min() < -20f && angles.Max() > 20f, string.Join(" ", angles));
+		Assert.Same(Tank.gameObject, cpu.GetComponent<Blackboard>().GetGameObjectVar("target").Value);
+	}
+
+	[Fact]
+	public void APatrolFollowsTheNearestPathsWaypointsInTurn()
+	{
+		StartInPrologue();
+		var waypoints = new GameObject("Waypoints");
+		var path = new GameObject("PatrolPath").AddComponent<SWS.PathManager>();
+		path.transform.SetParent(waypoints.transform, false);
+		path.waypoints = new[] { new Vector3(-30f, 0f, 31f), new Vector3(-20f, 0f, 40f), new Vector3(-10f, 0f, 30f) }.Select((p, i) =>
+		{
+			var point = new GameObject("Waypoint" + i).transform;
+			point.SetParent(path.transform, false);
+			point.position = p;
+			return point;
+		}).ToArray();
+		waypoints.AddComponent<SWS.WaypointManager>();
+		AgentInsect patrol = SpawnKind("patrol_ant0");
+		var reached = new System.Collections.Generic.List<int>();
+		for (int frame = 0; frame < 600 && reached.Count < 2; frame++)
+		{
+			Engine.Run(1);
+			for (int i = 1; i < 3; i++) // from the end it stands at (the first waypoint) to the other
+				if (!reached.Contains(i) && Vector3.Distance(patrol.transform.position, path.waypoints[i].position) < 0.3f) reached.Add(i);
+		}
+		Assert.Equal(new[] { 1, 2 }, reached);
+	}
+}
