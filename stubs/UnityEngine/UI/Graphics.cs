@@ -88,6 +88,8 @@ namespace UnityEngine
 		public Color GetColor(string name) => values.TryGetValue(name, out object v) ? (Color)v : Color.white;
 		public void SetTextureOffset(string name, Vector2 value) => values[name + "_ST"] = value;
 		public Vector2 GetTextureOffset(string name) => values.TryGetValue(name + "_ST", out object v) ? (Vector2)v : Vector2.zero;
+		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
+		public Vector2 mainTextureScale { get => values.TryGetValue("_MainTex_Scale", out object v) ? (Vector2)v : Vector2.one; set => values["_MainTex_Scale"] = value; }
 	}
 
 	public class Shader : Object

@@ -111,6 +111,9 @@ namespace UnityEngine.UI
 	public class Slider : Selectable
 	{
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
+		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+		public Direction direction;
+		public void SetDirection(Direction direction, bool includeRectLayouts) => this.direction = direction;
 		[SerializeField] float m_Value;
 		public float minValue = 0f;
 		public float maxValue = 1f;

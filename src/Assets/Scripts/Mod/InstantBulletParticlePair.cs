@@ -5,8 +5,8 @@ public partial class InstantBulletParticlePair : MonoBehaviour
     [SerializeField] protected ParticleAndSoundReplayer fire;
     [SerializeField] protected ParticleAndSoundReplayer hit;
     public bool autoDestroy = true;
-    private Vector3 hitPos;
-    private Quaternion hitRot;
+    protected Vector3 hitPos;
+    protected Quaternion hitRot;
 
     public void FireFromLocalPos(float hitDist)
     {

@@ -1,5 +1,4 @@
 using System; using System.Collections.Generic; using System.Linq; using System.Text; using System.Collections; using UnityEngine; using System.Threading;
-using com.ootii.Messages;
 
 public class EntityProjectileBullet : EntityProjectile
 {	

@@ -12,6 +12,7 @@ public partial class ArtilleryStrike : MonoBehaviour {
 	public GameObject MissileToLaunch;
 	private float power;
 	private int missilesLaunched;
+	private Vector3 aboveLocation;
 
 	void Awake() {
 		if (theSignal) {

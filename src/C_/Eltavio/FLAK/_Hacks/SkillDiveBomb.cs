@@ -8,6 +8,7 @@ public partial class SkillDiveBomb : Skill {
     public event EntityEvent OnAboutToSmash;
 
     private TankDriver _TankDriver;
+    private Vector3 difference;
 
 	[Header ("The force applied each frame to the upwards axis")] public float jumpForce;
 	[Header ("How much to reduce the upward force each frame")] public float falloffSize;
