@@ -1,5 +1,6 @@
 // The host's player: starts the game in "LoginGUI" and carries out the typed commands that stand in for touches and the screen.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -17,6 +18,8 @@ public static class Player
   click PATH          tap the button, toggle or object at PATH (a name, or a path from a root object: Canvas/Panel/Button)
   type PATH TEXT      type TEXT into the input field at PATH and end editing
   toggle PATH on|off  set the toggle at PATH
+  tap PATH|X,Y,Z      tap the stage at the object at PATH, or at a world point, on the screen's tap-to-attack area
+  drag PATH PATH...   touch the stage at the first object and drag over the others, then lift
   show                print the active objects, with their texts and controls
   scene               print the active scene
   help                print this
@@ -49,6 +52,8 @@ public static class Player
 				case "click": Click(Find(Rest(parts, 1))); Engine.Step(); break;
 				case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); Engine.Step(); break;
 				case "toggle": Toggle(Find(parts[1]), parts.Length < 3 || parts[2] != "off"); Engine.Step(); break;
+				case "tap": Tap(Rest(parts, 1)); Engine.Step(); break;
+				case "drag": Drag(Rest(parts, 1).Split(' ', StringSplitOptions.RemoveEmptyEntries)); Engine.Step(); break;
 				default: output.WriteLine("Unknown command '" + parts[0] + "'. Type 'help'."); break;
 			}
 		}
@@ -78,6 +83,53 @@ public static class Player
 		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
 		if (ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler) == null)
 			throw new ArgumentException("Nothing to tap at '" + go.name + "'.");
+	}
+
+	/// A touch on the stage: pointer down, up and click at the screen point where the game camera sees the object or point.
+	public static void Tap(string at)
+	{
+		GameObject area = TapArea();
+		var data = new PointerEventData(EventSystem.current) { pointerPress = area, position = ScreenPoint(at) };
+		ExecuteEvents.ExecuteHierarchy(area, data, ExecuteEvents.pointerDownHandler);
+		ExecuteEvents.ExecuteHierarchy(area, data, ExecuteEvents.pointerUpHandler);
+		ExecuteEvents.ExecuteHierarchy(area, data, ExecuteEvents.pointerClickHandler);
+	}
+
+	/// A finger put down at the first object or point, dragged over the others and lifted (no click).
+	public static void Drag(string[] over)
+	{
+		if (over.Length == 0) throw new ArgumentException("drag needs at least one object or point.");
+		GameObject area = TapArea();
+		var data = new PointerEventData(EventSystem.current) { pointerPress = area, position = ScreenPoint(over[0]) };
+		ExecuteEvents.ExecuteHierarchy(area, data, ExecuteEvents.pointerDownHandler);
+		foreach (string at in over.Skip(1))
+		{
+			data.position = ScreenPoint(at);
+			ExecuteEvents.ExecuteHierarchy(area, data, ExecuteEvents.dragHandler);
+		}
+		ExecuteEvents.ExecuteHierarchy(area, data, ExecuteEvents.pointerUpHandler);
+	}
+
+	static GameObject TapArea()
+	{
+		TapToAttackControl area = UnityEngine.Object.FindObjectOfType<TapToAttackControl>();
+		if (area == null || Stage.instance == null) throw new ArgumentException("No stage to tap.");
+		return area.gameObject;
+	}
+
+	/// Where the game camera shows an object (its collider's centre) or a world point "x,y,z".
+	static Vector2 ScreenPoint(string at)
+	{
+		string[] xyz = at.Split(',');
+		Vector3 world;
+		if (xyz.Length == 3) world = new Vector3(float.Parse(xyz[0], CultureInfo.InvariantCulture), float.Parse(xyz[1], CultureInfo.InvariantCulture), float.Parse(xyz[2], CultureInfo.InvariantCulture));
+		else
+		{
+			GameObject go = Find(at);
+			Collider collider = go.GetComponentInChildren<Collider>();
+			world = collider != null ? collider.bounds.center : go.transform.position;
+		}
+		return Stage.instance.gameCamera.WorldToScreenPoint(world);
 	}
 
 	public static void Type(GameObject go, string text)

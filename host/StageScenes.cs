@@ -32,6 +32,7 @@ public static class StageScenes
 		Engine.RegisterPrefab("prefabs/ant0", () => Insect("ant0"));
 		Engine.RegisterPrefab("prefabs/insectCaptureEffect", () => Make("insectCaptureEffect", null));
 		Engine.RegisterPrefab("prefabs/Marker", () => Make("Marker", null));
+		WeaponPrefabs.Register();
 	}
 
 	/// A stage scene. A scene opened directly (the prologue) names its stage; the others play GameManager's active stage.
@@ -49,7 +50,8 @@ public static class StageScenes
 		GameObject sounds = Make("Sounds", null);
 		sounds.AddComponent<EnvSoundList>().clips = Enum.GetNames(typeof(EnvSFX)).Select(Asset<AudioClip>).ToArray();
 		sounds.AddComponent<MixerController>().SoundEffect = Asset<AudioMixerGroup>("SoundEffect");
-		sounds.AddComponent<WeaponSoundList>();
+		WeaponSoundList weaponSounds = sounds.AddComponent<WeaponSoundList>();
+		foreach (FieldInfo clips in typeof(WeaponSoundList).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) clips.SetValue(weaponSounds, new[] { Asset<AudioClip>(clips.Name) });
 
 		// The local player's actor: its tank spawns at the start point.
 		GameObject playerEntities;
@@ -176,6 +178,7 @@ public static class StageScenes
 			onCaptured.actions = new EventResponderAction[] { countCaptured, cleared };
 		}
 		else onCaptured.actions = new EventResponderAction[] { countCaptured };
+		WeaponPrefabs.Stage(stage);
 	}
 
 	// --- Stage parts ---
@@ -205,6 +208,7 @@ public static class StageScenes
 	static T Zone<T>(string name, Vector3 position, Vector3 size) where T : Component
 	{
 		GameObject go = Make(name, null);
+		go.layer = WeaponPrefabs.IgnoreRaycastLayer;
 		go.transform.position = position;
 		BoxCollider box = go.AddComponent<BoxCollider>();
 		box.size = size;
@@ -252,7 +256,7 @@ public static class StageScenes
 		tank.cameraDolley = Make("CameraDolley", go.transform).AddComponent<TankCameraDolley>();
 		GameObject turret = Make("Turret", model.transform);
 		tank.tapFireTurretCtrl = turret.AddComponent<TankTurretController>();
-		tank.tapFireTurretCtrl.turretParts = new TankTurretPart[0];
+		tank.tapFireTurretCtrl.turretParts = new[] { new TankTurretPart { transform = turret.transform, rot_x_delta = 30f, rot_y_delta = 180f } };
 		tank.cannonFirePt = Make("CannonFirePoint", turret.transform).transform;
 		tank.cannonFireAnim = turret.AddComponent<Animation>();
 		return go;

@@ -16,7 +16,9 @@ namespace UnityEngine
 		static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
 		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-		internal static void Reset() { ignored.Clear(); touching.Clear(); }
+		static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
+		internal static void Reset() { ignored.Clear(); ignoredLayers.Clear(); touching.Clear(); }
 
 		internal static IEnumerable<Collider> AllColliders() =>
 			Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled);
@@ -28,6 +30,13 @@ namespace UnityEngine
 		{
 			if (ignore) { ignored.Add((collider1, collider2)); ignored.Add((collider2, collider1)); }
 			else { ignored.Remove((collider1, collider2)); ignored.Remove((collider2, collider1)); }
+		}
+
+		/// The project's layer collision matrix: pairs of layers whose colliders are never reported to each other.
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			if (ignore) { ignoredLayers.Add((layer1, layer2)); ignoredLayers.Add((layer2, layer1)); }
+			else { ignoredLayers.Remove((layer1, layer2)); ignoredLayers.Remove((layer2, layer1)); }
 		}
 
 		// --- Queries ---
@@ -120,7 +129,7 @@ namespace UnityEngine
 				{
 					Collider a = colliders[i], b = colliders[j];
 					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if (ra == rb || ignored.Contains((a, b))) continue;
+					if (ra == rb || ignored.Contains((a, b)) || ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
 					if (a.bounds.Intersects(b.bounds)) now.Add((a, b));
 				}
 

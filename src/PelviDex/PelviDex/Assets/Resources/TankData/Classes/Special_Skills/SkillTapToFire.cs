@@ -23,7 +23,7 @@ public partial class SkillTapToFire : Skill
     }
     public ITargettable GetLockedOnTarget()
     {
-        return _lockOnActive ? _chainFireTargets[0] : null;
+        return _lockOnActive && _chainFireTargets.Count > 0 ? _chainFireTargets[0] : null;
     }
 
     private void OnDestroy()

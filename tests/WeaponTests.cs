@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+
+// The tank's weapons, skills and projectiles and tap to attack, run in the prologue as the program runs them: the
+// host's typed taps on the stage, the skills' prefabs that the tank loads by path, and the game's own classes.
+public class WeaponTests : IDisposable
+{
+	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
+
+	public WeaponTests()
+	{
+		GameSparksServer.Reset();
+	}
+
+	public void Dispose()
+	{
+		GameSparksServer.Reset();
+		Directory.Delete(root, true);
+	}
+
+	/// A new player registers and is sent into the prologue; runs until the tank and an insect are there.
+	void StartInPrologue()
+	{
+		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
+			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameEntity.ResetEntityReferenceCache();
+		EntityEvents.ResetListenerCache();
+		Agent.ResetAgentReferenceCache();
+		Player.Start(Path.Combine(root, "A"));
+		Engine.Run(5);
+		foreach (string command in new[] { "click StartButton", "click Button1", "type Input Alice", "click Button1" })
+			Player.Command(command, new StringWriter());
+		Assert.True(Engine.RunUntil(() => Stage.instance != null && Tank != null && Insects().Count > 0), Player.Show() + string.Join("\n", Engine.errors));
+		Engine.Run(2);
+	}
+
+	static AgentTank Tank => Stage.instance.localHumanActor == null ? null : (AgentTank)Stage.instance.localHumanActor.mainAgent;
+	static List<AgentInsect> Insects() => Agent.GetAllAgents(AgentType.Insect).Where(a => a != null).Cast<AgentInsect>().ToList();
+	static void RunSeconds(float seconds) => Engine.Run(Mathf.CeilToInt(seconds / Engine.FrameStep));
+	static void Command(string line) => Player.Command(line, new StringWriter());
+
+	/// Moves the tank (or an insect) clear of the stage's start area, whose trigger would stop the bullets there.
+	static void MoveTo(Agent agent, Vector3 position)
+	{
+		agent.transform.position = position;
+		Engine.Run(2);
+	}
+
+	// --- Tap to attack ---
+
+	[Fact]
+	public void TappingAnInsectLocksOnTurnsTheTurretToItAndFiresWhenItFacesIt()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-45f, 0f, 0f));
+		AgentInsect insect = Insects()[0];
+		insect.name = "Target";
+		Quaternion turret = Tank.tapFireTurretCtrl.transform.rotation;
+
+		Command("tap Target");
+		Assert.Same(insect, Tank.CurrentTapToFireWpn.GetLockedOnTarget());
+		Assert.True(Engine.RunUntil(() => Tank.tapFireTurretCtrl.FacingTargetDirection() && Object.FindObjectOfType<EntityProjectileBullet>() != null, 100));
+		Assert.NotEqual(turret, Tank.tapFireTurretCtrl.transform.rotation);
+		Vector3 toInsect = (insect.GetBullseyePt() - Tank.cannonFirePt.position).normalized;
+		Assert.True(Vector3.Angle(Tank.tapFireTurretCtrl.transform.forward, new Vector3(toInsect.x, 0f, toInsect.z)) < 8f);
+
+		Assert.True(Engine.RunUntil(() => insect == null || insect.hp <= 0f, 200));
+		RunSeconds(1f);
+		Assert.Null(Tank.CurrentTapToFireWpn.GetLockedOnTarget()); // a dead target's lock-on ends
+	}
+
+	[Fact]
+	public void TappingTheGroundFiresAtThePoint()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(40f, 0f, -10f)); // no insect in the tap's direction
+		Vector3 point = new Vector3(60f, -6f, 20f);
+
+		Command("tap 60,-6,20");
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<EntityProjectileBullet>() != null, 100));
+		EntityProjectileBullet bullet = Object.FindObjectOfType<EntityProjectileBullet>();
+		Vector3 flight = bullet.GetComponent<Rigidbody>().velocity;
+		Assert.True(Vector3.Angle(new Vector3(flight.x, 0f, flight.z), new Vector3(point.x - Tank.transform.position.x, 0f, point.z - Tank.transform.position.z)) < 10f, flight.ToString());
+		Assert.Null(Tank.CurrentTapToFireWpn.GetLockedOnTarget());
+	}
+
+	[Fact]
+	public void DartsToggledInPlaceOfTheMissilesCaptureATappedInsect()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-30f, 0f, 0f));
+		Insects()[0].name = "Target";
+		Tank.ToggleDartsOrDefault(true);
+		Assert.Equal("default_darts0", Tank.CurrentTapToFireWpn.SkillDataID);
+		int captures = 0;
+		EntityEvents.OnCaptureInsect += (sender, args) => captures++;
+
+		Command("tap Target");
+		Assert.True(Engine.RunUntil(() => captures > 0, 300), string.Join("\n", Engine.errors));
+	}
+}
