@@ -256,7 +256,7 @@ public static class StageScenes
 		tank.cameraDolley = Make("CameraDolley", go.transform).AddComponent<TankCameraDolley>();
 		GameObject turret = Make("Turret", model.transform);
 		tank.tapFireTurretCtrl = turret.AddComponent<TankTurretController>();
-		tank.tapFireTurretCtrl.turretParts = new[] { new TankTurretPart { transform = turret.transform, rot_x_delta = 30f, rot_y_delta = 180f } };
+		tank.tapFireTurretCtrl.turretParts = new[] { new TankTurretPart { transform = turret.transform, rot_x_delta = 30f, rot_y_delta = 180f, rotationSpeed = 50f } };
 		tank.cannonFirePt = Make("CannonFirePoint", turret.transform).transform;
 		tank.cannonFireAnim = turret.AddComponent<Animation>();
 		return go;

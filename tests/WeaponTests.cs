@@ -91,6 +91,21 @@ public class WeaponTests : IDisposable
 	}
 
 	[Fact]
+	public void DraggingOverTargetsChainsThemAndTheMissilesGoAtEachInTurn()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-30f, 0f, 5f));
+		AgentInsect insect = Insects()[0];
+		insect.name = "Target";
+		EntityStructureNest nest = Object.FindObjectOfType<EntityStructureNest>();
+		float nestHP = nest.hp;
+
+		Command("drag Target Nest");
+		Assert.Null(Tank.CurrentTapToFireWpn.GetLockedOnTarget()); // a chain is not locked on
+		Assert.True(Engine.RunUntil(() => (insect == null || insect.hp <= 0f) && nest.hp < nestHP, 400));
+	}
+
+	[Fact]
 	public void DartsToggledInPlaceOfTheMissilesCaptureATappedInsect()
 	{
 		StartInPrologue();
