@@ -119,4 +119,38 @@ public class WeaponTests : IDisposable
 		Command("tap Target");
 		Assert.True(Engine.RunUntil(() => captures > 0, 300), string.Join("\n", Engine.errors));
 	}
+
+	// --- Skills ---
+
+	/// The tank with one skill in its slot (as the tutorial's change-skill action puts it there), clear of the start area.
+	Skill StartWithSkill(string skillID)
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-30f, 0f, 0f));
+		Tank.ReplaceSkills(skillID, "", "");
+		Engine.Run(1);
+		return Tank.AttackSkill();
+	}
+
+	[Theory]
+	[InlineData("boost0"), InlineData("jump0"), InlineData("hover0"), InlineData("fly0"), InlineData("ram0"), InlineData("sting0")]
+	[InlineData("damagereducer0"), InlineData("shell0"), InlineData("molt0"), InlineData("camo0"), InlineData("slash0"), InlineData("superbomb0")]
+	[InlineData("stun0"), InlineData("flamethrower0"), InlineData("adrenaline0"), InlineData("rapidfire0"), InlineData("radar0")]
+	public void EachSkillIsOnForItsDurationThenRefusedUntilItsCooldownEnds(string skillID)
+	{
+		Skill skill = StartWithSkill(skillID);
+		Assert.Equal(skillID, skill.SkillDataID);
+		int errors = Engine.errors.Count;
+
+		Assert.True(skill.Use());
+		Assert.True(skill.enabled);
+		Engine.Run(1);
+		Assert.True(skill.cooldownRemaining > 0f);
+		Assert.False(skill.Use()); // on cooldown
+		RunSeconds(skill.duration + 0.1f);
+		Assert.False(skill.enabled); // its duration is over
+		RunSeconds(skill.cooldown - skill.duration);
+		Assert.True(skill.Use());
+		Assert.DoesNotContain(Engine.errors.Skip(errors), e => e.Contains("Exception") && !e.Contains("EnvironmentSpotlight"));
+	}
 }

@@ -48,7 +48,7 @@ public class SkillFlameThrower : Skill
            	{
 	           	Debug.LogError("skillSound not assigned.\n");
            	}
-			
+			return true;
 		}
 		return false;
 	}
