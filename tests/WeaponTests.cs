@@ -136,7 +136,7 @@ public class WeaponTests : IDisposable
 	[InlineData("boost0"), InlineData("jump0"), InlineData("hover0"), InlineData("fly0"), InlineData("ram0"), InlineData("sting0")]
 	[InlineData("damagereducer0"), InlineData("shell0"), InlineData("molt0"), InlineData("camo0"), InlineData("slash0"), InlineData("superbomb0")]
 	[InlineData("stun0"), InlineData("flamethrower0"), InlineData("adrenaline0"), InlineData("rapidfire0"), InlineData("radar0")]
-	public void EachSkillIsOnForItsDurationThenRefusedUntilItsCooldownEnds(string skillID)
+	public void EachSkillIsUsedThenRefusedUntilItsCooldownEnds(string skillID)
 	{
 		Skill skill = StartWithSkill(skillID);
 		Assert.Equal(skillID, skill.SkillDataID);
@@ -147,10 +147,52 @@ public class WeaponTests : IDisposable
 		Engine.Run(1);
 		Assert.True(skill.cooldownRemaining > 0f);
 		Assert.False(skill.Use()); // on cooldown
-		RunSeconds(skill.duration + 0.1f);
-		Assert.False(skill.enabled); // its duration is over
-		RunSeconds(skill.cooldown - skill.duration);
+		RunSeconds(skill.cooldown);
 		Assert.True(skill.Use());
 		Assert.DoesNotContain(Engine.errors.Skip(errors), e => e.Contains("Exception") && !e.Contains("EnvironmentSpotlight"));
+	}
+
+	[Fact]
+	public void SkillsDoWhatTheySayForTheirDuration()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-30f, 0f, 20f));
+		AgentInsect insect = Insects()[0]; // 10 m away
+		Tank.ReplaceSkills("stun0", "damagereducer0", "camo0");
+		Engine.Run(1);
+
+		// stun: the insects around stop thinking for the stun's time
+		Assert.True(Tank.AttackSkill().Use());
+		Engine.Run(2);
+		Assert.False(insect.GetComponent<BehaviourMachine.StateMachine>().enabled);
+		RunSeconds(3f);
+		Assert.True(insect.GetComponent<BehaviourMachine.StateMachine>().enabled);
+
+		// damage reducer: half the damage while it lasts, all of it after
+		Assert.True(Tank.DefenseSkill().Use());
+		float hp = Tank.hp;
+		Tank.Damage(insect, "crush0", 100f);
+		Assert.Equal(hp - 50f, Tank.hp, 1);
+		RunSeconds(5.1f);
+		Tank.Damage(insect, "crush0", 100f);
+		Assert.Equal(hp - 150f, Tank.hp, 1);
+
+		// camo: hidden for its duration
+		Assert.True(Tank.UtilitySkill().Use());
+		Assert.True(Tank.isCamouflaged);
+		RunSeconds(5.1f);
+		Assert.False(Tank.isCamouflaged);
+
+		// rapid fire halves the missiles' reload for its duration; adrenaline cuts the other skills' cooldowns
+		Tank.ReplaceSkills("rapidfire0", "", "adrenaline0");
+		Engine.Run(1);
+		GenericWeaponController missiles = Tank.GetDefaultMissileSkill().GetComponent<GenericWeaponController>();
+		Assert.True(Tank.AttackSkill().Use());
+		Assert.Equal(1f, missiles.reloadTime, 2);
+		float cooldown = Tank.AttackSkill().cooldownRemaining;
+		Assert.True(Tank.UtilitySkill().Use());
+		Assert.True(Tank.AttackSkill().cooldownRemaining < cooldown - 4f);
+		RunSeconds(5.1f);
+		Assert.Equal(2f, missiles.reloadTime, 2);
 	}
 }

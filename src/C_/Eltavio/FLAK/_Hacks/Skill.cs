@@ -72,7 +72,7 @@ public class Skill : MonoBehaviour {
         return true;
     }
 
-    void LateUpdate() { // not Update, which seven skills hide with their own
+    void Update() {
         if (duration > 0.0f && _durationTimer.timeRemaining <= 0.0f) {
             enabled = false;
         } else {

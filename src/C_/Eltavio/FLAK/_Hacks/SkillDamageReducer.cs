@@ -32,6 +32,7 @@ public class SkillDamageReducer : Skill {
             float finalDamage = damageAmount * reduceValue;
             float reflectedDamage = finalDamage - damageAmount;
 
+            if (OnDamagedReduced != null) // nothing listens in the game
             OnDamagedReduced(_tank, new EntityEventArgs(_tank, EFEvent.OnDamageReducedTo, null, null, 0, reflectedDamage));
             return finalDamage - damageAmount;
         }
