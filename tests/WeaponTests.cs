@@ -195,4 +195,109 @@ public class WeaponTests : IDisposable
 		RunSeconds(5.1f);
 		Assert.Equal(2f, missiles.reloadTime, 2);
 	}
+
+	// --- Weapons ---
+
+	/// A weapon on the tank, fired from its cannon at what the turret faces, initialized as a skill initializes it.
+	GenericWeaponController TankWeapon(GenericWeaponController.GenericWeaponFireBehavior behaviour, float power, string bullet = null)
+	{
+		GameObject go = new GameObject("Weapon");
+		go.transform.SetParent(Tank.transform, false);
+		GenericWeaponController weapon = go.AddComponent<GenericWeaponController>();
+		weapon.autoInitializeFromProperties = false;
+		weapon.firePoints = new WeaponFirePoint[0];
+		weapon.firingBehavior = behaviour;
+		weapon.power = power;
+		weapon.bulletPrefab = bullet;
+		weapon.reloadTime = 0.5f;
+		weapon.instant_hitLayerMask = Physics.DefaultRaycastLayers & ~(1 << 15);
+		weapon.Initialize(Tank, UnitSettingsDatabase.instance.GetSkill("default_missiles0"), new[] { new WeaponFirePoint { transform = Tank.cannonFirePt } });
+		Engine.Run(1);
+		return weapon;
+	}
+
+	/// The tank clear of the start area, its turret turned to the field's insect straight ahead.
+	AgentInsect StartFacingAnInsect()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-30f, 0f, 0f));
+		AgentInsect insect = Insects()[0];
+		Tank.tapFireTurretCtrl.SetTarget(insect.GetBullseyePt(), true);
+		return insect;
+	}
+
+	[Fact]
+	public void AnAlwaysHitWeaponWaitsItsChargeUpAndSyncDealsItsDamageAndDamageOverTimeThenReloads()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		GenericWeaponController weapon = TankWeapon(GenericWeaponController.GenericWeaponFireBehavior.AlwaysHit, 10f);
+		weapon.chargeupTimeDelay = 0.5f;
+		weapon.animationSyncDelay = 0.2f;
+		weapon.ApplyDotOnMelee = true;
+		weapon.DOTDamager = Resources.Load<GameObject>("effects/dot");
+		weapon.DOTDuration = 2f;
+		float hp = insect.hp;
+
+		weapon.Fire(new ITargettable[] { insect });
+		Assert.False(weapon.isReady);
+		RunSeconds(0.6f);
+		Assert.Equal(hp, insect.hp); // still charging up and syncing
+		RunSeconds(0.2f);
+		Assert.True(insect.hp <= hp - 10f);
+		Assert.NotNull(insect.GetComponentInChildren<DOTRoundsDamager>());
+		weapon.Fire(new ITargettable[] { insect }); // refused while reloading
+		RunSeconds(1.5f);
+		Assert.True(weapon.isReady);
+		Assert.True(insect.hp < hp - 20f); // the damage over time ticks
+		RunSeconds(1f);
+		Assert.Null(insect.GetComponentInChildren<DOTRoundsDamager>());
+	}
+
+	[Fact]
+	public void BulletBombBallisticAndGuidedShotsDealTheirDamageToTheirTarget()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		foreach (var shot in new[] {
+			(GenericWeaponController.GenericWeaponFireBehavior.BulletOrBomb, WeaponPrefabs.Missile),
+			(GenericWeaponController.GenericWeaponFireBehavior.AOE, WeaponPrefabs.Bomb),
+			(GenericWeaponController.GenericWeaponFireBehavior.Ballistic, WeaponPrefabs.Guided),
+			(GenericWeaponController.GenericWeaponFireBehavior.BallisticGuided, WeaponPrefabs.Guided) })
+		{
+			GenericWeaponController weapon = TankWeapon(shot.Item1, 10f, shot.Item2);
+			float hp = insect.hp;
+			weapon.Fire(new ITargettable[] { insect });
+			Assert.True(Engine.RunUntil(() => insect.hp < hp, 150), shot.ToString());
+			Engine.Run(10);
+			Assert.Equal(hp - 10f, insect.hp); // once, a bomb's blast too
+			Assert.Null(Object.FindObjectOfType<EntityProjectile>());
+		}
+	}
+
+	[Fact]
+	public void InstantRaycastAndLightningHitWhatIsAheadAndChainLightningJumpsWithRisingDamage()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		foreach (var behaviour in new[] { GenericWeaponController.GenericWeaponFireBehavior.InstantRaycast, GenericWeaponController.GenericWeaponFireBehavior.Lightning })
+		{
+			GenericWeaponController weapon = TankWeapon(behaviour, 10f);
+			weapon.firePrefab = Resources.Load<GameObject>(behaviour == GenericWeaponController.GenericWeaponFireBehavior.Lightning ? "effects/lightning" : "effects/instantBullet");
+			float hp = insect.hp;
+			weapon.Fire();
+			Engine.Run(2);
+			Assert.Equal(hp - 10f, insect.hp);
+			Assert.NotNull(Object.FindObjectOfType<InstantBulletParticlePair>()); // the shot's effect, from the cannon to the hit
+		}
+
+		EntityStructureNest nest = Object.FindObjectOfType<EntityStructureNest>();
+		Tank.ReplaceSkills("lightning0", "", "");
+		Engine.Run(1);
+		Tank.UseAttackSkill();
+		Assert.Same(Tank.AttackSkill(), Tank.CurrentTapToFireWpn);
+		float insectHP = insect.hp, nestHP = nest.hp;
+		insect.name = "Target";
+		Command("drag Target Nest");
+		Assert.True(Engine.RunUntil(() => nest.hp < nestHP, 100), insect.hp + " " + insectHP + " " + nest.hp + string.Join("\n", Engine.errors.Where(e => !e.Contains("Spotlight"))));
+		Assert.Equal(insectHP - 50f, insect.hp);
+		Assert.Equal(nestHP - 100f, nest.hp); // the second link hits harder
+	}
 }

@@ -61,7 +61,7 @@ namespace UnityEngine
 				if (!InMask(c, layerMask) || !Queried(c, q)) continue;
 				Bounds b = c.bounds;
 				float distance;
-				if (b.Contains(ray.origin)) distance = 0f;
+				if (b.Contains(ray.origin)) continue; // as in Unity, a ray that starts inside a collider does not hit it
 				else if (!b.IntersectRay(ray, out distance)) continue;
 				if (distance > maxDistance) continue;
 				Vector3 point = ray.GetPoint(distance);
@@ -96,7 +96,7 @@ namespace UnityEngine
 				Bounds b = c.bounds;
 				b.Expand(radius * 2f);
 				float distance;
-				if (b.Contains(ray.origin)) distance = 0f;
+				if (b.Contains(ray.origin)) continue; // as in Unity, a ray that starts inside a collider does not hit it
 				else if (!b.IntersectRay(ray, out distance)) continue;
 				if (distance > maxDistance || distance >= best) continue;
 				best = distance;

@@ -456,7 +456,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 			
 			if (!string.IsNullOrEmpty(this.bulletPrefab)) {
 				GameEntity.Instantiate( this.bulletPrefab, this.ownerEntity.owner, this.ownerEntity,
-					cog.position + cog.forward*this.spawnOffset, cog.rotation, this.ownerEntity.GUID, this.SourceSkill.id, this.owner.GetModifiedSendDamage(this.power), cog, chain[0].transform.position );
+					cog.position + cog.forward*this.spawnOffset, cog.rotation, this.ownerEntity.GUID, this.SourceSkill.id, this.owner.GetModifiedSendDamage(this.power), cog.position, chain[0].transform.position );
 			}
 			if (this.firePoints[i].animation !=null){
 				this.firePoints[i].animation.Play();
