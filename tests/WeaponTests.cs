@@ -300,4 +300,40 @@ public class WeaponTests : IDisposable
 		Assert.Equal(insectHP - 50f, insect.hp);
 		Assert.Equal(nestHP - 100f, nest.hp); // the second link hits harder
 	}
+
+	// --- Projectiles ---
+
+	[Fact]
+	public void ArtilleryDropsItsMissilesWithThePowerGivenAndEachGoesWhenItHits()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		float hp = insect.hp;
+
+		// the signal lands on the insect, as the artillery skill's weapon would fire it
+		GameEntity.Instantiate("bullets/artillery", Tank.owner, Tank, insect.transform.position, Quaternion.identity, Tank.GUID, "0029artillery_strike0", 30f);
+		RunSeconds(0.4f);
+		Assert.Equal(hp, insect.hp); // the strike waits for its launch
+		Assert.True(Engine.RunUntil(() => insect.hp <= hp - 90f, 150));
+		Engine.Run(30);
+		Assert.Equal(hp - 90f, insect.hp); // three missiles of the power given
+		Assert.Empty(Object.FindObjectsOfType<ArtilleryDamager>());
+	}
+
+	[Fact]
+	public void ATimeBombCountsDownThenExplodesOnceOverItsRadius()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		float hp = insect.hp;
+
+		EntityProjectileBomb bomb = (EntityProjectileBomb)GameEntity.Instantiate("bullets/timebomb", Tank.owner, Tank, insect.transform.position + new Vector3(4f, 0f, 0f), Quaternion.identity, Tank.GUID, "0045time_bomb0", 30f, Vector3.zero);
+		Engine.Run(2);
+		UnityEngine.UI.Text fuse = bomb.GetComponentInChildren<UnityEngine.UI.Text>();
+		Assert.Equal("99%", fuse.text);
+		RunSeconds(1.5f);
+		Assert.Equal("49%", fuse.text);
+		Assert.Equal(hp, insect.hp);
+		RunSeconds(1.6f);
+		Assert.Equal(hp - 30f, insect.hp);
+		Assert.True(bomb == null);
+	}
 }

@@ -78,6 +78,7 @@ public class EntityProjectileBomb : EntityProjectile {
         {
             GameObject go = hitColliders[i].attachedRigidbody != null ? hitColliders[i].attachedRigidbody.gameObject : hitColliders[i].gameObject;
             DoDamage(go, transform.position);
+            break; // DoDamage already hurts everything in the radius, once
         }
     }
 

@@ -27,6 +27,7 @@ public class ArtilleryDamager : MonoBehaviour {
 	public virtual void Configure(string firedByGUID, string firedBySkill, float power) {
 		this.firedByGUID = firedByGUID;
 		this.firedBySkill = firedBySkill;
+		this.power = power;
 	}
 
 	void OnCollisionEnter(Collision collision) {
@@ -81,7 +82,7 @@ public class ArtilleryDamager : MonoBehaviour {
 		{
 			thisCollider.enabled = false;
 		}
-		if (string.IsNullOrEmpty(firedByGUID))
+		if (!string.IsNullOrEmpty(firedByGUID))
 		{
 			Destroy(gameObject, 0.5f);
 		}
