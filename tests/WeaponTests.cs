@@ -32,7 +32,7 @@ public class WeaponTests : IDisposable
 		GameEntity.ResetEntityReferenceCache();
 		EntityEvents.ResetListenerCache();
 		Agent.ResetAgentReferenceCache();
-		Player.Start(Path.Combine(root, "A"));
+		Player.Start(Path.Combine(root, Guid.NewGuid().ToString("N")));
 		Engine.Run(5);
 		foreach (string command in new[] { "click StartButton", "click Button1", "type Input Alice", "click Button1" })
 			Player.Command(command, new StringWriter());
@@ -335,5 +335,49 @@ public class WeaponTests : IDisposable
 		RunSeconds(1.6f);
 		Assert.Equal(hp - 30f, insect.hp);
 		Assert.True(bomb == null);
+	}
+
+	[Fact]
+	public void MovementSkillsMoveTheTankForTheirTime()
+	{
+		Skill boost = StartWithSkill("boost0");
+		com.ootii.Actors.TankDriver driver = Tank.GetComponent<com.ootii.Actors.TankDriver>();
+		float speed = driver.MovementSpeed;
+		Assert.True(boost.Use());
+		RunSeconds(0.5f);
+		Assert.Equal(speed * 1.5f, driver.MovementSpeed, 2);
+		RunSeconds(4f);
+		Assert.Equal(speed, driver.MovementSpeed, 2);
+
+		Tank.ReplaceSkills("hover0", "jump0", "fly0");
+		Engine.Run(1);
+		Assert.True(Tank.AttackSkill().Use());
+		RunSeconds(1f);
+		Assert.InRange(Tank.transform.position.y, 2f, 3.5f); // at its hover height, bobbing
+
+		Vector3 start = Tank.transform.position;
+		Assert.True(Tank.UtilitySkill().Use());
+		RunSeconds(1f);
+		Assert.True(Tank.transform.position.z > start.z + 1f); // flying ahead
+		RunSeconds(4f);
+
+		float y = Tank.transform.position.y;
+		Assert.True(Tank.DefenseSkill().Use());
+		RunSeconds(0.5f);
+		Assert.True(Tank.transform.position.y > y + 1f); // up in a jump
+	}
+
+	[Fact]
+	public void AttackSkillsHurtTheInsectsInTheirReach()
+	{
+		foreach (string id in new[] { "superbomb0", "flamethrower0", "slash0", "ram0" })
+		{
+			Skill skill = StartWithSkill(id);
+			AgentInsect insect = Insects()[0];
+			MoveTo(Tank, insect.transform.position - new Vector3(0f, 0f, 4f));
+			float hp = insect.hp;
+			Assert.True(skill.Use());
+			Assert.True(Engine.RunUntil(() => insect == null || insect.hp < hp, 100), id + " " + insect.transform.position + " " + Tank.transform.position);
+		}
 	}
 }
