@@ -380,4 +380,23 @@ public class WeaponTests : IDisposable
 			Assert.True(Engine.RunUntil(() => insect == null || insect.hp < hp, 100), id + " " + insect.transform.position + " " + Tank.transform.position);
 		}
 	}
+
+	[Fact]
+	public void TheShellHalvesTheDamageAndHitsBackAndTheMoltTakesNone()
+	{
+		Skill shell = StartWithSkill("shell0");
+		AgentInsect insect = Insects()[0];
+		float hp = Tank.hp, insectHP = insect.hp;
+		Assert.True(shell.Use());
+		Tank.Damage(insect, "crush0", 100f);
+		Assert.Equal(hp - 50f, Tank.hp, 1);
+		Assert.True(insect.hp < insectHP); // the shell hit back
+
+		Tank.ReplaceSkills("molt0", "", "");
+		Engine.Run(1);
+		hp = Tank.hp;
+		Assert.True(Tank.AttackSkill().Use());
+		Tank.Damage(insect, "crush0", 100f);
+		Assert.Equal(hp, Tank.hp, 1);
+	}
 }

@@ -63,6 +63,7 @@ public class SkillMolt : Skill {
 		{
 			float percentAmount = -1e10f;
 		
+		if (OnMoltDeflect != null) // nothing listens in the game
 		OnMoltDeflect(_tank, new EntityEventArgs(_tank, EFEvent.OnDamageReducedTo, null, null, 0, damageAmount) );
 		
 			return percentAmount;

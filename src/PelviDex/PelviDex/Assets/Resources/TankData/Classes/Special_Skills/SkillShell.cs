@@ -94,6 +94,7 @@ public class SkillShell : Skill
             {
                 var newDmg = damageAmount * reduceValue;
                 var damageChange = newDmg - damageAmount;
+                if (OnDamagedReduced != null) // nothing listens in the game
                 OnDamagedReduced(_tank, new EntityEventArgs(_tank, EFEvent.OnDamageReducedTo, null, null, 0, damageChange));
 
                 return newDmg - damageAmount;
