@@ -286,6 +286,8 @@ public class WeaponTests : IDisposable
 			Engine.Run(2);
 			Assert.Equal(hp - 10f, insect.hp);
 			Assert.NotNull(Object.FindObjectOfType<InstantBulletParticlePair>()); // the shot's effect, from the cannon to the hit
+			if (behaviour == GenericWeaponController.GenericWeaponFireBehavior.Lightning)
+				Assert.True(Object.FindObjectOfType<InstantBulletParticlePair_Lightning>().GetComponent<LineRenderer>().positionCount > 2); // a jagged bolt
 		}
 
 		EntityStructureNest nest = Object.FindObjectOfType<EntityStructureNest>();
@@ -398,5 +400,37 @@ public class WeaponTests : IDisposable
 		Assert.True(Tank.AttackSkill().Use());
 		Tank.Damage(insect, "crush0", 100f);
 		Assert.Equal(hp, Tank.hp, 1);
+	}
+
+	[Fact]
+	public void ADiveBombWithNoInsectBelowIsRefusedAndNotSpent()
+	{
+		Skill dive = StartWithSkill("divebomb0");
+		Assert.False(dive.Use());
+		Assert.Equal(0f, dive.cooldownRemaining);
+	}
+
+	[Fact]
+	public void AnInsectsMeleeWeaponWithStunTakesTheTanksControlForItsTime()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		GameObject go = new GameObject("Sting");
+		go.transform.SetParent(insect.transform, false);
+		GenericWeaponController weapon = go.AddComponent<GenericWeaponController>();
+		weapon.autoInitializeFromProperties = false;
+		weapon.firePoints = new WeaponFirePoint[0];
+		weapon.power = 10f;
+		weapon.ApplyStunOnMelee = true;
+		weapon.StunTime = 1f;
+		weapon.Initialize(insect, UnitSettingsDatabase.instance.GetSkill("crush0"), new[] { new WeaponFirePoint { transform = insect.transform } });
+		Engine.Run(1);
+		float hp = Tank.hp;
+
+		weapon.Fire(new ITargettable[] { Tank });
+		Engine.Run(1);
+		Assert.Equal(hp - 10f, Tank.hp);
+		Assert.False(Tank.canBeControlled);
+		RunSeconds(1.1f);
+		Assert.True(Tank.canBeControlled);
 	}
 }
