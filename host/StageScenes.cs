@@ -27,8 +27,6 @@ public static class StageScenes
 		Engine.RegisterPrefab("prefabs/" + EntitySpawnAutoActor.localCPUInsects, () => Actor<ActorCPULocalInsects>(EntitySpawnAutoActor.localCPUInsects));
 		Engine.RegisterPrefab("prefabs/Tank_Type10", () => Tank("Tank_Type10"));
 		Engine.RegisterPrefab("prefabs/Tank_Type61", () => Tank("Tank_Type61"));
-		Engine.RegisterPrefab("skills/default_missiles0", () => TapToFireSkill("default_missiles0"));
-		Engine.RegisterPrefab("skills/default_darts0", () => TapToFireSkill("default_darts0"));
 		Engine.RegisterPrefab("prefabs/ant0", () => Insect("ant0"));
 		Engine.RegisterPrefab("prefabs/insectCaptureEffect", () => Make("insectCaptureEffect", null));
 		Engine.RegisterPrefab("prefabs/Marker", () => Make("Marker", null));
@@ -259,17 +257,6 @@ public static class StageScenes
 		tank.tapFireTurretCtrl.turretParts = new[] { new TankTurretPart { transform = turret.transform, rot_x_delta = 30f, rot_y_delta = 180f, rotationSpeed = 50f } };
 		tank.cannonFirePt = Make("CannonFirePoint", turret.transform).transform;
 		tank.cannonFireAnim = turret.AddComponent<Animation>();
-		return go;
-	}
-
-	/// A tap-to-fire skill (the default missiles and darts): the skill and its weapon.
-	static GameObject TapToFireSkill(string name)
-	{
-		GameObject go = Make(name, null);
-		go.AddComponent<SkillTapToFire>();
-		GenericWeaponController weapon = go.AddComponent<GenericWeaponController>();
-		weapon.autoInitializeFromProperties = false;
-		weapon.firePoints = new WeaponFirePoint[0]; // the editor serializes an empty array, never null
 		return go;
 	}
 
