@@ -71,7 +71,9 @@ public class WeaponTests : IDisposable
 		Assert.True(Vector3.Angle(Tank.tapFireTurretCtrl.transform.forward, new Vector3(toInsect.x, 0f, toInsect.z)) < 8f);
 
 		Assert.True(Engine.RunUntil(() => insect == null || insect.hp <= 0f, 200));
-		RunSeconds(1f);
+		Assert.NotNull(Player.Find("missileExplosion(Clone)")); // where it broke
+		RunSeconds(1.2f);
+		Assert.Throws<ArgumentException>(() => Player.Find("missileExplosion(Clone)")); // gone with its particles
 		Assert.Null(Tank.CurrentTapToFireWpn.GetLockedOnTarget()); // a dead target's lock-on ends
 	}
 

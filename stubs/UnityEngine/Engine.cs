@@ -86,6 +86,7 @@ namespace UnityEngine
 			if (c.awoken || c.destroyed) return;
 			c.awoken = true;
 			if (c is MonoBehaviour) Messages.Call(c, "Awake");
+			else Messages.Invoke(c, "Awake", null, out _); // the engine's own components (a particle system plays on awake)
 			if (c is Behaviour b && b.enabled && !c.destroyed && c.gameObject.activeInHierarchy)
 			{
 				if (c is MonoBehaviour) Messages.Call(c, "OnEnable");
