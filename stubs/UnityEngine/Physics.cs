@@ -62,7 +62,7 @@ namespace UnityEngine
 				Bounds b = c.bounds;
 				float distance;
 				if (b.Contains(ray.origin)) continue; // as in Unity, a ray that starts inside a collider does not hit it
-				else if (!b.IntersectRay(ray, out distance)) continue;
+				if (!b.IntersectRay(ray, out distance)) continue;
 				if (distance > maxDistance) continue;
 				Vector3 point = ray.GetPoint(distance);
 				hits.Add(new RaycastHit { point = point, distance = distance, collider = c, normal = -ray.direction });
@@ -97,7 +97,7 @@ namespace UnityEngine
 				b.Expand(radius * 2f);
 				float distance;
 				if (b.Contains(ray.origin)) continue; // as in Unity, a ray that starts inside a collider does not hit it
-				else if (!b.IntersectRay(ray, out distance)) continue;
+				if (!b.IntersectRay(ray, out distance)) continue;
 				if (distance > maxDistance || distance >= best) continue;
 				best = distance;
 				hitInfo = new RaycastHit { point = ray.GetPoint(distance), distance = distance, collider = c, normal = -ray.direction };
