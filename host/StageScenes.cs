@@ -27,12 +27,11 @@ public static class StageScenes
 		Engine.RegisterPrefab("prefabs/" + EntitySpawnAutoActor.localCPUInsects, () => Actor<ActorCPULocalInsects>(EntitySpawnAutoActor.localCPUInsects));
 		Engine.RegisterPrefab("prefabs/Tank_Type10", () => Tank("Tank_Type10"));
 		Engine.RegisterPrefab("prefabs/Tank_Type61", () => Tank("Tank_Type61"));
-		Engine.RegisterPrefab("skills/default_missiles0", () => TapToFireSkill("default_missiles0"));
-		Engine.RegisterPrefab("skills/default_darts0", () => TapToFireSkill("default_darts0"));
 		Engine.RegisterPrefab("prefabs/ant0", () => Insect("ant0"));
 		Engine.RegisterPrefab("prefabs/insectCaptureEffect", () => Make("insectCaptureEffect", null));
 		Engine.RegisterPrefab("prefabs/Marker", () => Make("Marker", null));
 		AgentPrefabs.Register();
+		WeaponPrefabs.Register();
 	}
 
 	/// A stage scene. A scene opened directly (the prologue) names its stage; the others play GameManager's active stage.
@@ -51,8 +50,8 @@ public static class StageScenes
 		GameObject sounds = Make("Sounds", null);
 		sounds.AddComponent<EnvSoundList>().clips = Enum.GetNames(typeof(EnvSFX)).Select(Asset<AudioClip>).ToArray();
 		sounds.AddComponent<MixerController>().SoundEffect = Asset<AudioMixerGroup>("SoundEffect");
-		WeaponSoundList weaponSounds = sounds.AddComponent<WeaponSoundList>(); // a clip of each kind, the insects' bites among them
-		foreach (FieldInfo f in typeof(WeaponSoundList).GetFields().Where(f => f.FieldType == typeof(AudioClip[]))) f.SetValue(weaponSounds, new[] { Asset<AudioClip>(f.Name) });
+		WeaponSoundList weaponSounds = sounds.AddComponent<WeaponSoundList>();
+		foreach (FieldInfo clips in typeof(WeaponSoundList).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) clips.SetValue(weaponSounds, new[] { Asset<AudioClip>(clips.Name) });
 
 		// The local player's actor: its tank spawns at the start point.
 		GameObject playerEntities;
@@ -186,6 +185,7 @@ public static class StageScenes
 			onCaptured.actions = new EventResponderAction[] { countCaptured, cleared };
 		}
 		else onCaptured.actions = new EventResponderAction[] { countCaptured };
+		WeaponPrefabs.Stage(stage);
 	}
 
 	// --- Stage parts ---
@@ -219,6 +219,7 @@ public static class StageScenes
 	static T Zone<T>(string name, Vector3 position, Vector3 size) where T : Component
 	{
 		GameObject go = Make(name, null);
+		go.layer = WeaponPrefabs.IgnoreRaycastLayer;
 		go.transform.position = position;
 		BoxCollider box = go.AddComponent<BoxCollider>();
 		box.size = size;
@@ -266,22 +267,11 @@ public static class StageScenes
 		tank.cameraDolley = Make("CameraDolley", go.transform).AddComponent<TankCameraDolley>();
 		GameObject turret = Make("Turret", model.transform);
 		tank.tapFireTurretCtrl = turret.AddComponent<TankTurretController>();
-		tank.tapFireTurretCtrl.turretParts = new TankTurretPart[0];
+		tank.tapFireTurretCtrl.turretParts = new[] { new TankTurretPart { transform = turret.transform, rot_x_delta = 30f, rot_y_delta = 180f, rotationSpeed = 50f } };
 		tank.cannonFirePt = Make("CannonFirePoint", turret.transform).transform;
 		tank.cannonFireAnim = turret.AddComponent<Animation>();
 		// in a multiplayer stage its view sends its position (smoothed on the other clients) and its health
 		go.GetComponent<PhotonView>().ObservedComponents = new System.Collections.Generic.List<Component> { go.AddComponent<PhotonPositionInterpolation>(), tank };
-		return go;
-	}
-
-	/// A tap-to-fire skill (the default missiles and darts): the skill and its weapon.
-	static GameObject TapToFireSkill(string name)
-	{
-		GameObject go = Make(name, null);
-		go.AddComponent<SkillTapToFire>();
-		GenericWeaponController weapon = go.AddComponent<GenericWeaponController>();
-		weapon.autoInitializeFromProperties = false;
-		weapon.firePoints = new WeaponFirePoint[0]; // the editor serializes an empty array, never null
 		return go;
 	}
 

@@ -1,5 +1,4 @@
 using System; using System.Collections.Generic; using System.Linq; using System.Text; using System.Collections; using UnityEngine; using System.Threading;
-using com.ootii.Messages;
 
 public class EntityProjectileBomb : EntityProjectile {
 
@@ -79,6 +78,7 @@ public class EntityProjectileBomb : EntityProjectile {
         {
             GameObject go = hitColliders[i].attachedRigidbody != null ? hitColliders[i].attachedRigidbody.gameObject : hitColliders[i].gameObject;
             DoDamage(go, transform.position);
+            break; // DoDamage already hurts everything in the radius, once
         }
     }
 

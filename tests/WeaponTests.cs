@@ -1,0 +1,438 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+
+// The tank's weapons, skills and projectiles and tap to attack, run in the prologue as the program runs them: the
+// host's typed taps on the stage, the skills' prefabs that the tank loads by path, and the game's own classes.
+public class WeaponTests : IDisposable
+{
+	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
+
+	public WeaponTests()
+	{
+		GameSparksServer.Reset();
+	}
+
+	public void Dispose()
+	{
+		GameSparksServer.Reset();
+		Directory.Delete(root, true);
+	}
+
+	/// A new player registers and is sent into the prologue; runs until the tank and an insect are there.
+	void StartInPrologue()
+	{
+		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
+			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameEntity.ResetEntityReferenceCache();
+		EntityEvents.ResetListenerCache();
+		Agent.ResetAgentReferenceCache();
+		Player.Start(Path.Combine(root, Guid.NewGuid().ToString("N")));
+		Engine.Run(5);
+		foreach (string command in new[] { "click StartButton", "click Button1", "type Input Alice", "click Button1" })
+			Player.Command(command, new StringWriter());
+		Assert.True(Engine.RunUntil(() => Stage.instance != null && Tank != null && Insects().Count > 0), Player.Show() + string.Join("\n", Engine.errors));
+		Engine.Run(2);
+	}
+
+	static AgentTank Tank => Stage.instance.localHumanActor == null ? null : (AgentTank)Stage.instance.localHumanActor.mainAgent;
+	static List<AgentInsect> Insects() => Agent.GetAllAgents(AgentType.Insect).Where(a => a != null).Cast<AgentInsect>().ToList();
+	static void RunSeconds(float seconds) => Engine.Run(Mathf.CeilToInt(seconds / Engine.FrameStep));
+	static void Command(string line) => Player.Command(line, new StringWriter());
+
+	/// Moves the tank (or an insect) clear of the stage's start area, whose trigger would stop the bullets there.
+	static void MoveTo(Agent agent, Vector3 position)
+	{
+		agent.transform.position = position;
+		Engine.Run(2);
+	}
+
+	// --- Tap to attack ---
+
+	[Fact]
+	public void TappingAnInsectLocksOnTurnsTheTurretToItAndFiresWhenItFacesIt()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-45f, 0f, 0f));
+		AgentInsect insect = Insects()[0];
+		insect.name = "Target";
+		Quaternion turret = Tank.tapFireTurretCtrl.transform.rotation;
+
+		Command("tap Target");
+		Assert.Same(insect, Tank.CurrentTapToFireWpn.GetLockedOnTarget());
+		Assert.True(Engine.RunUntil(() => Tank.tapFireTurretCtrl.FacingTargetDirection() && Object.FindObjectOfType<EntityProjectileBullet>() != null, 100));
+		Assert.NotEqual(turret, Tank.tapFireTurretCtrl.transform.rotation);
+		Vector3 toInsect = (insect.GetBullseyePt() - Tank.cannonFirePt.position).normalized;
+		Assert.True(Vector3.Angle(Tank.tapFireTurretCtrl.transform.forward, new Vector3(toInsect.x, 0f, toInsect.z)) < 8f);
+
+		Assert.True(Engine.RunUntil(() => insect == null || insect.hp <= 0f, 200));
+		Assert.NotNull(Player.Find("missileExplosion(Clone)")); // where it broke
+		RunSeconds(1.2f);
+		Assert.Throws<ArgumentException>(() => Player.Find("missileExplosion(Clone)")); // gone with its particles
+		Assert.Null(Tank.CurrentTapToFireWpn.GetLockedOnTarget()); // a dead target's lock-on ends
+	}
+
+	[Fact]
+	public void TappingTheGroundFiresAtThePoint()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(40f, 0f, -10f)); // no insect in the tap's direction
+		Vector3 point = new Vector3(60f, -6f, 20f);
+
+		Command("tap 60,-6,20");
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<EntityProjectileBullet>() != null, 100));
+		EntityProjectileBullet bullet = Object.FindObjectOfType<EntityProjectileBullet>();
+		Vector3 flight = bullet.GetComponent<Rigidbody>().velocity;
+		Assert.True(Vector3.Angle(new Vector3(flight.x, 0f, flight.z), new Vector3(point.x - Tank.transform.position.x, 0f, point.z - Tank.transform.position.z)) < 10f, flight.ToString());
+		Assert.Null(Tank.CurrentTapToFireWpn.GetLockedOnTarget());
+	}
+
+	[Fact]
+	public void DraggingOverTargetsChainsThemAndTheMissilesGoAtEachInTurn()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-30f, 0f, 5f));
+		AgentInsect insect = Insects()[0];
+		insect.name = "Target";
+		EntityStructureNest nest = Object.FindObjectOfType<EntityStructureNest>();
+		float nestHP = nest.hp;
+
+		Command("drag Target Nest");
+		Assert.Null(Tank.CurrentTapToFireWpn.GetLockedOnTarget()); // a chain is not locked on
+		Assert.True(Engine.RunUntil(() => (insect == null || insect.hp <= 0f) && nest.hp < nestHP, 400));
+	}
+
+	[Fact]
+	public void DartsToggledInPlaceOfTheMissilesCaptureATappedInsect()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-30f, 0f, 0f));
+		Insects()[0].name = "Target";
+		Tank.ToggleDartsOrDefault(true);
+		Assert.Equal("default_darts0", Tank.CurrentTapToFireWpn.SkillDataID);
+		int captures = 0;
+		EntityEvents.OnCaptureInsect += (sender, args) => captures++;
+
+		Command("tap Target");
+		Assert.True(Engine.RunUntil(() => captures > 0, 300), string.Join("\n", Engine.errors));
+	}
+
+	// --- Skills ---
+
+	/// The tank with one skill in its slot (as the tutorial's change-skill action puts it there), clear of the start area.
+	Skill StartWithSkill(string skillID)
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-30f, 0f, 0f));
+		Tank.ReplaceSkills(skillID, "", "");
+		Engine.Run(1);
+		return Tank.AttackSkill();
+	}
+
+	[Theory]
+	[InlineData("boost0"), InlineData("jump0"), InlineData("hover0"), InlineData("fly0"), InlineData("ram0"), InlineData("sting0")]
+	[InlineData("damagereducer0"), InlineData("shell0"), InlineData("molt0"), InlineData("camo0"), InlineData("slash0"), InlineData("superbomb0")]
+	[InlineData("stun0"), InlineData("flamethrower0"), InlineData("adrenaline0"), InlineData("rapidfire0"), InlineData("radar0")]
+	public void EachSkillIsUsedThenRefusedUntilItsCooldownEnds(string skillID)
+	{
+		Skill skill = StartWithSkill(skillID);
+		Assert.Equal(skillID, skill.SkillDataID);
+		int errors = Engine.errors.Count;
+
+		Assert.True(skill.Use());
+		Assert.True(skill.enabled);
+		Engine.Run(1);
+		Assert.True(skill.cooldownRemaining > 0f);
+		Assert.False(skill.Use()); // on cooldown
+		RunSeconds(skill.cooldown);
+		Assert.True(skill.Use());
+		Assert.DoesNotContain(Engine.errors.Skip(errors), e => e.Contains("Exception") && !e.Contains("EnvironmentSpotlight"));
+	}
+
+	[Fact]
+	public void SkillsDoWhatTheySayForTheirDuration()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-30f, 0f, 20f));
+		AgentInsect insect = Insects()[0]; // 10 m away
+		Tank.ReplaceSkills("stun0", "damagereducer0", "camo0");
+		Engine.Run(1);
+
+		// stun: the insects around stop thinking for the stun's time
+		Assert.True(Tank.AttackSkill().Use());
+		Engine.Run(2);
+		Assert.False(insect.GetComponent<BehaviourMachine.StateMachine>().enabled);
+		RunSeconds(3f);
+		Assert.True(insect.GetComponent<BehaviourMachine.StateMachine>().enabled);
+
+		// damage reducer: half the damage while it lasts, all of it after
+		Assert.True(Tank.DefenseSkill().Use());
+		float hp = Tank.hp;
+		Tank.Damage(insect, "crush0", 100f);
+		Assert.Equal(hp - 50f, Tank.hp, 1);
+		RunSeconds(5.1f);
+		Tank.Damage(insect, "crush0", 100f);
+		Assert.Equal(hp - 150f, Tank.hp, 1);
+
+		// camo: hidden for its duration
+		Assert.True(Tank.UtilitySkill().Use());
+		Assert.True(Tank.isCamouflaged);
+		RunSeconds(5.1f);
+		Assert.False(Tank.isCamouflaged);
+
+		// rapid fire halves the missiles' reload for its duration; adrenaline cuts the other skills' cooldowns
+		Tank.ReplaceSkills("rapidfire0", "", "adrenaline0");
+		Engine.Run(1);
+		GenericWeaponController missiles = Tank.GetDefaultMissileSkill().GetComponent<GenericWeaponController>();
+		Assert.True(Tank.AttackSkill().Use());
+		Assert.Equal(1f, missiles.reloadTime, 2);
+		float cooldown = Tank.AttackSkill().cooldownRemaining;
+		Assert.True(Tank.UtilitySkill().Use());
+		Assert.True(Tank.AttackSkill().cooldownRemaining < cooldown - 4f);
+		RunSeconds(5.1f);
+		Assert.Equal(2f, missiles.reloadTime, 2);
+	}
+
+	// --- Weapons ---
+
+	/// A weapon on the tank, fired from its cannon at what the turret faces, initialized as a skill initializes it.
+	GenericWeaponController TankWeapon(GenericWeaponController.GenericWeaponFireBehavior behaviour, float power, string bullet = null)
+	{
+		GameObject go = new GameObject("Weapon");
+		go.transform.SetParent(Tank.transform, false);
+		GenericWeaponController weapon = go.AddComponent<GenericWeaponController>();
+		weapon.autoInitializeFromProperties = false;
+		weapon.firePoints = new WeaponFirePoint[0];
+		weapon.firingBehavior = behaviour;
+		weapon.power = power;
+		weapon.bulletPrefab = bullet;
+		weapon.reloadTime = 0.5f;
+		weapon.instant_hitLayerMask = Physics.DefaultRaycastLayers & ~(1 << 15);
+		weapon.Initialize(Tank, UnitSettingsDatabase.instance.GetSkill("default_missiles0"), new[] { new WeaponFirePoint { transform = Tank.cannonFirePt } });
+		Engine.Run(1);
+		return weapon;
+	}
+
+	/// The tank clear of the start area, its turret turned to the field's insect straight ahead.
+	AgentInsect StartFacingAnInsect()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-30f, 0f, 0f));
+		AgentInsect insect = Insects()[0];
+		Tank.tapFireTurretCtrl.SetTarget(insect.GetBullseyePt(), true);
+		return insect;
+	}
+
+	[Fact]
+	public void AnAlwaysHitWeaponWaitsItsChargeUpAndSyncDealsItsDamageAndDamageOverTimeThenReloads()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		GenericWeaponController weapon = TankWeapon(GenericWeaponController.GenericWeaponFireBehavior.AlwaysHit, 10f);
+		weapon.chargeupTimeDelay = 0.5f;
+		weapon.animationSyncDelay = 0.2f;
+		weapon.ApplyDotOnMelee = true;
+		weapon.DOTDamager = Resources.Load<GameObject>("effects/dot");
+		weapon.DOTDuration = 2f;
+		float hp = insect.hp;
+
+		weapon.Fire(new ITargettable[] { insect });
+		Assert.False(weapon.isReady);
+		RunSeconds(0.6f);
+		Assert.Equal(hp, insect.hp); // still charging up and syncing
+		RunSeconds(0.2f);
+		Assert.True(insect.hp <= hp - 10f);
+		Assert.NotNull(insect.GetComponentInChildren<DOTRoundsDamager>());
+		weapon.Fire(new ITargettable[] { insect }); // refused while reloading
+		RunSeconds(1.5f);
+		Assert.True(weapon.isReady);
+		Assert.True(insect.hp < hp - 20f); // the damage over time ticks
+		RunSeconds(1f);
+		Assert.Null(insect.GetComponentInChildren<DOTRoundsDamager>());
+	}
+
+	[Fact]
+	public void BulletBombBallisticAndGuidedShotsDealTheirDamageToTheirTarget()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		foreach (var shot in new[] {
+			(GenericWeaponController.GenericWeaponFireBehavior.BulletOrBomb, WeaponPrefabs.Missile),
+			(GenericWeaponController.GenericWeaponFireBehavior.AOE, WeaponPrefabs.Bomb),
+			(GenericWeaponController.GenericWeaponFireBehavior.Ballistic, WeaponPrefabs.Guided),
+			(GenericWeaponController.GenericWeaponFireBehavior.BallisticGuided, WeaponPrefabs.Guided) })
+		{
+			GenericWeaponController weapon = TankWeapon(shot.Item1, 10f, shot.Item2);
+			float hp = insect.hp;
+			weapon.Fire(new ITargettable[] { insect });
+			Assert.True(Engine.RunUntil(() => insect.hp < hp, 150), shot.ToString());
+			Engine.Run(10);
+			Assert.Equal(hp - 10f, insect.hp); // once, a bomb's blast too
+			Assert.Null(Object.FindObjectOfType<EntityProjectile>());
+		}
+	}
+
+	[Fact]
+	public void InstantRaycastAndLightningHitWhatIsAheadAndChainLightningJumpsWithRisingDamage()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		foreach (var behaviour in new[] { GenericWeaponController.GenericWeaponFireBehavior.InstantRaycast, GenericWeaponController.GenericWeaponFireBehavior.Lightning })
+		{
+			GenericWeaponController weapon = TankWeapon(behaviour, 10f);
+			weapon.firePrefab = Resources.Load<GameObject>(behaviour == GenericWeaponController.GenericWeaponFireBehavior.Lightning ? "effects/lightning" : "effects/instantBullet");
+			float hp = insect.hp;
+			weapon.Fire();
+			Engine.Run(2);
+			Assert.Equal(hp - 10f, insect.hp);
+			Assert.NotNull(Object.FindObjectOfType<InstantBulletParticlePair>()); // the shot's effect, from the cannon to the hit
+			if (behaviour == GenericWeaponController.GenericWeaponFireBehavior.Lightning)
+				Assert.True(Object.FindObjectOfType<InstantBulletParticlePair_Lightning>().GetComponent<LineRenderer>().positionCount > 2); // a jagged bolt
+		}
+
+		EntityStructureNest nest = Object.FindObjectOfType<EntityStructureNest>();
+		Tank.ReplaceSkills("lightning0", "", "");
+		Engine.Run(1);
+		Tank.UseAttackSkill();
+		Assert.Same(Tank.AttackSkill(), Tank.CurrentTapToFireWpn);
+		float insectHP = insect.hp, nestHP = nest.hp;
+		insect.name = "Target";
+		Command("drag Target Nest");
+		Assert.True(Engine.RunUntil(() => nest.hp < nestHP, 100), insect.hp + " " + insectHP + " " + nest.hp + string.Join("\n", Engine.errors.Where(e => !e.Contains("Spotlight"))));
+		Assert.Equal(insectHP - 50f, insect.hp);
+		Assert.Equal(nestHP - 100f, nest.hp); // the second link hits harder
+	}
+
+	// --- Projectiles ---
+
+	[Fact]
+	public void ArtilleryDropsItsMissilesWithThePowerGivenAndEachGoesWhenItHits()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		float hp = insect.hp;
+
+		// the signal lands on the insect, as the artillery skill's weapon would fire it
+		GameEntity.Instantiate("bullets/artillery", Tank.owner, Tank, insect.transform.position, Quaternion.identity, Tank.GUID, "0029artillery_strike0", 30f);
+		RunSeconds(0.4f);
+		Assert.Equal(hp, insect.hp); // the strike waits for its launch
+		Assert.True(Engine.RunUntil(() => insect.hp <= hp - 90f, 150));
+		Engine.Run(30);
+		Assert.Equal(hp - 90f, insect.hp); // three missiles of the power given
+		Assert.Empty(Object.FindObjectsOfType<ArtilleryDamager>());
+	}
+
+	[Fact]
+	public void ATimeBombCountsDownThenExplodesOnceOverItsRadius()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		float hp = insect.hp;
+
+		EntityProjectileBomb bomb = (EntityProjectileBomb)GameEntity.Instantiate("bullets/timebomb", Tank.owner, Tank, insect.transform.position + new Vector3(4f, 0f, 0f), Quaternion.identity, Tank.GUID, "0045time_bomb0", 30f, Vector3.zero);
+		Engine.Run(2);
+		UnityEngine.UI.Text fuse = bomb.GetComponentInChildren<UnityEngine.UI.Text>();
+		Assert.Equal("99%", fuse.text);
+		RunSeconds(1.5f);
+		Assert.Equal("49%", fuse.text);
+		Assert.Equal(hp, insect.hp);
+		RunSeconds(1.6f);
+		Assert.Equal(hp - 30f, insect.hp);
+		Assert.True(bomb == null);
+	}
+
+	[Fact]
+	public void MovementSkillsMoveTheTankForTheirTime()
+	{
+		Skill boost = StartWithSkill("boost0");
+		com.ootii.Actors.TankDriver driver = Tank.GetComponent<com.ootii.Actors.TankDriver>();
+		float speed = driver.MovementSpeed;
+		Assert.True(boost.Use());
+		RunSeconds(0.5f);
+		Assert.Equal(speed * 1.5f, driver.MovementSpeed, 2);
+		RunSeconds(4f);
+		Assert.Equal(speed, driver.MovementSpeed, 2);
+
+		Tank.ReplaceSkills("hover0", "jump0", "fly0");
+		Engine.Run(1);
+		Assert.True(Tank.AttackSkill().Use());
+		RunSeconds(1f);
+		Assert.InRange(Tank.transform.position.y, 2f, 3.5f); // at its hover height, bobbing
+
+		Vector3 start = Tank.transform.position;
+		Assert.True(Tank.UtilitySkill().Use());
+		RunSeconds(1f);
+		Assert.True(Tank.transform.position.z > start.z + 1f); // flying ahead
+		RunSeconds(4f);
+
+		float y = Tank.transform.position.y;
+		Assert.True(Tank.DefenseSkill().Use());
+		RunSeconds(0.5f);
+		Assert.True(Tank.transform.position.y > y + 1f); // up in a jump
+	}
+
+	[Fact]
+	public void AttackSkillsHurtTheInsectsInTheirReach()
+	{
+		foreach (string id in new[] { "superbomb0", "flamethrower0", "slash0", "ram0" })
+		{
+			Skill skill = StartWithSkill(id);
+			AgentInsect insect = Insects()[0];
+			MoveTo(Tank, insect.transform.position - new Vector3(0f, 0f, 4f));
+			float hp = insect.hp;
+			Assert.True(skill.Use());
+			Assert.True(Engine.RunUntil(() => insect == null || insect.hp < hp, 100), id + " " + insect.transform.position + " " + Tank.transform.position);
+		}
+	}
+
+	[Fact]
+	public void TheShellHalvesTheDamageAndHitsBackAndTheMoltTakesNone()
+	{
+		Skill shell = StartWithSkill("shell0");
+		AgentInsect insect = Insects()[0];
+		float hp = Tank.hp, insectHP = insect.hp;
+		Assert.True(shell.Use());
+		Tank.Damage(insect, "crush0", 100f);
+		Assert.Equal(hp - 50f, Tank.hp, 1);
+		Assert.True(insect.hp < insectHP); // the shell hit back
+
+		Tank.ReplaceSkills("molt0", "", "");
+		Engine.Run(1);
+		hp = Tank.hp;
+		Assert.True(Tank.AttackSkill().Use());
+		Tank.Damage(insect, "crush0", 100f);
+		Assert.Equal(hp, Tank.hp, 1);
+	}
+
+	[Fact]
+	public void ADiveBombWithNoInsectBelowIsRefusedAndNotSpent()
+	{
+		Skill dive = StartWithSkill("divebomb0");
+		Assert.False(dive.Use());
+		Assert.Equal(0f, dive.cooldownRemaining);
+	}
+
+	[Fact]
+	public void AnInsectsMeleeWeaponWithStunTakesTheTanksControlForItsTime()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		GameObject go = new GameObject("Sting");
+		go.transform.SetParent(insect.transform, false);
+		GenericWeaponController weapon = go.AddComponent<GenericWeaponController>();
+		weapon.autoInitializeFromProperties = false;
+		weapon.firePoints = new WeaponFirePoint[0];
+		weapon.power = 10f;
+		weapon.ApplyStunOnMelee = true;
+		weapon.StunTime = 1f;
+		weapon.Initialize(insect, UnitSettingsDatabase.instance.GetSkill("crush0"), new[] { new WeaponFirePoint { transform = insect.transform } });
+		Engine.Run(1);
+		float hp = Tank.hp;
+
+		weapon.Fire(new ITargettable[] { Tank });
+		Engine.Run(1);
+		Assert.Equal(hp - 10f, Tank.hp);
+		Assert.False(Tank.canBeControlled);
+		RunSeconds(1.1f);
+		Assert.True(Tank.canBeControlled);
+	}
+}
