@@ -48,7 +48,9 @@ public static class AgentPrefabs
 		BoxCollider squishBox = squish.AddComponent<BoxCollider>();
 		squishBox.size = new Vector3(1.5f, 2f, 2.5f);
 		squishBox.isTrigger = true;
-		Set(insect, "squishTrigger", squish.AddComponent<SimpleTriggerArea>());
+		SimpleTriggerArea squishArea = squish.AddComponent<SimpleTriggerArea>();
+		squishArea.enabledForAgents = new Agent[0]; // the editor serializes an empty array, never null
+		Set(insect, "squishTrigger", squishArea);
 		go.AddComponent<InsectSound>().source = go.AddComponent<AudioSource>();
 		InsectAI(Make("AI", go.transform), pursuit);
 		return go;

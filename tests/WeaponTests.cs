@@ -45,6 +45,14 @@ public class WeaponTests : IDisposable
 	static void RunSeconds(float seconds) => Engine.Run(Mathf.CeilToInt(seconds / Engine.FrameStep));
 	static void Command(string line) => Player.Command(line, new StringWriter());
 
+	/// Holds an insect still as a target: its AI, which would wander or go for the tank, is off, and it stops where it is.
+	static AgentInsect Still(AgentInsect insect)
+	{
+		insect.GetComponentInChildren<BehaviourMachine.StateMachine>().enabled = false;
+		insect.GetComponent<UnityEngine.AI.NavMeshAgent>().ResetPath();
+		return insect;
+	}
+
 	/// Moves the tank (or an insect) clear of the stage's start area, whose trigger would stop the bullets there.
 	static void MoveTo(Agent agent, Vector3 position)
 	{
@@ -59,7 +67,7 @@ public class WeaponTests : IDisposable
 	{
 		StartInPrologue();
 		MoveTo(Tank, new Vector3(-45f, 0f, 0f));
-		AgentInsect insect = Insects()[0];
+		AgentInsect insect = Still(Insects()[0]);
 		insect.name = "Target";
 		Quaternion turret = Tank.tapFireTurretCtrl.transform.rotation;
 
@@ -97,7 +105,7 @@ public class WeaponTests : IDisposable
 	{
 		StartInPrologue();
 		MoveTo(Tank, new Vector3(-30f, 0f, 5f));
-		AgentInsect insect = Insects()[0];
+		AgentInsect insect = Still(Insects()[0]);
 		insect.name = "Target";
 		EntityStructureNest nest = Object.FindObjectOfType<EntityStructureNest>();
 		float nestHP = nest.hp;
@@ -112,7 +120,7 @@ public class WeaponTests : IDisposable
 	{
 		StartInPrologue();
 		MoveTo(Tank, new Vector3(-30f, 0f, 0f));
-		Insects()[0].name = "Target";
+		Still(Insects()[0]).name = "Target";
 		Tank.ToggleDartsOrDefault(true);
 		Assert.Equal("default_darts0", Tank.CurrentTapToFireWpn.SkillDataID);
 		int captures = 0;
@@ -166,9 +174,9 @@ public class WeaponTests : IDisposable
 		// stun: the insects around stop thinking for the stun's time
 		Assert.True(Tank.AttackSkill().Use());
 		Engine.Run(2);
-		Assert.False(insect.GetComponent<BehaviourMachine.StateMachine>().enabled);
+		Assert.False(insect.GetComponentInChildren<BehaviourMachine.StateMachine>().enabled);
 		RunSeconds(3f);
-		Assert.True(insect.GetComponent<BehaviourMachine.StateMachine>().enabled);
+		Assert.True(insect.GetComponentInChildren<BehaviourMachine.StateMachine>().enabled);
 
 		// damage reducer: half the damage while it lasts, all of it after
 		Assert.True(Tank.DefenseSkill().Use());
@@ -176,8 +184,9 @@ public class WeaponTests : IDisposable
 		Tank.Damage(insect, "crush0", 100f);
 		Assert.Equal(hp - 50f, Tank.hp, 1);
 		RunSeconds(5.1f);
+		hp = Tank.hp; // the insect, its stun over, may have bitten the tank meanwhile
 		Tank.Damage(insect, "crush0", 100f);
-		Assert.Equal(hp - 150f, Tank.hp, 1);
+		Assert.Equal(hp - 100f, Tank.hp, 1);
 
 		// camo: hidden for its duration
 		Assert.True(Tank.UtilitySkill().Use());
@@ -223,7 +232,7 @@ public class WeaponTests : IDisposable
 	{
 		StartInPrologue();
 		MoveTo(Tank, new Vector3(-30f, 0f, 0f));
-		AgentInsect insect = Insects()[0];
+		AgentInsect insect = Still(Insects()[0]);
 		Tank.tapFireTurretCtrl.SetTarget(insect.GetBullseyePt(), true);
 		return insect;
 	}

@@ -76,7 +76,7 @@ namespace com.ootii.Actors {
         public float skillHoverBobMaximum = 0.03f;
         public float hoverSpeed = 10f;
         public float skillHoverBobRate = 1f;
-        private static float hoverBobStart = 0;
+        private float hoverBobStart = 0;
 
         private float bSpeed;
         private Material leftTrackMaterial;
@@ -132,6 +132,7 @@ namespace com.ootii.Actors {
             mActorController.State.IsGrounded = false;
 
             hoverHeightReached = false;
+            hoverBobStart = 0f;
             endY = transform.position.y + skillHoverHeight;
         }
 

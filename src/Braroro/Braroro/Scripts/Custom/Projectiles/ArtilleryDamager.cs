@@ -42,9 +42,12 @@ public class ArtilleryDamager : MonoBehaviour {
 	
 	void Explode(Vector3 center, float radius) {
 		Collider[] colliders = Physics.OverlapSphere(center, radius);
+		System.Collections.Generic.List<GameObject> hurt = new System.Collections.Generic.List<GameObject>(); // a target with several colliders is hurt once
 		for (int i = 0; i < colliders.Length; i++)
 		{
 			GameObject go = (colliders[i].attachedRigidbody != null) ? colliders[i].attachedRigidbody.gameObject : colliders[i].gameObject;
+			if (hurt.Contains(go)) continue;
+			hurt.Add(go);
 			DoDamage(go);
 		}
 	}
