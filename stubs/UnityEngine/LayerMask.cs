@@ -12,5 +12,7 @@ namespace UnityEngine
 
 		public static int GetMask(params string[] layerNames) => 0;
 		public static int NameToLayer(string layerName) => -1;
+		/// No layer has a name here.
+		public static string LayerToName(int layer) => "";
 	}
 }

@@ -5,6 +5,8 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; } = 1920;
 		public static int height { get; private set; } = 1080;
+		/// The whole screen: no notch or rounded corner cuts into it.
+		public static Rect safeArea => new Rect(0f, 0f, width, height);
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{

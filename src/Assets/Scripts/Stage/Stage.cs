@@ -12,6 +12,8 @@ public class Stage : MonoBehaviour
 	public bool isTutorial;
 	public Camera gameCamera;
 	public CameraShaker gameCameraShaker;
+	[Tooltip("The cameras that the results screen turns off")]
+	public Transform gameCameraController;
 	public float mapZoom = 2f;
 
 	[System.NonSerialized] public StageData StageData;
@@ -20,6 +22,9 @@ public class Stage : MonoBehaviour
 	[System.NonSerialized] public Actor localHumanActor;
 	[System.NonSerialized] public MinimapArea currentMinimapArea;
 	[System.NonSerialized] public StageResult stageResult;
+	[System.NonSerialized] public Mission mission;
+	[System.NonSerialized] public float ScorePercentBoost = 1f;
+	[System.NonSerialized] public float XpPercentBoost = 1f;
 
 	private List<ITargettable> targettables = new List<ITargettable>();
 	private int entityCount;
@@ -27,6 +32,9 @@ public class Stage : MonoBehaviour
 	private bool timeLimitTimerActive;
 	private float timeLimitStartTime;
 	private float timeLimitStopTime;
+	private Timer playtimeCountUp = new Timer(true);
+	private int playerKillCombo;
+	private float lastPlayerKillTime;
 
 	public bool StageActive
 	{
@@ -67,6 +75,8 @@ public class Stage : MonoBehaviour
 		if (GameManager.instance.multiplayerMode)
 			NetworkInterface.instance.SendGameMessage(NetworkInterface.GameLevelMessage.stageLoaded);
 		stageActive = true;
+		playtimeCountUp.Start(0f);
+		EntityEvents.OnEntityWillDestroy += OnEntityWillDestroy;
 		StageEvents.BroadcastStageEvent(SFEvent.OnStageStarted, this, StageData == null ? string.Empty : StageData.id);
 		timeLimitTimerActive = true;
 		timeLimitStartTime = Time.time;
@@ -80,6 +90,7 @@ public class Stage : MonoBehaviour
 			return;
 		}
 		instance = null;
+		EntityEvents.OnEntityWillDestroy -= OnEntityWillDestroy;
 		// leaving the level: flush what the entities of this stage registered
 		GameEntity.ResetEntityReferenceCache();
 		Agent.ResetAgentReferenceCache();
@@ -190,7 +201,91 @@ public class Stage : MonoBehaviour
 		timeLimitTimerActive = false;
 		timeLimitStopTime = Time.time;
 		stageResult = result;
+		playtimeCountUp.duration = playtimeCountUp.timeElapsed;
+		FinalPlayerRecord.isVictory = result == StageResult.win;
+		FinalPlayerRecord.stars = GetStars();
 		StageEvents.BroadcastStageEvent(SFEvent.OnStageEnd, this, result.ToString());
+	}
+	#endregion
+
+	#region Score, coins and combo
+	/// A target of the insects' side (an insect, a nest) that goes while the stage runs scores for the player, and kills
+	/// within Constants.killComboTimeout of each other make a combo.
+	void OnEntityWillDestroy(GameEntity sender, EntityEventArgs data)
+	{
+		ITargettable target = sender as ITargettable;
+		Agent agent = sender as Agent;
+		if (!stageActive || target == null || (agent != null && agent.owner != null && agent.owner.actorType != ActorType.localCPUInsects))
+		{
+			return;
+		}
+		FinalPlayerRecord.score += target.GetScoreValue() * ScorePercentBoost;
+		FinalPlayerRecord.coins += target.GetCoinValue();
+		if (playerKillCombo > 0 && Time.time - lastPlayerKillTime > Constants.killComboTimeout)
+		{
+			EndKillCombo();
+		}
+		playerKillCombo++;
+		lastPlayerKillTime = Time.time;
+	}
+
+	void Update()
+	{
+		if (playerKillCombo > 0 && Time.time - lastPlayerKillTime > Constants.killComboTimeout)
+		{
+			EndKillCombo();
+		}
+	}
+
+	void EndKillCombo()
+	{
+		int combo = playerKillCombo;
+		playerKillCombo = 0;
+		StageEvents.BroadcastStageEvent(SFEvent.OnLocalKillComboEnd, this, combo.ToString());
+	}
+
+	public int GetCoins()
+	{
+		return FinalPlayerRecord.coins;
+	}
+
+	public int GetPlayerKillCombo()
+	{
+		return playerKillCombo;
+	}
+
+	public Timer GetTimer3PlaytimeCountUp()
+	{
+		return playtimeCountUp;
+	}
+
+	/// Stars of a won stage: 3 within the difficulty's 3-star time, 2 within its 2-star time, else 1.
+	int GetStars()
+	{
+		if (!FinalPlayerRecord.isVictory || StageData == null)
+		{
+			return 0;
+		}
+		int three = 0, two = 0;
+		switch (GameManager.instance.activeDifficultyLevel)
+		{
+			case DifficultyLevel.Normal: three = StageData.normal3Star; two = StageData.normal2Star; break;
+			case DifficultyLevel.Hard: three = StageData.hard3Star; two = StageData.hard2Star; break;
+			case DifficultyLevel.Cruel: three = StageData.cruel3Star; two = StageData.cruel2Star; break;
+			case DifficultyLevel.Hell: three = StageData.hell3Star; two = StageData.hell2Star; break;
+			default: three = StageData.easy3Star; two = StageData.easy2Star; break;
+		}
+		float time = playtimeCountUp.timeElapsed;
+		return time <= three ? 3 : time <= two ? 2 : 1;
+	}
+
+	/// The results screen stops what still moves on the stage.
+	public static void StopAllEntitiesActivity()
+	{
+		foreach (Agent agent in FindObjectsOfType<Agent>())
+		{
+			agent.enabled = false;
+		}
 	}
 	#endregion
 }

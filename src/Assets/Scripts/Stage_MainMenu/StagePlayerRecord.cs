@@ -5,6 +5,14 @@ using System.Collections.Generic;
 [Serializable]
 public class StagePlayerRecord
 {
+	public float score;
+	public int coins;
+	public int exp;
+	public int stars;
+	public bool isVictory;
+	public int continueTimes;
+	public string mission;
+	public bool missionCompleted;
 	public Dictionary<string, long> consumedItems = new Dictionary<string, long>();
 	public List<string> insectTypesCaptured = new List<string>();
 }

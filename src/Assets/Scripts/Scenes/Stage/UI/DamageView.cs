@@ -11,6 +11,7 @@ public partial class DamageView : MonoBehaviour
 	public float riseSpeed = 1.2f;
 	public float fadeDelay = 1.0f;
 	private float height = 2.0f;
+	private Vector3 startY;
 
 	public void Configure(float damage, float heightOffset){
 		damageAmount.text = Mathf.FloorToInt(damage).ToString ();
