@@ -19,6 +19,7 @@ public static class Player
   type PATH TEXT      type TEXT into the input field at PATH and end editing
   toggle PATH on|off  set the toggle at PATH
   joystick X Y        hold the on-screen joystick at X (left -1 to right 1) and Y (back -1 to forward 1); 0 0 lets go
+  joystick tap        tap the stage's on-screen joystick (twice in a row: its double tap, the tank turns about)
   tap PATH|X,Y,Z      tap the stage at the object at PATH, or at a world point, on the screen's tap-to-attack area
   drag PATH PATH...   touch the stage at the first object and drag over the others, then lift
   show                print the active objects, with their texts and controls
@@ -31,6 +32,8 @@ public static class Player
 	public static void Start(string dataPath)
 	{
 		Engine.Reset(dataPath);
+		StageEvents.ResetListenerCache(); // a new start: no window of an earlier run listens
+		heldStick = null;
 		Joystick(0f, 0f);
 		Scenes.Register();
 		if (Engine.HasScene(FirstScene)) Engine.LoadSceneNow(FirstScene);
@@ -56,6 +59,7 @@ public static class Player
 				case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); Engine.Step(); break;
 				case "toggle": Toggle(Find(parts[1]), parts.Length < 3 || parts[2] != "off"); Engine.Step(); break;
 				case "peer": MultiplayerScenes.Peer(Rest(parts, 1), output); Engine.Step(); break;
+				case "joystick" when parts.Length == 2 && parts[1] == "tap": JoystickTap(); Engine.Step(); break;
 				case "joystick": Joystick(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture)); break;
 				case "tap": Tap(Rest(parts, 1)); Engine.Step(); break;
 				case "drag": Drag(Rest(parts, 1).Split(' ', StringSplitOptions.RemoveEmptyEntries)); Engine.Step(); break;
@@ -69,11 +73,41 @@ public static class Player
 		return true;
 	}
 
-	/// Holds the joystick: its virtual axes, which the tank's input source reads.
+	static global::Joystick heldStick;
+
+	/// Holds the joystick: in a stage, the HUD's on-screen stick, touched at its centre and dragged to X, Y of its range, which
+	/// sets the virtual axes that the tank's input source reads (0 0 lifts the finger); elsewhere the axes themselves.
 	public static void Joystick(float x, float y)
 	{
-		UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", x);
-		UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Vertical", y);
+		global::Joystick stick = UnityEngine.Object.FindObjectOfType<global::Joystick>();
+		if (stick == null || !stick.isActiveAndEnabled)
+		{
+			UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", x);
+			UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Vertical", y);
+			return;
+		}
+		var data = new PointerEventData(EventSystem.current) { position = Vector2.zero };
+		if (x == 0f && y == 0f)
+		{
+			if (heldStick == stick) ExecuteEvents.Execute(stick.gameObject, data, ExecuteEvents.pointerUpHandler);
+			heldStick = null;
+			return;
+		}
+		if (heldStick != stick) ExecuteEvents.Execute(stick.gameObject, data, ExecuteEvents.pointerDownHandler);
+		heldStick = stick;
+		data.position = new Vector2(x, y) * stick.MovementRange;
+		ExecuteEvents.Execute(stick.gameObject, data, ExecuteEvents.dragHandler);
+	}
+
+	/// A short tap on the HUD's stick (two in a row are its double tap).
+	public static void JoystickTap()
+	{
+		global::Joystick stick = UnityEngine.Object.FindObjectOfType<global::Joystick>();
+		if (stick == null || !stick.isActiveAndEnabled) throw new ArgumentException("No joystick on the screen.");
+		var data = new PointerEventData(EventSystem.current) { position = Vector2.zero };
+		ExecuteEvents.Execute(stick.gameObject, data, ExecuteEvents.pointerDownHandler);
+		ExecuteEvents.Execute(stick.gameObject, data, ExecuteEvents.pointerUpHandler);
+		heldStick = null;
 	}
 
 	static string Rest(string[] parts, int from) => string.Join(" ", parts.Skip(from));

@@ -23,7 +23,7 @@ public static class StageScenes
 		foreach (JToken level in JObject.Parse(levels.text)["levels"])
 			Engine.RegisterScene((string)level["levelFilename"], () => Stage(null));
 
-		Engine.RegisterPrefab("prefabs/" + EntitySpawnAutoActor.localHuman, () => Actor<ActorHuman>(EntitySpawnAutoActor.localHuman));
+		Engine.RegisterPrefab("prefabs/" + EntitySpawnAutoActor.localHuman, () => Actor<ActorHumanLocal>(EntitySpawnAutoActor.localHuman));
 		Engine.RegisterPrefab("prefabs/" + EntitySpawnAutoActor.localCPUInsects, () => Actor<ActorCPULocalInsects>(EntitySpawnAutoActor.localCPUInsects));
 		Engine.RegisterPrefab("prefabs/Tank_Type10", () => Tank("Tank_Type10"));
 		Engine.RegisterPrefab("prefabs/Tank_Type61", () => Tank("Tank_Type61"));
@@ -186,6 +186,7 @@ public static class StageScenes
 		}
 		else onCaptured.actions = new EventResponderAction[] { countCaptured };
 		WeaponPrefabs.Stage(stage);
+		HudScene.Build(stage);
 	}
 
 	// --- Stage parts ---

@@ -262,7 +262,9 @@ public class AgentTests : IDisposable
 		Assert.Equal(1, counter.counters[0].count);
 		Assert.True(Engine.RunUntil(() => insect == null, 300));
 
-		// captured by a drug dart: the stage records its kind and it goes
+		// captured by a drug dart: the stage records its kind and it goes (the tutorial's clearing is off here: its results
+		// screen would pause the stage)
+		Player.Find("OnCaptureInsect").SetActive(false);
 		other.HitWithDrugDart(Tank.GUID);
 		Assert.Contains(other.GetUnitID(), Stage.instance.FinalPlayerRecord.insectTypesCaptured);
 		Assert.True(Engine.RunUntil(() => other == null, 500));

@@ -250,6 +250,14 @@ public static class GameSparksServer
 				scriptData["playerData"] = data;
 				break;
 			case "EndIngameSession":
+				// the client's record of the stage: what it earned is added to the saved data, the items it used come out of the inventory
+				GSData record = request.GetGSData("playerRecord");
+				data["Coins"] = Convert.ToInt64(Value(data, "Coins")) + (record.GetLong("coins") ?? 0);
+				data["EXPTotal"] = Convert.ToInt64(Value(data, "EXPTotal")) + (record.GetLong("exp") ?? 0);
+				GSData consumed = record.GetGSData("consumedItems");
+				if (consumed != null)
+					foreach (KeyValuePair<string, object> item in consumed.BaseData)
+						Inventory(data)[item.Key] = Convert.ToInt64(Value(Inventory(data), item.Key)) - Convert.ToInt64(item.Value);
 				scriptData["playerData"] = data;
 				scriptData["result"] = Obj();
 				break;

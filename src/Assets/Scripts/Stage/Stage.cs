@@ -14,6 +14,8 @@ public class Stage : MonoBehaviour
 	public CameraShaker gameCameraShaker;
 	[Tooltip("The cameras that the results screen turns off")]
 	public Transform gameCameraController;
+	[Tooltip("The stage's time limit: when it runs out the stage ends")]
+	public EntityTriggerTimer timeLimitTimer;
 	public float mapZoom = 2f;
 
 	[System.NonSerialized] public StageData StageData;
@@ -34,6 +36,7 @@ public class Stage : MonoBehaviour
 	private float timeLimitStopTime;
 	private Timer playtimeCountUp = new Timer(true);
 	private int playerKillCombo;
+	private int highestPlayerKillCombo;
 	private float lastPlayerKillTime;
 
 	public bool StageActive
@@ -77,6 +80,8 @@ public class Stage : MonoBehaviour
 		stageActive = true;
 		playtimeCountUp.Start(0f);
 		EntityEvents.OnEntityWillDestroy += OnEntityWillDestroy;
+		StageEvents.OnGameOverCont += OnGameOverCont;
+		if (timeLimitTimer != null) timeLimitTimer.onTimerElapsed += OnTimeLimitElapsed;
 		StageEvents.BroadcastStageEvent(SFEvent.OnStageStarted, this, StageData == null ? string.Empty : StageData.id);
 		timeLimitTimerActive = true;
 		timeLimitStartTime = Time.time;
@@ -91,6 +96,7 @@ public class Stage : MonoBehaviour
 		}
 		instance = null;
 		EntityEvents.OnEntityWillDestroy -= OnEntityWillDestroy;
+		StageEvents.OnGameOverCont -= OnGameOverCont;
 		// leaving the level: flush what the entities of this stage registered
 		GameEntity.ResetEntityReferenceCache();
 		Agent.ResetAgentReferenceCache();
@@ -208,6 +214,20 @@ public class Stage : MonoBehaviour
 	}
 	#endregion
 
+	void OnTimeLimitElapsed(GameEntity sender, EntityEventArgs data)
+	{
+		StageEnded(StageResult.timeout);
+	}
+
+	/// The player continues: the local tank comes back with full health.
+	void OnGameOverCont(object sender, string data)
+	{
+		if (localHumanActor != null && localHumanActor.mainAgent != null)
+		{
+			localHumanActor.mainAgent.Heal(localHumanActor.mainAgent.maxHP);
+		}
+	}
+
 	#region Score, coins and combo
 	/// A target of the insects' side (an insect, a nest) that goes while the stage runs scores for the player, and kills
 	/// within Constants.killComboTimeout of each other make a combo.
@@ -226,6 +246,7 @@ public class Stage : MonoBehaviour
 			EndKillCombo();
 		}
 		playerKillCombo++;
+		highestPlayerKillCombo = Mathf.Max(highestPlayerKillCombo, playerKillCombo);
 		lastPlayerKillTime = Time.time;
 	}
 
@@ -252,6 +273,11 @@ public class Stage : MonoBehaviour
 	public int GetPlayerKillCombo()
 	{
 		return playerKillCombo;
+	}
+
+	public int GetHighestPlayerKillCombo()
+	{
+		return highestPlayerKillCombo;
 	}
 
 	public Timer GetTimer3PlaytimeCountUp()

@@ -1,4 +1,4 @@
-// The stage's flow events (started, timer started, ended, the local tank died...), for the HUD and windows to follow.
+// The stage's flow events (started, timer started, ended, the local tank died, continued...), for the HUD and windows to follow.
 public static class StageEvents
 {
 	public delegate void StageEvent(object sender, string eventData);
@@ -8,6 +8,7 @@ public static class StageEvents
 	public static event StageEvent OnStageEnd;
 	public static event StageEvent OnLocalTankDied;
 	public static event StageEvent OnLocalKillComboEnd;
+	public static event StageEvent OnGameOverCont;
 
 	public static void BroadcastStageEvent(SFEvent eventType, object sender, string eventData)
 	{
@@ -18,6 +19,17 @@ public static class StageEvents
 			case SFEvent.OnStageEnd: if (OnStageEnd != null) OnStageEnd(sender, eventData); break;
 			case SFEvent.OnLocalTankDied: if (OnLocalTankDied != null) OnLocalTankDied(sender, eventData); break;
 			case SFEvent.OnLocalKillComboEnd: if (OnLocalKillComboEnd != null) OnLocalKillComboEnd(sender, eventData); break;
+			case SFEvent.OnGameOverCont: if (OnGameOverCont != null) OnGameOverCont(sender, eventData); break;
 		}
+	}
+
+	public static void ResetListenerCache()
+	{
+		OnStageStarted = null;
+		OnStageTimerStarted = null;
+		OnStageEnd = null;
+		OnLocalTankDied = null;
+		OnLocalKillComboEnd = null;
+		OnGameOverCont = null;
 	}
 }

@@ -2,5 +2,6 @@
 public enum StageResult
 {
 	win,
-	tank_dead
+	tank_dead,
+	timeout
 }

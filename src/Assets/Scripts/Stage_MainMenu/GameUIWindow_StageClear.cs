@@ -336,16 +336,16 @@ public class GameUIWindow_StageClear : GameUIWindow
         boltsEarned.text = string.Format (Language.Get ("StageClearBolts", LocalizationSheet.InGameGUI), playerRecord.coins);
 
         scoreDetailFromLv.SetActive (scoreBonusThatWasFromLevels > 0f);
-        scoreDetailFromLv.GetComponentInChildren<Text> ().text = string.Format (Language.Get ("StageClearScoreFromLevel", LocalizationSheet.InGameGUI), (int)scoreBonusThatWasFromLevels);
+        scoreDetailFromLv.GetComponentInChildren<Text> (true).text = string.Format (Language.Get ("StageClearScoreFromLevel", LocalizationSheet.InGameGUI), (int)scoreBonusThatWasFromLevels);
 
         scoreDetailFromBoosts.SetActive (scoreBonusThatWasFromBoosts > 0f);
-        scoreDetailFromBoosts.GetComponentInChildren<Text> ().text = string.Format (Language.Get ("StageClearScoreBoosted", LocalizationSheet.InGameGUI), (int)scoreBonusThatWasFromBoosts);
+        scoreDetailFromBoosts.GetComponentInChildren<Text> (true).text = string.Format (Language.Get ("StageClearScoreBoosted", LocalizationSheet.InGameGUI), (int)scoreBonusThatWasFromBoosts);
 
         expDetailFromBoosts.SetActive (expBonusThatWasFromBoosts > 0f);
-        expDetailFromBoosts.GetComponentInChildren<Text> ().text = string.Format (Language.Get ("StageClearScoreBoosted", LocalizationSheet.InGameGUI), (int)expBonusThatWasFromBoosts);
+        expDetailFromBoosts.GetComponentInChildren<Text> (true).text = string.Format (Language.Get ("StageClearScoreBoosted", LocalizationSheet.InGameGUI), (int)expBonusThatWasFromBoosts);
 
         coinsDetailFromBoosts.SetActive (coinsBonusThatWasFromBoosts > 0f);
-        coinsDetailFromBoosts.GetComponentInChildren<Text> ().text = string.Format (Language.Get ("StageClearScoreBoosted", LocalizationSheet.InGameGUI), (int)coinsBonusThatWasFromBoosts);
+        coinsDetailFromBoosts.GetComponentInChildren<Text> (true).text = string.Format (Language.Get ("StageClearScoreBoosted", LocalizationSheet.InGameGUI), (int)coinsBonusThatWasFromBoosts);
 
         foreach (KeyValuePair<string, int> pair in insectsCapturedDict) {
             GameObject row = Instantiate (insectCapturedRowPrefab, leftLayoutGroup.transform);
@@ -394,7 +394,7 @@ public class GameUIWindow_StageClear : GameUIWindow
 
         statInsectsKilled.text = "stat not setup yet";
         insectskilled.gameObject.SetActive (false);
-        statHighestCombo.text = Stage.instance.GetPlayerKillCombo ().ToString ();
+        statHighestCombo.text = Stage.instance.GetHighestPlayerKillCombo ().ToString ();
         statHighestSingleDmg.text = "stat not setup yet";
         highestSingleDmg.gameObject.SetActive (false);
         statMostUsedSkill.text = "stat not setup yet";

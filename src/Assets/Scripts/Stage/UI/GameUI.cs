@@ -14,6 +14,7 @@ public class GameUI : MonoBehaviour {
 	public GameUIWindow_PauseMenu pauseWindow;
 	public GameUIWindow_StageClear stageClearWindowManager;
 	public GameUIWindow_RespawnDialog respawnDialogWindowManager;
+	public GameUIWindow_StageTimeout stageTimeoutWindow;
 
     public Joystick joystick
     {
@@ -104,6 +105,7 @@ public class GameUI : MonoBehaviour {
 
     void StageEvents_OnStageEnd(object sender, string eventData)
     {
+        if (eventData == StageResult.timeout.ToString() && stageTimeoutWindow != null) { stageTimeoutWindow.ShowWindow(); return; }
         stageClearWindowManager.ShowWindow();
     }
 	

@@ -517,7 +517,7 @@ public class GameUIWindow_HUD : GameUIWindow
         {
 
 			isItRare = UnitSettingsDatabase.instance.GetEnemy(sender.name.Substring(0, 4));
-			if (isItRare.rarity >= 2)
+			if (isItRare != null && isItRare.rarity >= 2)
 			{
 				OnRareInsect();
 			}
