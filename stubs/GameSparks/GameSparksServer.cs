@@ -250,10 +250,10 @@ public static class GameSparksServer
 				scriptData["playerData"] = data;
 				break;
 			case "EndIngameSession":
-				// the client's record of the stage: what it earned is added to the saved data, the items it used come out of the inventory
+				// the client's record of the stage: its coins are added to the saved data and the items it used come out of the inventory
+				// (its EXP is not: the saved data holds the level, which only the game's level curve turns EXP into)
 				GSData record = request.GetGSData("playerRecord");
 				data["Coins"] = Convert.ToInt64(Value(data, "Coins")) + (record.GetLong("coins") ?? 0);
-				data["EXPTotal"] = Convert.ToInt64(Value(data, "EXPTotal")) + (record.GetLong("exp") ?? 0);
 				GSData consumed = record.GetGSData("consumedItems");
 				if (consumed != null)
 					foreach (KeyValuePair<string, object> item in consumed.BaseData)

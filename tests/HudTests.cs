@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The stage's HUD and windows, run through the host's stage scene as a player would: the HUD follows the stage, the
+// joystick drives and turns the tank, pause, the respawn dialog, the timeout window and the results screen.
+public class HudTests : IDisposable
+{
+	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
+
+	public HudTests()
+	{
+		GameSparksServer.Reset();
+	}
+
+	public void Dispose()
+	{
+		Time.timeScale = 1f;
+		GameSparksServer.Reset();
+		Directory.Delete(root, true);
+	}
+
+	/// A new player registers and is sent into the prologue; runs until the tank is there.
+	void StartInPrologue()
+	{
+		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
+			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameEntity.ResetEntityReferenceCache();
+		EntityEvents.ResetListenerCache();
+		Agent.ResetAgentReferenceCache();
+		Player.Start(Path.Combine(root, "A"));
+		Engine.Run(5);
+		foreach (string command in new[] { "click StartButton", "click Button1", "type Input Alice", "click Button1" })
+			Command(command);
+		Assert.True(Engine.RunUntil(() => Stage.instance != null && Tank != null), Player.Show() + string.Join("\n", Engine.errors));
+		Engine.Run(2);
+	}
+
+	/// From the prologue, the first area's stage at normal difficulty, as the game start page loads it.
+	void StartInStage()
+	{
+		StartInPrologue();
+		GameManager.instance.LoadStage(StagesDatabase.instance.GetStage("stage_area1"), DifficultyLevel.Normal, new BoostItemData[0]);
+		Assert.True(Engine.RunUntil(() => Engine.activeScene == "Stage01" && Stage.instance != null && Tank != null), string.Join("\n", Engine.errors));
+		Engine.Run(2);
+	}
+
+	static AgentTank Tank => Stage.instance.localHumanActor == null ? null : (AgentTank)Stage.instance.localHumanActor.mainAgent;
+	static void Command(string line) => Player.Command(line, new StringWriter());
+	static string Text(string path) => Player.Find("GameUI/SafeArea/" + path).GetComponent<Text>().text;
+	static bool Shown(string name) => GameUI.instance.transform.GetComponentsInChildren<Transform>().Any(t => t.name == name);
+	static void RunSeconds(float seconds) => Engine.Run(Mathf.CeilToInt(seconds / Engine.FrameStep));
+	static GameUIWindow_StageClear Results => GameUI.instance.stageClearWindowManager;
+
+	// --- HUD ---
+
+	[Fact]
+	public void TheHudFollowsTheStageHealthSkillsCooldownsCoinsComboDamageNumbersAndMessages()
+	{
+		StartInStage();
+		Assert.Equal("Game Start!", Text("hud/interstitial/interstitialText"));
+		Assert.Equal("100%", Text("hud/playerDamageText"));
+		Tank.Damage(null, "test", Tank.maxHP / 4f);
+		Engine.Run(1);
+		Assert.Equal("75%", Text("hud/playerDamageText"));
+
+		// a skill button uses its skill, whose cooldown then shows and refuses the button until it ends
+		Tank.ReplaceSkills("boost0", "", "");
+		Engine.Run(1);
+		Assert.True(Shown("attackSkillIcon"));
+		Command("click attackSkillBtn");
+		Skill skill = Tank.AttackSkill();
+		Assert.True(skill.cooldownRemaining > 0f);
+		Engine.Run(1);
+		Assert.True(Shown("attackSkillSlider"));
+		float cooldown = skill.cooldownRemaining;
+		Command("click attackSkillBtn");
+		Assert.True(skill.cooldownRemaining < cooldown); // not used again
+		RunSeconds(skill.cooldown);
+		Assert.False(Shown("attackSkillSlider"));
+
+		// the tank's hit shows its damage over the target; the nest's fall counts its coins and shows its message
+		EntityStructureNest nest = Player.Find("Nest").GetComponent<EntityStructureNest>();
+		Tank.SendDamage(nest, "default_missiles0", 12.7f);
+		Assert.Equal("12", nest.transform.Find("displayDamage(Clone)/Text").GetComponent<Text>().text);
+		Tank.SendDamage(nest, "default_missiles0", nest.hp);
+		Assert.True(Engine.RunUntil(() => Shown("interstitial") && Text("hud/interstitial/interstitialText").StartsWith("Nest destroyed!")));
+		Assert.True(Stage.instance.GetCoins() > 0);
+		Assert.Equal(Stage.instance.GetCoins().ToString(), Text("hud/Coins/txt"));
+		Assert.True(Stage.instance.FinalPlayerRecord.score > 0f);
+		Assert.Equal(1, Stage.instance.GetPlayerKillCombo());
+		RunSeconds(Constants.killComboTimeout + 0.1f);
+		Assert.Equal(0, Stage.instance.GetPlayerKillCombo());
+		Assert.Equal(1, Stage.instance.GetHighestPlayerKillCombo());
+	}
+
+	[Fact]
+	public void TheDartsToggleIsRefusedWithNoDartsLeftOutsideTheTutorial()
+	{
+		StartInStage();
+		PlayerData.Instance.GetInventory().Remove("DART");
+		Command("toggle GameUI/SafeArea/hud/ammoToggle on");
+		Engine.Run(1);
+		Assert.False(Tank.IsUsingDarts());
+		Assert.False(Player.Find("GameUI/SafeArea/hud/ammoToggle").GetComponent<Toggle>().isOn);
+
+		PlayerData.Instance.GetInventory()["DART"] = 3;
+		Command("toggle GameUI/SafeArea/hud/ammoToggle on");
+		Engine.Run(1);
+		Assert.True(Tank.IsUsingDarts());
+	}
+
+	[Fact]
+	public void TheJoystickDrivesTheTankAndItsDoubleTapTurnsItAbout()
+	{
+		StartInStage();
+		Vector3 start = Tank.transform.position;
+		Command("joystick 0 1");
+		Assert.Equal(1f, UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetAxis("Vertical"));
+		RunSeconds(1f);
+		Command("joystick 0 0");
+		Assert.Equal(0f, UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetAxis("Vertical"));
+		Assert.True(Vector3.Distance(start, Tank.transform.position) > 1f);
+
+		float heading = Tank.transform.eulerAngles.y;
+		Command("joystick tap");
+		Command("joystick tap");
+		RunSeconds(1f);
+		Assert.Equal(180f, Mathf.Abs(Mathf.DeltaAngle(heading, Tank.transform.eulerAngles.y)), 0);
+	}
+
+	// --- Pause ---
+
+	[Fact]
+	public void PauseStopsTheStagesTimeAndContinueResumesItAndQuitGoesBackToTheMenu()
+	{
+		StartInStage();
+		Command("click menusBtn");
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Same(GameUI.instance.pauseWindow, GameUI.instance.currentWindow);
+		Assert.False(Shown("hud"));
+		float time = Time.time;
+		Engine.Run(10);
+		Assert.Equal(time, Time.time);
+
+		Command("click continueBtn");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(Shown("hud"));
+
+		Command("click menusBtn");
+		Command("click menuBtn");
+		Assert.True(Engine.RunUntil(() => Engine.activeScene == "menu"));
+	}
+
+	// --- Respawn ---
+
+	[Fact]
+	public void ContinuingWithPremiumCurrencyBringsTheTankBack()
+	{
+		StartInStage();
+		PlayerData.Instance.PremiumCurrency = 15;
+		Tank.Damage(null, "test", 100000f);
+		Engine.Run(2);
+		Assert.Same(GameUI.instance.respawnDialogWindowManager, GameUI.instance.currentWindow);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(0f, Tank.hp);
+
+		Command("click respawnBtn");
+		Assert.Equal(Tank.maxHP, Tank.hp);
+		Assert.Equal(5, PlayerData.Instance.PremiumCurrency); // the continue costs 10
+		Assert.Equal(1, Stage.instance.FinalPlayerRecord.continueTimes);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(Shown("hud"));
+		Assert.True(Stage.instance.StageActive);
+
+		// a second death after a continue ends the stage
+		Tank.Damage(null, "test", 100000f);
+		Engine.Run(2);
+		Assert.False(Stage.instance.StageActive);
+		Assert.Equal(StageResult.tank_dead, Stage.instance.stageResult);
+	}
+
+	[Fact]
+	public void TooLittleCurrencyToContinueIsRefusedAndGivingUpEndsTheStage()
+	{
+		StartInStage();
+		PlayerData.Instance.PremiumCurrency = 9;
+		Tank.Damage(null, "test", 100000f);
+		Engine.Run(2);
+		Assert.True(Shown("iapDisplayParent")); // the store is offered
+
+		Command("click respawnBtn");
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<DialogPopup>());
+		Assert.Equal(0f, Tank.hp);
+		Assert.Equal(9, PlayerData.Instance.PremiumCurrency);
+		Assert.Same(GameUI.instance.respawnDialogWindowManager, GameUI.instance.currentWindow);
+
+		Command("click Button1");
+		Command("click finishedBtn");
+		Assert.False(Stage.instance.StageActive);
+		Assert.Equal(StageResult.tank_dead, Stage.instance.stageResult);
+		Assert.Same(Results, GameUI.instance.currentWindow);
+	}
+
+	// --- Timeout ---
+
+	[Fact]
+	public void WhenTheTimeRunsOutTheTimeoutWindowRepeatsTheStageOrLeaves()
+	{
+		StartInStage();
+		Stage.instance.timeLimitTimer.SetNewTimerDuration(2f);
+		RunSeconds(2.1f);
+		Assert.Equal(StageResult.timeout, Stage.instance.stageResult);
+		Assert.Same(GameUI.instance.stageTimeoutWindow, GameUI.instance.currentWindow);
+		string session = GameManager.instance.ingameSessionID;
+		Stage stage = Stage.instance;
+
+		Command("click repeatBtn");
+		Assert.True(Engine.RunUntil(() => GameManager.instance.ingameSessionID != session && Stage.instance != null && Stage.instance != stage && Tank != null));
+		Assert.Equal("Stage01", Engine.activeScene);
+		Assert.Equal(1f, Time.timeScale);
+
+		Stage.instance.timeLimitTimer.SetNewTimerDuration(1f);
+		RunSeconds(1.1f);
+		Command("click GameUI/SafeArea/stageTimeoutWindow/finishedBtn");
+		Assert.True(Engine.RunUntil(() => Engine.activeScene == "menu"));
+	}
+
+	// --- Stage clear ---
+
+	[Fact]
+	public void StageClearSendsTheRecordToTheBackendSavesItAndShowsTheResults()
+	{
+		StartInStage();
+		int coins = PlayerData.Instance.Coins;
+		long darts = PlayerData.Instance.GetDartCount();
+		Stage.instance.OnLocalPlayerDartFired();
+		EntityStructureNest nest = Player.Find("Nest").GetComponent<EntityStructureNest>();
+		Tank.SendDamage(nest, "default_missiles0", nest.hp);
+		StagePlayerRecord record = Stage.instance.FinalPlayerRecord;
+		record.exp = 40; // what the stage's responders would grant
+		Stage.instance.StageEnded(StageResult.win);
+		Assert.True(record.isVictory);
+		Assert.Equal(3, record.stars); // within the normal difficulty's three-star time
+		Assert.True(Shown("stageClearInterstitial"));
+		Assert.True(Engine.RunUntil(() => Shown("finishedBtn") && UnityEngine.Object.FindObjectOfType<ServerPopup>() == null));
+
+		Assert.Equal(coins + record.coins, PlayerData.Instance.Coins);
+		Assert.Equal(darts - 1, PlayerData.Instance.GetDartCount()); // the dart it used
+		Assert.Equal(string.Format(Language.Get("StageClearExp", LocalizationSheet.InGameGUI), 40), Results.expEarned.text);
+		Assert.Equal(string.Format(Language.Get("StageClearBolts", LocalizationSheet.InGameGUI), record.coins), Results.boltsEarned.text);
+		Assert.Equal("1", Results.statHighestCombo.text);
+		Assert.Equal("3star", Results.starsAnim.playingState);
+
+		Command("click GameUI/SafeArea/stageClearWindowManager/mainWindowParent/finishedBtn");
+		Assert.True(Engine.RunUntil(() => Engine.activeScene == "menu"));
+	}
+
+	[Fact]
+	public void TheTutorialsClearSkipsTheBackend()
+	{
+		StartInPrologue();
+		int coins = PlayerData.Instance.Coins;
+		Stage.instance.FinalPlayerRecord.coins = 50;
+		Stage.instance.StageEnded(StageResult.win);
+		Assert.True(Engine.RunUntil(() => Shown("finishedBtn")));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<ServerPopup>());
+		Assert.True(PlayerData.Instance.DoneTutorial);
+		Assert.Equal(coins, PlayerData.Instance.Coins); // nothing came back from the server
+		Assert.False(Results.scoreDetailFromBoosts.activeSelf); // no bonus lines in the tutorial
+	}
+}
