@@ -29,7 +29,8 @@ public static class HudScene
 		Scenes.ButtonLabel("menusBtn", hud.transform, hud.OnMenusBtnTap).text = "Menu";
 		Scenes.ButtonLabel("minimapBtn", hud.transform, hud.ZoomUnZoomMiniMap).text = "Map";
 		MenuScene.Wire(Scenes.Make("Coins", hud.transform, ui: true).AddComponent<CoinsView>());
-		MenuScene.Wire(Scenes.Make("Combo", hud.transform, ui: true).AddComponent<ComboView>());
+		ComboView combo = MenuScene.Wire(Scenes.Make("Combo", hud.transform, ui: true).AddComponent<ComboView>());
+		foreach (Transform label in combo.transform) label.gameObject.SetActive(false); // shown from a combo of 5
 		MenuScene.Wire(Scenes.Make("Darts", hud.transform, ui: true).AddComponent<DartAmountView>());
 		MenuScene.Wire(Scenes.Make("Item", hud.transform, ui: true).AddComponent<InventoryItemView>());
 		ui.hud = hud;

@@ -68,6 +68,10 @@ public class HudTests : IDisposable
 		Tank.Damage(null, "test", Tank.maxHP / 4f);
 		Engine.Run(1);
 		Assert.Equal("75%", Text("hud/playerDamageText"));
+		Tank.Damage(null, "test", Tank.maxHP / 2f);
+		Engine.Run(1);
+		Assert.Equal("25%", Text("hud/playerDamageText"));
+		Assert.Equal("Health critical!", Text("hud/interstitial/interstitialText"));
 
 		// a skill button uses its skill, whose cooldown then shows and refuses the button until it ends
 		Tank.ReplaceSkills("boost0", "", "");
@@ -97,6 +101,7 @@ public class HudTests : IDisposable
 		RunSeconds(Constants.killComboTimeout + 0.1f);
 		Assert.Equal(0, Stage.instance.GetPlayerKillCombo());
 		Assert.Equal(1, Stage.instance.GetHighestPlayerKillCombo());
+		Assert.Equal("Combo x1!", Text("hud/interstitial/interstitialText"));
 	}
 
 	[Fact]
@@ -113,6 +118,9 @@ public class HudTests : IDisposable
 		Command("toggle GameUI/SafeArea/hud/ammoToggle on");
 		Engine.Run(1);
 		Assert.True(Tank.IsUsingDarts());
+		Stage.instance.OnLocalPlayerDartFired();
+		Engine.Run(1);
+		Assert.Equal("x2", Text("hud/Darts/txt")); // the darts left
 	}
 
 	[Fact]
