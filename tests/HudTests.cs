@@ -163,6 +163,7 @@ public class HudTests : IDisposable
 		Command("click menusBtn");
 		Command("click menuBtn");
 		Assert.True(Engine.RunUntil(() => Engine.activeScene == "menu"));
+		Assert.Equal(1f, Time.timeScale); // the menu's clock runs
 	}
 
 	// --- Respawn ---

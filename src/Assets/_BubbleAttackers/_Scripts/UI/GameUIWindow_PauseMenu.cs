@@ -28,6 +28,7 @@ public class GameUIWindow_PauseMenu : GameUIWindow {
 	}
 
 	public void MenuBtnTap() {
+		this.Finish();
 		GameManager.instance.ReturnToMainMenu();
 	}
 }
