@@ -92,6 +92,10 @@ public class HudTests : IDisposable
 		EntityStructureNest nest = Player.Find("Nest").GetComponent<EntityStructureNest>();
 		Tank.SendDamage(nest, "default_missiles0", 12.7f);
 		Assert.Equal("12", nest.transform.Find("displayDamage(Clone)/Text").GetComponent<Text>().text);
+		Tank.SendDamage(nest, "default_missiles0", nest.maxHP / 2f);
+		Engine.Run(1);
+		Assert.True(nest.hp < nest.maxHP / 2f);
+		Assert.Equal(Mathf.RoundToInt(nest.hp / nest.maxHP * 100f) + "%", nest.transform.Find("HealthBar/damageText").GetComponent<Text>().text); // its world health bar
 		Tank.SendDamage(nest, "default_missiles0", nest.hp);
 		Assert.True(Engine.RunUntil(() => Shown("interstitial") && Text("hud/interstitial/interstitialText").StartsWith("Nest destroyed!")));
 		Assert.True(Stage.instance.GetCoins() > 0);
