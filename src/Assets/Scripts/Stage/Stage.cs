@@ -207,7 +207,6 @@ public class Stage : MonoBehaviour
 		timeLimitTimerActive = false;
 		timeLimitStopTime = Time.time;
 		stageResult = result;
-		playtimeCountUp.duration = playtimeCountUp.timeElapsed;
 		FinalPlayerRecord.isVictory = result == StageResult.win;
 		FinalPlayerRecord.stars = GetStars();
 		StageEvents.BroadcastStageEvent(SFEvent.OnStageEnd, this, result.ToString());
