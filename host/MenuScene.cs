@@ -95,7 +95,11 @@ public static class MenuScene
 	{
 		GameStartController page = Scenes.Make("gameStart", parent, ui: true).AddComponent<GameStartController>();
 		Scenes.Set(page, "boostPrefab", Prefab("menu/BoostItem", () => Wire(Scenes.Make("BoostItem", null, ui: true).AddComponent<BoostItemDisplay>())));
-		Wire(Scenes.Make("SelectedMission", page.transform, ui: true).AddComponent<CachedSelectedMissionView>());
+		CachedSelectedMissionView mission = Scenes.Make("SelectedMission", page.transform, ui: true).AddComponent<CachedSelectedMissionView>();
+		// a property's progress bar or toggle, with its text
+		Scenes.Set(mission, "progressBarPrefab", Prefab("menu/MissionProgressBar", () => { Slider bar = Scenes.Make("MissionProgressBar", null, ui: true).AddComponent<Slider>(); Scenes.Make("Text", bar.transform, ui: true).AddComponent<Text>(); return bar; }).gameObject);
+		Scenes.Set(mission, "togglePrefab", Prefab("menu/MissionToggle", () => { Toggle toggle = Scenes.Make("MissionToggle", null, ui: true).AddComponent<Toggle>(); Scenes.Make("Text", toggle.transform, ui: true).AddComponent<Text>(); return toggle; }).gameObject);
+		Wire(mission);
 		return Wire(page);
 	}
 

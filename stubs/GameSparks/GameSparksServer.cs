@@ -250,7 +250,8 @@ public static class GameSparksServer
 				scriptData["playerData"] = data;
 				break;
 			case "EndIngameSession":
-				// the client's record of the stage: its coins are added to the saved data and the items it used come out of the inventory
+				// the client's record of the stage: its coins are added to the saved data, the items it used come out of the inventory
+				// and its mission's progress goes to the saved mission results
 				// (its EXP is not: the saved data holds the level, which only the game's level curve turns EXP into)
 				GSData record = request.GetGSData("playerRecord");
 				data["Coins"] = Convert.ToInt64(Value(data, "Coins")) + (record.GetLong("coins") ?? 0);
@@ -258,6 +259,17 @@ public static class GameSparksServer
 				if (consumed != null)
 					foreach (KeyValuePair<string, object> item in consumed.BaseData)
 						Inventory(data)[item.Key] = Convert.ToInt64(Value(Inventory(data), item.Key)) - Convert.ToInt64(item.Value);
+				// the mission it played takes the record's property progress, and is clear once the record says it was completed
+				string missionID = record.GetString("mission");
+				if (!string.IsNullOrEmpty(missionID))
+				{
+					List<object> missionResults = List(data, "MissionResults");
+					Dictionary<string, object> missionResult = missionResults.OfType<Dictionary<string, object>>().FirstOrDefault(m => (m["id"] as string) == missionID);
+					if (missionResult == null)
+						missionResults.Add(missionResult = Obj("id", missionID, "isClear", false, "gotReward", false));
+					missionResult["isClear"] = true.Equals(Value(missionResult, "isClear")) || (record.GetBoolean("missionCompleted") ?? false);
+					missionResult["propertyProgress"] = (record.GetIntList("missionPropertyProgress") ?? new List<int>()).Select(v => (object)(long)v).ToList();
+				}
 				scriptData["playerData"] = data;
 				scriptData["result"] = Obj();
 				break;

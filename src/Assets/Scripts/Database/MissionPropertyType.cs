@@ -1,3 +1,5 @@
 public enum MissionPropertyType
 {
+	InsectsKilled,
+	InsectsCaptured
 }

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The stage being played: its data, its actors and the entity GUIDs and targets they make, the stage's clock,
-// and its end. On Start it hands each actor of GameManager's player configs to a spawner that can spawn it.
+// and its end. On Start it hands each actor of GameManager's player configs to a spawner that can spawn it and builds the
+// mission the player chose, whose id, completion and progress go into the record at the end.
 public class Stage : MonoBehaviour
 {
 	public static Stage instance;
@@ -77,6 +78,8 @@ public class Stage : MonoBehaviour
 
 		if (GameManager.instance.multiplayerMode)
 			NetworkInterface.instance.SendGameMessage(NetworkInterface.GameLevelMessage.stageLoaded);
+		if (GameManager.instance.activeMissionConfigData != null)
+			mission = new Mission(GameManager.instance.activeMissionConfigData);
 		stageActive = true;
 		playtimeCountUp.Start(0f);
 		EntityEvents.OnEntityWillDestroy += OnEntityWillDestroy;
@@ -209,6 +212,12 @@ public class Stage : MonoBehaviour
 		stageResult = result;
 		FinalPlayerRecord.isVictory = result == StageResult.win;
 		FinalPlayerRecord.stars = GetStars();
+		if (mission != null)
+		{
+			FinalPlayerRecord.mission = mission.id;
+			FinalPlayerRecord.missionCompleted = mission.IsComplete();
+			FinalPlayerRecord.missionPropertyProgress = mission.GetPropertyProgress();
+		}
 		StageEvents.BroadcastStageEvent(SFEvent.OnStageEnd, this, result.ToString());
 	}
 	#endregion

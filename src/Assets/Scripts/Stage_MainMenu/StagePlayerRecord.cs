@@ -13,6 +13,7 @@ public class StagePlayerRecord
 	public int continueTimes;
 	public string mission;
 	public bool missionCompleted;
+	public int[] missionPropertyProgress;
 	public Dictionary<string, long> consumedItems = new Dictionary<string, long>();
 	public List<string> insectTypesCaptured = new List<string>();
 }
