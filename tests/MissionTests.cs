@@ -119,6 +119,15 @@ public class MissionTests : IDisposable
 		Assert.Contains("Defeat 10 insects (2/10)", UnityEngine.Object.FindObjectOfType<CachedSelectedMissionView>().GetComponentsInChildren<Text>().Select(t => t.text));
 		PlayStage();
 		Assert.Equal(2, Stage.instance.mission.properties[0].GetCurrentValue());
+		Player.Find("FieldSpawn").GetComponent<EntitySpawnAutoInsect>().maxTotalSpawns = 20; // enough insects to finish it
+		for (int i = 0; i < 8; i++)
+			Kill();
+		Assert.Equal(10, Stage.instance.mission.properties[0].GetCurrentValue());
+		Assert.True(Engine.RunUntil(() => Shown("interstitial") && Player.Find("GameUI/SafeArea/hud/interstitial/interstitialText").GetComponent<Text>().text == "Mission clear!", 200));
+		EndStageAndWaitForResults();
+		Assert.Equal(Language.Get("StageClearComplete", LocalizationSheet.InGameGUI), Results.statMissionStatus.text);
+		Assert.True(PlayerData.Instance.HaveCompletedMission("m_beginner_1"));
+		Assert.Equal(new[] { 10 }, PlayerData.Instance.GetMissionPropertyProgress("m_beginner_1"));
 	}
 
 	[Fact]
