@@ -110,7 +110,8 @@ public static class AgentPrefabs
 
 	// --- CPU tanks ---
 
-	/// A CPU tank: it drives on its nav agent with its engine's sound, and its tree swings its gun at the nearest tank, or stops.
+	/// A CPU tank: it drives on its nav agent with its engine's sound, and its tree swings its gun at the nearest tank and fires it
+	/// (a shot straight ahead of the gun each time it is ready), or stops.
 	static GameObject CPUTank()
 	{
 		GameObject go = Make("CPUTank", null);
@@ -122,9 +123,15 @@ public static class AgentPrefabs
 		swing.speed = 2f;
 		swing.rotationStart = new Vector3(0f, -30f, 0f);
 		swing.rotationEnd = new Vector3(0f, 30f, 0f);
+		gun.AddComponent<AgentNPC>(); // the weapon's owner, which the weapon finds on its own object
 		GenericWeaponController weapon = gun.AddComponent<GenericWeaponController>();
-		weapon.autoInitializeFromProperties = false;
-		weapon.firePoints = new WeaponFirePoint[0];
+		weapon.initialSkillID = "default_missiles0";
+		weapon.firingBehavior = GenericWeaponController.GenericWeaponFireBehavior.InstantRaycast;
+		weapon.power = 10f;
+		weapon.reloadTime = 0.5f;
+		weapon.instant_hitLayerMask = Physics.DefaultRaycastLayers;
+		weapon.firePrefab = Resources.Load<GameObject>("effects/instantBullet");
+		weapon.firePoints = new[] { new WeaponFirePoint { transform = Make("Muzzle", gun.transform).transform } };
 		Blackboard bb = go.AddComponent<Blackboard>();
 		bb.gameObjectVars = new[] { new GameObjectVar { name = "target" } };
 		StateMachine machine = go.AddComponent<StateMachine>();
@@ -132,12 +139,13 @@ public static class AgentPrefabs
 		BehaviourTree fight = State(go, "Fight");
 		var nearest = fight.AddNode<Bug_GetNearestEnemy>();
 		nearest.target = bb.GetGameObjectVar("target");
-		var fire = fight.AddNode<Tank_AutoFire>();
-		fire.weaponController = weapon;
+		var autoFire = fight.AddNode<Tank_AutoFire>();
+		autoFire.weaponController = weapon;
+		var fire = fight.AddNode<Tank_Fire>();
 		var stop = fight.AddNode<Tank_AutoFire>();
 		stop.weaponController = weapon;
 		stop.stop = true;
-		fight.root = Node<Selector>(fight, Node<Sequence>(fight, nearest, fire), stop);
+		fight.root = Node<Selector>(fight, Node<Sequence>(fight, nearest, autoFire, fire), stop);
 		return go;
 	}
 

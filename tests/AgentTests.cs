@@ -350,6 +350,21 @@ public class AgentTests : IDisposable
 	}
 
 	[Fact]
+	public void ACPUTankFiresItsSwingingGunAtTheTankAheadEachTimeItIsReady()
+	{
+		StartInPrologue();
+		Tank.transform.position = new Vector3(40f, 0f, -40f); // away from the insects
+		float hp = Tank.hp;
+		GameObject cpu = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/CPUTank"), Tank.transform.position + new Vector3(0f, 0f, 6f), Quaternion.Euler(0f, 180f, 0f));
+		GenericWeaponController gun = cpu.GetComponentInChildren<GenericWeaponController>();
+		int shots = 0;
+		gun.onReloadStart += (sender, args) => shots++;
+		RunSeconds(3f);
+		Assert.InRange(shots, 4, 6); // a shot each time its gun is ready
+		Assert.True(Tank.hp <= hp - 20f, Tank.hp + " " + string.Join("\n", Engine.errors));
+	}
+
+	[Fact]
 	public void APatrolFollowsTheNearestPathsWaypointsInTurn()
 	{
 		StartInPrologue();

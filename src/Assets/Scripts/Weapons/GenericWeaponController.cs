@@ -260,6 +260,11 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		this.StopAllCoroutines();
 	}
 		
+	//	the message "Fire" (the CPU tank's Tank_Fire node): SendMessage calls only a method without parameters
+	public void Fire() {
+		Fire(null);
+	}
+
 	public void Fire(ITargettable[] chain = null, Animator animator = null, string chargeUpTrigger = null, string fireTrigger = null) {
 		if (!this.isReady) return;
 		if (firePointsNode == null) return;
