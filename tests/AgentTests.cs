@@ -365,6 +365,25 @@ public class AgentTests : IDisposable
 	}
 
 	[Fact]
+	public void ACPUTankWithNoLivingTankLeftStopsFiringAndItsGunSwingsBack()
+	{
+		StartInPrologue();
+		Tank.transform.position = new Vector3(40f, 0f, -40f);
+		GameObject cpu = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/CPUTank"), Tank.transform.position + new Vector3(0f, 0f, 6f), Quaternion.Euler(0f, 180f, 0f));
+		GenericWeaponController gun = cpu.GetComponentInChildren<GenericWeaponController>();
+		int shots = 0;
+		gun.onReloadStart += (sender, args) => shots++;
+		RunSeconds(1f);
+		Assert.True(shots > 0);
+		Stage.instance.RemoveITargettable(Tank); // the only tank is gone from the stage's targets, as a removed agent is
+		RunSeconds(1f);
+		int after = shots;
+		RunSeconds(2f);
+		Assert.Equal(after, shots);
+		Assert.Equal(0f, Mathf.DeltaAngle(0f, gun.transform.localEulerAngles.y), 1);
+	}
+
+	[Fact]
 	public void APatrolFollowsTheNearestPathsWaypointsInTurn()
 	{
 		StartInPrologue();
