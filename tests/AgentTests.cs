@@ -143,7 +143,7 @@ public class AgentTests : IDisposable
 		RunSeconds(2f);
 		Assert.NotEqual(spawned, insect.transform.position);
 		Assert.Null(AI(insect).GetGameObjectVar("tank_target").Value);
-		Assert.InRange(Vector3.Distance(spawned, insect.transform.position), 0.5f, 8f);
+		Assert.InRange(Vector3.Distance(spawned, insect.transform.position), 0f, 8f); // within its range (a random point of it may lie near where it spawned)
 
 		Tank.transform.position = insect.transform.position + new Vector3(0f, 0f, 20f);
 		float hp = Tank.hp;
