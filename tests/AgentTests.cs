@@ -143,7 +143,7 @@ public class AgentTests : IDisposable
 		RunSeconds(2f);
 		Assert.NotEqual(spawned, insect.transform.position);
 		Assert.Null(AI(insect).GetGameObjectVar("tank_target").Value);
-		Assert.InRange(Vector3.Distance(spawned, insect.transform.position), 0.5f, 8f);
+		Assert.InRange(Vector3.Distance(spawned, insect.transform.position), 0f, 8f); // within its range (a random point of it may lie near where it spawned)
 
 		Tank.transform.position = insect.transform.position + new Vector3(0f, 0f, 20f);
 		float hp = Tank.hp;
@@ -349,6 +349,40 @@ public class AgentTests : IDisposable
 		for (int i = 0; i < 60; i++) { Engine.Run(1); angles.Add(Mathf.DeltaAngle(0f, gun.localEulerAngles.y)); }
 		Assert.True(angles.Min() < -20f && angles.Max() > 20f, string.Join(" ", angles));
 		Assert.Same(Tank.gameObject, cpu.GetComponent<Blackboard>().GetGameObjectVar("target").Value);
+	}
+
+	[Fact]
+	public void ACPUTankFiresItsSwingingGunAtTheTankAheadEachTimeItIsReady()
+	{
+		StartInPrologue();
+		Tank.transform.position = new Vector3(40f, 0f, -40f); // away from the insects
+		float hp = Tank.hp;
+		GameObject cpu = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/CPUTank"), Tank.transform.position + new Vector3(0f, 0f, 6f), Quaternion.Euler(0f, 180f, 0f));
+		GenericWeaponController gun = cpu.GetComponentInChildren<GenericWeaponController>();
+		int shots = 0;
+		gun.onReloadStart += (sender, args) => shots++;
+		RunSeconds(3f);
+		Assert.InRange(shots, 4, 6); // a shot each time its gun is ready
+		Assert.True(Tank.hp <= hp - 20f, Tank.hp + " " + string.Join("\n", Engine.errors));
+	}
+
+	[Fact]
+	public void ACPUTankWithNoLivingTankLeftStopsFiringAndItsGunSwingsBack()
+	{
+		StartInPrologue();
+		Tank.transform.position = new Vector3(40f, 0f, -40f);
+		GameObject cpu = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/CPUTank"), Tank.transform.position + new Vector3(0f, 0f, 6f), Quaternion.Euler(0f, 180f, 0f));
+		GenericWeaponController gun = cpu.GetComponentInChildren<GenericWeaponController>();
+		int shots = 0;
+		gun.onReloadStart += (sender, args) => shots++;
+		RunSeconds(1f);
+		Assert.True(shots > 0);
+		Stage.instance.RemoveITargettable(Tank); // the only tank is gone from the stage's targets, as a removed agent is
+		RunSeconds(1f);
+		int after = shots;
+		RunSeconds(2f);
+		Assert.Equal(after, shots);
+		Assert.Equal(0f, Mathf.DeltaAngle(0f, gun.transform.localEulerAngles.y), 1);
 	}
 
 	[Fact]
