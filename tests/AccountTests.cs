@@ -5,23 +5,20 @@ using UnityEngine;
 using Xunit;
 
 // The rules the account rests on, through GameSparksManager's statics against the GameSparks stand-in's backend.
-public class AccountTests : IDisposable
+public class AccountTests : GameTest
 {
-	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
 	readonly int maxStamina = Constants.maxStamina;
 
 	public AccountTests()
 	{
 		Scenes.Register();
-		GameSparksServer.Reset();
 		StartGame("A");
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		GameSparksServer.Reset();
 		Constants.maxStamina = maxStamina;
-		Directory.Delete(root, true);
+		base.Dispose();
 	}
 
 	/// A start of the game on the device (data folder) of this name, with the scene objects the backend's callbacks need.

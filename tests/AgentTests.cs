@@ -7,40 +7,8 @@ using UnityEngine;
 using Xunit;
 
 // The tank, the insects and their AI, run in the prologue's stage scene as the program runs them.
-public class AgentTests : IDisposable
+public class AgentTests : GameTest
 {
-	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
-
-	public AgentTests()
-	{
-		GameSparksServer.Reset();
-	}
-
-	public void Dispose()
-	{
-		GameSparksServer.Reset();
-		Directory.Delete(root, true);
-	}
-
-	/// A new player on a fresh device registers and is sent into the prologue; runs until the player's tank is there.
-	void StartInPrologue()
-	{
-		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
-			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		GameEntity.ResetEntityReferenceCache();
-		EntityEvents.ResetListenerCache();
-		Agent.ResetAgentReferenceCache();
-		Player.Start(Path.Combine(root, "A"));
-		Engine.Run(5);
-		foreach (string command in new[] { "click StartButton", "click Button1", "type Input Alice", "click Button1" })
-			Player.Command(command, new StringWriter());
-		Assert.True(Engine.RunUntil(() => Stage.instance != null && Tank != null), Player.Show() + string.Join("\n", Engine.errors));
-		Engine.Run(2);
-	}
-
-	static AgentTank Tank => Stage.instance.localHumanActor == null ? null : (AgentTank)Stage.instance.localHumanActor.mainAgent;
-	static void RunSeconds(float seconds) => Engine.Run(Mathf.CeilToInt(seconds / Engine.FrameStep));
-	static void Command(string line) => Player.Command(line, new StringWriter());
 
 	// --- Driving the tank ---
 

@@ -9,36 +9,12 @@ using Xunit;
 
 // The stage's HUD and windows, run through the host's stage scene as a player would: the HUD follows the stage, the
 // joystick drives and turns the tank, pause, the respawn dialog, the timeout window and the results screen.
-public class HudTests : IDisposable
+public class HudTests : GameTest
 {
-	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
-
-	public HudTests()
-	{
-		GameSparksServer.Reset();
-	}
-
-	public void Dispose()
+	public override void Dispose()
 	{
 		Time.timeScale = 1f;
-		GameSparksServer.Reset();
-		Directory.Delete(root, true);
-	}
-
-	/// A new player registers and is sent into the prologue; runs until the tank is there.
-	void StartInPrologue()
-	{
-		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
-			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		GameEntity.ResetEntityReferenceCache();
-		EntityEvents.ResetListenerCache();
-		Agent.ResetAgentReferenceCache();
-		Player.Start(Path.Combine(root, "A"));
-		Engine.Run(5);
-		foreach (string command in new[] { "click StartButton", "click Button1", "type Input Alice", "click Button1" })
-			Command(command);
-		Assert.True(Engine.RunUntil(() => Stage.instance != null && Tank != null), Player.Show() + string.Join("\n", Engine.errors));
-		Engine.Run(2);
+		base.Dispose();
 	}
 
 	/// From the prologue, the first area's stage at normal difficulty, as the game start page loads it.
@@ -50,11 +26,8 @@ public class HudTests : IDisposable
 		Engine.Run(2);
 	}
 
-	static AgentTank Tank => Stage.instance.localHumanActor == null ? null : (AgentTank)Stage.instance.localHumanActor.mainAgent;
-	static void Command(string line) => Player.Command(line, new StringWriter());
 	static string Text(string path) => Player.Find("GameUI/SafeArea/" + path).GetComponent<Text>().text;
 	static bool Shown(string name) => GameUI.instance.transform.GetComponentsInChildren<Transform>().Any(t => t.name == name);
-	static void RunSeconds(float seconds) => Engine.Run(Mathf.CeilToInt(seconds / Engine.FrameStep));
 	static GameUIWindow_StageClear Results => GameUI.instance.stageClearWindowManager;
 
 	// --- HUD ---

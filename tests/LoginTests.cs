@@ -7,32 +7,8 @@ using UnityEngine;
 using Xunit;
 
 // The title scene's jobs, run as the program runs them: the host's scenes and typed commands.
-public class LoginTests : IDisposable
+public class LoginTests : GameTest
 {
-	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
-
-	public LoginTests()
-	{
-		GameSparksServer.Reset();
-	}
-
-	public void Dispose()
-	{
-		GameSparksServer.Reset();
-		Directory.Delete(root, true);
-	}
-
-	/// A start of the program on the device (data folder) of this name; what a new process would not keep is dropped.
-	void Start(string device = "A")
-	{
-		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
-			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		GameEntity.ResetEntityReferenceCache();
-		EntityEvents.ResetListenerCache();
-		Player.Start(Path.Combine(root, device));
-		Engine.Run(5);
-	}
-
 	static string Do(params string[] commands)
 	{
 		var output = new StringWriter();

@@ -11,32 +11,12 @@ using UnityEngine.UI;
 using Xunit;
 
 // The menu's entry popups, overlay pages and shop, run as the program runs them: the host's menu scene and typed commands.
-public class MenuPopupsTests : IDisposable
+public class MenuPopupsTests : GameTest
 {
-	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
-
-	public MenuPopupsTests()
+	public override void Dispose()
 	{
-		GameSparksServer.Reset();
-	}
-
-	public void Dispose()
-	{
-		GameSparksServer.Reset();
 		AppStore.products.Clear();
-		Directory.Delete(root, true);
-	}
-
-	/// A start of the program; what a new process would not keep is dropped.
-	void Start()
-	{
-		foreach (Type type in new[] { typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase), typeof(VirtualGoodDatabase), typeof(PromoEventsDatabase) })
-			type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(PlayerData).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(MenusManager).GetField("hasShowNews", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		typeof(NewPresentIndicator).GetField("presentCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
-		Player.Start(Path.Combine(root, "A"));
-		Engine.Run(5);
+		base.Dispose();
 	}
 
 	static string Do(params string[] commands)

@@ -6,39 +6,11 @@ using UnityEngine.UI;
 using Xunit;
 
 // The main menu's jobs, run as the program runs them: a returning player logs in to the host's "menu" scene and taps.
-public class MenuTests : IDisposable
+public class MenuTests : GameTest
 {
-	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
-
 	public MenuTests()
 	{
-		GameSparksServer.Reset();
-		Start();
-		Do("click StartButton", "click Button1", "type Input Alice", "click Button1");
-		Assert.True(Engine.RunUntil(() => Engine.sceneRequests.Contains("Prologue")));
-		PlayerData.Instance.DoneTutorial = true;
-		PlayerData.Instance.SaveToServer();
-		Engine.Run(5);
-		Start();
-		Do("click StartButton");
-		Assert.True(Engine.RunUntil(() => MenusManager.instance != null), Player.Show() + string.Join("\n", Engine.errors));
-		Engine.Run(20);
-		foreach (NewsPopup news in UnityEngine.Object.FindObjectsOfType<NewsPopup>()) UnityEngine.Object.Destroy(news.gameObject);
-		Engine.Run(1);
-	}
-
-	/// A start of the program; what a new process would not keep is dropped.
-	void Start()
-	{
-		typeof(PlayerData).GetField("_singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		Player.Start(Path.Combine(root, "device"));
-		Engine.Run(5);
-	}
-
-	public void Dispose()
-	{
-		GameSparksServer.Reset();
-		Directory.Delete(root, true);
+		EnterMenuAsReturningPlayer();
 	}
 
 	static string Do(params string[] commands)

@@ -7,43 +7,18 @@ using Xunit;
 
 // The mission the player chooses in the menu, played in a stage: its properties count what their type and filters say,
 // the results show it and the backend saves its progress in the player's mission results.
-public class MissionTests : IDisposable
+public class MissionTests : GameTest
 {
-	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
-
 	/// A returning player, done with the tutorial, in the menu.
 	public MissionTests()
 	{
-		GameSparksServer.Reset();
-		GameEntity.ResetEntityReferenceCache();
-		EntityEvents.ResetListenerCache();
-		Agent.ResetAgentReferenceCache();
-		Start();
-		Do("click StartButton", "click Button1", "type Input Alice", "click Button1");
-		Assert.True(Engine.RunUntil(() => Engine.sceneRequests.Contains("Prologue")));
-		PlayerData.Instance.DoneTutorial = true;
-		PlayerData.Instance.SaveToServer();
-		Engine.Run(5);
-		Start();
-		Do("click StartButton");
-		Assert.True(Engine.RunUntil(() => MenusManager.instance != null), Player.Show() + string.Join("\n", Engine.errors));
-		Engine.Run(20);
-		foreach (NewsPopup news in UnityEngine.Object.FindObjectsOfType<NewsPopup>()) UnityEngine.Object.Destroy(news.gameObject);
-		Engine.Run(1);
+		EnterMenuAsReturningPlayer();
 	}
 
-	void Start()
-	{
-		typeof(PlayerData).GetField("_singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		Player.Start(Path.Combine(root, "device"));
-		Engine.Run(5);
-	}
-
-	public void Dispose()
+	public override void Dispose()
 	{
 		Time.timeScale = 1f;
-		GameSparksServer.Reset();
-		Directory.Delete(root, true);
+		base.Dispose();
 	}
 
 	static void Do(params string[] commands)
@@ -53,7 +28,6 @@ public class MissionTests : IDisposable
 		Engine.Run(5);
 	}
 
-	static AgentTank Tank => Stage.instance.localHumanActor == null ? null : (AgentTank)Stage.instance.localHumanActor.mainAgent;
 	static System.Collections.Generic.List<AgentInsect> Insects() => Agent.GetAllAgents(AgentType.Insect).Where(a => a != null && a.on && a.hp > 0f).Cast<AgentInsect>().ToList();
 	static bool Shown(string name) => GameUI.instance.transform.GetComponentsInChildren<Transform>().Any(t => t.name == name);
 	static GameUIWindow_StageClear Results => GameUI.instance.stageClearWindowManager;

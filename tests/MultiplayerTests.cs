@@ -7,44 +7,18 @@ using Xunit;
 
 // The multiplayer jobs, run as the program runs them: a returning player opens the multiplayer page from home, signs in to the
 // Photon stand-in, matches or creates a room, and a peer (the host's second device) joins it and plays the stage with them.
-public class MultiplayerTests : IDisposable
+public class MultiplayerTests : GameTest
 {
-	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
-
 	public MultiplayerTests()
 	{
-		GameSparksServer.Reset();
 		PhotonServer.Reset();
-		Start();
-		Do("click StartButton", "click Button1", "type Input Alice", "click Button1");
-		Assert.True(Engine.RunUntil(() => Engine.sceneRequests.Contains("Prologue")));
-		PlayerData.Instance.DoneTutorial = true;
-		PlayerData.Instance.SaveToServer();
-		Engine.Run(5);
-		Start();
-		Do("click StartButton");
-		Assert.True(Engine.RunUntil(() => MenusManager.instance != null), Player.Show() + string.Join("\n", Engine.errors));
-		Engine.Run(20);
-		foreach (NewsPopup news in UnityEngine.Object.FindObjectsOfType<NewsPopup>()) UnityEngine.Object.Destroy(news.gameObject);
-		Engine.Run(1);
+		EnterMenuAsReturningPlayer();
 	}
 
-	void Start()
-	{
-		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
-			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		GameEntity.ResetEntityReferenceCache();
-		EntityEvents.ResetListenerCache();
-		Agent.ResetAgentReferenceCache();
-		Player.Start(Path.Combine(root, "device"));
-		Engine.Run(5);
-	}
-
-	public void Dispose()
+	public override void Dispose()
 	{
 		PhotonServer.Reset();
-		GameSparksServer.Reset();
-		Directory.Delete(root, true);
+		base.Dispose();
 	}
 
 	static string Do(params string[] commands)

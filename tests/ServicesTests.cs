@@ -9,36 +9,22 @@ using UnityEngine.Networking;
 using Xunit;
 
 // The services, run as the program runs them: asset bundles, news, chat bubbles, crash log, sync manager and music, from the host's scenes.
-public class ServicesTests : IDisposable
+public class ServicesTests : GameTest
 {
-	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
-
 	public ServicesTests()
 	{
-		GameSparksServer.Reset();
 		UnityWebRequest.downloads.Clear();
 		CustomDBServer.crashReports.Clear();
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		GameSparksServer.Reset();
 		UnityWebRequest.stallNext = 0;
 		AssetBundle.sizes.Remove("event_spring");
 		AssetBundle.sizes.Remove("emblems");
 		CustomDBServer.isMaintenancing = false;
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		Directory.Delete(root, true);
-	}
-
-	/// A start of the program; what a new process would not keep is dropped.
-	void Start()
-	{
-		foreach (Type type in new[] { typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase), typeof(PromoEventsDatabase) })
-			type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(PlayerData).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Player.Start(Path.Combine(root, "A"));
-		Engine.Run(5);
+		base.Dispose();
 	}
 
 	static string Do(params string[] commands)

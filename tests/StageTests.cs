@@ -10,40 +10,9 @@ using Xunit;
 
 // The stage's jobs, run as the program runs them: a new player is sent into the prologue (the tutorial stage), and the
 // stage data's other stages are loaded from the game start through GameManager.LoadStage.
-public class StageTests : IDisposable
+public class StageTests : GameTest
 {
-	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
-
-	public StageTests()
-	{
-		GameSparksServer.Reset();
-	}
-
-	public void Dispose()
-	{
-		GameSparksServer.Reset();
-		Directory.Delete(root, true);
-	}
-
-	/// A new player on a fresh device registers and is sent into the prologue; runs until the player's tank is there.
-	void StartInPrologue()
-	{
-		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
-			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		GameEntity.ResetEntityReferenceCache();
-		EntityEvents.ResetListenerCache();
-		Agent.ResetAgentReferenceCache();
-		Player.Start(Path.Combine(root, "A"));
-		Engine.Run(5);
-		foreach (string command in new[] { "click StartButton", "click Button1", "type Input Alice", "click Button1" })
-			Player.Command(command, new StringWriter());
-		Assert.True(Engine.RunUntil(() => Stage.instance != null && Tank != null), Player.Show() + string.Join("\n", Engine.errors));
-		Engine.Run(2);
-	}
-
-	static AgentTank Tank => Stage.instance.localHumanActor == null ? null : (AgentTank)Stage.instance.localHumanActor.mainAgent;
 	static T Find<T>(string name) => Player.Find(name).GetComponent<T>();
-	static void RunSeconds(float seconds) => Engine.Run(Mathf.CeilToInt(seconds / Engine.FrameStep));
 
 	static void MoveTank(Vector3 position)
 	{

@@ -9,41 +9,15 @@ using Xunit;
 
 // The tank's weapons, skills and projectiles and tap to attack, run in the prologue as the program runs them: the
 // host's typed taps on the stage, the skills' prefabs that the tank loads by path, and the game's own classes.
-public class WeaponTests : IDisposable
+public class WeaponTests : GameTest
 {
-	readonly string root = Path.Combine(Path.GetTempPath(), "untanked-tests-" + Guid.NewGuid().ToString("N"));
-
-	public WeaponTests()
-	{
-		GameSparksServer.Reset();
-	}
-
-	public void Dispose()
-	{
-		GameSparksServer.Reset();
-		Directory.Delete(root, true);
-	}
-
 	/// A new player registers and is sent into the prologue; runs until the tank and an insect are there.
 	void StartInPrologue()
 	{
-		foreach (Type type in new[] { typeof(PlayerData), typeof(StagesDatabase), typeof(UnitSettingsDatabase), typeof(LevelsDatabase) })
-			type.GetField(type == typeof(PlayerData) ? "_singleton" : "_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		GameEntity.ResetEntityReferenceCache();
-		EntityEvents.ResetListenerCache();
-		Agent.ResetAgentReferenceCache();
-		Player.Start(Path.Combine(root, Guid.NewGuid().ToString("N")));
-		Engine.Run(5);
-		foreach (string command in new[] { "click StartButton", "click Button1", "type Input Alice", "click Button1" })
-			Player.Command(command, new StringWriter());
-		Assert.True(Engine.RunUntil(() => Stage.instance != null && Tank != null && Insects().Count > 0), Player.Show() + string.Join("\n", Engine.errors));
-		Engine.Run(2);
+		base.StartInPrologue(() => Insects().Count > 0);
 	}
 
-	static AgentTank Tank => Stage.instance.localHumanActor == null ? null : (AgentTank)Stage.instance.localHumanActor.mainAgent;
 	static List<AgentInsect> Insects() => Agent.GetAllAgents(AgentType.Insect).Where(a => a != null).Cast<AgentInsect>().ToList();
-	static void RunSeconds(float seconds) => Engine.Run(Mathf.CeilToInt(seconds / Engine.FrameStep));
-	static void Command(string line) => Player.Command(line, new StringWriter());
 
 	/// Holds an insect still as a target: its AI, which would wander or go for the tank, is off, and it stops where it is.
 	static AgentInsect Still(AgentInsect insect)
