@@ -8,6 +8,7 @@ using BehaviourMachine;
 using BehaviourMachine.Project;
 using UnityEngine;
 using UnityEngine.AI;
+using static Scenes;
 
 public static class AgentPrefabs
 {
@@ -258,24 +259,4 @@ public static class AgentPrefabs
 	}
 
 	static FloatVar Float(string name, float value) => new FloatVar { name = name, Value = value };
-
-	// --- Builder helpers ---
-
-	static GameObject Make(string name, Transform parent)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		return go;
-	}
-
-	/// Sets a serialized field, public or private, as the editor's inspector does.
-	static void Set(object target, string field, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
-	}
 }

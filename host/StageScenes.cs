@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Audio;
 using UnityEngine.UI;
+using static Scenes;
 
 public static class StageScenes
 {
@@ -299,32 +300,5 @@ public static class StageScenes
 		insect.weapons = new GenericWeaponController[0];
 		go.AddComponent<InsectSound>().source = go.AddComponent<AudioSource>();
 		return go;
-	}
-
-	// --- Builder helpers ---
-
-	static GameObject Make(string name, Transform parent)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		return go;
-	}
-
-	static T Asset<T>(string name) where T : UnityEngine.Object
-	{
-		var asset = (T)Activator.CreateInstance(typeof(T), true);
-		asset.name = name;
-		return asset;
-	}
-
-	/// Sets a serialized field, public or private, as the editor's inspector does.
-	static void Set(object target, string field, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
 	}
 }
