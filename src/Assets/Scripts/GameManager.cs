@@ -111,17 +111,16 @@ public class GameManager : MonoBehaviour
 	/// The player's ranks with their tank in the first two running events' cached leaderboards (0 where none).
 	public void GetCachedTipsLBData(out long firstLBRank, out long secondLBRank)
 	{
-		firstLBRank = GetCachedOwnRank(0);
-		secondLBRank = GetCachedOwnRank(1);
+		int tankIx = System.Array.FindIndex(UnitSettingsDatabase.instance.tanks, t => t.id == PlayerData.Instance.TankConfig);
+		firstLBRank = runningPromoEventIds.Count > 0 ? GetCachedOwnRank(runningPromoEventIds[0], tankIx) : 0;
+		secondLBRank = runningPromoEventIds.Count > 1 ? GetCachedOwnRank(runningPromoEventIds[1], tankIx) : 0;
 	}
 
-	long GetCachedOwnRank(int eventIx)
+	/// The player's rank in the cached leaderboard of the event for the tank type of this index (0 where none).
+	public long GetCachedOwnRank(string eventId, int tankIx)
 	{
 		AroundMeLeaderboardResponse[] own;
-		if (runningPromoEventIds.Count <= eventIx || !cachedOwnLeaderboards.TryGetValue(runningPromoEventIds[eventIx], out own))
-			return 0;
-		int tankIx = System.Array.FindIndex(UnitSettingsDatabase.instance.tanks, t => t.id == PlayerData.Instance.TankConfig);
-		if (tankIx < 0 || own[tankIx] == null)
+		if (tankIx < 0 || !cachedOwnLeaderboards.TryGetValue(eventId, out own) || own[tankIx] == null)
 			return 0;
 		var mine = own[tankIx].Data.FirstOrDefault(d => d.UserId == GameSparksManager.GetCurrentUserID());
 		return mine == null ? 0 : mine.Rank.GetValueOrDefault();

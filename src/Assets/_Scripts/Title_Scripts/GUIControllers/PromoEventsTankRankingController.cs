@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using GameSparks.Api.Responses;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,9 +17,7 @@ public class PromoEventsTankRankingController : MonoBehaviour
 		rows.Clear();
 
 		LeaderboardDataResponse[] leaderboards;
-		AroundMeLeaderboardResponse[] own;
 		if (!GameManager.instance.cachedLeaderboards.TryGetValue(eventId, out leaderboards)) return;
-		GameManager.instance.cachedOwnLeaderboards.TryGetValue(eventId, out own);
 		TankBasicData[] tanks = UnitSettingsDatabase.instance.tanks;
 		for (int i = 0; i < tanks.Length; i++)
 		{
@@ -28,8 +25,7 @@ public class PromoEventsTankRankingController : MonoBehaviour
 			string tankType = tanks[i].id;
 			GameObject row = Instantiate(rowPrefab, listParent);
 			row.SetActive(true);
-			var mine = own == null || own[i] == null ? null : own[i].Data.FirstOrDefault(d => d.UserId == GameSparksManager.GetCurrentUserID());
-			long rank = mine == null ? 0 : mine.Rank.GetValueOrDefault();
+			long rank = GameManager.instance.GetCachedOwnRank(eventId, i);
 			row.GetComponentInChildren<Text>().text = tanks[i].GetLocalizedName() + (rank > 0 ? "  #" + rank : "");
 			row.GetComponentInChildren<Button>().onClick.AddListener(() => owner.OnClickShowSpecificLeaderboard(eventId, tankType));
 			rows.Add(row);
