@@ -14,12 +14,12 @@ public static class AgentPrefabs
 {
 	public static void Register()
 	{
-		Engine.RegisterPrefab("prefabs/ant0", () => Insect<AgentInsect>("ant0", Walker));
-		Engine.RegisterPrefab("prefabs/grasshopper0", () => Insect<AgentInsect>("grasshopper0", Leaper));
-		Engine.RegisterPrefab("prefabs/hornet0", () => Flier(Insect<AgentInsectFlying>("hornet0", Flier)));
-		Engine.RegisterPrefab("prefabs/patrol_ant0", () => Patroller(Insect<AgentInsect>("patrol_ant0", Walker)));
+		Engine.RegisterPrefab("prefabs/0001ant", () => Insect<AgentInsect>("0001ant", Walker));
+		Engine.RegisterPrefab("prefabs/0002grasshopper", () => Insect<AgentInsect>("0002grasshopper", Leaper));
+		Engine.RegisterPrefab("prefabs/0004hornet", () => Flier(Insect<AgentInsectFlying>("0004hornet", Flier)));
+		Engine.RegisterPrefab("prefabs/0001ant_patrol", () => Patroller(Insect<AgentInsect>("0001ant_patrol", Walker)));
 		Engine.RegisterPrefab("prefabs/CPUTank", CPUTank);
-		Engine.RegisterPrefab("prefabs/beetle_boss0", () => Boss(Insect<AgentInsectBoss>("beetle_boss0", Walker)));
+		Engine.RegisterPrefab("prefabs/0003beetle_boss", () => Boss(Insect<AgentInsectBoss>("0003beetle_boss", Walker)));
 	}
 
 	// --- Insects ---

@@ -6,11 +6,9 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using BehaviourMachine;
 using com.ootii.Actors;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 using static Scenes;
@@ -28,7 +26,6 @@ public static class StageScenes
 		Engine.RegisterPrefab("prefabs/" + EntitySpawnAutoActor.localCPUInsects, () => Actor<ActorCPULocalInsects>(EntitySpawnAutoActor.localCPUInsects));
 		Engine.RegisterPrefab("prefabs/Tank_Type10", () => Tank("Tank_Type10"));
 		Engine.RegisterPrefab("prefabs/Tank_Type61", () => Tank("Tank_Type61"));
-		Engine.RegisterPrefab("prefabs/ant0", () => Insect("ant0"));
 		Engine.RegisterPrefab("prefabs/insectCaptureEffect", () => Make("insectCaptureEffect", null));
 		Engine.RegisterPrefab("prefabs/Marker", () => Make("Marker", null));
 		AgentPrefabs.Register();
@@ -76,7 +73,7 @@ public static class StageScenes
 		Set(nest, "modelAnimator", Make("Model", nest.transform).AddComponent<Animator>());
 		nest.agitateProximityRadius = 25f;
 		EntitySpawnAutoInsect nestSpawn = Entity<EntitySpawnAutoInsect>("NestSpawn", nest.transform, new Vector3(0f, 0f, 60f));
-		nestSpawn.prefabName = "ant0";
+		nestSpawn.prefabName = "0001ant";
 		nestSpawn.secondsUntilSpawn = 5f;
 		nestSpawn.continuallySpawn = true;
 		nestSpawn.maxCoexistingSpawns = 2;
@@ -86,7 +83,7 @@ public static class StageScenes
 		nestSpawn.agitatedMaxCoexistingSpawns = 4;
 		nestSpawn.agitatedMaxTotalSpawns = 8;
 		EntitySpawnAutoInsect fieldSpawn = Entity<EntitySpawnAutoInsect>("FieldSpawn", insectEntities.transform, new Vector3(-30f, 0f, 30f));
-		fieldSpawn.prefabName = "ant0";
+		fieldSpawn.prefabName = "0001ant";
 		fieldSpawn.secondsUntilSpawn = 2f;
 		fieldSpawn.continuallySpawn = true;
 		fieldSpawn.maxCoexistingSpawns = 1;
@@ -274,31 +271,6 @@ public static class StageScenes
 		tank.cannonFireAnim = turret.AddComponent<Animation>();
 		// in a multiplayer stage its view sends its position (smoothed on the other clients) and its health
 		go.GetComponent<PhotonView>().ObservedComponents = new System.Collections.Generic.List<Component> { go.AddComponent<PhotonPositionInterpolation>(), tank };
-		return go;
-	}
-
-	/// An insect: its agent with the blackboard variables its class reads, its state machine, model, nav agent and body.
-	static GameObject Insect(string name)
-	{
-		GameObject go = Make(name, null);
-		go.AddComponent<PhotonView>();
-		go.AddComponent<Rigidbody>().isKinematic = true;
-		go.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 2f);
-		go.AddComponent<NavMeshAgent>();
-		Blackboard blackboard = go.AddComponent<Blackboard>();
-		blackboard.floatVars = new[] {
-			new FloatVar { name = "wander_speed_xz", Value = 2f }, new FloatVar { name = "wander_speed_y", Value = 0f },
-			new FloatVar { name = "pursue_speed_xz", Value = 4f }, new FloatVar { name = "pursue_speed_y", Value = 0f },
-			new FloatVar { name = "attack_distance", Value = 3f }, new FloatVar { name = "last_attacked_time" },
-		};
-		blackboard.vector3Vars = new[] { new Vector3Var { name = "wander_center" } };
-		blackboard.gameObjectVars = new[] { new GameObjectVar { name = "tank_target" }, new GameObjectVar { name = "attacking_enemy" } };
-		go.AddComponent<StateMachine>();
-		AgentInsect insect = go.AddComponent<AgentInsect>();
-		Set(insect, "modelAnimator", Make("Model", go.transform).AddComponent<Animator>());
-		insect.centerOfGravity = Make("Center", go.transform).transform;
-		insect.weapons = new GenericWeaponController[0];
-		go.AddComponent<InsectSound>().source = go.AddComponent<AudioSource>();
 		return go;
 	}
 }

@@ -229,12 +229,13 @@ public class AgentTests : GameTest
 		Assert.False(insect.transform.Find("AI").gameObject.activeSelf);
 		Assert.Equal(1, counter.counters[0].count);
 		Assert.True(Engine.RunUntil(() => insect == null, 300));
+		Assert.True(Stage.instance.FinalPlayerRecord.score > 0); // its kind's points, found by the id its name starts with
 
 		// captured by a drug dart: the stage records its kind and it goes (the tutorial's clearing is off here: its results
 		// screen would pause the stage)
 		Player.Find("OnCaptureInsect").SetActive(false);
 		other.HitWithDrugDart(Tank.GUID);
-		Assert.Contains(other.GetUnitID(), Stage.instance.FinalPlayerRecord.insectTypesCaptured);
+		Assert.Equal(new[] { "0001" }, Stage.instance.FinalPlayerRecord.insectTypesCaptured); // the ant's id in the data
 		Assert.True(Engine.RunUntil(() => other == null, 500));
 	}
 
@@ -253,7 +254,7 @@ public class AgentTests : GameTest
 	public void AFlyingInsectFliesAfterTheTankAndFallsWhenKilled()
 	{
 		StartInPrologue();
-		AgentInsect hornet = SpawnKind("hornet0");
+		AgentInsect hornet = SpawnKind("0004hornet");
 		var nav = hornet.GetComponent<UnityEngine.AI.NavMeshAgent>();
 		Tank.transform.position = hornet.transform.position + new Vector3(0f, 0f, 20f);
 		Engine.Run(2);
@@ -273,7 +274,7 @@ public class AgentTests : GameTest
 	public void ALeapingInsectLeapsTowardATankFartherThanItsTakeOffDistanceAndLands()
 	{
 		StartInPrologue();
-		AgentInsect grasshopper = SpawnKind("grasshopper0");
+		AgentInsect grasshopper = SpawnKind("0002grasshopper");
 		var nav = grasshopper.GetComponent<UnityEngine.AI.NavMeshAgent>();
 		Tank.transform.position = grasshopper.transform.position + new Vector3(0f, 0f, 20f);
 		float distance = 20f, highest = 0f;
@@ -287,7 +288,7 @@ public class AgentTests : GameTest
 	public void ABossTakesNoDamageUntilAPartBreaksThenIsDazedForItsTime()
 	{
 		StartInPrologue();
-		var boss = (AgentInsectBoss)SpawnKind("beetle_boss0");
+		var boss = (AgentInsectBoss)SpawnKind("0003beetle_boss");
 		Assert.False(boss.isDamagable); // the tank cannot target it
 
 		EntityBossPart horn = boss.GetComponentsInChildren<EntityBossPart>()[0];
@@ -368,7 +369,7 @@ public class AgentTests : GameTest
 			return point;
 		}).ToArray();
 		waypoints.AddComponent<SWS.WaypointManager>();
-		AgentInsect patrol = SpawnKind("patrol_ant0");
+		AgentInsect patrol = SpawnKind("0001ant_patrol");
 		var reached = new System.Collections.Generic.List<int>();
 		for (int frame = 0; frame < 600 && reached.Count < 2; frame++)
 		{

@@ -38,9 +38,9 @@ public class DatabaseTests : IDisposable
 		Assert.Equal(SkillCategoryType.offensive, skill.group.skillCategory);
 		Assert.NotNull(UnitSettingsDatabase.instance.GetSkill(Constants.defaultMissileSkillID));
 
-		EnemyData beetle = UnitSettingsDatabase.instance.GetEnemy("beetle");
+		EnemyData beetle = UnitSettingsDatabase.instance.GetEnemy("0003");
 		Assert.Equal(2000f, beetle.GetPlayerKillPointValue(InsectSizes.Large)); // rarity 2 = Rare
-		Assert.Equal("shell", UnitSettingsDatabase.instance.GetSkillGroupByInsectID("beetle").id);
+		Assert.Equal("shell", UnitSettingsDatabase.instance.GetSkillGroupByInsectID("0003").id);
 
 		StageData stage = StagesDatabase.instance.GetStandardStageForAreaIx(1);
 		Assert.Equal("stage_area1", stage.id);

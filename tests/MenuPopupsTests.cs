@@ -170,11 +170,11 @@ public class MenuPopupsTests : GameTest
 		EnterMenu(data =>
 		{
 			data["Inbox"] = JArray.Parse("[{'id':4,'giftCode':'INSECTEXP','amount':1,'message':'Level up','expiredDate':'2030-01-31'}]");
-			data["Insect"] = JArray.Parse("[{'id':'ant','level':3,'skillLevel':1},{'id':'beetle','level':50,'skillLevel':1}]");
+			data["Insect"] = JArray.Parse("[{'id':'0001','level':3,'skillLevel':1},{'id':'0003','level':50,'skillLevel':1}]");
 		});
 		Do("click closeBtn", "click constantBtnPresentBox", "click AcceptButton");
 		ChangeSkillCell[] cells = Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<ChangeSkillCell>()).ToArray();
-		Assert.Equal(new[] { "ant" }, cells.Select(c => c.skillGroup.insectID));
+		Assert.Equal(new[] { "0001" }, cells.Select(c => c.skillGroup.insectID));
 
 		Player.Click(cells[0].gameObject);
 		Do("click increaseThisSkillEXPBtn");
@@ -200,7 +200,7 @@ public class MenuPopupsTests : GameTest
 		EnterMenu();
 		Do("click closeBtn", "click constantBtnHamburger", "click collectionsBtn");
 		CollectionCell[] cells = Find<CollectionPopup>("insectCollection").GetComponentsInChildren<CollectionCell>();
-		Assert.Equal(new[] { "ant", "grasshopper", "beetle", "hornet" }, cells.Select(c => c.enemyData.id));
+		Assert.Equal(new[] { "0001", "0002", "0003", "0004" }, cells.Select(c => c.enemyData.id));
 		Assert.Equal(new[] { Color.white, Color.black, Color.black, Color.black }, cells.Select(c => c.transform.Find("thumbnailImage").GetComponent<Image>().color));
 
 		Player.Click(cells[1].gameObject);

@@ -58,7 +58,7 @@ public static class GameSparksServer
 		/// <summary> Each leaderboard by its short code: the userIds from the first rank down. </summary>
 		public Dictionary<string, List<string>> leaderboards = new Dictionary<string, List<string>>();
 		/// <summary> The saved data a registered player starts with. </summary>
-		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"ant\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[],\"LoginBonus\":{\"achievedOrder\":0,\"loginBonusEvents\":[],\"hasAwardedGroupIds\":[]}}";
+		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"0001\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[],\"LoginBonus\":{\"achievedOrder\":0,\"loginBonusEvents\":[],\"hasAwardedGroupIds\":[]}}";
 		/// <summary> By userId. </summary>
 		public Dictionary<string, Account> accounts = new Dictionary<string, Account>();
 	}
