@@ -47,7 +47,7 @@ public static class MenuScene
 		Scenes.Set(stamina, "staminaGraphics", Many<Animator>("StaminaGraphic", stamina.transform, 5));
 		Wire(stamina);
 		Wire(Scenes.Make("Tank", header.transform, ui: true).AddComponent<CachedSelectedTankView>());
-		Scenes.ButtonLabel("BackButton", t, NavigationPage.NavigateBackStatic).text = "Back";
+		Scenes.ButtonLabel("BackButton", t, () => NavigationPage.Current.NavigateBack()).text = "Back";
 
 		MenusManager menus = Scenes.Make("Menus", t, ui: true).AddComponent<MenusManager>();
 		Transform m = menus.transform;
@@ -60,7 +60,6 @@ public static class MenuScene
 		MultiplayerScenes.Build(menus);
 		MenuPopups.Build(menus);
 		Wire(menus);
-		Wire(menus.constantBtnPresentBox.gameObject.AddComponent<NewPresentIndicator>());
 		Wire(Scenes.Make("FeatureEventBanner", menus.home.transform, ui: true).AddComponent<FeatureEventBanner>());
 		// The pages are saved switched off, but for home; the menu switches them on.
 		foreach (NavigationPage page in m.GetComponentsInChildren<NavigationPage>().Where(p => p != menus.home)) page.gameObject.SetActive(false);

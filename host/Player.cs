@@ -70,6 +70,10 @@ public static class Player
 		{
 			output.WriteLine(e.Message);
 		}
+		catch (Exception e)
+		{
+			Debug.LogException(e);
+		}
 		return true;
 	}
 

@@ -150,7 +150,9 @@ public class MenuPopupsTests : GameTest
 		Assert.True(Engine.RunUntil(() => PlayerData.Instance.GetInbox().Count == 3));
 		Assert.Equal(5, (long)Saved["Inventory"]["DART"]);
 		Assert.Equal(5, PlayerData.Instance.GetDartCount());
-		Assert.Contains("presentCountText \"3\"", Do());
+		screen = Do();
+		Assert.Contains("presentCountText \"3\"", screen);
+		Assert.Equal(1, Shown("presentCountText", screen));
 
 		// All but the insect tickets, which ask for an insect each.
 		Do("click AcceptAllButton");
@@ -169,7 +171,8 @@ public class MenuPopupsTests : GameTest
 	{
 		EnterMenu(data =>
 		{
-			data["Inbox"] = JArray.Parse("[{'id':4,'giftCode':'INSECTEXP','amount':1,'message':'Level up','expiredDate':'2030-01-31'}]");
+			data["Inbox"] = JArray.Parse("[{'id':4,'giftCode':'INSECTEXP','amount':1,'message':'Level up','expiredDate':'2030-01-31'},"
+				+ "{'id':5,'giftCode':'INSECTSKILL','amount':5,'message':'Skill up','expiredDate':'2030-01-31'}]");
 			data["Insect"] = JArray.Parse("[{'id':'0001','level':3,'skillLevel':1},{'id':'0003','level':50,'skillLevel':1}]");
 		});
 		Do("click closeBtn", "click constantBtnPresentBox", "click AcceptButton");
@@ -178,8 +181,16 @@ public class MenuPopupsTests : GameTest
 
 		Player.Click(cells[0].gameObject);
 		Do("click increaseThisSkillEXPBtn");
+		Assert.True(Engine.RunUntil(() => PlayerData.Instance.GetInbox().Count == 1));
+		Assert.Contains("\"Insect Lv 4/50\"", Do());
+		// The skill ticket's 5 levels stop at the skill's 3.
+		Do("click closeBtn", "click AcceptButton");
+		Player.Click(Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<ChangeSkillCell>()).First().gameObject);
+		Do("click increaseThisSkillEXPBtn");
 		Assert.True(Engine.RunUntil(() => PlayerData.Instance.GetInbox().Count == 0));
 		Assert.Empty(Saved["Inbox"]);
+		Assert.Equal(new[] { 4.0, 3.0 }, new[] { (double)Saved["Insect"][0]["level"], (double)Saved["Insect"][0]["skillLevel"] });
+		Assert.Contains("\"Skill Lv 3/3\"", Do());
 	}
 
 	[Fact]

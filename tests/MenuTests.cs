@@ -50,6 +50,30 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void BackAfterAStageGoesOnlyThroughThePagesOfTheMenuThatIsOpen()
+	{
+		Do("click Canvas/Menus/home/mapContentTransform/Area1/toggle", "click constantBtnGarage", "click constantBtnGameStart", "click startStageBtn");
+		Assert.True(Engine.RunUntil(() => Tank != null));
+		Do("click menusBtn", "click menuBtn");
+		Assert.True(Engine.RunUntil(() => MenusManager.instance != null && Shown("home")));
+		Engine.errors.Clear();
+		Do("click constantBtnGarage", "click BackButton", "click BackButton");
+		Assert.True(Shown("home"));
+		Assert.False(Shown("garage"));
+		Assert.True(Engine.errors.Count == 0, string.Join("\n", Engine.errors));
+	}
+
+	[Fact]
+	public void AnExceptionFromAClickIsPrintedAndTheProgramGoesOn()
+	{
+		GameObject.Find("Canvas/Menus/constantBtnGarage").GetComponent<Button>().onClick.AddListener(() => throw new InvalidOperationException("broken"));
+		Do("click constantBtnGarage");
+		Assert.Contains("broken", Engine.errors.Single());
+		Do("click constantBtnGameStart");
+		Assert.True(Shown("gameStart"));
+	}
+
+	[Fact]
 	public void HomeShowsEachAreaWithThePlayersStarsAndRotatesTheTips()
 	{
 		string screen = Do();

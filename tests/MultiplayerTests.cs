@@ -49,6 +49,11 @@ public class MultiplayerTests : GameTest
 		Assert.Empty(PhotonNetwork.player.CustomProperties);
 		Assert.False(Shown("multiplayer"));
 		Assert.True(Shown("home"));
+
+		// The header's Back goes back through the page too.
+		Do("click multiplayerBtn", "click BackButton");
+		Assert.False(NetworkInterface.instance.IsSignedIn);
+		Assert.False(Shown("multiplayer"));
 	}
 
 	[Fact]

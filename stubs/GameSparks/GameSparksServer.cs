@@ -42,6 +42,7 @@ public static class GameSparksServer
 			"{\"shortCode\":\"BOOST_EXP\",\"name\":\"EXP +50%\",\"tags\":\"BOOSTER\",\"currency1Cost\":300,\"propertySet\":{\"data\":{\"icon\":\"boost_exp\",\"boostType\":\"EXPPercentBoost\",\"boostValue\":50},\"dispIx\":{\"dispIx\":1}}}",
 			"{\"shortCode\":\"BOOST_COINS\",\"name\":\"Bolts +100\",\"tags\":\"BOOSTER\",\"currency1Cost\":200,\"propertySet\":{\"data\":{\"icon\":\"boost_coins\",\"boostType\":\"CoinsFlatBoost\",\"boostValue\":100},\"dispIx\":{\"dispIx\":0}}}",
 			"{\"shortCode\":\"INSECTEXP\",\"name\":\"Insect EXP ticket\",\"type\":\"VGOOD\",\"propertySet\":{\"data\":{\"icon\":\"insectexp\"}}}",
+			"{\"shortCode\":\"INSECTSKILL\",\"name\":\"Insect skill ticket\",\"type\":\"VGOOD\",\"propertySet\":{\"data\":{\"icon\":\"insectskill\"}}}",
 			"{\"shortCode\":\"PREMIUM_100\",\"name\":\"100 gems\",\"description\":\"100 gems\",\"type\":\"VGOOD\",\"tags\":\"IAP\",\"googlePlayProductId\":\"premium_100\",\"bundledGoods\":[{\"shortCode\":\"PremiumCurrency\",\"qty\":100}],\"propertySet\":{\"dispIx\":{\"dispIx\":1},\"data\":{\"icon\":\"premium_100\"}}}",
 			"{\"shortCode\":\"COIN_PACK_1\",\"name\":\"Coin pack\",\"description\":\"1000 coins\",\"type\":\"VGOOD\",\"tags\":\"COIN_PACK\",\"currency2Cost\":10,\"bundledGoods\":[{\"shortCode\":\"Coins\",\"qty\":1000}],\"propertySet\":{\"dispIx\":{\"dispIx\":1},\"data\":{\"icon\":\"coin_pack\"}}}",
 			"{\"shortCode\":\"STAMINA_PACK_1\",\"name\":\"Stamina pack\",\"description\":\"5 stamina\",\"type\":\"VGOOD\",\"tags\":\"STAMINA_PACK\",\"currency2Cost\":5,\"bundledGoods\":[{\"shortCode\":\"Stamina\",\"qty\":5}],\"propertySet\":{\"dispIx\":{\"dispIx\":1},\"data\":{\"icon\":\"stamina_pack\"}}}",
@@ -277,13 +278,23 @@ public static class GameSparksServer
 				scriptData["insect"] = List(data, "Insect").OfType<Dictionary<string, object>>().FirstOrDefault(i => (i["id"] as string) == request.GetString("id"));
 				break;
 			case "AcceptGift":
-				// an accepted present leaves the inbox for the inventory
+				// an accepted present leaves the inbox for the inventory, but a level-up ticket raises the level (INSECTEXP, up to 50) or
+				// the skill level (INSECTSKILL, up to its skill group's levels) of the insect its parameter names
 				List<object> inbox = List(data, "Inbox");
 				foreach (GSData gift in request.GetGSDataList("idAndParameters"))
 					foreach (Dictionary<string, object> item in inbox.OfType<Dictionary<string, object>>().Where(i => Convert.ToInt64(i["id"]) == gift.GetLong("id")).ToList())
 					{
-						Dictionary<string, object> inventory = Inventory(data);
-						inventory[(string)item["giftCode"]] = Convert.ToInt64(Value(inventory, (string)item["giftCode"])) + Convert.ToInt64(Value(item, "amount"));
+						string code = (string)item["giftCode"];
+						long amount = Convert.ToInt64(Value(item, "amount"));
+						string insectID = gift.GetString("parameter") == null ? null : Value(Parse(gift.GetString("parameter")), "insectID") as string;
+						Dictionary<string, object> insect = List(data, "Insect").OfType<Dictionary<string, object>>().FirstOrDefault(i => (i["id"] as string) == insectID);
+						if (insect != null && code == "INSECTEXP")
+							insect["level"] = Math.Min(50, Convert.ToDouble(insect["level"]) + amount);
+						else if (insect != null && code == "INSECTSKILL")
+							insect["skillLevel"] = Math.Min(Documents("SkillGroups").Select(Parse).Where(g => (g["insectID"] as string) == insectID)
+								.Select(g => Convert.ToDouble(g["levelsCount"])).First(), Convert.ToDouble(insect["skillLevel"]) + amount);
+						else
+							Inventory(data)[code] = Convert.ToInt64(Value(Inventory(data), code)) + amount;
 						inbox.Remove(item);
 					}
 				scriptData["playerData"] = data;

@@ -115,6 +115,7 @@ public class MenusManager : MonoBehaviour
         {
             _instance = this;
         }
+        NavigationPage.ClearHistory();
 
         if (FindObjectOfType<MusicController>() == null)
         {

@@ -20,6 +20,12 @@ public abstract class NavigationPage : MonoBehaviour
 		}
 	}
 
+	public static void ClearHistory()
+	{
+		navigationHistory.Clear();
+		navigationPointer = 0;
+	}
+
 	public static void ReNavigateToCurrent()
 	{
 		navigationHistory[navigationPointer].NavigateNoHistory();
