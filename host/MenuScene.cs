@@ -26,7 +26,6 @@ public static class MenuScene
 
 	static void Menu()
 	{
-		Scenes.Make("AssetBundleManager", null).AddComponent<AssetBundleManager>();
 		Scenes.Make("EventSystem", null).AddComponent<EventSystem>();
 		GameObject canvas = Scenes.Make("Canvas", null, ui: true);
 		canvas.AddComponent<Canvas>();

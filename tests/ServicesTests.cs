@@ -75,6 +75,19 @@ public class ServicesTests : GameTest
 	}
 
 	[Fact]
+	public void AnEssentialDownloadRefusedIsAskedForAgainAtTheNextStart()
+	{
+		Essential("base", 2);
+		NewGame();
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("3.00 MB")), Player.Show());
+		Do("click Button2");
+		Start();
+		Do("click StartButton");
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("3.00 MB")), Player.Show());
+		Assert.Empty(UnityWebRequest.downloads);
+	}
+
+	[Fact]
 	public void AFailedDownloadIsRetriedAndKeepsTheBundlesVersion()
 	{
 		Essential("base", 2);
@@ -98,7 +111,12 @@ public class ServicesTests : GameTest
 		Start();
 		Do("click StartButton");
 		RunUntilScene("menu");
+		// The menu's event missions load the bundle in the server's version, which is cached.
+		Engine.Run(20);
+		Do("click closeBtn", "click selectMissionBtn", "click Button1");
+		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<EventMissionPage>() != null));
 		Assert.Equal(new[] { "event_spring" }, UnityWebRequest.downloads);
+		Assert.Equal(3, PlayerPrefs.GetInt("bundle_versionevent_spring"));
 
 		GameSparksServer.state.assetBundleVersions = new[] { "{\"shortCode\":\"android_event_spring\",\"version\":4}" };
 		Start();
@@ -118,9 +136,7 @@ public class ServicesTests : GameTest
 		RunUntilScene("Prologue");
 		Assert.Empty(UnityWebRequest.downloads);
 
-		// A load that has no answer for a refusal (the emblem gallery's) leaves nothing running for the next load: the
-		// manager of a scene that loads bundles, as the menu's does.
-		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+		// A load that has no answer for a refusal (the emblem gallery's) leaves nothing running for the next load.
 		AssetBundle.sizes["emblems"] = 3000000;
 		AssetBundle.sizes.Remove("event_spring");
 		bool loaded = false;

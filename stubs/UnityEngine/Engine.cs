@@ -211,6 +211,7 @@ namespace UnityEngine
 			string previous = activeScene;
 			activeScene = name;
 			BuildAwake(build);
+			ProcessDestroys(); // what the scene's Awake destroys (a duplicate of a kept manager) is gone before its first frame
 			if (mode == LoadSceneMode.Additive) activeScene = previous;
 			SceneManager.RaiseLoaded(new Scene(name), mode);
 		}

@@ -513,7 +513,9 @@ public class AssetBundleManager : MonoBehaviour
 		int currentPlayerAssetbundleVersion = PlayerPrefs.GetInt("bundle_version"+shortCode);
 		AssetBundleS3Version s3VersionInfo = S3BundleVersions.FirstOrDefault(versionInfo => versionInfo.shortCode == (platformPrefix+shortCode));
 		int version = s3VersionInfo == null ? 0 : s3VersionInfo.version;
-		return version > currentPlayerAssetbundleVersion || currentPlayerAssetbundleVersion == 0;
+		List<Hash128> cachedVersions = new List<Hash128>();
+		Caching.GetCachedVersions(shortCode, cachedVersions);
+		return version > currentPlayerAssetbundleVersion || currentPlayerAssetbundleVersion == 0 || cachedVersions.Count == 0;
 	}
 
 	private static IEnumerator IELoadAssetBundle(string shortCode, Action<AssetBundle> OnBundleLoaded, Action OnUserRefuseToDownload)
