@@ -72,12 +72,18 @@ public class MenuPopupsTests : GameTest
 		return screen.Split('\n').Count(line => line.TrimStart().StartsWith(name));
 	}
 
-	const string Bonuses = "{\"achievedOrder\":2,\"hasAwardedGroupIds\":[\"D\"],\"loginBonusEvents\":[{\"id\":\"spring_login\"}]}";
+	/// The first login of a day after the second day of the regular login bonus, while the spring event (with its own bonus) runs.
+	static void NewDay(JObject data)
+	{
+		data["LastDayLogin"] = "2020-01-01";
+		data["LoginBonus"]["achievedOrder"] = 1;
+		GameSparksServer.state.runningPromoEventIds.Add("spring_event");
+	}
 
 	[Fact]
 	public void EnteringTheMenuShowsTheLevelUpRewardsTheRankChangeTheLoginBonusesAndTheNewsOnce()
 	{
-		EnterMenu(data => data["LoginBonus"] = JObject.Parse(Bonuses), () =>
+		EnterMenu(NewDay, () =>
 		{
 			PlayerPrefs.SetString("LevelUpReward", "[\"{\\\"level\\\":2,\\\"goods\\\":[{\\\"shortCode\\\":\\\"DART\\\",\\\"quantity\\\":5}]}\"]");
 			NewHighScoreMessage.Listener(new NewHighScoreMessage
@@ -102,9 +108,8 @@ public class MenuPopupsTests : GameTest
 		Assert.Equal(0, Shown("loginBonusEvent", screen));
 		Assert.Contains("Title \"Spring event\"\n        Excerpt \"Ants & hornets in the garden\"", screen);
 
-		// Back at the title and into the menu again, on a day with no bonus: nothing is left to show.
+		// Back at the title and into the menu again the same day: nothing is left to show.
 		Do("click closeBtn", "click constantBtnHamburger", "click backToTitleBtn");
-		Edit(data => data["LoginBonus"] = JObject.Parse("{\"achievedOrder\":2,\"hasAwardedGroupIds\":[],\"loginBonusEvents\":[]}"));
 		Assert.True(Engine.RunUntil(() => Player.Show().Contains("StartButton")));
 		Do("click StartButton");
 		Assert.True(Engine.RunUntil(() => Player.Show().Contains("[scene menu]")));
@@ -114,12 +119,14 @@ public class MenuPopupsTests : GameTest
 	}
 
 	[Fact]
-	public void TheLoginBonusCalendarStampsTheDaysReachedAndTheEventCalendarShowsOnlyItsOwnDays()
+	public void TheFirstLoginOfADayAwardsTheNextLoginBonusDaysWhichTheCalendarStampsAndTheEventCalendarShowsOnlyItsOwnDays()
 	{
-		EnterMenu(data => data["LoginBonus"] = JObject.Parse(Bonuses));
+		EnterMenu(NewDay);
 		LoginBonusCell[] days = Find<LoginBonusController>("loginBonus").GetComponentsInChildren<LoginBonusCell>(true);
 		string screen = Do();
 		Assert.Contains("itemNameText \"Continue ticket\"", screen);
+		Assert.Contains("Darts\n      txt \"x10\"", screen);
+		Assert.Equal(1, PlayerData.Instance.GetInventory()["CONTINUE"]);
 		Assert.Equal(3, Shown("dayNoText \"", screen));
 		Assert.Equal(new[] { true, true, false, false, false, false, false }, days.Select(d => d.transform.Find("stampObj").gameObject.activeSelf));
 		Assert.True(Find<LoginBonusController>("loginBonus").transform.Find("stampObj").gameObject.activeSelf);

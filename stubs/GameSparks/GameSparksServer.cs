@@ -58,7 +58,7 @@ public static class GameSparksServer
 		/// <summary> Each leaderboard by its short code: the userIds from the first rank down. </summary>
 		public Dictionary<string, List<string>> leaderboards = new Dictionary<string, List<string>>();
 		/// <summary> The saved data a registered player starts with. </summary>
-		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"0001\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[],\"LoginBonus\":{\"achievedOrder\":0,\"loginBonusEvents\":[],\"hasAwardedGroupIds\":[]}}";
+		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"0001\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[],\"LoginBonus\":{\"achievedOrder\":-1,\"loginBonusEvents\":[],\"hasAwardedGroupIds\":[]}}";
 		/// <summary> By userId. </summary>
 		public Dictionary<string, Account> accounts = new Dictionary<string, Account>();
 	}
@@ -171,6 +171,7 @@ public static class GameSparksServer
 
 	static void SignIn(Account account, bool newPlayer, Dictionary<string, object> response)
 	{
+		AwardLoginBonus(account, newPlayer);
 		response["authToken"] = account.userId;
 		response["userId"] = account.userId;
 		response["displayName"] = account.displayName;
@@ -185,6 +186,46 @@ public static class GameSparksServer
 			"AccountStatus", account.accountStatus,
 			"LockoutDeviceID", account.lockoutDeviceID,
 			"CurrentDeviceID", account.currentDeviceID);
+	}
+
+	/// <summary> On a player's first login of a server day (the saved LastDayLogin is older; registering is none), the next day of the regular
+	/// login bonus and of each running promo event's own login bonus goes to the inventory and is marked for the menu; a later login that
+	/// day marks none. </summary>
+	static void AwardLoginBonus(Account account, bool newPlayer)
+	{
+		Dictionary<string, object> data = Parse(account.playerData);
+		Dictionary<string, object> bonus = Value(data, "LoginBonus") as Dictionary<string, object> ?? Obj("achievedOrder", -1L);
+		string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+		bool newDay = !newPlayer && string.CompareOrdinal(Value(data, "LastDayLogin") as string, today) < 0;
+		List<object> awarded = new List<object>(), previous = List(bonus, "loginBonusEvents");
+		if (newDay)
+		{
+			bonus["achievedOrder"] = AwardLoginBonusDay(data, "D", Convert.ToInt64(Value(bonus, "achievedOrder")));
+			awarded.Add("D");
+			bonus["loginBonusEvents"] = Documents("PromoEvents").Select(Parse).Where(e => state.runningPromoEventIds.Contains((string)e["id"]) && Value(e, "loginBonusGroupID") is string).Select(e =>
+			{
+				string groupId = (string)e["loginBonusGroupID"];
+				List<object> received = previous.OfType<Dictionary<string, object>>().Where(r => (string)r["id"] == groupId).Select(r => List(r, "receivedOrderList")).FirstOrDefault() ?? new List<object>();
+				received.Add(AwardLoginBonusDay(data, groupId, received.Count == 0 ? -1 : Convert.ToInt64(received.Last())));
+				awarded.Add(groupId);
+				return (object)Obj("id", groupId, "instanceId", e["id"], "receivedOrderList", received);
+			}).ToList();
+		}
+		bonus["hasAwardedGroupIds"] = awarded;
+		bonus["shownEventIndex"] = newDay ? -1L : List(bonus, "loginBonusEvents").Count - 1L;
+		data["LoginBonus"] = bonus;
+		data["LastDayLogin"] = today;
+		account.playerData = JsonConvert.SerializeObject(data);
+	}
+
+	/// <summary> Adds the goods of the group's day after the given one (the first after the last) to the inventory; returns that day. </summary>
+	static long AwardLoginBonusDay(Dictionary<string, object> data, string groupId, long lastOrder)
+	{
+		List<Dictionary<string, object>> days = Documents("LoginBonuses").Select(Parse).Where(b => (string)b["groupID"] == groupId).ToList();
+		long order = (lastOrder + 1) % days.Count;
+		foreach (Dictionary<string, object> good in List(days.First(b => Convert.ToInt64(b["order"]) == order), "goods").OfType<Dictionary<string, object>>())
+			Inventory(data)[(string)good["shortCode"]] = Convert.ToInt64(Value(Inventory(data), (string)good["shortCode"])) + Convert.ToInt64(Value(good, "quantity"));
+		return order;
 	}
 
 	static void LogEvent(GSData request, Account player, Dictionary<string, object> response)
