@@ -248,6 +248,21 @@ public class HudTests : GameTest
 	}
 
 	[Fact]
+	public void AStageDuringAnEventMovesThePlayerUpItsLeaderboardAndTheNextMenuShowsTheRankChange()
+	{
+		GameSparksServer.state.runningPromoEventIds.Add("spring_event");
+		StartInStage();
+		string board = Constants.EventLeaderboardShortcode("spring_event", "Tank_Type10");
+		GameSparksServer.state.leaderboards[board] = new Dictionary<string, long> { { "bob", 100 }, { GameSparksManager.GetCurrentUserID(), 10 } };
+		Stage.instance.FinalPlayerRecord.score = 150;
+		Stage.instance.StageEnded(StageResult.win);
+		Assert.True(Engine.RunUntil(() => GameSparksManager.RankChangeDetail != null));
+		Assert.Equal(board, GameSparksManager.RankChangeLeaderboardShortCode);
+		Command("click GameUI/SafeArea/stageClearWindowManager/mainWindowParent/finishedBtn");
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("\"Spring Event: your Type 10 is now #1 (was #2).\"")));
+	}
+
+	[Fact]
 	public void TheTutorialsClearSkipsTheBackend()
 	{
 		StartInPrologue();

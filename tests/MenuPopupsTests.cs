@@ -237,7 +237,7 @@ public class MenuPopupsTests : GameTest
 		EnterMenu(data =>
 		{
 			GameSparksServer.state.accounts["bob"] = new GameSparksServer.Account { userId = "bob", userName = "bob", displayName = "Bob" };
-			GameSparksServer.state.leaderboards[Constants.EventLeaderboardShortcode("spring_event", "Tank_Type10")] = new System.Collections.Generic.List<string> { "bob", Account.userId };
+			GameSparksServer.state.leaderboards[Constants.EventLeaderboardShortcode("spring_event", "Tank_Type10")] = new System.Collections.Generic.Dictionary<string, long> { { "bob", 20 }, { Account.userId, 10 } };
 		});
 		string screen = Do("click closeBtn", "click constantBtnHamburger", "click promoEventsBtn");
 		Assert.Contains("startDateText \"Starts 4/1/2024\"", screen);

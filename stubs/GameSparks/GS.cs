@@ -1,6 +1,6 @@
 // Stand-in for the GameSparks Unity SDK's GameSparks.Core.GS: the connection to the backend. Requests go to GameSparksServer (the in-process
-// backend) and their callbacks run on a later frame, from GameSparksUnity's Update. As the SDK does, it keeps the session's token in
-// PlayerPrefs, so a restarted game is still authenticated as its last player until GS.Reset.
+// backend) and their callbacks, like the messages the backend sends, run on a later frame, from GameSparksUnity's Update. As the SDK
+// does, it keeps the session's token in PlayerPrefs, so a restarted game is still authenticated as its last player until GS.Reset.
 using System;
 using System.Collections.Generic;
 using GameSparks.Platforms;
@@ -82,6 +82,12 @@ namespace GameSparks.Core
 				}
 				callback(response);
 			}));
+		}
+
+		/// <summary> A message from the backend to the session, handed to its listener on a later frame. </summary>
+		internal static void Post(Action message)
+		{
+			pending.Add(new KeyValuePair<int, Action>(Time.frameCount, message));
 		}
 
 		/// <summary> Answers the requests sent before this frame. </summary>

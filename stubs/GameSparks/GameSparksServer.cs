@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using GameSparks.Api.Messages;
 using GameSparks.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -55,8 +56,8 @@ public static class GameSparksServer
 		public List<string> promoCodes = new List<string>();
 		/// <summary> The stamina a watched ad gives. </summary>
 		public int adStamina = 1;
-		/// <summary> Each leaderboard by its short code: the userIds from the first rank down. </summary>
-		public Dictionary<string, List<string>> leaderboards = new Dictionary<string, List<string>>();
+		/// <summary> Each leaderboard by its short code: each player's best score by userId (the best score is the first rank). </summary>
+		public Dictionary<string, Dictionary<string, long>> leaderboards = new Dictionary<string, Dictionary<string, long>>();
 		/// <summary> The saved data a registered player starts with. </summary>
 		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"0001\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[],\"LoginBonus\":{\"achievedOrder\":-1,\"loginBonusEvents\":[],\"hasAwardedGroupIds\":[]}}";
 		/// <summary> By userId. </summary>
@@ -311,6 +312,7 @@ public static class GameSparksServer
 					missionResult["isClear"] = true.Equals(Value(missionResult, "isClear")) || (record.GetBoolean("missionCompleted") ?? false);
 					missionResult["propertyProgress"] = (record.GetIntList("missionPropertyProgress") ?? new List<int>()).Select(v => (object)(long)v).ToList();
 				}
+				PostEventScores(player.userId, data, record);
 				scriptData["playerData"] = data;
 				scriptData["result"] = Obj();
 				break;
@@ -380,12 +382,48 @@ public static class GameSparksServer
 		player.playerData = JsonConvert.SerializeObject(data);
 	}
 
+	/// <summary> The record's score goes to each running event's leaderboard for the player's tank (Tank_Type10, the game's, while none is saved;
+	/// a best score stays); when the player's rank there changes, a NewHighScoreMessage with the ranks from and to reaches the game on a
+	/// later frame. </summary>
+	static void PostEventScores(string userId, Dictionary<string, object> data, GSData record)
+	{
+		string tank = Value(data, "TankConfig") as string;
+		foreach (string eventId in state.runningPromoEventIds)
+		{
+			string shortCode = "PlayerEvent.eventName." + eventId + ".tankType." + (string.IsNullOrEmpty(tank) ? "Tank_Type10" : tank);
+			if (!state.leaderboards.ContainsKey(shortCode))
+				state.leaderboards[shortCode] = new Dictionary<string, long>();
+			Dictionary<string, long> board = state.leaderboards[shortCode];
+			long? from = Rank(board, userId);
+			long score = record.GetLong("score") ?? 0, best;
+			board[userId] = board.TryGetValue(userId, out best) ? Math.Max(best, score) : score;
+			long? to = Rank(board, userId);
+			if (from != to)
+				GS.Post(() =>
+				{
+					if (NewHighScoreMessage.Listener != null)
+						NewHighScoreMessage.Listener(new NewHighScoreMessage { LeaderboardShortCode = shortCode, RankDetails = new NewHighScoreMessage._LeaderboardRankDetails { GlobalFrom = from, GlobalTo = to } });
+				});
+		}
+	}
+
+	static List<string> Ranked(Dictionary<string, long> board)
+	{
+		return board.OrderByDescending(entry => entry.Value).Select(entry => entry.Key).ToList();
+	}
+
+	static long? Rank(Dictionary<string, long> board, string userId)
+	{
+		return board.ContainsKey(userId) ? Ranked(board).IndexOf(userId) + 1 : (long?)null;
+	}
+
 	/// <summary> A leaderboard's entries from the top, or those around the player's (none when the player is not on it). </summary>
 	static List<object> Leaderboard(GSData request, string userId, bool aroundMe)
 	{
-		List<string> ranked;
-		if (!state.leaderboards.TryGetValue(request.GetString("leaderboardShortCode"), out ranked))
+		Dictionary<string, long> board;
+		if (!state.leaderboards.TryGetValue(request.GetString("leaderboardShortCode"), out board))
 			return new List<object>();
+		List<string> ranked = Ranked(board);
 		int count = (int)(request.GetLong("entryCount") ?? 50), from = 0;
 		if (aroundMe)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the GameSparks Unity SDK's GameSparks.Api.Messages.NewHighScoreMessage (the backend posts no scores, so none arrives).
+// Stand-in for the GameSparks Unity SDK's GameSparks.Api.Messages.NewHighScoreMessage (GameSparksServer sends one when a posted score changes the player's rank).
 namespace GameSparks.Api.Messages
 {
 	public class NewHighScoreMessage
