@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using GameSparks.Api.Messages;
 using GameSparks.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -56,10 +57,10 @@ public static class GameSparksServer
 		public List<string> promoCodes = new List<string>();
 		/// <summary> The stamina a watched ad gives. </summary>
 		public int adStamina = 1;
-		/// <summary> Each leaderboard by its short code: the userIds from the first rank down. </summary>
-		public Dictionary<string, List<string>> leaderboards = new Dictionary<string, List<string>>();
+		/// <summary> Each leaderboard by its short code: each player's best score by userId (the best score is the first rank). </summary>
+		public Dictionary<string, Dictionary<string, long>> leaderboards = new Dictionary<string, Dictionary<string, long>>();
 		/// <summary> The saved data a registered player starts with. </summary>
-		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"0001\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[],\"LoginBonus\":{\"achievedOrder\":0,\"loginBonusEvents\":[],\"hasAwardedGroupIds\":[]}}";
+		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"0001\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[],\"LoginBonus\":{\"achievedOrder\":-1,\"loginBonusEvents\":[],\"hasAwardedGroupIds\":[]}}";
 		/// <summary> By userId. </summary>
 		public Dictionary<string, Account> accounts = new Dictionary<string, Account>();
 	}
@@ -172,6 +173,7 @@ public static class GameSparksServer
 
 	static void SignIn(Account account, bool newPlayer, Dictionary<string, object> response)
 	{
+		AwardLoginBonus(account, newPlayer);
 		response["authToken"] = account.userId;
 		response["userId"] = account.userId;
 		response["displayName"] = account.displayName;
@@ -186,6 +188,46 @@ public static class GameSparksServer
 			"AccountStatus", account.accountStatus,
 			"LockoutDeviceID", account.lockoutDeviceID,
 			"CurrentDeviceID", account.currentDeviceID);
+	}
+
+	/// <summary> On a player's first login of a server day (the saved LastDayLogin is older; registering is none), the next day of the regular
+	/// login bonus and of each running promo event's own login bonus goes to the inventory and is marked for the menu; a later login that
+	/// day marks none. </summary>
+	static void AwardLoginBonus(Account account, bool newPlayer)
+	{
+		Dictionary<string, object> data = Parse(account.playerData);
+		Dictionary<string, object> bonus = Value(data, "LoginBonus") as Dictionary<string, object> ?? Obj("achievedOrder", -1L);
+		string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+		bool newDay = !newPlayer && string.CompareOrdinal(Value(data, "LastDayLogin") as string, today) < 0;
+		List<object> awarded = new List<object>(), previous = List(bonus, "loginBonusEvents");
+		if (newDay)
+		{
+			bonus["achievedOrder"] = AwardLoginBonusDay(data, "D", Convert.ToInt64(Value(bonus, "achievedOrder")));
+			awarded.Add("D");
+			bonus["loginBonusEvents"] = Documents("PromoEvents").Select(Parse).Where(e => state.runningPromoEventIds.Contains((string)e["id"]) && Value(e, "loginBonusGroupID") is string).Select(e =>
+			{
+				string groupId = (string)e["loginBonusGroupID"];
+				List<object> received = previous.OfType<Dictionary<string, object>>().Where(r => (string)r["id"] == groupId).Select(r => List(r, "receivedOrderList")).FirstOrDefault() ?? new List<object>();
+				received.Add(AwardLoginBonusDay(data, groupId, received.Count == 0 ? -1 : Convert.ToInt64(received.Last())));
+				awarded.Add(groupId);
+				return (object)Obj("id", groupId, "instanceId", e["id"], "receivedOrderList", received);
+			}).ToList();
+		}
+		bonus["hasAwardedGroupIds"] = awarded;
+		bonus["shownEventIndex"] = newDay ? -1L : List(bonus, "loginBonusEvents").Count - 1L;
+		data["LoginBonus"] = bonus;
+		data["LastDayLogin"] = today;
+		account.playerData = JsonConvert.SerializeObject(data);
+	}
+
+	/// <summary> Adds the goods of the group's day after the given one (the first after the last) to the inventory; returns that day. </summary>
+	static long AwardLoginBonusDay(Dictionary<string, object> data, string groupId, long lastOrder)
+	{
+		List<Dictionary<string, object>> days = Documents("LoginBonuses").Select(Parse).Where(b => (string)b["groupID"] == groupId).ToList();
+		long order = (lastOrder + 1) % days.Count;
+		foreach (Dictionary<string, object> good in List(days.First(b => Convert.ToInt64(b["order"]) == order), "goods").OfType<Dictionary<string, object>>())
+			Inventory(data)[(string)good["shortCode"]] = Convert.ToInt64(Value(Inventory(data), (string)good["shortCode"])) + Convert.ToInt64(Value(good, "quantity"));
+		return order;
 	}
 
 	static void LogEvent(GSData request, Account player, Dictionary<string, object> response)
@@ -271,6 +313,7 @@ public static class GameSparksServer
 					missionResult["isClear"] = true.Equals(Value(missionResult, "isClear")) || (record.GetBoolean("missionCompleted") ?? false);
 					missionResult["propertyProgress"] = (record.GetIntList("missionPropertyProgress") ?? new List<int>()).Select(v => (object)(long)v).ToList();
 				}
+				PostEventScores(player.userId, data, record);
 				scriptData["playerData"] = data;
 				scriptData["result"] = Obj();
 				break;
@@ -350,12 +393,48 @@ public static class GameSparksServer
 		player.playerData = JsonConvert.SerializeObject(data);
 	}
 
+	/// <summary> The record's score goes to each running event's leaderboard for the player's tank (Tank_Type10, the game's, while none is saved;
+	/// a best score stays); when the player's rank there changes, a NewHighScoreMessage with the ranks from and to reaches the game on a
+	/// later frame. </summary>
+	static void PostEventScores(string userId, Dictionary<string, object> data, GSData record)
+	{
+		string tank = Value(data, "TankConfig") as string;
+		foreach (string eventId in state.runningPromoEventIds)
+		{
+			string shortCode = "PlayerEvent.eventName." + eventId + ".tankType." + (string.IsNullOrEmpty(tank) ? "Tank_Type10" : tank);
+			if (!state.leaderboards.ContainsKey(shortCode))
+				state.leaderboards[shortCode] = new Dictionary<string, long>();
+			Dictionary<string, long> board = state.leaderboards[shortCode];
+			long? from = Rank(board, userId);
+			long score = record.GetLong("score") ?? 0, best;
+			board[userId] = board.TryGetValue(userId, out best) ? Math.Max(best, score) : score;
+			long? to = Rank(board, userId);
+			if (from != to)
+				GS.Post(() =>
+				{
+					if (NewHighScoreMessage.Listener != null)
+						NewHighScoreMessage.Listener(new NewHighScoreMessage { LeaderboardShortCode = shortCode, RankDetails = new NewHighScoreMessage._LeaderboardRankDetails { GlobalFrom = from, GlobalTo = to } });
+				});
+		}
+	}
+
+	static List<string> Ranked(Dictionary<string, long> board)
+	{
+		return board.OrderByDescending(entry => entry.Value).Select(entry => entry.Key).ToList();
+	}
+
+	static long? Rank(Dictionary<string, long> board, string userId)
+	{
+		return board.ContainsKey(userId) ? Ranked(board).IndexOf(userId) + 1 : (long?)null;
+	}
+
 	/// <summary> A leaderboard's entries from the top, or those around the player's (none when the player is not on it). </summary>
 	static List<object> Leaderboard(GSData request, string userId, bool aroundMe)
 	{
-		List<string> ranked;
-		if (!state.leaderboards.TryGetValue(request.GetString("leaderboardShortCode"), out ranked))
+		Dictionary<string, long> board;
+		if (!state.leaderboards.TryGetValue(request.GetString("leaderboardShortCode"), out board))
 			return new List<object>();
+		List<string> ranked = Ranked(board);
 		int count = (int)(request.GetLong("entryCount") ?? 50), from = 0;
 		if (aroundMe)
 		{
