@@ -84,21 +84,25 @@ namespace GameSparks.Core
 			}));
 		}
 
-		/// <summary> A message from the backend to the session, handed to its listener on a later frame. </summary>
+		/// <summary> A message from the backend to the session, handed to its listener with the answers of the frame that posts it (a frame
+		/// after the request that made it). </summary>
 		internal static void Post(Action message)
 		{
-			pending.Add(new KeyValuePair<int, Action>(Time.frameCount, message));
+			pending.Add(new KeyValuePair<int, Action>(Time.frameCount - 1, message));
 		}
 
-		/// <summary> Answers the requests sent before this frame. </summary>
+		/// <summary> Answers the requests sent before this frame, and the messages that those answers post. </summary>
 		internal static void Update()
 		{
-			List<KeyValuePair<int, Action>> due = pending.FindAll(p => p.Key < Time.frameCount);
-			pending.RemoveAll(p => p.Key < Time.frameCount);
-			foreach (KeyValuePair<int, Action> p in due)
+			List<KeyValuePair<int, Action>> due;
+			while ((due = pending.FindAll(p => p.Key < Time.frameCount)).Count > 0)
 			{
-				try { p.Value(); }
-				catch (Exception e) { Debug.LogException(e); }
+				pending.RemoveAll(p => p.Key < Time.frameCount);
+				foreach (KeyValuePair<int, Action> p in due)
+				{
+					try { p.Value(); }
+					catch (Exception e) { Debug.LogException(e); }
+				}
 			}
 		}
 	}
