@@ -85,6 +85,24 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void AStageCostsItsBoostsPriceAndOneStaminaOnTheServerAndTooLittleIsRefused()
+	{
+		GameSparksServer.Account account = GameSparksServer.state.accounts.Values.Single();
+		account.playerData = account.playerData.Replace("\"Stamina\":5", "\"Stamina\":1").Replace("\"Coins\":0", "\"Coins\":250");
+		PlayerData.Instance.AddCoins(250);
+		Do("click Canvas/Menus/home/mapContentTransform/Area1/toggle", "click constantBtnGameStart");
+		Player.Toggle(UnityEngine.Object.FindObjectsOfType<BoostItemDisplay>().Single(b => b.coinCost == 200).GetComponentInChildren<Toggle>().gameObject, true);
+		Do("click startStageBtn");
+		Assert.True(Engine.RunUntil(() => Stage.instance != null));
+		Assert.Equal(new[] { 50, 0 }, new[] { PlayerData.Instance.Coins, PlayerData.Instance.Stamina });
+
+		Command("click menusBtn");
+		Command("click menuBtn");
+		Assert.True(Engine.RunUntil(() => MenusManager.instance != null));
+		Assert.Contains("Body \"Not enough stamina.\"", Do("click constantBtnGameStart", "click startStageBtn"));
+	}
+
+	[Fact]
 	public void TheGarageSavesTheChosenTankAndEquipsASkillThroughTheChangeSkillPopup()
 	{
 		Do("click constantBtnGarage", "click Tank_Type61");

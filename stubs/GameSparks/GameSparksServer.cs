@@ -240,6 +240,19 @@ public static class GameSparksServer
 				scriptData["AccountStatus"] = player.accountStatus;
 				break;
 			case "CreateIngameSession":
+				// a play costs one stamina (its restoring period starts when it leaves the maximum) and the chosen boosts' price in coins
+				long price = (request.GetGSDataList("boost") ?? new List<GSData>()).Sum(boost => Convert.ToInt64(Value(Good(boost.GetString("shortCode")) ?? Obj(), "currency1Cost")));
+				long stamina = Convert.ToInt64(Value(data, "Stamina"));
+				string lacking = Convert.ToInt64(Value(data, "Coins")) < price ? "NotEnoughCoins" : stamina < 1 ? "NotEnoughStamina" : null;
+				if (lacking != null)
+				{
+					response["error"] = Obj("reason", lacking);
+					return;
+				}
+				if (stamina >= state.constants["maxStamina"])
+					data["staminaStartRestoringTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+				data["Coins"] = Convert.ToInt64(Value(data, "Coins")) - price;
+				data["Stamina"] = stamina - 1;
 				scriptData["newCoin"] = Value(data, "Coins");
 				scriptData["newPremium"] = Value(data, "PremiumCurrency");
 				scriptData["newStamina"] = Value(data, "Stamina");
@@ -368,6 +381,11 @@ public static class GameSparksServer
 		TextAsset asset = Resources.Load<TextAsset>(source.Substring(0, source.LastIndexOf('/')));
 		JToken array = JObject.Parse(asset.text)[source.Substring(source.LastIndexOf('/') + 1)];
 		return array.Select(document => document.ToString(Formatting.None)).ToArray();
+	}
+
+	static Dictionary<string, object> Good(string shortCode)
+	{
+		return state.virtualGoods.Select(Parse).FirstOrDefault(g => (string)g["shortCode"] == shortCode);
 	}
 
 	static Dictionary<string, object> Obj(params object[] keysAndValues)

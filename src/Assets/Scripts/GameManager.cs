@@ -34,6 +34,11 @@ public class GameManager : MonoBehaviour
 		string sceneName = activeStageData.GetLogicLevelData().levelFilename;
 		GameSparksManager.CreateIngameSession(activeStageData, activeBoosts, (currencies, sessionID, startTime) =>
 		{
+			// what the play cost: the server's new coins, premium currency and stamina (-1: unchanged)
+			PlayerData player = PlayerData.Instance;
+			if (currencies[0] >= 0) player.Coins = currencies[0];
+			if (currencies[1] >= 0) player.PremiumCurrency = currencies[1];
+			if (currencies[2] >= 0) player.Stamina = currencies[2];
 			ingameSessionID = sessionID;
 			SceneManager.LoadScene(sceneName);
 		}, (error) =>

@@ -76,6 +76,8 @@ public class Stage : MonoBehaviour
 			}
 		}
 
+		if (!string.IsNullOrEmpty(GameManager.instance.ingameSessionID))
+			GameSparksManager.ChargePlayerOnEnteredStage(GameManager.instance.ingameSessionID, json => PlayerData.Instance.LoadFromJson(json));
 		if (GameManager.instance.multiplayerMode)
 			NetworkInterface.instance.SendGameMessage(NetworkInterface.GameLevelMessage.stageLoaded);
 		if (GameManager.instance.activeMissionConfigData != null)
