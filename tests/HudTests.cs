@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -149,6 +150,10 @@ public class HudTests : GameTest
 	public void ContinuingWithPremiumCurrencyBringsTheTankBack()
 	{
 		StartInStage();
+		GameSparksServer.Account account = GameSparksServer.state.accounts.Values.Single();
+		JObject saved = JObject.Parse(account.playerData);
+		saved["PremiumCurrency"] = 15;
+		account.playerData = saved.ToString();
 		PlayerData.Instance.PremiumCurrency = 15;
 		Tank.Damage(null, "test", 100000f);
 		Engine.Run(2);
@@ -169,6 +174,8 @@ public class HudTests : GameTest
 		Engine.Run(2);
 		Assert.False(Stage.instance.StageActive);
 		Assert.Equal(StageResult.tank_dead, Stage.instance.stageResult);
+		Assert.True(Engine.RunUntil(() => Shown("finishedBtn") && UnityEngine.Object.FindObjectOfType<ServerPopup>() == null));
+		Assert.Equal(5, PlayerData.Instance.PremiumCurrency); // the backend took it too
 	}
 
 	[Fact]

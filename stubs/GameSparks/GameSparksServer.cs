@@ -272,6 +272,12 @@ public static class GameSparksServer
 				if (consumed != null)
 					foreach (KeyValuePair<string, object> item in consumed.BaseData)
 						Inventory(data)[item.Key] = Convert.ToInt64(Value(Inventory(data), item.Key)) - Convert.ToInt64(item.Value);
+				// each continue takes a continue ticket, or else the good CONTINUE's premium cost
+				for (long i = record.GetLong("continueTimes") ?? 0; i > 0; i--)
+					if (Convert.ToInt64(Value(Inventory(data), "CONTINUE")) > 0)
+						Inventory(data)["CONTINUE"] = Convert.ToInt64(Value(Inventory(data), "CONTINUE")) - 1;
+					else
+						data["PremiumCurrency"] = Convert.ToInt64(Value(data, "PremiumCurrency")) - Convert.ToInt64(Value(Good("CONTINUE"), "currency2Cost"));
 				// the mission it played takes the record's property progress, and is clear once the record says it was completed
 				string missionID = record.GetString("mission");
 				if (!string.IsNullOrEmpty(missionID))
