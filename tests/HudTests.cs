@@ -236,7 +236,6 @@ public class HudTests : GameTest
 		EntityStructureNest nest = Player.Find("Nest").GetComponent<EntityStructureNest>();
 		Tank.SendDamage(nest, "default_missiles0", nest.hp);
 		StagePlayerRecord record = Stage.instance.FinalPlayerRecord;
-		record.exp = 40; // what the stage's responders would grant
 		Stage.instance.StageEnded(StageResult.win);
 		Assert.True(record.isVictory);
 		Assert.Equal(3, record.stars); // within the normal difficulty's three-star time
@@ -245,7 +244,7 @@ public class HudTests : GameTest
 
 		Assert.Equal(coins + record.coins, PlayerData.Instance.Coins);
 		Assert.Equal(darts - 1, PlayerData.Instance.GetDartCount()); // the dart it used
-		Assert.Equal(string.Format(Language.Get("StageClearExp", LocalizationSheet.InGameGUI), 40), Results.expEarned.text);
+		Assert.Equal(string.Format(Language.Get("StageClearExp", LocalizationSheet.InGameGUI), Constants.baseExpPerPlay), Results.expEarned.text);
 		Assert.Equal(string.Format(Language.Get("StageClearBolts", LocalizationSheet.InGameGUI), record.coins), Results.boltsEarned.text);
 		Assert.Equal("1", Results.statHighestCombo.text);
 		Assert.Equal("3star", Results.starsAnim.playingState);

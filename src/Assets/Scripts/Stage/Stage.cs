@@ -239,7 +239,7 @@ public class Stage : MonoBehaviour
 	}
 
 	#region Score, coins and combo
-	/// A target of the insects' side (an insect, a nest) that goes while the stage runs scores for the player, and kills
+	/// A target of the insects' side (an insect, a nest) that goes while the stage runs scores and earns EXP for the player, and kills
 	/// within Constants.killComboTimeout of each other make a combo.
 	void OnEntityWillDestroy(GameEntity sender, EntityEventArgs data)
 	{
@@ -251,6 +251,7 @@ public class Stage : MonoBehaviour
 		}
 		FinalPlayerRecord.score += target.GetScoreValue() * ScorePercentBoost;
 		FinalPlayerRecord.coins += target.GetCoinValue();
+		FinalPlayerRecord.exp += Mathf.RoundToInt(Constants.baseExpPerPlay * XpPercentBoost);
 		if (playerKillCombo > 0 && Time.time - lastPlayerKillTime > Constants.killComboTimeout)
 		{
 			EndKillCombo();
