@@ -19,10 +19,10 @@ public class HudTests : GameTest
 	}
 
 	/// From the prologue, the first area's stage at normal difficulty, as the game start page loads it.
-	void StartInStage()
+	void StartInStage(params BoostItemData[] boosts)
 	{
 		StartInPrologue();
-		GameManager.instance.LoadStage(StagesDatabase.instance.GetStage("stage_area1"), DifficultyLevel.Normal, new BoostItemData[0]);
+		GameManager.instance.LoadStage(StagesDatabase.instance.GetStage("stage_area1"), DifficultyLevel.Normal, boosts);
 		Assert.True(Engine.RunUntil(() => Engine.activeScene == "Stage01" && Stage.instance != null && Tank != null), string.Join("\n", Engine.errors));
 		Engine.Run(2);
 	}
@@ -251,6 +251,22 @@ public class HudTests : GameTest
 
 		Command("click GameUI/SafeArea/stageClearWindowManager/mainWindowParent/finishedBtn");
 		Assert.True(Engine.RunUntil(() => Engine.activeScene == "menu"));
+	}
+
+	[Fact]
+	public void TheBoostsAndTheLevelBonusCountAtEachKillAndTheResultsShowTheirLines()
+	{
+		StartInStage(new BoostItemData { boostType = BoostType.EXPPercentBoost, boostVal = 1.5f }, new BoostItemData { boostType = BoostType.CoinsFlatBoost, boostVal = 100f });
+		Assert.Equal(1f + Constants.GetScoreBonusFromExp(0), Stage.instance.ScorePercentBoost);
+		EntityStructureNest nest = Player.Find("Nest").GetComponent<EntityStructureNest>();
+		Tank.SendDamage(nest, "default_missiles0", nest.hp);
+		Stage.instance.StageEnded(StageResult.win);
+		Assert.Equal(75, Stage.instance.FinalPlayerRecord.exp);
+		Assert.Equal(nest.GetCoinValue() + 100, Stage.instance.FinalPlayerRecord.coins);
+		Assert.True(Engine.RunUntil(() => Shown("finishedBtn") && UnityEngine.Object.FindObjectOfType<ServerPopup>() == null));
+		string boosted = Language.Get("StageClearScoreBoosted", LocalizationSheet.InGameGUI);
+		Assert.Equal(new[] { string.Format(boosted, 25), string.Format(boosted, 100) }, new[] { Results.expDetailFromBoosts, Results.coinsDetailFromBoosts }.Select(line => line.GetComponentInChildren<Text>(true).text));
+		Assert.True(Results.scoreDetailFromLv.activeSelf);
 	}
 
 	[Fact]

@@ -39,7 +39,7 @@ public static class GameSparksServer
 		{
 			"{\"shortCode\":\"DART\",\"name\":\"Dart\",\"type\":\"VGOOD\",\"currency1Cost\":100,\"currency2Cost\":0,\"propertySet\":{\"data\":{\"icon\":\"dart\"}}}",
 			"{\"shortCode\":\"CONTINUE\",\"name\":\"Continue ticket\",\"type\":\"VGOOD\",\"currency1Cost\":0,\"currency2Cost\":10,\"propertySet\":{\"data\":{\"icon\":\"continue\"}}}",
-			"{\"shortCode\":\"BOOST_EXP\",\"name\":\"EXP +50%\",\"tags\":\"BOOSTER\",\"currency1Cost\":300,\"propertySet\":{\"data\":{\"icon\":\"boost_exp\",\"boostType\":\"EXPPercentBoost\",\"boostValue\":50},\"dispIx\":{\"dispIx\":1}}}",
+			"{\"shortCode\":\"BOOST_EXP\",\"name\":\"EXP +50%\",\"tags\":\"BOOSTER\",\"currency1Cost\":300,\"propertySet\":{\"data\":{\"icon\":\"boost_exp\",\"boostType\":\"EXPPercentBoost\",\"boostValue\":1.5},\"dispIx\":{\"dispIx\":1}}}",
 			"{\"shortCode\":\"BOOST_COINS\",\"name\":\"Bolts +100\",\"tags\":\"BOOSTER\",\"currency1Cost\":200,\"propertySet\":{\"data\":{\"icon\":\"boost_coins\",\"boostType\":\"CoinsFlatBoost\",\"boostValue\":100},\"dispIx\":{\"dispIx\":0}}}",
 			"{\"shortCode\":\"INSECTEXP\",\"name\":\"Insect EXP ticket\",\"type\":\"VGOOD\",\"propertySet\":{\"data\":{\"icon\":\"insectexp\"}}}",
 			"{\"shortCode\":\"PREMIUM_100\",\"name\":\"100 gems\",\"description\":\"100 gems\",\"type\":\"VGOOD\",\"tags\":\"IAP\",\"googlePlayProductId\":\"premium_100\",\"bundledGoods\":[{\"shortCode\":\"PremiumCurrency\",\"qty\":100}],\"propertySet\":{\"dispIx\":{\"dispIx\":1},\"data\":{\"icon\":\"premium_100\"}}}",

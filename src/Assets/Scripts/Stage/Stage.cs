@@ -29,6 +29,7 @@ public class Stage : MonoBehaviour
 	[System.NonSerialized] public float ScorePercentBoost = 1f;
 	[System.NonSerialized] public float XpPercentBoost = 1f;
 
+	private BoostItemData[] boosts = new BoostItemData[0];
 	private List<ITargettable> targettables = new List<ITargettable>();
 	private int entityCount;
 	private bool stageActive;
@@ -65,6 +66,8 @@ public class Stage : MonoBehaviour
 			List<EntitySpawnAutoActor> spawners = new List<EntitySpawnAutoActor>(FindObjectsOfType<EntitySpawnAutoActor>());
 			foreach (StagePlayerConfigs config in GameManager.instance.activeStagePlayerConfig)
 			{
+				if (config.actorType == ActorType.localHuman)
+					SetBoosts(config.boosts);
 				EntitySpawnAutoActor spawner = spawners.Find(s => s.CanSpawnActorType(config.actorType));
 				if (spawner == null)
 				{
@@ -214,6 +217,12 @@ public class Stage : MonoBehaviour
 		stageResult = result;
 		FinalPlayerRecord.isVictory = result == StageResult.win;
 		FinalPlayerRecord.stars = GetStars();
+		foreach (BoostItemData boost in boosts)
+		{
+			if (boost.boostType == BoostType.PointsFlatBoost) FinalPlayerRecord.score += boost.boostVal;
+			if (boost.boostType == BoostType.EXPFlatBoost) FinalPlayerRecord.exp += (int)boost.boostVal;
+			if (boost.boostType == BoostType.CoinsFlatBoost) FinalPlayerRecord.coins += (int)boost.boostVal;
+		}
 		if (mission != null)
 		{
 			FinalPlayerRecord.mission = mission.id;
@@ -239,6 +248,19 @@ public class Stage : MonoBehaviour
 	}
 
 	#region Score, coins and combo
+	/// The percent boosts count at each kill, the score's with the player's level bonus and the equipped skills' bonus; the
+	/// flat boosts are added to the record at the end.
+	void SetBoosts(BoostItemData[] localBoosts)
+	{
+		boosts = localBoosts ?? new BoostItemData[0];
+		ScorePercentBoost = 1f + Constants.GetScoreBonusFromExp(PlayerData.Instance.Exp) + PlayerData.Instance.GetAllEquippedSkillsScoreBonus();
+		foreach (BoostItemData boost in boosts)
+		{
+			if (boost.boostType == BoostType.PointsPercentBoost) ScorePercentBoost += boost.boostVal - 1f;
+			if (boost.boostType == BoostType.EXPPercentBoost) XpPercentBoost = boost.boostVal;
+		}
+	}
+
 	/// A target of the insects' side (an insect, a nest) that goes while the stage runs scores and earns EXP for the player, and kills
 	/// within Constants.killComboTimeout of each other make a combo.
 	void OnEntityWillDestroy(GameEntity sender, EntityEventArgs data)
