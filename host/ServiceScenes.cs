@@ -1,4 +1,4 @@
-// The services as the scenes and Resources prefabs would hold them: the game's own web server (news feed, chat bubbles' texts, ping and
+// The services as the scenes and Resources prefabs would hold them: the backend's level curve (the game's), the game's own web server (news feed, chat bubbles' texts, ping and
 // crash log) at the address of the game's setting Constants.serverURL, the prefab "DB/SyncManager" that SyncManager loads, the title's
 // news and chat-bubble managers (kept across scenes), the music manager of "Audio" with its list, the essential bundle "base" and the
 // spring event's banners.
@@ -20,6 +20,7 @@ public static class ServiceScenes
 
 	public static void Register()
 	{
+		GameSparksServer.state.levelExp = Enumerable.Range(1, Constants.maxLevel).Select(Constants.GetTotalExpEndOfLevel).ToArray(); // the backend's level curve is the game's
 		CustomDBServer.Register(Constants.serverURL);
 		CustomDBServer.news = News;
 		// The chat bubbles: one text for always (-1 days), one for today, one that is over and one still to come.

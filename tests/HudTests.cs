@@ -270,6 +270,20 @@ public class HudTests : GameTest
 	}
 
 	[Fact]
+	public void EXPThatCrossesALevelRaisesTheSavedLevelAndTheMenuShowsItsRewards()
+	{
+		StartInStage();
+		long darts = PlayerData.Instance.GetDartCount();
+		Stage.instance.FinalPlayerRecord.exp = 450; // what nine kills earn
+		Stage.instance.StageEnded(StageResult.win);
+		Assert.True(Engine.RunUntil(() => Shown("finishedBtn") && UnityEngine.Object.FindObjectOfType<ServerPopup>() == null));
+		Assert.Equal(new[] { 2, 450 }, new[] { PlayerData.Instance.Level, PlayerData.Instance.Exp });
+		Assert.Equal(darts + 5, PlayerData.Instance.GetDartCount()); // level 2's reward
+		Command("click GameUI/SafeArea/stageClearWindowManager/mainWindowParent/finishedBtn");
+		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpPopup>() != null));
+	}
+
+	[Fact]
 	public void TheTutorialsClearSkipsTheBackend()
 	{
 		StartInPrologue();

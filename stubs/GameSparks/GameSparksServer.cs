@@ -59,6 +59,15 @@ public static class GameSparksServer
 		public Dictionary<string, List<string>> leaderboards = new Dictionary<string, List<string>>();
 		/// <summary> The saved data a registered player starts with. </summary>
 		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"0001\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[],\"LoginBonus\":{\"achievedOrder\":0,\"loginBonusEvents\":[],\"hasAwardedGroupIds\":[]}}";
+		/// <summary> The game's level curve: the total EXP at the end of each level, which the host hands over from the game's Constants. </summary>
+		public int[] levelExp = new int[0];
+		/// <summary> What reaching a level gives (LevelUpRewardData documents). </summary>
+		public string[] levelUpRewards =
+		{
+			"{\"level\":2,\"goods\":[{\"shortCode\":\"DART\",\"quantity\":5}]}",
+			"{\"level\":3,\"goods\":[{\"shortCode\":\"CONTINUE\",\"quantity\":1}]}",
+			"{\"level\":4,\"goods\":[{\"shortCode\":\"DART\",\"quantity\":10},{\"shortCode\":\"CONTINUE\",\"quantity\":1}]}",
+		};
 		/// <summary> By userId. </summary>
 		public Dictionary<string, Account> accounts = new Dictionary<string, Account>();
 	}
@@ -265,7 +274,6 @@ public static class GameSparksServer
 			case "EndIngameSession":
 				// the client's record of the stage: its coins are added to the saved data, the items it used come out of the inventory
 				// and its mission's progress goes to the saved mission results
-				// (its EXP is not: the saved data holds the level, which only the game's level curve turns EXP into)
 				GSData record = request.GetGSData("playerRecord");
 				data["Coins"] = Convert.ToInt64(Value(data, "Coins")) + (record.GetLong("coins") ?? 0);
 				GSData consumed = record.GetGSData("consumedItems");
@@ -289,8 +297,20 @@ public static class GameSparksServer
 					missionResult["isClear"] = true.Equals(Value(missionResult, "isClear")) || (record.GetBoolean("missionCompleted") ?? false);
 					missionResult["propertyProgress"] = (record.GetIntList("missionPropertyProgress") ?? new List<int>()).Select(v => (object)(long)v).ToList();
 				}
+				// its EXP goes onto the saved level (level and fraction) along the game's level curve, and each level reached gives its rewards
+				Func<int, long> levelStart = level => level > 1 ? state.levelExp[level - 2] : 0;
+				double savedLevel = Math.Max(1d, Convert.ToDouble(Value(data, "Level")));
+				int from = (int)savedLevel;
+				long exp = levelStart(from) + (long)Math.Round((savedLevel - from) * (state.levelExp[from - 1] - levelStart(from))) + (record.GetLong("exp") ?? 0);
+				int to = Array.FindIndex(state.levelExp, end => end >= exp) + 1;
+				if (to == 0)
+					to = state.levelExp.Length;
+				data["Level"] = to + (double)(exp - levelStart(to)) / (state.levelExp[to - 1] - levelStart(to));
+				List<object> rewards = state.levelUpRewards.Select(Parse).Where(r => Convert.ToInt64(r["level"]) > from && Convert.ToInt64(r["level"]) <= (int)(double)data["Level"]).ToList<object>();
+				foreach (Dictionary<string, object> good in rewards.SelectMany(r => List((Dictionary<string, object>)r, "goods")).OfType<Dictionary<string, object>>())
+					Inventory(data)[(string)good["shortCode"]] = Convert.ToInt64(Value(Inventory(data), (string)good["shortCode"])) + Convert.ToInt64(good["quantity"]);
 				scriptData["playerData"] = data;
-				scriptData["result"] = Obj();
+				scriptData["result"] = Obj("playerLevelData", Obj("levelUpRewards", rewards));
 				break;
 			case "IncreaseInsectEXP":
 				scriptData["insect"] = List(data, "Insect").OfType<Dictionary<string, object>>().FirstOrDefault(i => (i["id"] as string) == request.GetString("id"));
