@@ -284,6 +284,16 @@ public class HudTests : GameTest
 	}
 
 	[Fact]
+	public void AnInsectCapturedInTheStageJoinsTheCollection()
+	{
+		StartInStage();
+		Stage.instance.FinalPlayerRecord.insectTypesCaptured.Add("0002"); // what a dart's capture of a grasshopper adds
+		Stage.instance.StageEnded(StageResult.win);
+		Assert.True(Engine.RunUntil(() => Shown("finishedBtn") && UnityEngine.Object.FindObjectOfType<ServerPopup>() == null));
+		Assert.Equal(1d, PlayerData.Instance.GetInsectLevel("0002"));
+	}
+
+	[Fact]
 	public void TheTutorialsClearSkipsTheBackend()
 	{
 		StartInPrologue();

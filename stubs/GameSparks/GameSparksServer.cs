@@ -297,6 +297,10 @@ public static class GameSparksServer
 					missionResult["isClear"] = true.Equals(Value(missionResult, "isClear")) || (record.GetBoolean("missionCompleted") ?? false);
 					missionResult["propertyProgress"] = (record.GetIntList("missionPropertyProgress") ?? new List<int>()).Select(v => (object)(long)v).ToList();
 				}
+				// each insect captured that is new to the player joins the collection at level 1, skill level 1
+				foreach (string id in (record.GetStringList("insectTypesCaptured") ?? new List<string>()).Distinct())
+					if (!List(data, "Insect").OfType<Dictionary<string, object>>().Any(i => (i["id"] as string) == id))
+						List(data, "Insect").Add(Obj("id", id, "level", 1L, "skillLevel", 1L));
 				// its EXP goes onto the saved level (level and fraction) along the game's level curve, and each level reached gives its rewards
 				Func<int, long> levelStart = level => level > 1 ? state.levelExp[level - 2] : 0;
 				double savedLevel = Math.Max(1d, Convert.ToDouble(Value(data, "Level")));
