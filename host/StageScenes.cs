@@ -182,7 +182,17 @@ public static class StageScenes
 			cleared.delay = 2f;
 			onCaptured.actions = new EventResponderAction[] { countCaptured, cleared };
 		}
-		else onCaptured.actions = new EventResponderAction[] { countCaptured };
+		else
+		{
+			onCaptured.actions = new EventResponderAction[] { countCaptured };
+			// a stage is cleared when its nest is destroyed
+			EntityEventResponder_Global onNestDestroyed = Responder(responders.transform, "OnNestDestroyed", EFEvent.OnEntityWillDestroy);
+			onNestDestroyed.filterMethods = new[] { EntityEventFilterType.SenderGUID };
+			onNestDestroyed.filterValues = new[] { nest.GUID };
+			ActionStageCleared cleared = onNestDestroyed.gameObject.AddComponent<ActionStageCleared>();
+			cleared.delay = 2f;
+			onNestDestroyed.actions = new EventResponderAction[] { cleared };
+		}
 		WeaponPrefabs.Stage(stage);
 		HudScene.Build(stage);
 	}

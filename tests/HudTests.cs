@@ -64,6 +64,7 @@ public class HudTests : GameTest
 
 		// the tank's hit shows its damage over the target; the nest's fall counts its coins and shows its message
 		EntityStructureNest nest = Player.Find("Nest").GetComponent<EntityStructureNest>();
+		Player.Find("OnNestDestroyed").SetActive(false); // the stage goes on after its nest here
 		Tank.SendDamage(nest, "default_missiles0", 12.7f);
 		Assert.Equal("12", nest.transform.Find("displayDamage(Clone)/Text").GetComponent<Text>().text);
 		Tank.SendDamage(nest, "default_missiles0", nest.maxHP / 2f);
@@ -236,7 +237,7 @@ public class HudTests : GameTest
 		EntityStructureNest nest = Player.Find("Nest").GetComponent<EntityStructureNest>();
 		Tank.SendDamage(nest, "default_missiles0", nest.hp);
 		StagePlayerRecord record = Stage.instance.FinalPlayerRecord;
-		Stage.instance.StageEnded(StageResult.win);
+		Assert.True(Engine.RunUntil(() => !Stage.instance.StageActive)); // the nest's responder clears the stage
 		Assert.True(record.isVictory);
 		Assert.Equal(3, record.stars); // within the normal difficulty's three-star time
 		Assert.True(Shown("stageClearInterstitial"));
@@ -251,6 +252,9 @@ public class HudTests : GameTest
 
 		Command("click GameUI/SafeArea/stageClearWindowManager/mainWindowParent/finishedBtn");
 		Assert.True(Engine.RunUntil(() => Engine.activeScene == "menu"));
+		Assert.Equal((int)record.score, PlayerData.Instance.GetHighscoreForAreaAndDifficulty(1, DifficultyLevel.Normal).score);
+		Engine.Run(5);
+		Assert.Equal("3", Player.Find("Canvas/Menus/home/mapContentTransform/Area1/starCount").GetComponent<Text>().text);
 	}
 
 	[Fact]

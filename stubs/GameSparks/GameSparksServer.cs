@@ -301,6 +301,14 @@ public static class GameSparksServer
 				foreach (string id in (record.GetStringList("insectTypesCaptured") ?? new List<string>()).Distinct())
 					if (!List(data, "Insect").OfType<Dictionary<string, object>>().Any(i => (i["id"] as string) == id))
 						List(data, "Insect").Add(Obj("id", id, "level", 1L, "skillLevel", 1L));
+				// the stage's area keeps its best score and stars at the record's difficulty
+				long area = request.GetGSData("stage").GetLong("mapAreaIx") ?? 0, difficulty = record.GetLong("difficulty") ?? 0;
+				List<object> highscores = List(data, "PersonalHighscores");
+				Dictionary<string, object> highscore = highscores.OfType<Dictionary<string, object>>().FirstOrDefault(h => Convert.ToInt64(h["mapAreaIx"]) == area && Convert.ToInt64(h["difficulty"]) == difficulty);
+				if (highscore == null)
+					highscores.Add(highscore = Obj("mapAreaIx", area, "difficulty", difficulty, "score", 0L, "stars", 0L));
+				highscore["score"] = Math.Max(Convert.ToInt64(highscore["score"]), (long)(record.GetFloat("score") ?? 0));
+				highscore["stars"] = Math.Max(Convert.ToInt64(highscore["stars"]), record.GetLong("stars") ?? 0);
 				// its EXP goes onto the saved level (level and fraction) along the game's level curve, and each level reached gives its rewards
 				Func<int, long> levelStart = level => level > 1 ? state.levelExp[level - 2] : 0;
 				double savedLevel = Math.Max(1d, Convert.ToDouble(Value(data, "Level")));

@@ -2,5 +2,6 @@ public enum EntityEventFilterType
 {
 	AND_GROUP_START,
 	OR_GROUP_START,
-	GROUP_END
+	GROUP_END,
+	SenderGUID
 }

@@ -217,6 +217,7 @@ public class Stage : MonoBehaviour
 		stageResult = result;
 		FinalPlayerRecord.isVictory = result == StageResult.win;
 		FinalPlayerRecord.stars = GetStars();
+		FinalPlayerRecord.difficulty = (int)GameManager.instance.activeDifficultyLevel;
 		foreach (BoostItemData boost in boosts)
 		{
 			if (boost.boostType == BoostType.PointsFlatBoost) FinalPlayerRecord.score += boost.boostVal;

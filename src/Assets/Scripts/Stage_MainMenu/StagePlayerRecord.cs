@@ -9,6 +9,7 @@ public class StagePlayerRecord
 	public int coins;
 	public int exp;
 	public int stars;
+	public int difficulty;
 	public bool isVictory;
 	public int continueTimes;
 	public string mission;
