@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -18,10 +19,10 @@ public class HudTests : GameTest
 	}
 
 	/// From the prologue, the first area's stage at normal difficulty, as the game start page loads it.
-	void StartInStage()
+	void StartInStage(params BoostItemData[] boosts)
 	{
 		StartInPrologue();
-		GameManager.instance.LoadStage(StagesDatabase.instance.GetStage("stage_area1"), DifficultyLevel.Normal, new BoostItemData[0]);
+		GameManager.instance.LoadStage(StagesDatabase.instance.GetStage("stage_area1"), DifficultyLevel.Normal, boosts);
 		Assert.True(Engine.RunUntil(() => Engine.activeScene == "Stage01" && Stage.instance != null && Tank != null), string.Join("\n", Engine.errors));
 		Engine.Run(2);
 	}
@@ -63,6 +64,7 @@ public class HudTests : GameTest
 
 		// the tank's hit shows its damage over the target; the nest's fall counts its coins and shows its message
 		EntityStructureNest nest = Player.Find("Nest").GetComponent<EntityStructureNest>();
+		Player.Find("OnNestDestroyed").SetActive(false); // the stage goes on after its nest here
 		Tank.SendDamage(nest, "default_missiles0", 12.7f);
 		Assert.Equal("12", nest.transform.Find("displayDamage(Clone)/Text").GetComponent<Text>().text);
 		Tank.SendDamage(nest, "default_missiles0", nest.maxHP / 2f);
@@ -149,6 +151,10 @@ public class HudTests : GameTest
 	public void ContinuingWithPremiumCurrencyBringsTheTankBack()
 	{
 		StartInStage();
+		GameSparksServer.Account account = GameSparksServer.state.accounts.Values.Single();
+		JObject saved = JObject.Parse(account.playerData);
+		saved["PremiumCurrency"] = 15;
+		account.playerData = saved.ToString();
 		PlayerData.Instance.PremiumCurrency = 15;
 		Tank.Damage(null, "test", 100000f);
 		Engine.Run(2);
@@ -169,6 +175,8 @@ public class HudTests : GameTest
 		Engine.Run(2);
 		Assert.False(Stage.instance.StageActive);
 		Assert.Equal(StageResult.tank_dead, Stage.instance.stageResult);
+		Assert.True(Engine.RunUntil(() => Shown("finishedBtn") && UnityEngine.Object.FindObjectOfType<ServerPopup>() == null));
+		Assert.Equal(5, PlayerData.Instance.PremiumCurrency); // the backend took it too
 	}
 
 	[Fact]
@@ -229,8 +237,7 @@ public class HudTests : GameTest
 		EntityStructureNest nest = Player.Find("Nest").GetComponent<EntityStructureNest>();
 		Tank.SendDamage(nest, "default_missiles0", nest.hp);
 		StagePlayerRecord record = Stage.instance.FinalPlayerRecord;
-		record.exp = 40; // what the stage's responders would grant
-		Stage.instance.StageEnded(StageResult.win);
+		Assert.True(Engine.RunUntil(() => !Stage.instance.StageActive)); // the nest's responder clears the stage
 		Assert.True(record.isVictory);
 		Assert.Equal(3, record.stars); // within the normal difficulty's three-star time
 		Assert.True(Shown("stageClearInterstitial"));
@@ -238,13 +245,56 @@ public class HudTests : GameTest
 
 		Assert.Equal(coins + record.coins, PlayerData.Instance.Coins);
 		Assert.Equal(darts - 1, PlayerData.Instance.GetDartCount()); // the dart it used
-		Assert.Equal(string.Format(Language.Get("StageClearExp", LocalizationSheet.InGameGUI), 40), Results.expEarned.text);
+		Assert.Equal(string.Format(Language.Get("StageClearExp", LocalizationSheet.InGameGUI), Constants.baseExpPerPlay), Results.expEarned.text);
 		Assert.Equal(string.Format(Language.Get("StageClearBolts", LocalizationSheet.InGameGUI), record.coins), Results.boltsEarned.text);
 		Assert.Equal("1", Results.statHighestCombo.text);
 		Assert.Equal("3star", Results.starsAnim.playingState);
 
 		Command("click GameUI/SafeArea/stageClearWindowManager/mainWindowParent/finishedBtn");
 		Assert.True(Engine.RunUntil(() => Engine.activeScene == "menu"));
+		Assert.Equal((int)record.score, PlayerData.Instance.GetHighscoreForAreaAndDifficulty(1, DifficultyLevel.Normal).score);
+		Engine.Run(5);
+		Assert.Equal("3", Player.Find("Canvas/Menus/home/mapContentTransform/Area1/starCount").GetComponent<Text>().text);
+	}
+
+	[Fact]
+	public void TheBoostsAndTheLevelBonusCountAtEachKillAndTheResultsShowTheirLines()
+	{
+		StartInStage(new BoostItemData { boostType = BoostType.EXPPercentBoost, boostVal = 1.5f }, new BoostItemData { boostType = BoostType.CoinsFlatBoost, boostVal = 100f });
+		Assert.Equal(1f + Constants.GetScoreBonusFromExp(0), Stage.instance.ScorePercentBoost);
+		EntityStructureNest nest = Player.Find("Nest").GetComponent<EntityStructureNest>();
+		Tank.SendDamage(nest, "default_missiles0", nest.hp);
+		Stage.instance.StageEnded(StageResult.win);
+		Assert.Equal(75, Stage.instance.FinalPlayerRecord.exp);
+		Assert.Equal(nest.GetCoinValue() + 100, Stage.instance.FinalPlayerRecord.coins);
+		Assert.True(Engine.RunUntil(() => Shown("finishedBtn") && UnityEngine.Object.FindObjectOfType<ServerPopup>() == null));
+		string boosted = Language.Get("StageClearScoreBoosted", LocalizationSheet.InGameGUI);
+		Assert.Equal(new[] { string.Format(boosted, 25), string.Format(boosted, 100) }, new[] { Results.expDetailFromBoosts, Results.coinsDetailFromBoosts }.Select(line => line.GetComponentInChildren<Text>(true).text));
+		Assert.True(Results.scoreDetailFromLv.activeSelf);
+	}
+
+	[Fact]
+	public void EXPThatCrossesALevelRaisesTheSavedLevelAndTheMenuShowsItsRewards()
+	{
+		StartInStage();
+		long darts = PlayerData.Instance.GetDartCount();
+		Stage.instance.FinalPlayerRecord.exp = 450; // what nine kills earn
+		Stage.instance.StageEnded(StageResult.win);
+		Assert.True(Engine.RunUntil(() => Shown("finishedBtn") && UnityEngine.Object.FindObjectOfType<ServerPopup>() == null));
+		Assert.Equal(new[] { 2, 450 }, new[] { PlayerData.Instance.Level, PlayerData.Instance.Exp });
+		Assert.Equal(darts + 5, PlayerData.Instance.GetDartCount()); // level 2's reward
+		Command("click GameUI/SafeArea/stageClearWindowManager/mainWindowParent/finishedBtn");
+		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpPopup>() != null));
+	}
+
+	[Fact]
+	public void AnInsectCapturedInTheStageJoinsTheCollection()
+	{
+		StartInStage();
+		Stage.instance.FinalPlayerRecord.insectTypesCaptured.Add("0002"); // what a dart's capture of a grasshopper adds
+		Stage.instance.StageEnded(StageResult.win);
+		Assert.True(Engine.RunUntil(() => Shown("finishedBtn") && UnityEngine.Object.FindObjectOfType<ServerPopup>() == null));
+		Assert.Equal(1d, PlayerData.Instance.GetInsectLevel("0002"));
 	}
 
 	[Fact]

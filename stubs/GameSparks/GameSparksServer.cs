@@ -40,7 +40,7 @@ public static class GameSparksServer
 		{
 			"{\"shortCode\":\"DART\",\"name\":\"Dart\",\"type\":\"VGOOD\",\"currency1Cost\":100,\"currency2Cost\":0,\"propertySet\":{\"data\":{\"icon\":\"dart\"}}}",
 			"{\"shortCode\":\"CONTINUE\",\"name\":\"Continue ticket\",\"type\":\"VGOOD\",\"currency1Cost\":0,\"currency2Cost\":10,\"propertySet\":{\"data\":{\"icon\":\"continue\"}}}",
-			"{\"shortCode\":\"BOOST_EXP\",\"name\":\"EXP +50%\",\"tags\":\"BOOSTER\",\"currency1Cost\":300,\"propertySet\":{\"data\":{\"icon\":\"boost_exp\",\"boostType\":\"EXPPercentBoost\",\"boostValue\":50},\"dispIx\":{\"dispIx\":1}}}",
+			"{\"shortCode\":\"BOOST_EXP\",\"name\":\"EXP +50%\",\"tags\":\"BOOSTER\",\"currency1Cost\":300,\"propertySet\":{\"data\":{\"icon\":\"boost_exp\",\"boostType\":\"EXPPercentBoost\",\"boostValue\":1.5},\"dispIx\":{\"dispIx\":1}}}",
 			"{\"shortCode\":\"BOOST_COINS\",\"name\":\"Bolts +100\",\"tags\":\"BOOSTER\",\"currency1Cost\":200,\"propertySet\":{\"data\":{\"icon\":\"boost_coins\",\"boostType\":\"CoinsFlatBoost\",\"boostValue\":100},\"dispIx\":{\"dispIx\":0}}}",
 			"{\"shortCode\":\"INSECTEXP\",\"name\":\"Insect EXP ticket\",\"type\":\"VGOOD\",\"propertySet\":{\"data\":{\"icon\":\"insectexp\"}}}",
 			"{\"shortCode\":\"INSECTSKILL\",\"name\":\"Insect skill ticket\",\"type\":\"VGOOD\",\"propertySet\":{\"data\":{\"icon\":\"insectskill\"}}}",
@@ -61,6 +61,15 @@ public static class GameSparksServer
 		public Dictionary<string, Dictionary<string, long>> leaderboards = new Dictionary<string, Dictionary<string, long>>();
 		/// <summary> The saved data a registered player starts with. </summary>
 		public string newPlayerData = "{\"Level\":1,\"Stamina\":5,\"Insect\":[{\"id\":\"0001\",\"level\":1,\"skillLevel\":1}],\"Inventory\":{},\"Inbox\":[],\"EmblemList\":[],\"LoginBonus\":{\"achievedOrder\":-1,\"loginBonusEvents\":[],\"hasAwardedGroupIds\":[]}}";
+		/// <summary> The game's level curve: the total EXP at the end of each level, which the host hands over from the game's Constants. </summary>
+		public int[] levelExp = new int[0];
+		/// <summary> What reaching a level gives (LevelUpRewardData documents). </summary>
+		public string[] levelUpRewards =
+		{
+			"{\"level\":2,\"goods\":[{\"shortCode\":\"DART\",\"quantity\":5}]}",
+			"{\"level\":3,\"goods\":[{\"shortCode\":\"CONTINUE\",\"quantity\":1}]}",
+			"{\"level\":4,\"goods\":[{\"shortCode\":\"DART\",\"quantity\":10},{\"shortCode\":\"CONTINUE\",\"quantity\":1}]}",
+		};
 		/// <summary> By userId. </summary>
 		public Dictionary<string, Account> accounts = new Dictionary<string, Account>();
 	}
@@ -283,6 +292,19 @@ public static class GameSparksServer
 				scriptData["AccountStatus"] = player.accountStatus;
 				break;
 			case "CreateIngameSession":
+				// a play costs one stamina (its restoring period starts when it leaves the maximum) and the chosen boosts' price in coins
+				long price = (request.GetGSDataList("boost") ?? new List<GSData>()).Sum(boost => Convert.ToInt64(Value(Good(boost.GetString("shortCode")) ?? Obj(), "currency1Cost")));
+				long stamina = Convert.ToInt64(Value(data, "Stamina"));
+				string lacking = Convert.ToInt64(Value(data, "Coins")) < price ? "NotEnoughCoins" : stamina < 1 ? "NotEnoughStamina" : null;
+				if (lacking != null)
+				{
+					response["error"] = Obj("reason", lacking);
+					return;
+				}
+				if (stamina >= state.constants["maxStamina"])
+					data["staminaStartRestoringTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+				data["Coins"] = Convert.ToInt64(Value(data, "Coins")) - price;
+				data["Stamina"] = stamina - 1;
 				scriptData["newCoin"] = Value(data, "Coins");
 				scriptData["newPremium"] = Value(data, "PremiumCurrency");
 				scriptData["newStamina"] = Value(data, "Stamina");
@@ -295,13 +317,18 @@ public static class GameSparksServer
 			case "EndIngameSession":
 				// the client's record of the stage: its coins are added to the saved data, the items it used come out of the inventory
 				// and its mission's progress goes to the saved mission results
-				// (its EXP is not: the saved data holds the level, which only the game's level curve turns EXP into)
 				GSData record = request.GetGSData("playerRecord");
 				data["Coins"] = Convert.ToInt64(Value(data, "Coins")) + (record.GetLong("coins") ?? 0);
 				GSData consumed = record.GetGSData("consumedItems");
 				if (consumed != null)
 					foreach (KeyValuePair<string, object> item in consumed.BaseData)
 						Inventory(data)[item.Key] = Convert.ToInt64(Value(Inventory(data), item.Key)) - Convert.ToInt64(item.Value);
+				// each continue takes a continue ticket, or else the good CONTINUE's premium cost
+				for (long i = record.GetLong("continueTimes") ?? 0; i > 0; i--)
+					if (Convert.ToInt64(Value(Inventory(data), "CONTINUE")) > 0)
+						Inventory(data)["CONTINUE"] = Convert.ToInt64(Value(Inventory(data), "CONTINUE")) - 1;
+					else
+						data["PremiumCurrency"] = Convert.ToInt64(Value(data, "PremiumCurrency")) - Convert.ToInt64(Value(Good("CONTINUE"), "currency2Cost"));
 				// the mission it played takes the record's property progress, and is clear once the record says it was completed
 				string missionID = record.GetString("mission");
 				if (!string.IsNullOrEmpty(missionID))
@@ -314,8 +341,32 @@ public static class GameSparksServer
 					missionResult["propertyProgress"] = (record.GetIntList("missionPropertyProgress") ?? new List<int>()).Select(v => (object)(long)v).ToList();
 				}
 				PostEventScores(player.userId, data, record);
+				// each insect captured that is new to the player joins the collection at level 1, skill level 1
+				foreach (string id in (record.GetStringList("insectTypesCaptured") ?? new List<string>()).Distinct())
+					if (!List(data, "Insect").OfType<Dictionary<string, object>>().Any(i => (i["id"] as string) == id))
+						List(data, "Insect").Add(Obj("id", id, "level", 1L, "skillLevel", 1L));
+				// the stage's area keeps its best score and stars at the record's difficulty
+				long area = request.GetGSData("stage").GetLong("mapAreaIx") ?? 0, difficulty = record.GetLong("difficulty") ?? 0;
+				List<object> highscores = List(data, "PersonalHighscores");
+				Dictionary<string, object> highscore = highscores.OfType<Dictionary<string, object>>().FirstOrDefault(h => Convert.ToInt64(h["mapAreaIx"]) == area && Convert.ToInt64(h["difficulty"]) == difficulty);
+				if (highscore == null)
+					highscores.Add(highscore = Obj("mapAreaIx", area, "difficulty", difficulty, "score", 0L, "stars", 0L));
+				highscore["score"] = Math.Max(Convert.ToInt64(highscore["score"]), (long)(record.GetFloat("score") ?? 0));
+				highscore["stars"] = Math.Max(Convert.ToInt64(highscore["stars"]), record.GetLong("stars") ?? 0);
+				// its EXP goes onto the saved level (level and fraction) along the game's level curve, and each level reached gives its rewards
+				Func<int, long> levelStart = level => level > 1 ? state.levelExp[level - 2] : 0;
+				double savedLevel = Math.Max(1d, Convert.ToDouble(Value(data, "Level")));
+				int from = (int)savedLevel;
+				long exp = levelStart(from) + (long)Math.Round((savedLevel - from) * (state.levelExp[from - 1] - levelStart(from))) + (record.GetLong("exp") ?? 0);
+				int to = Array.FindIndex(state.levelExp, end => end >= exp) + 1;
+				if (to == 0)
+					to = state.levelExp.Length;
+				data["Level"] = to + (double)(exp - levelStart(to)) / (state.levelExp[to - 1] - levelStart(to));
+				List<object> rewards = state.levelUpRewards.Select(Parse).Where(r => Convert.ToInt64(r["level"]) > from && Convert.ToInt64(r["level"]) <= (int)(double)data["Level"]).ToList<object>();
+				foreach (Dictionary<string, object> good in rewards.SelectMany(r => List((Dictionary<string, object>)r, "goods")).OfType<Dictionary<string, object>>())
+					Inventory(data)[(string)good["shortCode"]] = Convert.ToInt64(Value(Inventory(data), (string)good["shortCode"])) + Convert.ToInt64(good["quantity"]);
 				scriptData["playerData"] = data;
-				scriptData["result"] = Obj();
+				scriptData["result"] = Obj("playerLevelData", Obj("levelUpRewards", rewards));
 				break;
 			case "IncreaseInsectEXP":
 				scriptData["insect"] = List(data, "Insect").OfType<Dictionary<string, object>>().FirstOrDefault(i => (i["id"] as string) == request.GetString("id"));
@@ -458,6 +509,11 @@ public static class GameSparksServer
 		TextAsset asset = Resources.Load<TextAsset>(source.Substring(0, source.LastIndexOf('/')));
 		JToken array = JObject.Parse(asset.text)[source.Substring(source.LastIndexOf('/') + 1)];
 		return array.Select(document => document.ToString(Formatting.None)).ToArray();
+	}
+
+	static Dictionary<string, object> Good(string shortCode)
+	{
+		return state.virtualGoods.Select(Parse).FirstOrDefault(g => (string)g["shortCode"] == shortCode);
 	}
 
 	static Dictionary<string, object> Obj(params object[] keysAndValues)

@@ -29,6 +29,7 @@ public class Stage : MonoBehaviour
 	[System.NonSerialized] public float ScorePercentBoost = 1f;
 	[System.NonSerialized] public float XpPercentBoost = 1f;
 
+	private BoostItemData[] boosts = new BoostItemData[0];
 	private List<ITargettable> targettables = new List<ITargettable>();
 	private int entityCount;
 	private bool stageActive;
@@ -65,6 +66,8 @@ public class Stage : MonoBehaviour
 			List<EntitySpawnAutoActor> spawners = new List<EntitySpawnAutoActor>(FindObjectsOfType<EntitySpawnAutoActor>());
 			foreach (StagePlayerConfigs config in GameManager.instance.activeStagePlayerConfig)
 			{
+				if (config.actorType == ActorType.localHuman)
+					SetBoosts(config.boosts);
 				EntitySpawnAutoActor spawner = spawners.Find(s => s.CanSpawnActorType(config.actorType));
 				if (spawner == null)
 				{
@@ -76,6 +79,8 @@ public class Stage : MonoBehaviour
 			}
 		}
 
+		if (!string.IsNullOrEmpty(GameManager.instance.ingameSessionID))
+			GameSparksManager.ChargePlayerOnEnteredStage(GameManager.instance.ingameSessionID, json => PlayerData.Instance.LoadFromJson(json));
 		if (GameManager.instance.multiplayerMode)
 			NetworkInterface.instance.SendGameMessage(NetworkInterface.GameLevelMessage.stageLoaded);
 		if (GameManager.instance.activeMissionConfigData != null)
@@ -212,6 +217,13 @@ public class Stage : MonoBehaviour
 		stageResult = result;
 		FinalPlayerRecord.isVictory = result == StageResult.win;
 		FinalPlayerRecord.stars = GetStars();
+		FinalPlayerRecord.difficulty = (int)GameManager.instance.activeDifficultyLevel;
+		foreach (BoostItemData boost in boosts)
+		{
+			if (boost.boostType == BoostType.PointsFlatBoost) FinalPlayerRecord.score += boost.boostVal;
+			if (boost.boostType == BoostType.EXPFlatBoost) FinalPlayerRecord.exp += (int)boost.boostVal;
+			if (boost.boostType == BoostType.CoinsFlatBoost) FinalPlayerRecord.coins += (int)boost.boostVal;
+		}
 		if (mission != null)
 		{
 			FinalPlayerRecord.mission = mission.id;
@@ -237,7 +249,20 @@ public class Stage : MonoBehaviour
 	}
 
 	#region Score, coins and combo
-	/// A target of the insects' side (an insect, a nest) that goes while the stage runs scores for the player, and kills
+	/// The percent boosts count at each kill, the score's with the player's level bonus and the equipped skills' bonus; the
+	/// flat boosts are added to the record at the end.
+	void SetBoosts(BoostItemData[] localBoosts)
+	{
+		boosts = localBoosts ?? new BoostItemData[0];
+		ScorePercentBoost = 1f + Constants.GetScoreBonusFromExp(PlayerData.Instance.Exp) + PlayerData.Instance.GetAllEquippedSkillsScoreBonus();
+		foreach (BoostItemData boost in boosts)
+		{
+			if (boost.boostType == BoostType.PointsPercentBoost) ScorePercentBoost += boost.boostVal - 1f;
+			if (boost.boostType == BoostType.EXPPercentBoost) XpPercentBoost = boost.boostVal;
+		}
+	}
+
+	/// A target of the insects' side (an insect, a nest) that goes while the stage runs scores and earns EXP for the player, and kills
 	/// within Constants.killComboTimeout of each other make a combo.
 	void OnEntityWillDestroy(GameEntity sender, EntityEventArgs data)
 	{
@@ -249,6 +274,7 @@ public class Stage : MonoBehaviour
 		}
 		FinalPlayerRecord.score += target.GetScoreValue() * ScorePercentBoost;
 		FinalPlayerRecord.coins += target.GetCoinValue();
+		FinalPlayerRecord.exp += Mathf.RoundToInt(Constants.baseExpPerPlay * XpPercentBoost);
 		if (playerKillCombo > 0 && Time.time - lastPlayerKillTime > Constants.killComboTimeout)
 		{
 			EndKillCombo();
