@@ -355,6 +355,21 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void TheStingDashesBackHurtingWhatIsBehindThenIsDone()
+	{
+		SkillSting sting = (SkillSting)StartWithSkill("sting0");
+		AgentInsect insect = Still(Insects()[0]);
+		MoveTo(Tank, insect.transform.position + Tank.transform.forward * 8f);
+		float hp = insect.hp, back = Vector3.Dot(Tank.transform.position, Tank.transform.forward);
+		Assert.True(sting.Use());
+		Assert.True(Engine.RunUntil(() => insect == null || insect.hp < hp, 100)); // the shield's clip calls Sting
+		Assert.True(Vector3.Dot(Tank.transform.position, Tank.transform.forward) < back - 5f);
+		RunSeconds(sting.duration + 0.5f);
+		Assert.False(sting.ShieldCollider.enabled); // done, and cooling down
+		Assert.True(sting.cooldownRemaining > 0f);
+	}
+
+	[Fact]
 	public void AttackSkillsHurtTheInsectsInTheirReach()
 	{
 		foreach (string id in new[] { "superbomb0", "flamethrower0", "slash0", "ram0" })

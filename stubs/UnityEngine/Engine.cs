@@ -233,6 +233,7 @@ namespace UnityEngine
 			foreach (AI.NavMeshAgent agent in SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<AI.NavMeshAgent>()).Where(a => a.enabled).ToArray()) agent.Step(FrameStep);
 			Physics.Simulate(FrameStep);
 			ForEachBehaviour("Update");
+			foreach (Animator animator in SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Animator>()).Where(a => a.enabled).ToArray()) animator.Step(Time.deltaTime);
 			invokes.Run();
 			coroutines.Resume(Coroutines.Phase.Update);
 			ForEachBehaviour("LateUpdate");

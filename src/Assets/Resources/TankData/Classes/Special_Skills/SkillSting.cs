@@ -92,7 +92,8 @@ public class SkillSting : Skill
 
     void Sting()
     {
-        OnAboutToSting(_tank, new EntityEventArgs(_tank, EFEvent.Other, null, null, 0, 0f));
+        if (OnAboutToSting != null) // nothing listens in the game
+            OnAboutToSting(_tank, new EntityEventArgs(_tank, EFEvent.Other, null, null, 0, 0f));
 
 
         _stingTimeRemaining = _skillDat.duration;
