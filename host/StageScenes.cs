@@ -126,7 +126,9 @@ public static class StageScenes
 		GameObject tree = Make("Tree", null);
 		tree.transform.position = new Vector3(20f, 0f, 0f);
 		tree.AddComponent<Rigidbody>();
-		tree.AddComponent<BoxCollider>().size = new Vector3(2f, 10f, 2f);
+		BoxCollider trunk = tree.AddComponent<BoxCollider>(); // standing on the ground
+		trunk.center = new Vector3(0f, 5f, 0f);
+		trunk.size = new Vector3(2f, 10f, 2f);
 		SenshaTree senshaTree = tree.AddComponent<SenshaTree>();
 		Set(senshaTree, "instantiateOnDelete", Resources.Load<GameObject>("prefabs/Marker"));
 		GameObject barrel = Make("Barrel", null);

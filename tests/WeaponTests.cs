@@ -64,9 +64,9 @@ public class WeaponTests : GameTest
 	{
 		StartInPrologue();
 		MoveTo(Tank, new Vector3(40f, 0f, -10f)); // no insect in the tap's direction
-		Vector3 point = new Vector3(60f, -6f, 20f);
+		Vector3 point = new Vector3(60f, -1f, 20f);
 
-		Command("tap 60,-6,20");
+		Command("tap 60,-1,20");
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<EntityProjectileBullet>() != null, 100));
 		EntityProjectileBullet bullet = Object.FindObjectOfType<EntityProjectileBullet>();
 		Vector3 flight = bullet.GetComponent<Rigidbody>().velocity;
@@ -352,6 +352,13 @@ public class WeaponTests : GameTest
 		Assert.True(Tank.DefenseSkill().Use());
 		RunSeconds(0.5f);
 		Assert.True(Tank.transform.position.y > y + 1f); // up in a jump
+		RunSeconds(4f);
+		Assert.Equal(0f, Tank.transform.position.y, 2); // back on the ground after hovering, flying and jumping
+		start = Tank.transform.position;
+		Command("joystick 0 1");
+		RunSeconds(0.5f);
+		Assert.Equal(0f, Tank.transform.position.y, 2);
+		Assert.True(Vector3.Distance(start, Tank.transform.position) > 1f); // and drives on
 	}
 
 	[Fact]

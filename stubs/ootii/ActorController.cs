@@ -1,5 +1,6 @@
 // Stand-in for ootii's Actor Controller (com.ootii.Actors): ActorController moves and rotates its transform at once from the
-// driver's calls (no ground, gravity or collision handling), and reports the velocity of its last frame's moves.
+// driver's calls (no collision handling), with gravity on it falls until its collider rests on the solid collider below it
+// (the ground, a skin's width under it), and reports the velocity of its last frame's moves.
 using UnityEngine;
 
 namespace com.ootii.Actors
@@ -12,6 +13,8 @@ namespace com.ootii.Actors
 	public class ActorController : MonoBehaviour
 	{
 		public bool IsGravityEnabled = true;
+		public Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
+		public float SkinWidth = 0.01f;
 		public bool OrientToGround;
 		public float OrientToGroundSpeed = 1f;
 		public bool ForceGrounding = true;
@@ -22,6 +25,7 @@ namespace com.ootii.Actors
 		public ControllerState PrevState = new ControllerState { IsGrounded = true };
 
 		Vector3 mVelocity;
+		float mFallSpeed;
 		Vector3 mMovedThisFrame;
 		Vector3 mImpulse;
 		Vector3 mRotationVelocity;
@@ -94,6 +98,23 @@ namespace com.ootii.Actors
 			mMovedThisFrame += movement;
 		}
 
+		/// Falls at the speed that gravity has built up, no lower than the top of the nearest solid collider below its own, and
+		/// comes up onto it if sunk in it (no gravity while it orients to a wall, which it holds on to).
+		void Fall()
+		{
+			Collider body = GetComponent<Collider>();
+			if (body == null || mTargetGroundNormal != Vector3.zero && mTargetGroundNormal.y < 0.5f) return;
+			Bounds bounds = body.bounds;
+			float gap = Mathf.Infinity;
+			foreach (RaycastHit hit in Physics.RaycastAll(new Ray(bounds.center, Vector3.down), Mathf.Infinity, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+				if (!hit.collider.transform.IsChildOf(transform)) { gap = hit.distance - bounds.extents.y - SkinWidth; break; }
+			mFallSpeed -= Gravity.y * Time.deltaTime;
+			State.IsGrounded = gap <= mFallSpeed * Time.deltaTime;
+			if (State.IsGrounded) mFallSpeed = 0f;
+			float drop = Mathf.Min(gap, mFallSpeed * Time.deltaTime);
+			if (Mathf.Abs(drop) > 0.0001f) Apply(Vector3.down * drop); // resting, it stays put
+		}
+
 		void LateUpdate()
 		{
 			if (mImpulse != Vector3.zero)
@@ -101,6 +122,7 @@ namespace com.ootii.Actors
 				Apply(mImpulse * Time.deltaTime);
 				mImpulse = Vector3.zero;
 			}
+			if (IsGravityEnabled) Fall();
 			mVelocity = Time.deltaTime > 0f ? mMovedThisFrame / Time.deltaTime : Vector3.zero;
 			mMovedThisFrame = Vector3.zero;
 			PrevState = State;
