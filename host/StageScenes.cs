@@ -257,7 +257,7 @@ public static class StageScenes
 		go.AddComponent<BoxCollider>().size = new Vector3(3f, 2f, 5f);
 		go.AddComponent<ColliderAgentReference>();
 		go.AddComponent<com.ootii.Input.UnityInputSource>();
-		go.AddComponent<ActorController>();
+		go.AddComponent<ActorController>().OrientToGround = true;
 		go.AddComponent<TankDriver>();
 		AgentTank tank = go.AddComponent<AgentTank>();
 		go.GetComponent<ColliderAgentReference>().agent = tank;

@@ -410,6 +410,24 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void ADiveBombComesDownOnTheInsectBelowHurtsItAndTheTankDrivesOn()
+	{
+		Skill dive = StartWithSkill("divebomb0");
+		AgentInsect insect = Still(Insects()[0]);
+		MoveTo(Tank, insect.transform.position + new Vector3(0f, 8f, -4f));
+		float hp = insect.hp;
+		Assert.True(dive.Use());
+		Assert.True(Engine.RunUntil(() => insect == null || insect.hp < hp, 150));
+		RunSeconds(3f);
+		Assert.Equal(0f, Tank.transform.position.y, 2);
+		Vector3 start = Tank.transform.position;
+		Command("joystick 0 1");
+		RunSeconds(0.5f);
+		Assert.Equal(0f, Tank.transform.position.y, 2);
+		Assert.True(Vector3.Distance(start, Tank.transform.position) > 1f);
+	}
+
+	[Fact]
 	public void ADiveBombWithNoInsectBelowIsRefusedAndNotSpent()
 	{
 		Skill dive = StartWithSkill("divebomb0");

@@ -1,6 +1,7 @@
 // Stand-in for ootii's Actor Controller (com.ootii.Actors): ActorController moves and rotates its transform at once from the
-// driver's calls (no collision handling), with gravity on it falls until its collider rests on the solid collider below it
-// (the ground, a skin's width under it), and reports the velocity of its last frame's moves.
+// driver's calls (no collision handling), with gravity on falls until its collider rests on the solid collider below it (the
+// ground, a skin's width under it) and, with OrientToGround, stands upright on it, and reports the velocity of its last
+// frame's moves.
 using UnityEngine;
 
 namespace com.ootii.Actors
@@ -111,6 +112,7 @@ namespace com.ootii.Actors
 			mFallSpeed -= Gravity.y * Time.deltaTime;
 			State.IsGrounded = gap <= mFallSpeed * Time.deltaTime;
 			if (State.IsGrounded) mFallSpeed = 0f;
+			if (State.IsGrounded && OrientToGround) transform.rotation = Quaternion.FromToRotation(transform.up, Vector3.up) * transform.rotation;
 			float drop = Mathf.Min(gap, mFallSpeed * Time.deltaTime);
 			if (Mathf.Abs(drop) > 0.0001f) Apply(Vector3.down * drop); // resting, it stays put
 		}

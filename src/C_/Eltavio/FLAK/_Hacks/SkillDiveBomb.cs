@@ -85,7 +85,8 @@ public partial class SkillDiveBomb : Skill {
     public void AboutToCrash()
     {
         
-        OnAboutToSmash(_tank, new EntityEventArgs(_tank, EFEvent.Other, null, null, 0, 0));
+        if (OnAboutToSmash != null) // nothing listens in the game
+            OnAboutToSmash(_tank, new EntityEventArgs(_tank, EFEvent.Other, null, null, 0, 0));
         DiveCrashZone(transform.position,12);
     }
 
