@@ -121,8 +121,8 @@ public static class StageScenes
 			new EntityTriggerNPCChatBubble.NPCChatBubbleLine { timeStart = 2f, timeEnd = 5f, textKey = "NPCLine2", transform = chat.transform },
 		};
 
-		// Props: a tree that falls when hit, a barrel that settles after a hit, a spotlight and a sign that turn to the tank
-		// and the camera, and the flyover over the stage.
+		// Props: a tree that falls when hit, a barrel that settles after a hit, a wall, a spotlight and a sign that turn to the
+		// tank and the camera, and the flyover over the stage.
 		GameObject tree = Make("Tree", null);
 		tree.transform.position = new Vector3(20f, 0f, 0f);
 		tree.AddComponent<Rigidbody>();
@@ -137,6 +137,10 @@ public static class StageScenes
 		sleep.sleepThing = barrel.AddComponent<Rigidbody>();
 		sleep.sleepDelay = 1f;
 		barrel.AddComponent<BoxCollider>();
+		GameObject wall = Make("Wall", null); // on the layer of the walls that the tank jumps onto
+		wall.layer = 13;
+		wall.transform.position = new Vector3(-40f, 4f, -30f);
+		wall.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 1f);
 		GameObject spotlight = Make("Spotlight", null);
 		spotlight.transform.position = new Vector3(0f, 10f, 0f);
 		spotlight.AddComponent<Light>();
@@ -258,7 +262,7 @@ public static class StageScenes
 		go.AddComponent<ColliderAgentReference>();
 		go.AddComponent<com.ootii.Input.UnityInputSource>();
 		go.AddComponent<ActorController>().OrientToGround = true;
-		go.AddComponent<TankDriver>();
+		go.AddComponent<TankDriver>().JumpToWallRaycastMask = 1 << 13; // the walls' layer, the one it jumps onto
 		AgentTank tank = go.AddComponent<AgentTank>();
 		go.GetComponent<ColliderAgentReference>().agent = tank;
 		GameObject model = Make("Model", go.transform);

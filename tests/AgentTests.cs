@@ -66,11 +66,8 @@ public class AgentTests : GameTest
 	public void DrivingAtAWallTheTankJumpsOntoIt()
 	{
 		StartInPrologue();
-		var driver = Tank.GetComponent<com.ootii.Actors.TankDriver>();
-		driver.JumpToWallRaycastMask = 1 << 13; // as the tank's prefab holds it: walls are on the targettable layer
-		var wall = new GameObject("Wall") { layer = 13 };
-		wall.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 1f);
-		wall.transform.position = Tank.transform.position + Tank.transform.forward * 6f;
+		GameObject wall = Player.Find("Wall");
+		Tank.transform.position = wall.transform.position - new Vector3(0f, 4f, 6f);
 		float ground = Tank.transform.position.y;
 		Command("joystick 0 1");
 		Assert.True(Engine.RunUntil(() => Tank.transform.position.y > ground + 1f, 150));
