@@ -306,6 +306,21 @@ public class WeaponTests : GameTest
 		Assert.Empty(Object.FindObjectsOfType<ArtilleryDamager>());
 	}
 
+	[Theory]
+	[InlineData("0029artillery_strike0", 1.6f, 200f)] // the signal, and its three missiles where it landed
+	[InlineData("0045time_bomb0", 3.2f, 100f)] // the bomb's blast once its fuse has burnt
+	public void TheArtilleryAndTheTimeBombFiredAtTheNestDamageIt(string skillID, float seconds, float damage)
+	{
+		StartWithSkill(skillID);
+		MoveTo(Tank, new Vector3(0f, 0f, 40f));
+		EntityStructureNest nest = Object.FindObjectOfType<EntityStructureNest>();
+		float hp = nest.hp;
+		Command("click attackSkillBtn");
+		Command("tap Nest");
+		RunSeconds(seconds);
+		Assert.Equal(hp - damage, nest.hp);
+	}
+
 	[Fact]
 	public void ATimeBombCountsDownThenExplodesOnceOverItsRadius()
 	{

@@ -1,6 +1,7 @@
 // Part of the Unity engine stand-in: Physics, plain. Rays, lines and spheres test colliders' bounds; each fixed step moves
-// non-kinematic rigidbodies by their velocity, then reports OnTriggerEnter/Stay/Exit and OnCollisionEnter/Stay/Exit for pairs
-// of colliders (one of them on a rigidbody) whose bounds start, stay or stop overlapping.
+// non-kinematic rigidbodies by their velocity (one that has run into a solid collider stops there), then reports
+// OnTriggerEnter/Stay/Exit and OnCollisionEnter/Stay/Exit for pairs of colliders (one of them on a rigidbody) whose bounds
+// start, stay or stop overlapping.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -119,18 +120,22 @@ namespace UnityEngine
 		// --- The fixed step ---
 		internal static void Simulate(float dt)
 		{
-			foreach (Rigidbody rb in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToArray())
-				if (!rb.isKinematic && !rb.sleeping && rb.velocity != Vector3.zero) rb.transform.position += rb.velocity * dt;
-
 			Collider[] colliders = AllColliders().ToArray();
+			foreach (Rigidbody rb in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToArray())
+				if (!rb.isKinematic && !rb.sleeping && rb.velocity != Vector3.zero)
+				{
+					bool stopped = colliders.Any(a => a.attachedRigidbody == rb && Solid(a) && colliders.Any(b => b.attachedRigidbody != rb && Solid(b) && Touch(a, b)));
+					if (stopped) rb.velocity = Vector3.zero;
+					else rb.transform.position += rb.velocity * dt;
+				}
+
 			var now = new HashSet<(Collider, Collider)>();
 			for (int i = 0; i < colliders.Length; i++)
 				for (int j = i + 1; j < colliders.Length; j++)
 				{
 					Collider a = colliders[i], b = colliders[j];
 					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if (ra == rb || ignored.Contains((a, b)) || ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
-					if (a.bounds.Intersects(b.bounds)) now.Add((a, b));
+					if (ra != rb && Touch(a, b)) now.Add((a, b));
 				}
 
 			foreach (var pair in now)
@@ -147,6 +152,9 @@ namespace UnityEngine
 				if (!now.Contains(pair) && pair.Item1 && pair.Item2) Report(pair.Item1, pair.Item2, "Exit");
 			touching = now;
 		}
+
+		static bool Solid(Collider c) => !c.isTrigger;
+		static bool Touch(Collider a, Collider b) => !ignored.Contains((a, b)) && !ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer)) && a.bounds.Intersects(b.bounds);
 
 		static void Report(Collider a, Collider b, string phase)
 		{
