@@ -64,9 +64,9 @@ public class WeaponTests : GameTest
 	{
 		StartInPrologue();
 		MoveTo(Tank, new Vector3(40f, 0f, -10f)); // no insect in the tap's direction
-		Vector3 point = new Vector3(60f, -6f, 20f);
+		Vector3 point = new Vector3(60f, -1f, 20f);
 
-		Command("tap 60,-6,20");
+		Command("tap 60,-1,20");
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<EntityProjectileBullet>() != null, 100));
 		EntityProjectileBullet bullet = Object.FindObjectOfType<EntityProjectileBullet>();
 		Vector3 flight = bullet.GetComponent<Rigidbody>().velocity;
@@ -306,6 +306,21 @@ public class WeaponTests : GameTest
 		Assert.Empty(Object.FindObjectsOfType<ArtilleryDamager>());
 	}
 
+	[Theory]
+	[InlineData("0029artillery_strike0", 1.6f, 200f)] // the signal, and its three missiles where it landed
+	[InlineData("0045time_bomb0", 3.2f, 100f)] // the bomb's blast once its fuse has burnt
+	public void TheArtilleryAndTheTimeBombFiredAtTheNestDamageIt(string skillID, float seconds, float damage)
+	{
+		StartWithSkill(skillID);
+		MoveTo(Tank, new Vector3(0f, 0f, 40f));
+		EntityStructureNest nest = Object.FindObjectOfType<EntityStructureNest>();
+		float hp = nest.hp;
+		Command("click attackSkillBtn");
+		Command("tap Nest");
+		RunSeconds(seconds);
+		Assert.Equal(hp - damage, nest.hp);
+	}
+
 	[Fact]
 	public void ATimeBombCountsDownThenExplodesOnceOverItsRadius()
 	{
@@ -352,6 +367,28 @@ public class WeaponTests : GameTest
 		Assert.True(Tank.DefenseSkill().Use());
 		RunSeconds(0.5f);
 		Assert.True(Tank.transform.position.y > y + 1f); // up in a jump
+		RunSeconds(4f);
+		Assert.Equal(0f, Tank.transform.position.y, 2); // back on the ground after hovering, flying and jumping
+		start = Tank.transform.position;
+		Command("joystick 0 1");
+		RunSeconds(0.5f);
+		Assert.Equal(0f, Tank.transform.position.y, 2);
+		Assert.True(Vector3.Distance(start, Tank.transform.position) > 1f); // and drives on
+	}
+
+	[Fact]
+	public void TheStingDashesBackHurtingWhatIsBehindThenIsDone()
+	{
+		SkillSting sting = (SkillSting)StartWithSkill("sting0");
+		AgentInsect insect = Still(Insects()[0]);
+		MoveTo(Tank, insect.transform.position + Tank.transform.forward * 8f);
+		float hp = insect.hp, back = Vector3.Dot(Tank.transform.position, Tank.transform.forward);
+		Assert.True(sting.Use());
+		Assert.True(Engine.RunUntil(() => insect == null || insect.hp < hp, 100)); // the shield's clip calls Sting
+		Assert.True(Vector3.Dot(Tank.transform.position, Tank.transform.forward) < back - 5f);
+		RunSeconds(sting.duration + 0.5f);
+		Assert.False(sting.ShieldCollider.enabled); // done, and cooling down
+		Assert.True(sting.cooldownRemaining > 0f);
 	}
 
 	[Fact]
@@ -385,6 +422,24 @@ public class WeaponTests : GameTest
 		Assert.True(Tank.AttackSkill().Use());
 		Tank.Damage(insect, "crush0", 100f);
 		Assert.Equal(hp, Tank.hp, 1);
+	}
+
+	[Fact]
+	public void ADiveBombComesDownOnTheInsectBelowHurtsItAndTheTankDrivesOn()
+	{
+		Skill dive = StartWithSkill("divebomb0");
+		AgentInsect insect = Still(Insects()[0]);
+		MoveTo(Tank, insect.transform.position + new Vector3(0f, 8f, -4f));
+		float hp = insect.hp;
+		Assert.True(dive.Use());
+		Assert.True(Engine.RunUntil(() => insect == null || insect.hp < hp, 150));
+		RunSeconds(3f);
+		Assert.Equal(0f, Tank.transform.position.y, 2);
+		Vector3 start = Tank.transform.position;
+		Command("joystick 0 1");
+		RunSeconds(0.5f);
+		Assert.Equal(0f, Tank.transform.position.y, 2);
+		Assert.True(Vector3.Distance(start, Tank.transform.position) > 1f);
 	}
 
 	[Fact]
