@@ -183,6 +183,19 @@ public class MenuPopupsTests : GameTest
 	}
 
 	[Fact]
+	public void EachSkillIsOfferedInTheGarageByNameOnceItsInsectIsCaptured()
+	{
+		JToken enemies = JObject.Parse(Resources.Load<TextAsset>("DB/UnitSettingsDatabase").text)["enemies"];
+		EnterMenu(data => data["Insect"] = new JArray(enemies.Select(e => new JObject { ["id"] = e["id"], ["level"] = 1, ["skillLevel"] = 1 })));
+		Do("click closeBtn", "click constantBtnGarage");
+		string[] offered = new[] { "attackSkillButton", "defenseSkillButton", "utilitySkillButton" }
+			.SelectMany(button => { string screen = Do("click " + button); Do("click Canvas/Menus/changeSkill/closeBtn"); return screen.Split('\n'); })
+			.Where(line => line.Contains("nameTxt \"") && !line.Contains("nameTxt \"\"")).Distinct().ToArray();
+		Assert.Equal(enemies.Count(), offered.Length); // every skill but the defaults and the insects' own, under its name
+		Assert.DoesNotContain(offered, line => line.Contains("_name"));
+	}
+
+	[Fact]
 	public void TheEmblemGalleryShowsEachOfThePlayersEmblemsFromItsBundle()
 	{
 		EnterMenu(data => data["EmblemList"] = new JArray("EMBLEM_star"));
@@ -200,8 +213,8 @@ public class MenuPopupsTests : GameTest
 		EnterMenu();
 		Do("click closeBtn", "click constantBtnHamburger", "click collectionsBtn");
 		CollectionCell[] cells = Find<CollectionPopup>("insectCollection").GetComponentsInChildren<CollectionCell>();
-		Assert.Equal(new[] { "0001", "0002", "0003", "0004" }, cells.Select(c => c.enemyData.id));
-		Assert.Equal(new[] { Color.white, Color.black, Color.black, Color.black }, cells.Select(c => c.transform.Find("thumbnailImage").GetComponent<Image>().color));
+		Assert.Equal(UnitSettingsDatabase.instance.enemies.Select(e => e.id).OrderBy(id => id), cells.Select(c => c.enemyData.id).OrderBy(id => id));
+		Assert.Equal(new[] { Color.white }.Concat(Enumerable.Repeat(Color.black, cells.Length - 1)), cells.Select(c => c.transform.Find("thumbnailImage").GetComponent<Image>().color));
 
 		Player.Click(cells[1].gameObject);
 		Assert.Equal(0, Shown("detailView", Do()));
