@@ -16,10 +16,38 @@ public static class AgentPrefabs
 	{
 		Engine.RegisterPrefab("prefabs/0001ant", () => Insect<AgentInsect>("0001ant", Walker));
 		Engine.RegisterPrefab("prefabs/0002grasshopper", () => Insect<AgentInsect>("0002grasshopper", Leaper));
-		Engine.RegisterPrefab("prefabs/0004hornet", () => Flier(Insect<AgentInsectFlying>("0004hornet", Flier)));
 		Engine.RegisterPrefab("prefabs/0001ant_patrol", () => Patroller(Insect<AgentInsect>("0001ant_patrol", Walker)));
 		Engine.RegisterPrefab("prefabs/CPUTank", CPUTank);
 		Engine.RegisterPrefab("prefabs/0003beetle_boss", () => Boss(Insect<AgentInsectBoss>("0003beetle_boss", Walker)));
+		// the kinds whose skills the tank takes, each with the body of the kind it moves like
+		foreach (string name in new[] { "0005cockroach", "0010pill_bug", "0011cicada", "0012stick_insect", "0013mantis" })
+			Engine.RegisterPrefab("prefabs/" + name, () => Insect<AgentInsect>(name, Walker));
+		foreach (string name in new[] { "0004hornet", "0006hoverfly", "0007housefly", "0008dragonfly", "0018moth", "0019firefly" })
+			Engine.RegisterPrefab("prefabs/" + name, () => Flier(Insect<AgentInsectFlying>(name, Flier)));
+		Engine.RegisterPrefab("prefabs/0017flea", () => Insect<AgentInsect>("0017flea", Leaper));
+		// their weapons, as each kind attacks: a bite that burns, a bite that stuns, a horn that charges up first, a bomb
+		// dropped in front, spit in an arc and a guided spray
+		Engine.RegisterPrefab("prefabs/0016fire_ant", () => { GameObject go = Insect<AgentInsect>("0016fire_ant", Walker); Bite(go).ApplyDotOnMelee = true; Bite(go).DOTDamager = Resources.Load<GameObject>("effects/dot"); Bite(go).DOTDuration = 3f; return go; });
+		Engine.RegisterPrefab("prefabs/0015assassin_bug", () => { GameObject go = Insect<AgentInsect>("0015assassin_bug", Walker); Bite(go).ApplyStunOnMelee = true; return go; });
+		Engine.RegisterPrefab("prefabs/0009rhinoceros_beetle", () => { GameObject go = Insect<AgentInsect>("0009rhinoceros_beetle", Walker); Bite(go).chargeupTimeDelay = 1f; return go; });
+		Engine.RegisterPrefab("prefabs/0045exploding_ant", () => Shooter(Insect<AgentInsect>("0045exploding_ant", Walker), GenericWeaponController.GenericWeaponFireBehavior.AOE, WeaponPrefabs.Bomb));
+		Engine.RegisterPrefab("prefabs/0029spittlebug", () => Shooter(Insect<AgentInsect>("0029spittlebug", Leaper), GenericWeaponController.GenericWeaponFireBehavior.Ballistic, WeaponPrefabs.Guided));
+		Engine.RegisterPrefab("prefabs/0014bombardier_beetle", () => Shooter(Insect<AgentInsect>("0014bombardier_beetle", Walker), GenericWeaponController.GenericWeaponFireBehavior.BallisticGuided, WeaponPrefabs.Guided));
+	}
+
+	static GenericWeaponController Bite(GameObject go) => go.GetComponent<GenericWeaponController>();
+
+	/// An insect that shoots: its weapon fires what it fires from its mouth, and it reaches as far as it shoots.
+	static GameObject Shooter(GameObject go, GenericWeaponController.GenericWeaponFireBehavior behaviour, string bullet)
+	{
+		GenericWeaponController weapon = Bite(go);
+		weapon.firingBehavior = behaviour;
+		weapon.bulletPrefab = bullet;
+		Transform mouth = Make("Mouth", go.transform).transform;
+		mouth.localPosition = new Vector3(0f, 0f, 1.5f);
+		weapon.firePoints = new[] { new WeaponFirePoint { transform = mouth } };
+		Set(go.GetComponent<AgentInsect>(), "_reach", 12f);
+		return go;
 	}
 
 	// --- Insects ---

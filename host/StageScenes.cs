@@ -20,7 +20,10 @@ public static class StageScenes
 		Engine.RegisterScene(Constants.PrologueSceneName, () => Stage(Constants.TutorialStageID));
 		TextAsset levels = Resources.Load<TextAsset>("DB/LevelsDatabase");
 		foreach (JToken level in JObject.Parse(levels.text)["levels"])
-			Engine.RegisterScene((string)level["levelFilename"], () => Stage(null));
+		{
+			string file = (string)level["levelFilename"];
+			Engine.RegisterScene(file, () => Stage(null, file));
+		}
 
 		Engine.RegisterPrefab("prefabs/" + EntitySpawnAutoActor.localHuman, () => Actor<ActorHumanLocal>(EntitySpawnAutoActor.localHuman));
 		Engine.RegisterPrefab("prefabs/" + EntitySpawnAutoActor.localCPUInsects, () => Actor<ActorCPULocalInsects>(EntitySpawnAutoActor.localCPUInsects));
@@ -32,8 +35,16 @@ public static class StageScenes
 		WeaponPrefabs.Register();
 	}
 
-	/// A stage scene. A scene opened directly (the prologue) names its stage; the others play GameManager's active stage.
-	static void Stage(string stageID)
+	/// The kinds that a level's scene spawns besides its ants, one each: the garden's walkers and leapers (and an ant that
+	/// patrols), the forest's beetles and fliers.
+	static readonly System.Collections.Generic.Dictionary<string, string[]> kinds = new System.Collections.Generic.Dictionary<string, string[]> {
+		["Stage01"] = new[] { "0002grasshopper", "0001ant_patrol", "0005cockroach", "0011cicada", "0012stick_insect", "0013mantis", "0015assassin_bug", "0016fire_ant", "0017flea", "0029spittlebug", "0045exploding_ant" },
+		["Stage02"] = new[] { "0003beetle_boss", "0004hornet", "0009rhinoceros_beetle", "0010pill_bug", "0014bombardier_beetle", "0006hoverfly", "0007housefly", "0008dragonfly", "0018moth", "0019firefly" },
+	};
+
+	/// A stage scene. A scene opened directly (the prologue) names its stage; the others play GameManager's active stage, and
+	/// a level's scene spawns its kinds (the forest has a CPU tank too).
+	static void Stage(string stageID, string level = null)
 	{
 		sceneViewIDs = 0;
 		GameObject stageGO = Make("Stage", null);
@@ -88,6 +99,26 @@ public static class StageScenes
 		fieldSpawn.continuallySpawn = true;
 		fieldSpawn.maxCoexistingSpawns = 1;
 		fieldSpawn.maxTotalSpawns = 3;
+		string[] levelKinds = level != null && kinds.ContainsKey(level) ? kinds[level] : new string[0];
+		for (int i = 0; i < levelKinds.Length; i++)
+		{
+			EntitySpawnAutoInsect kindSpawn = Entity<EntitySpawnAutoInsect>("Spawn" + levelKinds[i], insectEntities.transform, new Vector3(-60f + 12f * i, 0f, 90f));
+			kindSpawn.prefabName = levelKinds[i];
+			kindSpawn.secondsUntilSpawn = 2f;
+			kindSpawn.maxCoexistingSpawns = 1;
+			kindSpawn.maxTotalSpawns = 1;
+		}
+		if (level == "Stage02") UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/CPUTank"), new Vector3(60f, 0f, 90f), Quaternion.Euler(0f, 180f, 0f)).name = "CPUTank";
+
+		// The patrols' waypoint path (SWS), by the spawner in the open.
+		SWS.PathManager path = Make("PatrolPath", Make("Waypoints", null).transform).AddComponent<SWS.PathManager>();
+		path.transform.parent.gameObject.AddComponent<SWS.WaypointManager>();
+		path.waypoints = new[] { new Vector3(-30f, 0f, 31f), new Vector3(-20f, 0f, 40f), new Vector3(-10f, 0f, 30f) }.Select((p, i) =>
+		{
+			Transform point = Make("Waypoint" + i, path.transform).transform;
+			point.position = p;
+			return point;
+		}).ToArray();
 
 		// The map's zones: out of bounds (KO), a teleport back to the checkpoint, the destination waypoint, fog and minimap areas.
 		Zone<EntityKOZone>("KOZone", new Vector3(0f, -30f, 0f), new Vector3(400f, 10f, 400f));

@@ -117,7 +117,7 @@ public class AgentTests : GameTest
 		float distance = Vector3.Distance(insect.transform.position, Tank.transform.position);
 		RunSeconds(1f);
 		Assert.True(Vector3.Distance(insect.transform.position, Tank.transform.position) < distance - 3f);
-		Assert.True(Engine.RunUntil(() => Tank.hp < hp, 500), string.Join("\n", Engine.errors));
+		Assert.True(Engine.RunUntil(() => Tank.hp < hp, 500));
 	}
 
 	[Fact]
@@ -352,20 +352,38 @@ public class AgentTests : GameTest
 	}
 
 	[Fact]
+	public void EachKindOfTheDataIsMetInTheGardenOrTheForestWhichHasACPUTank()
+	{
+		StartInPrologue();
+		var met = new System.Collections.Generic.HashSet<string>();
+		foreach ((string stage, string scene) in new[] { ("stage_area1", "Stage01"), ("stage_area2", "Stage02") })
+		{
+			GameManager.instance.LoadStage(StagesDatabase.instance.GetStage(stage), DifficultyLevel.Normal, new BoostItemData[0]);
+			Assert.True(Engine.RunUntil(() => Engine.activeScene == scene && Stage.instance != null && Tank != null), string.Join("\n", Engine.errors));
+			RunSeconds(5f);
+			met.UnionWith(Insects().Select(i => i.GetUnitID()));
+		}
+		Assert.Equal(UnitSettingsDatabase.instance.enemies.Select(e => e.id).OrderBy(id => id), met.OrderBy(id => id));
+		Assert.NotNull(GameObject.Find("CPUTank"));
+	}
+
+	[Theory]
+	[InlineData("0016fire_ant"), InlineData("0015assassin_bug"), InlineData("0009rhinoceros_beetle")] // a burning bite, a stunning bite, a charged-up horn
+	[InlineData("0045exploding_ant"), InlineData("0029spittlebug"), InlineData("0014bombardier_beetle")] // a bomb, spit in an arc, a guided spray
+	public void EachKindAttacksTheTankAsItsWeaponFires(string kind)
+	{
+		StartInPrologue();
+		AgentInsect insect = SpawnKind(kind);
+		Tank.transform.position = insect.transform.position + new Vector3(0f, 0f, 8f);
+		float hp = Tank.hp;
+		Assert.True(Engine.RunUntil(() => Tank.hp < hp && (kind != "0016fire_ant" || Tank.GetComponentInChildren<DOTRoundsDamager>() != null) && (kind != "0015assassin_bug" || !Tank.canBeControlled), 500));
+	}
+
+	[Fact]
 	public void APatrolFollowsTheNearestPathsWaypointsInTurn()
 	{
 		StartInPrologue();
-		var waypoints = new GameObject("Waypoints");
-		var path = new GameObject("PatrolPath").AddComponent<SWS.PathManager>();
-		path.transform.SetParent(waypoints.transform, false);
-		path.waypoints = new[] { new Vector3(-30f, 0f, 31f), new Vector3(-20f, 0f, 40f), new Vector3(-10f, 0f, 30f) }.Select((p, i) =>
-		{
-			var point = new GameObject("Waypoint" + i).transform;
-			point.SetParent(path.transform, false);
-			point.position = p;
-			return point;
-		}).ToArray();
-		waypoints.AddComponent<SWS.WaypointManager>();
+		var path = Player.Find("PatrolPath").GetComponent<SWS.PathManager>(); // the stage's
 		AgentInsect patrol = SpawnKind("0001ant_patrol");
 		var reached = new System.Collections.Generic.List<int>();
 		for (int frame = 0; frame < 600 && reached.Count < 2; frame++)
