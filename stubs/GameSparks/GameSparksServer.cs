@@ -235,7 +235,7 @@ public static class GameSparksServer
 		List<Dictionary<string, object>> days = Documents("LoginBonuses").Select(Parse).Where(b => (string)b["groupID"] == groupId).ToList();
 		long order = (lastOrder + 1) % days.Count;
 		foreach (Dictionary<string, object> good in List(days.First(b => Convert.ToInt64(b["order"]) == order), "goods").OfType<Dictionary<string, object>>())
-			Inventory(data)[(string)good["shortCode"]] = Convert.ToInt64(Value(Inventory(data), (string)good["shortCode"])) + Convert.ToInt64(Value(good, "quantity"));
+			Add(Inventory(data), (string)good["shortCode"], Convert.ToInt64(Value(good, "quantity")));
 		return order;
 	}
 
@@ -264,7 +264,7 @@ public static class GameSparksServer
 				scriptData["playerData"] = data;
 				break;
 			case "WatchVideoAd":
-				data["Stamina"] = Convert.ToInt64(Value(data, "Stamina")) + state.adStamina;
+				Add(data, "Stamina", state.adStamina);
 				scriptData["newStamina"] = data["Stamina"];
 				break;
 			case "SetDeviceID":
@@ -303,7 +303,7 @@ public static class GameSparksServer
 				}
 				if (stamina >= state.constants["maxStamina"])
 					data["staminaStartRestoringTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-				data["Coins"] = Convert.ToInt64(Value(data, "Coins")) - price;
+				Add(data, "Coins", -price);
 				data["Stamina"] = stamina - 1;
 				scriptData["newCoin"] = Value(data, "Coins");
 				scriptData["newPremium"] = Value(data, "PremiumCurrency");
@@ -318,17 +318,17 @@ public static class GameSparksServer
 				// the client's record of the stage: its coins are added to the saved data, the items it used come out of the inventory
 				// and its mission's progress goes to the saved mission results
 				GSData record = request.GetGSData("playerRecord");
-				data["Coins"] = Convert.ToInt64(Value(data, "Coins")) + (record.GetLong("coins") ?? 0);
+				Add(data, "Coins", record.GetLong("coins") ?? 0);
 				GSData consumed = record.GetGSData("consumedItems");
 				if (consumed != null)
 					foreach (KeyValuePair<string, object> item in consumed.BaseData)
-						Inventory(data)[item.Key] = Convert.ToInt64(Value(Inventory(data), item.Key)) - Convert.ToInt64(item.Value);
+						Add(Inventory(data), item.Key, -Convert.ToInt64(item.Value));
 				// each continue takes a continue ticket, or else the good CONTINUE's premium cost
 				for (long i = record.GetLong("continueTimes") ?? 0; i > 0; i--)
 					if (Convert.ToInt64(Value(Inventory(data), "CONTINUE")) > 0)
-						Inventory(data)["CONTINUE"] = Convert.ToInt64(Value(Inventory(data), "CONTINUE")) - 1;
+						Add(Inventory(data), "CONTINUE", -1);
 					else
-						data["PremiumCurrency"] = Convert.ToInt64(Value(data, "PremiumCurrency")) - Convert.ToInt64(Value(Good("CONTINUE"), "currency2Cost"));
+						Add(data, "PremiumCurrency", -Convert.ToInt64(Value(Good("CONTINUE"), "currency2Cost")));
 				// the mission it played takes the record's property progress, and is clear once the record says it was completed
 				string missionID = record.GetString("mission");
 				if (!string.IsNullOrEmpty(missionID))
@@ -364,7 +364,7 @@ public static class GameSparksServer
 				data["Level"] = to + (double)(exp - levelStart(to)) / (state.levelExp[to - 1] - levelStart(to));
 				List<object> rewards = state.levelUpRewards.Select(Parse).Where(r => Convert.ToInt64(r["level"]) > from && Convert.ToInt64(r["level"]) <= (int)(double)data["Level"]).ToList<object>();
 				foreach (Dictionary<string, object> good in rewards.SelectMany(r => List((Dictionary<string, object>)r, "goods")).OfType<Dictionary<string, object>>())
-					Inventory(data)[(string)good["shortCode"]] = Convert.ToInt64(Value(Inventory(data), (string)good["shortCode"])) + Convert.ToInt64(good["quantity"]);
+					Add(Inventory(data), (string)good["shortCode"], Convert.ToInt64(good["quantity"]));
 				scriptData["playerData"] = data;
 				scriptData["result"] = Obj("playerLevelData", Obj("levelUpRewards", rewards));
 				break;
@@ -388,7 +388,7 @@ public static class GameSparksServer
 							insect["skillLevel"] = Math.Min(Documents("SkillGroups").Select(Parse).Where(g => (g["insectID"] as string) == insectID)
 								.Select(g => Convert.ToDouble(g["levelsCount"])).First(), Convert.ToDouble(insect["skillLevel"]) + amount);
 						else
-							Inventory(data)[code] = Convert.ToInt64(Value(Inventory(data), code)) + amount;
+							Add(Inventory(data), code, amount);
 						inbox.Remove(item);
 					}
 				scriptData["playerData"] = data;
@@ -398,7 +398,7 @@ public static class GameSparksServer
 				bool enough = items.All(i => Convert.ToInt64(Value(Inventory(data), i.GetString("shortCode"))) >= i.GetLong("quantity"));
 				if (enough)
 					foreach (GSData item in items)
-						Inventory(data)[item.GetString("shortCode")] = Convert.ToInt64(Value(Inventory(data), item.GetString("shortCode"))) - item.GetLong("quantity").Value;
+						Add(Inventory(data), item.GetString("shortCode"), -item.GetLong("quantity").Value);
 				scriptData["result"] = Obj("success", enough);
 				break;
 			case "GetEventRankingRewards":
@@ -434,12 +434,12 @@ public static class GameSparksServer
 			response["error"] = Obj("currency" + currencyType, "INSUFFICIENT_FUNDS");
 			return;
 		}
-		data[currency] = Convert.ToInt64(Value(data, currency)) - cost;
+		Add(data, currency, -cost);
 		foreach (Dictionary<string, object> bundled in List(good, "bundledGoods").OfType<Dictionary<string, object>>())
 		{
 			string code = (string)bundled["shortCode"];
 			Dictionary<string, object> to = new[] { "Coins", "PremiumCurrency", "Stamina" }.Contains(code) ? data : Inventory(data);
-			to[code] = Convert.ToInt64(Value(to, code)) + Convert.ToInt64(Value(bundled, "qty")) * quantity;
+			Add(to, code, Convert.ToInt64(Value(bundled, "qty")) * quantity);
 		}
 		player.playerData = JsonConvert.SerializeObject(data);
 	}
@@ -509,6 +509,12 @@ public static class GameSparksServer
 		TextAsset asset = Resources.Load<TextAsset>(source.Substring(0, source.LastIndexOf('/')));
 		JToken array = JObject.Parse(asset.text)[source.Substring(source.LastIndexOf('/') + 1)];
 		return array.Select(document => document.ToString(Formatting.None)).ToArray();
+	}
+
+	/// <summary> Adds an amount (less, when negative) to a saved count: a currency, stamina or an item of the inventory. </summary>
+	static void Add(Dictionary<string, object> to, string key, long amount)
+	{
+		to[key] = Convert.ToInt64(Value(to, key)) + amount;
 	}
 
 	static Dictionary<string, object> Good(string shortCode)
