@@ -252,7 +252,7 @@ public class HudTests : GameTest
 
 		Command("click GameUI/SafeArea/stageClearWindowManager/mainWindowParent/finishedBtn");
 		Assert.True(Engine.RunUntil(() => Engine.activeScene == "menu"));
-		Assert.Equal((int)record.score, PlayerData.Instance.GetHighscoreForAreaAndDifficulty(1, DifficultyLevel.Normal).score);
+		Assert.Equal(Mathf.RoundToInt(record.score), PlayerData.Instance.GetHighscoreForAreaAndDifficulty(1, DifficultyLevel.Normal).score);
 		Engine.Run(5);
 		Assert.Equal("3", Player.Find("Canvas/Menus/home/mapContentTransform/Area1/starCount").GetComponent<Text>().text);
 	}
@@ -271,6 +271,18 @@ public class HudTests : GameTest
 		string boosted = Language.Get("StageClearScoreBoosted", LocalizationSheet.InGameGUI);
 		Assert.Equal(new[] { string.Format(boosted, 25), string.Format(boosted, 100) }, new[] { Results.expDetailFromBoosts, Results.coinsDetailFromBoosts }.Select(line => line.GetComponentInChildren<Text>(true).text));
 		Assert.True(Results.scoreDetailFromLv.activeSelf);
+		Assert.Equal("Score bonus 1.0 %", Results.rightPlayerRow.GetComponentInChildren<ClearScreenLevelView>().Bonus.text); // as the skill rows
+	}
+
+	[Fact]
+	public void TheSavedHighscoreIsTheScoreTheResultsShow()
+	{
+		StartInStage();
+		Stage.instance.FinalPlayerRecord.score = 523.6f;
+		Stage.instance.StageEnded(StageResult.win);
+		Assert.True(Engine.RunUntil(() => Shown("finishedBtn") && UnityEngine.Object.FindObjectOfType<ServerPopup>() == null));
+		Assert.Equal("Score: 524", Results.scoreEarned.text);
+		Assert.Equal(524, PlayerData.Instance.GetHighscoreForAreaAndDifficulty(1, DifficultyLevel.Normal).score);
 	}
 
 	[Fact]

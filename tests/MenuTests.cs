@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -112,7 +113,11 @@ public class MenuTests : GameTest
 	public void AStageCostsItsBoostsPriceAndOneStaminaOnTheServerAndTooLittleIsRefused()
 	{
 		GameSparksServer.Account account = GameSparksServer.state.accounts.Values.Single();
-		account.playerData = account.playerData.Replace("\"Stamina\":5", "\"Stamina\":1").Replace("\"Coins\":0", "\"Coins\":250");
+		JObject saved = JObject.Parse(account.playerData);
+		saved["Stamina"] = 1;
+		saved["staminaStartRestoringTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		saved["Coins"] = 250;
+		account.playerData = saved.ToString();
 		PlayerData.Instance.AddCoins(250);
 		Do("click Canvas/Menus/home/mapContentTransform/Area1/toggle", "click constantBtnGameStart");
 		Player.Toggle(UnityEngine.Object.FindObjectsOfType<BoostItemDisplay>().Single(b => b.coinCost == 200).GetComponentInChildren<Toggle>().gameObject, true);
@@ -124,6 +129,35 @@ public class MenuTests : GameTest
 		Command("click menuBtn");
 		Assert.True(Engine.RunUntil(() => MenusManager.instance != null));
 		Assert.Contains("Body \"Not enough stamina.\"", Do("click constantBtnGameStart", "click startStageBtn"));
+	}
+
+	[Fact]
+	public void TheServerCountsTheStaminaRestoredSinceItsSavedPeriodStartBeforeAStageTakesOne()
+	{
+		GameSparksServer.Account account = GameSparksServer.state.accounts.Values.Single();
+		JObject saved = JObject.Parse(account.playerData);
+		saved["Stamina"] = 0;
+		saved["staminaStartRestoringTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 3600;
+		account.playerData = saved.ToString();
+		Do("click Canvas/Menus/home/mapContentTransform/Area1/toggle", "click constantBtnGameStart", "click startStageBtn");
+		Assert.True(Engine.RunUntil(() => Stage.instance != null));
+		Assert.Equal(4, (int)JObject.Parse(account.playerData)["Stamina"]);
+	}
+
+	[Fact]
+	public void ABoostHeldAsATicketTakesTheTicketAndNoBolts()
+	{
+		GameSparksServer.Account account = GameSparksServer.state.accounts.Values.Single();
+		JObject saved = JObject.Parse(account.playerData);
+		saved["Inventory"] = new JObject { ["BOOST_COINS"] = 1 };
+		account.playerData = saved.ToString();
+		PlayerData.Instance.GetInventory()["BOOST_COINS"] = 1L;
+		Do("click Canvas/Menus/home/mapContentTransform/Area1/toggle", "click constantBtnGameStart");
+		Player.Toggle(UnityEngine.Object.FindObjectsOfType<BoostItemDisplay>().Single(b => b.coinCost == 200).GetComponentInChildren<Toggle>().gameObject, true);
+		Do("click startStageBtn");
+		Assert.True(Engine.RunUntil(() => Stage.instance != null));
+		saved = JObject.Parse(account.playerData);
+		Assert.Equal(new[] { 0, 0 }, new[] { (int)saved["Coins"], (int)saved["Inventory"]["BOOST_COINS"] });
 	}
 
 	[Fact]

@@ -292,9 +292,15 @@ public static class GameSparksServer
 				scriptData["AccountStatus"] = player.accountStatus;
 				break;
 			case "CreateIngameSession":
-				// a play costs one stamina (its restoring period starts when it leaves the maximum) and the chosen boosts' price in coins
-				long price = (request.GetGSDataList("boost") ?? new List<GSData>()).Sum(boost => Convert.ToInt64(Value(Good(boost.GetString("shortCode")) ?? Obj(), "currency1Cost")));
-				long stamina = Convert.ToInt64(Value(data, "Stamina"));
+				// a play costs one stamina (its restoring period starts when it leaves the maximum) and, for each chosen boost, one of its
+				// tickets or else its price in coins; first the stamina restored since the saved period's start is counted, one a period
+				// up to the maximum, and the next period starts where the counted ones end
+				List<string> boosts = (request.GetGSDataList("boost") ?? new List<GSData>()).Select(boost => boost.GetString("shortCode") ?? "").ToList();
+				long price = boosts.Where(code => Convert.ToInt64(Value(Inventory(data), code)) < 1).Sum(code => Convert.ToInt64(Value(Good(code) ?? Obj(), "currency1Cost")));
+				long stamina = Convert.ToInt64(Value(data, "Stamina")), period = state.constants["staminaRestoreTime"];
+				long restored = Math.Max(0, Math.Min((DateTimeOffset.UtcNow.ToUnixTimeSeconds() - Convert.ToInt64(Value(data, "staminaStartRestoringTime"))) / period, state.constants["maxStamina"] - stamina));
+				data["staminaStartRestoringTime"] = Convert.ToInt64(Value(data, "staminaStartRestoringTime")) + restored * period;
+				data["Stamina"] = stamina += restored;
 				string lacking = Convert.ToInt64(Value(data, "Coins")) < price ? "NotEnoughCoins" : stamina < 1 ? "NotEnoughStamina" : null;
 				if (lacking != null)
 				{
@@ -304,6 +310,8 @@ public static class GameSparksServer
 				if (stamina >= state.constants["maxStamina"])
 					data["staminaStartRestoringTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 				Add(data, "Coins", -price);
+				foreach (string code in boosts.Where(code => Convert.ToInt64(Value(Inventory(data), code)) > 0))
+					Add(Inventory(data), code, -1);
 				data["Stamina"] = stamina - 1;
 				scriptData["newCoin"] = Value(data, "Coins");
 				scriptData["newPremium"] = Value(data, "PremiumCurrency");
@@ -351,7 +359,7 @@ public static class GameSparksServer
 				Dictionary<string, object> highscore = highscores.OfType<Dictionary<string, object>>().FirstOrDefault(h => Convert.ToInt64(h["mapAreaIx"]) == area && Convert.ToInt64(h["difficulty"]) == difficulty);
 				if (highscore == null)
 					highscores.Add(highscore = Obj("mapAreaIx", area, "difficulty", difficulty, "score", 0L, "stars", 0L));
-				highscore["score"] = Math.Max(Convert.ToInt64(highscore["score"]), (long)(record.GetFloat("score") ?? 0));
+				highscore["score"] = Math.Max(Convert.ToInt64(highscore["score"]), record.GetLong("score") ?? 0);
 				highscore["stars"] = Math.Max(Convert.ToInt64(highscore["stars"]), record.GetLong("stars") ?? 0);
 				// its EXP goes onto the saved level (level and fraction) along the game's level curve, and each level reached gives its rewards
 				Func<int, long> levelStart = level => level > 1 ? state.levelExp[level - 2] : 0;
