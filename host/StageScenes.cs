@@ -303,7 +303,9 @@ public static class StageScenes
 		go.AddComponent<ColliderAgentReference>();
 		go.AddComponent<com.ootii.Input.UnityInputSource>();
 		go.AddComponent<ActorController>().OrientToGround = true;
-		go.AddComponent<TankDriver>().JumpToWallRaycastMask = 1 << 13; // the walls' layer, the one it jumps onto
+		TankDriver driver = go.AddComponent<TankDriver>();
+		driver.JumpToWallRaycastMask = 1 << 13; // the walls' layer, the one it jumps onto
+		driver.JumpToWallDistance = 3f; // from its centre to a little past its front
 		AgentTank tank = go.AddComponent<AgentTank>();
 		go.GetComponent<ColliderAgentReference>().agent = tank;
 		GameObject model = Make("Model", go.transform);

@@ -36,6 +36,7 @@ public class AgentTests : GameTest
 	{
 		StartInPrologue();
 		var driver = Tank.GetComponent<com.ootii.Actors.TankDriver>();
+		Tank.transform.rotation = Quaternion.Euler(0f, 180f, 0f); // toward the open ground behind the start, not the nest
 		float speed = driver.MovementSpeed;
 		Func<float, float> forward = seconds => { Vector3 from = Tank.transform.position; RunSeconds(seconds); return Vector3.Dot(Tank.transform.position - from, Tank.transform.forward); };
 
@@ -63,15 +64,18 @@ public class AgentTests : GameTest
 	}
 
 	[Fact]
-	public void DrivingAtAWallTheTankJumpsOntoIt()
+	public void DrivingAtAWallTheTankJumpsOntoItsFaceAndStaysThere()
 	{
 		StartInPrologue();
-		GameObject wall = Player.Find("Wall");
-		Tank.transform.position = wall.transform.position - new Vector3(0f, 4f, 6f);
-		float ground = Tank.transform.position.y;
+		Bounds wall = Player.Find("Wall").GetComponent<Collider>().bounds;
+		Tank.transform.position = wall.center - new Vector3(0f, 4f, 10f);
 		Command("joystick 0 1");
-		Assert.True(Engine.RunUntil(() => Tank.transform.position.y > ground + 1f, 150));
-		Assert.InRange(Vector3.Dot(wall.transform.position - Tank.transform.position, Tank.transform.forward), 0f, 2.5f); // at the wall
+		Assert.True(Engine.RunUntil(() => Vector3.Angle(Tank.transform.up, Vector3.back) < 1f, 150)); // up along the face's normal
+		Command("joystick 0 0");
+		RunSeconds(1f);
+		Assert.True(Vector3.Angle(Tank.transform.up, Vector3.back) < 1f);
+		Assert.True(Tank.transform.position.y > 2f);
+		Assert.InRange(wall.min.z - Tank.GetComponent<Collider>().bounds.max.z, 0f, 0.05f); // on the face, not through it
 	}
 
 	[Fact]

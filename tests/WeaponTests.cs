@@ -377,6 +377,21 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void FlyingNoseDownTheTankComesDownOntoTheGroundAndDrivesOn()
+	{
+		Skill fly = StartWithSkill("fly0");
+		Command("joystick 0 -1"); // the stick held back: nose down
+		Assert.True(fly.Use());
+		Assert.False(Engine.RunUntil(() => Tank.transform.position.y < -0.01f, 350)); // never into the ground (nor the KO zone under it)
+		Assert.Equal(0f, Tank.transform.position.y, 2);
+		Vector3 start = Tank.transform.position;
+		Command("joystick 0 1");
+		RunSeconds(0.5f);
+		Assert.Equal(0f, Tank.transform.position.y, 2);
+		Assert.True(Vector3.Distance(start, Tank.transform.position) > 1f); // and drives on
+	}
+
+	[Fact]
 	public void TheStingDashesBackHurtingWhatIsBehindThenIsDone()
 	{
 		SkillSting sting = (SkillSting)StartWithSkill("sting0");

@@ -1,7 +1,7 @@
-// Part of the Unity engine stand-in: Physics, plain. Rays, lines and spheres test colliders' bounds; each fixed step moves
-// non-kinematic rigidbodies by their velocity (one that has run into a solid collider stops there), then reports
-// OnTriggerEnter/Stay/Exit and OnCollisionEnter/Stay/Exit for pairs of colliders (one of them on a rigidbody) whose bounds
-// start, stay or stop overlapping.
+// Part of the Unity engine stand-in: Physics, plain. Rays, lines and spheres test colliders' bounds (a ray's hit has the normal
+// of the face it enters); each fixed step moves non-kinematic rigidbodies by their velocity (one that has run into a solid
+// collider stops there), then reports OnTriggerEnter/Stay/Exit and OnCollisionEnter/Stay/Exit for pairs of colliders (one of
+// them on a rigidbody) whose bounds start, stay or stop overlapping.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -65,8 +65,11 @@ namespace UnityEngine
 				if (b.Contains(ray.origin)) continue; // as in Unity, a ray that starts inside a collider does not hit it
 				if (!b.IntersectRay(ray, out distance)) continue;
 				if (distance > maxDistance) continue;
-				Vector3 point = ray.GetPoint(distance);
-				hits.Add(new RaycastHit { point = point, distance = distance, collider = c, normal = -ray.direction });
+				Vector3 point = ray.GetPoint(distance), normal = Vector3.zero;
+				int face = 0; // the box's face it enters, the one the point lies on
+				for (int i = 1; i < 3; i++) if (Mathf.Abs(Mathf.Abs(point[i] - b.center[i]) - b.extents[i]) < Mathf.Abs(Mathf.Abs(point[face] - b.center[face]) - b.extents[face])) face = i;
+				normal[face] = Mathf.Sign(point[face] - b.center[face]);
+				hits.Add(new RaycastHit { point = point, distance = distance, collider = c, normal = normal });
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
