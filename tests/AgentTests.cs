@@ -240,6 +240,23 @@ public class AgentTests : GameTest
 		Assert.True(Engine.RunUntil(() => other == null, 500));
 	}
 
+	[Fact]
+	public void AnInsectChasingAHoveringTankStaysOnTheGround()
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect();
+		float ground = insect.transform.position.y;
+		Tank.ReplaceSkills("hover0", "", "");
+		Engine.Run(1);
+		Assert.True(Tank.AttackSkill().Use());
+		RunSeconds(1f); // up at its hover height
+		Tank.transform.position = insect.transform.position + new Vector3(0f, Tank.transform.position.y, 10f);
+		Engine.Run(2);
+		Assert.Same(Tank.gameObject, AI(insect).GetGameObjectVar("tank_target").Value);
+		Assert.False(Engine.RunUntil(() => insect.transform.position.y > ground + 0.01f, 100)); // it goes under the tank, not up
+		Assert.True(Vector2.Distance(new Vector2(insect.transform.position.x, insect.transform.position.z), new Vector2(Tank.transform.position.x, Tank.transform.position.z)) < 7f);
+	}
+
 	// --- Flying, leaping and boss insects ---
 
 	/// In the prologue, the field spawner spawns this kind of insect; runs until it is there.

@@ -1,6 +1,6 @@
-// Part of the Unity engine stand-in: NavMeshAgent. No navmesh: the agent moves in a straight line toward its destination
-// at its speed each fixed step (its transform, baseOffset above it, or only nextPosition when updatePosition is off), stopping at
-// stoppingDistance.
+// Part of the Unity engine stand-in: NavMeshAgent. No navmesh: the agent keeps to the level it walks on (its destination is the
+// point on that level under or over the one asked) and moves in a straight line toward it at its speed each fixed step (its
+// transform, baseOffset above it, or only nextPosition when updatePosition is off), stopping at stoppingDistance.
 namespace UnityEngine.AI
 {
 	public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
@@ -38,7 +38,7 @@ namespace UnityEngine.AI
 		public bool SetDestination(Vector3 target)
 		{
 			if (!isOnNavMesh) return false;
-			m_Destination = target;
+			m_Destination = new Vector3(target.x, nextPosition.y, target.z);
 			hasPath = true;
 			return true;
 		}
