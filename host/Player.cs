@@ -81,12 +81,14 @@ public static class Player
 	static global::Joystick heldStick;
 
 	/// Holds the joystick: in a stage, the HUD's on-screen stick, touched at its centre and dragged to X, Y of its range, which
-	/// sets the virtual axes that the tank's input source reads (0 0 lifts the finger); elsewhere the axes themselves.
+	/// sets the virtual axes that the tank's input source reads (0 0 lifts the finger), and none while the stick is not shown;
+	/// elsewhere the axes themselves.
 	public static void Joystick(float x, float y)
 	{
 		global::Joystick stick = UnityEngine.Object.FindObjectOfType<global::Joystick>();
 		if (stick == null || !stick.isActiveAndEnabled)
 		{
+			if (Stage.instance != null && (x != 0f || y != 0f)) throw new ArgumentException("No joystick on the screen.");
 			UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", x);
 			UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Vertical", y);
 			return;

@@ -121,6 +121,23 @@ public class HudTests : GameTest
 		Assert.Equal(180f, Mathf.Abs(Mathf.DeltaAngle(heading, Tank.transform.eulerAngles.y)), 0);
 	}
 
+	[Fact]
+	public void DuringAMoltTheHiddenJoystickIsRefusedAndTheTankStaysPut()
+	{
+		StartInStage();
+		Tank.ReplaceSkills("molt0", "", "");
+		Engine.Run(1);
+		Command("click attackSkillBtn");
+		Engine.Run(1);
+		Assert.True(Shown("joystickCooldown"));
+		var output = new StringWriter();
+		Player.Command("joystick 0 1", output);
+		Assert.Equal("No joystick on the screen.", output.ToString().Trim());
+		Vector3 start = Tank.transform.position;
+		RunSeconds(1f);
+		Assert.Equal(start, Tank.transform.position);
+	}
+
 	// --- Pause ---
 
 	[Fact]
