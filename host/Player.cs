@@ -16,7 +16,7 @@ public static class Player
 	public const string Help = @"Commands:
   frames N            run N frames (50 a second)
   click PATH          tap the button, toggle or object at PATH (a name, or a path from a root object: Canvas/Panel/Button;
-                      PATH#2 is the second of that name among its siblings)
+                      NAME#2 at any step is the second of that name among its siblings: Canvas/Grid/Item#2/Text)
   type PATH TEXT      type TEXT into the input field at PATH and end editing
   toggle PATH on|off  set the toggle at PATH
   joystick X Y        hold the on-screen joystick at X (left -1 to right 1) and Y (back -1 to forward 1); 0 0 lets go
@@ -119,16 +119,21 @@ public static class Player
 
 	static string Rest(string[] parts, int from) => string.Join(" ", parts.Skip(from));
 
-	/// The active object at a path from a root, or else the first active object with that name; "PATH#N" is the Nth of that
-	/// name among its siblings.
+	/// The active object at a path from a root, or else the first active object with that name; "NAME#N" at any step is the Nth
+	/// of that name among its siblings.
 	public static GameObject Find(string path)
 	{
-		int hash = path.LastIndexOf('#'), n = 1;
-		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash); else n = 1;
-		GameObject go = GameObject.Find(path);
-		if (go == null) go = Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).FirstOrDefault(g => g.name == path && g.activeInHierarchy);
-		if (go != null && n > 1) go = go.transform.parent.Cast<Transform>().Select(t => t.gameObject).Where(g => g.name == go.name && g.activeInHierarchy).ElementAtOrDefault(n - 1);
-		if (go == null) throw new ArgumentException("No active object '" + path + "'.");
+		string[] steps = path.Split('/');
+		GameObject go = null;
+		for (int i = 0; i < steps.Length; i++)
+		{
+			int hash = steps[i].LastIndexOf('#'), n = 1;
+			string name = hash > 0 && int.TryParse(steps[i].Substring(hash + 1), out n) ? steps[i].Substring(0, hash) : steps[i];
+			GameObject anywhere = steps.Length > 1 ? null : GameObject.Find(name) ?? Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+			Transform parent = i > 0 ? go.transform : anywhere?.transform.parent;
+			go = (parent != null ? parent.Cast<Transform>().Select(t => t.gameObject) : Engine.RootObjects()).Where(g => g.name == name && g.activeInHierarchy).ElementAtOrDefault(Math.Max(n, 1) - 1);
+			if (go == null) throw new ArgumentException("No active object '" + path + "'.");
+		}
 		return go;
 	}
 

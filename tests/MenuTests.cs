@@ -109,6 +109,15 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void ThePathOfTheSecondBoostChoosesTheExpBoost()
+	{
+		PlayerData.Instance.AddCoins(300);
+		Do("click Canvas/Menus/home/mapContentTransform/Area1/toggle", "click constantBtnGameStart");
+		Do("toggle Canvas/Menus/gameStart/boostGrid/BoostItem(Clone)#2/toggle on", "click startStageBtn");
+		Assert.Equal("BOOST_EXP", Assert.Single(GameManager.instance.activeBoosts).shortCode);
+	}
+
+	[Fact]
 	public void AStageCostsItsBoostsPriceAndOneStaminaOnTheServerAndTooLittleIsRefused()
 	{
 		GameSparksServer.Account account = GameSparksServer.state.accounts.Values.Single();
