@@ -1,6 +1,7 @@
 // Part of the Unity engine stand-in: NavMeshAgent. No navmesh: the agent keeps to the level it walks on (its destination is the
 // point on that level under or over the one asked) and moves in a straight line toward it at its speed each fixed step (its
-// transform, baseOffset above it, or only nextPosition when updatePosition is off), stopping at stoppingDistance.
+// transform, baseOffset above it, or only nextPosition when updatePosition is off), stopping once within stoppingDistance (as
+// in Unity, a step inside it).
 namespace UnityEngine.AI
 {
 	public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
@@ -64,7 +65,6 @@ namespace UnityEngine.AI
 			if (v != Vector3.zero)
 			{
 				Vector3 next = Vector3.MoveTowards(m_NextPosition, m_Destination, speed * dt);
-				if (Vector3.Distance(next, m_Destination) < stoppingDistance) next = m_Destination + (next - m_Destination).normalized * stoppingDistance;
 				m_NextPosition = next;
 				if (updateRotation) { Vector3 flat = new Vector3(v.x, 0f, v.z); if (flat != Vector3.zero) transform.rotation = Quaternion.LookRotation(flat); }
 			}
