@@ -296,10 +296,12 @@ public static class GameSparksServer
 				// tickets or else its price in coins; first the stamina restored since the saved period's start is counted, one a period
 				// up to the maximum, and the next period starts where the counted ones end
 				List<string> boosts = (request.GetGSDataList("boost") ?? new List<GSData>()).Select(boost => boost.GetString("shortCode") ?? "").ToList();
-				long price = boosts.Where(code => Convert.ToInt64(Value(Inventory(data), code)) < 1).Sum(code => Convert.ToInt64(Value(Good(code) ?? Obj(), "currency1Cost")));
+				List<string> tickets = boosts.Where(code => Convert.ToInt64(Value(Inventory(data), code)) > 0).ToList();
+				long price = boosts.Where(code => !tickets.Contains(code)).Sum(code => Convert.ToInt64(Value(Good(code) ?? Obj(), "currency1Cost")));
 				long stamina = Convert.ToInt64(Value(data, "Stamina")), period = state.constants["staminaRestoreTime"];
-				long restored = Math.Max(0, Math.Min((DateTimeOffset.UtcNow.ToUnixTimeSeconds() - Convert.ToInt64(Value(data, "staminaStartRestoringTime"))) / period, state.constants["maxStamina"] - stamina));
-				data["staminaStartRestoringTime"] = Convert.ToInt64(Value(data, "staminaStartRestoringTime")) + restored * period;
+				long restoringSince = Convert.ToInt64(Value(data, "staminaStartRestoringTime"));
+				long restored = Math.Max(0, Math.Min((DateTimeOffset.UtcNow.ToUnixTimeSeconds() - restoringSince) / period, state.constants["maxStamina"] - stamina));
+				data["staminaStartRestoringTime"] = restoringSince + restored * period;
 				data["Stamina"] = stamina += restored;
 				string lacking = Convert.ToInt64(Value(data, "Coins")) < price ? "NotEnoughCoins" : stamina < 1 ? "NotEnoughStamina" : null;
 				if (lacking != null)
@@ -310,7 +312,7 @@ public static class GameSparksServer
 				if (stamina >= state.constants["maxStamina"])
 					data["staminaStartRestoringTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 				Add(data, "Coins", -price);
-				foreach (string code in boosts.Where(code => Convert.ToInt64(Value(Inventory(data), code)) > 0))
+				foreach (string code in tickets)
 					Add(Inventory(data), code, -1);
 				data["Stamina"] = stamina - 1;
 				scriptData["newCoin"] = Value(data, "Coins");

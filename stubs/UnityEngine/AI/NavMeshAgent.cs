@@ -64,8 +64,7 @@ namespace UnityEngine.AI
 			velocity = v;
 			if (v != Vector3.zero)
 			{
-				Vector3 next = Vector3.MoveTowards(m_NextPosition, m_Destination, speed * dt);
-				m_NextPosition = next;
+				m_NextPosition = Vector3.MoveTowards(m_NextPosition, m_Destination, speed * dt);
 				if (updateRotation) { Vector3 flat = new Vector3(v.x, 0f, v.z); if (flat != Vector3.zero) transform.rotation = Quaternion.LookRotation(flat); }
 			}
 			// the transform stands baseOffset above the agent's place
