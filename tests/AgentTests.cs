@@ -75,7 +75,7 @@ public class AgentTests : GameTest
 		RunSeconds(1f);
 		Assert.True(Vector3.Angle(Tank.transform.up, Vector3.back) < 1f);
 		Assert.True(Tank.transform.position.y > 2f);
-		Assert.InRange(wall.min.z - Tank.GetComponent<Collider>().bounds.max.z, 0f, 0.05f); // on the face, not through it
+		Assert.InRange(wall.min.z - Tank.transform.position.z, 1f, 1.05f); // its underside on the face (half its height away), not through it
 	}
 
 	[Fact]

@@ -407,6 +407,18 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void TheStingsChargeHurtsTheNestItDrivesInto()
+	{
+		StartWithSkill("sting0");
+		EntityStructureNest nest = Object.FindObjectOfType<EntityStructureNest>();
+		MoveTo(Tank, nest.transform.position + Tank.transform.forward * 8f); // its back to the nest
+		float hp = nest.hp;
+		Command("click attackSkillBtn");
+		RunSeconds(2f);
+		Assert.Equal(hp - 200f, nest.hp);
+	}
+
+	[Fact]
 	public void AttackSkillsHurtTheInsectsInTheirReach()
 	{
 		foreach (string id in new[] { "superbomb0", "flamethrower0", "slash0", "ram0" })

@@ -1,5 +1,6 @@
-// Part of the Unity engine stand-in: Collider, the base of the shapes. Its bounds are an axis-aligned box around its transform;
-// the frame loop reports triggers and collisions when bounds start, stay or stop overlapping (see Physics).
+// Part of the Unity engine stand-in: Collider, the base of the shapes. Its bounds are the axis-aligned box that encloses its
+// shape as its transform turns and scales it; the frame loop reports triggers and collisions when bounds start, stay or stop
+// overlapping (see Physics).
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -19,9 +20,16 @@ namespace UnityEngine
 		{
 			get
 			{
-				Vector3 s = transform.lossyScale;
-				Vector3 e = Vector3.Scale(LocalExtents, new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)));
-				return new Bounds(transform.TransformPoint(center), e * 2f);
+				Vector3 e = Vector3.Scale(LocalExtents, transform.lossyScale), size = Vector3.zero;
+				Quaternion rotation = transform.rotation;
+				for (int i = 0; i < 3; i++) // each half extent, turned, projected onto the world's axes
+				{
+					Vector3 axis = Vector3.zero;
+					axis[i] = e[i];
+					axis = rotation * axis;
+					size += new Vector3(Mathf.Abs(axis.x), Mathf.Abs(axis.y), Mathf.Abs(axis.z));
+				}
+				return new Bounds(transform.TransformPoint(center), size * 2f);
 			}
 		}
 

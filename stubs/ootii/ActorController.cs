@@ -1,9 +1,9 @@
 // Stand-in for ootii's Actor Controller (com.ootii.Actors): ActorController moves and rotates its transform at once from the
-// driver's calls, its collider stopping a skin's width short of the scenery's solid colliders (those no rigidbody carries) and
-// sliding along them, with gravity on falls until its collider rests on the solid collider below it (the ground, a skin's width
-// under it) or holds on to the one under its own bottom (a wall it has jumped onto), turns its up toward its target ground
-// normal, else with OrientToGround toward the face it rests on, at OrientToGroundSpeed turns a second, and reports the velocity
-// of its last frame's moves.
+// driver's calls, its collider stopping a skin's width short of the scenery's solid colliders (those no rigidbody carries),
+// never going deeper into one it has come to overlap, and sliding along them, with gravity on falls until its collider rests
+// on the solid collider below it (the ground, a skin's width under it) or holds on to the one under its own bottom (a wall
+// it has jumped onto), turns its up toward its target ground normal, else with OrientToGround toward the face it rests on,
+// at OrientToGroundSpeed turns a second, and reports the velocity of its last frame's moves.
 using UnityEngine;
 
 namespace com.ootii.Actors
@@ -110,6 +110,11 @@ namespace com.ootii.Actors
 					{
 						Bounds o = other.bounds;
 						if (other.attachedRigidbody != null || bounds.min[j] >= o.max[j] || bounds.max[j] <= o.min[j] || bounds.min[k] >= o.max[k] || bounds.max[k] <= o.min[k]) continue; // not in the way
+						if (bounds.max[i] > o.min[i] && bounds.min[i] < o.max[i]) // already in it: no deeper along the axis it is least deep in
+						{
+							if (Depth(bounds, o, i) <= Mathf.Min(Depth(bounds, o, j), Depth(bounds, o, k)) && movement[i] * (bounds.center[i] - o.center[i]) < 0f) movement[i] = 0f;
+							continue;
+						}
 						if (movement[i] > 0f && bounds.max[i] <= o.min[i]) movement[i] = Mathf.Max(0f, Mathf.Min(movement[i], o.min[i] - bounds.max[i] - SkinWidth));
 						if (movement[i] < 0f && bounds.min[i] >= o.max[i]) movement[i] = Mathf.Min(0f, Mathf.Max(movement[i], o.max[i] - bounds.min[i] + SkinWidth));
 					}
@@ -119,6 +124,8 @@ namespace com.ootii.Actors
 			transform.position += movement;
 			mMovedThisFrame += movement;
 		}
+
+		static float Depth(Bounds a, Bounds b, int i) => Mathf.Min(a.max[i] - b.min[i], b.max[i] - a.min[i]);
 
 		/// Falls at the speed that gravity has built up, no lower than the top of the nearest solid collider below its own, and
 		/// comes up onto it if sunk in it, unless it holds on to what is under its own bottom (no gravity while it orients to a
