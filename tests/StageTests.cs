@@ -173,6 +173,11 @@ public class StageTests : GameTest
 		EntityTriggerTimer timer = Find<EntityTriggerTimer>("StageTimer");
 		int elapsed = 0;
 		timer.onTimerElapsed += (s, e) => elapsed++;
+		timer.showTimeElapsed = true; // the time gone, not the time left
+		timer.SetNewTimerDuration(3f);
+		RunSeconds(2.5f);
+		Assert.Equal("0:02", timer.timerDisplay.text);
+		timer.showTimeElapsed = false;
 		timer.SetNewTimerDuration(3f);
 		Engine.Run(1);
 		Assert.Equal("0:03", timer.timerDisplay.text);
@@ -246,6 +251,11 @@ public class StageTests : GameTest
 		StartInPrologue();
 		Assert.True(Engine.RunUntil(() => Insects().Count > 0));
 		AgentInsect insect = Insects()[0];
+		GameObject pickup = new GameObject("Pickup"); // placed off in the level, never picked up
+		pickup.SetActive(false);
+		pickup.AddComponent<EntityPickup>().initiallyOn = false;
+		typeof(GameEntity).GetField("_GUID", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(pickup.GetComponent<EntityPickup>(), "Pickup");
+		pickup.SetActive(true);
 		EntityEventResponder_Global responder = Responder(EFEvent.OnSkillUsed, typeof(ActionTurnOffEntities), typeof(ActionDisableGO),
 			typeof(ActionDestroyObject), typeof(ActionDespawner), typeof(ActionIncreaseNumberCounter), typeof(ActionToggleGameObject), typeof(ActionChangeSpawnTimer));
 		EventResponderAction[] a = responder.actions;
@@ -273,12 +283,13 @@ public class StageTests : GameTest
 		Assert.Equal(42f, Find<EntitySpawnAutoInsect>("FieldSpawn").secondsUntilSpawn);
 
 		var on = Responder(EFEvent.OnDamage, typeof(ActionTurnOnEntities), typeof(ActionEnableGO));
-		((ActionTurnOnEntities)on.actions[0]).gameObjectsWithEntities = new[] { Player.Find("Waypoint") };
+		((ActionTurnOnEntities)on.actions[0]).gameObjectsWithEntities = new[] { Player.Find("Waypoint"), pickup };
 		((ActionEnableGO)on.actions[1]).target = selector.Find("RouteA").gameObject;
 		on.gameObject.SetActive(true);
 		Raise(EFEvent.OnDamage);
 		Assert.Contains("Marker(Clone)", Player.Show());
 		Assert.True(selector.Find("RouteA").gameObject.activeSelf);
+		Assert.True(pickup != null && pickup.GetComponent<EntityPickup>().on);
 	}
 
 	[Fact]
@@ -328,6 +339,7 @@ public class StageTests : GameTest
 		Assert.True(envSound.isPlaying);
 		Assert.Equal("Chime", responder.GetComponent<AudioSource>().clip.name);
 		Assert.True(responder.GetComponent<AudioSource>().isPlaying);
+		Assert.Equal(1f, responder.GetComponent<AudioSource>().spatialBlend); // heard from where it plays
 		Assert.False(Find<EntityTriggerTimer>("StageTimer").on);
 		Assert.Equal(1, invoked);
 		Assert.Equal(800f, Find<EntityStructureNest>("Nest").hp);
@@ -335,6 +347,12 @@ public class StageTests : GameTest
 		RunSeconds(1.1f);
 		Assert.False(animation.isPlaying);
 		Assert.True(envSound == null); // the environment sound's object goes once it has played
+
+		Command("click menusBtn"); // paused: the game's clock stands still, the real one runs on
+		var args = new EntityEventArgs(Tank, EFEvent.Other);
+		a[2].Act(ref args);
+		RunSeconds(0.5f);
+		Assert.InRange(animation["Open"].time, 0.4f, 0.6f);
 	}
 
 	[Fact]
@@ -386,6 +404,7 @@ public class StageTests : GameTest
 		RunSeconds(5f);
 		Assert.Single(spawned); // one may live at a time
 		Assert.False(spawner.IsDone());
+		Assert.InRange(spawner.GetTimeToSpawn(), 0f, 2f); // its timer runs again
 
 		for (int n = 2; n <= 3; n++)
 		{
@@ -408,9 +427,11 @@ public class StageTests : GameTest
 		int spawned = 0;
 		spawner.onSpawn += (s, e) => spawned++;
 		Assert.Equal(900f, nest.maxHP); // easy, the prologue's difficulty
+		Animator hatch = spawner.onSpawnAnimator = new GameObject("Hatch").AddComponent<Animator>();
 
 		MoveTank(nest.transform.position + new Vector3(0f, 0f, -20f));
 		Assert.Equal(2, spawned); // agitated: its immediate spawns
+		Assert.Equal("Fast", hatch.playingState); // each hatches as a timed spawn does
 		Assert.Equal(4, spawner.maxCoexistingSpawns);
 		Assert.Equal(8, spawner.maxTotalSpawns);
 

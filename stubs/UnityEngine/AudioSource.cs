@@ -22,13 +22,14 @@ namespace UnityEngine
 
 		public bool isPlaying { get => m_Playing && (loop || clip == null || Time.time - m_Start < clip.length); private set => m_Playing = value; }
 
-		/// The playing position in seconds: it runs on with the real time from where Play or a set left it, wrapping when looping.
+		/// The playing position in seconds: it runs on with the real time from where Play or a set left it, wrapping when looping,
+		/// and back at 0 once a clip that does not loop has played to its end.
 		public float time
 		{
 			get
 			{
 				float t = m_PlayedFrom + (m_Running ? Time.realtimeSinceStartup - m_PlayedAt : 0f);
-				return clip == null || clip.length <= 0f ? t : loop ? t % clip.length : Mathf.Min(t, clip.length);
+				return clip == null || clip.length <= 0f ? t : loop ? t % clip.length : t < clip.length ? t : 0f;
 			}
 			set { m_PlayedFrom = value; m_PlayedAt = Time.realtimeSinceStartup; }
 		}

@@ -145,7 +145,7 @@ public class MusicManager : MonoBehaviour {
 			activeClip.cachedTimeIx = audioSource.time;
 
 			// check if the active clip has has played through
-			if (oneShotClip != null && audioSource.time >= activeClip.clip.length)
+			if (oneShotClip != null && (!audioSource.isPlaying || audioSource.time >= activeClip.clip.length))
 			{
 				oneShotClip = null;
 			}

@@ -12,7 +12,7 @@ public class ParticleAutoDestruct : MonoBehaviour {
 	}
 
 	void Update () {
-		if(!particle.IsAlive()) {
+		if(particle != null && !particle.IsAlive()) {
 			Destroy(gameObject);
 		}
     }

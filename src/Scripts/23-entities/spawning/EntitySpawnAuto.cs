@@ -121,6 +121,7 @@ public abstract class EntitySpawnAuto : EntitySpawn {
                 }
                 if (continuallySpawn)
                 {
+                    didSpawn = false;
                     _timerStarted = false; //reset and allow it to auto-start again
                 }
                 else

@@ -464,7 +464,7 @@ public class EntityPickup : GameEntity
     {
         base.OnValueChanged(newValue);
 
-        if (!newValue)
+        if (!newValue && wasPickedUp)
         {
             Drop();
         }

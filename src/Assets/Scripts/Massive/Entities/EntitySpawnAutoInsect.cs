@@ -35,7 +35,7 @@ public class EntitySpawnAutoInsect : EntitySpawnAuto {
                 maxTotalSpawns = 9999;
                 object[] extraData = new object[] { (int)InsectSize };
                 for (int i = 0; i < onAgitatedSpawnImmediate; i++) {
-                    base.Spawn(extraData);
+                    Spawn(extraData);
                 }
             }
         }

@@ -24,7 +24,7 @@ public class EntityTriggerNPCChatBubble : EntityTrigger {
     #region monobehaviors + event callers
 
     int Compare(NPCChatBubbleLine a, NPCChatBubbleLine b) {
-        return a.timeStart < b.timeStart ? -1 : 1;
+        return a.timeStart.CompareTo(b.timeStart);
     }
 
     protected override void Start() {

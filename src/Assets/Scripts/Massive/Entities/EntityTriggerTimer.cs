@@ -90,7 +90,7 @@ public class EntityTriggerTimer : EntityTrigger {
             }
         } else if (_timerStarted) {
             if (timerDisplay != null) {
-                timerDisplay.text = timer.formattedTimeRemainingString;
+                timerDisplay.text = showTimeElapsed ? timer.formattedElapsedTimeString : timer.formattedTimeRemainingString;
             }
             if (Mathf.FloorToInt(timer.duration - timer.timeElapsed) < lastSecondShown) {
                 lastSecondShown = Mathf.FloorToInt(timer.duration - timer.timeElapsed);

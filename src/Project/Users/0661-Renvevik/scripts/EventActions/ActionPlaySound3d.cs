@@ -24,6 +24,7 @@ public class ActionPlaySound3d : EventResponderAction
             AudioSource source = playAtPosition.gameObject.AddComponent<AudioSource>();
             source.clip = soundClip;
             source.loop = false;
+            source.spatialBlend = 1f;
             source.minDistance = minDistance;
             source.volume = volume;
             playAtPosition.gameObject.AddComponent<AudioSourceMuter>();

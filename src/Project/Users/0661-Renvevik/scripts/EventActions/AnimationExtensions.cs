@@ -4,7 +4,8 @@ using UnityEngine;
 
 public static class AnimationExtensions
 {
-	/// Plays the clip and waits for its end, on the game's clock or, when not using the time scale, on the real one (so it plays while paused).
+	/// Plays the clip and waits for its end, on the game's clock or, when not using the time scale, on the real one, moving the clip on
+	/// with it (so it plays while paused).
 	public static IEnumerator PlayRT(this Animation animation, string clipName, bool useTimeScale, Action onComplete)
 	{
 		AnimationState state = animation[clipName];
@@ -17,7 +18,14 @@ public static class AnimationExtensions
 		}
 		else
 		{
-			yield return new WaitForSecondsRealtime(duration);
+			// the game's clock may stand still (paused): move the clip on with the real one
+			float start = Time.realtimeSinceStartup;
+			while (Time.realtimeSinceStartup - start < duration)
+			{
+				yield return null;
+				state.time = Mathf.Min(Time.realtimeSinceStartup - start, duration) * speed;
+				animation.Sample();
+			}
 		}
 		if (onComplete != null)
 		{
