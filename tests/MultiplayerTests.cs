@@ -57,7 +57,7 @@ public class MultiplayerTests : GameTest
 	}
 
 	[Fact]
-	public void ASignInThatCannotReachTheServerAnswersTheCause()
+	public void ASignInThatCannotReachTheServerAnswersTheCauseAndASecondOneWorks()
 	{
 		PhotonServer.reachable = false;
 		string error = null;
@@ -65,6 +65,13 @@ public class MultiplayerTests : GameTest
 		Engine.Run(3);
 		Assert.Equal(DisconnectCause.ExceptionOnConnect.ToString(), error);
 		Assert.False(NetworkInterface.instance.IsSignedIn);
+
+		// Signing in again once the server is reachable works.
+		PhotonServer.reachable = true;
+		NetworkInterface.instance.SignIn(e => error = e);
+		Engine.Run(3);
+		Assert.Null(error);
+		Assert.True(NetworkInterface.instance.IsSignedIn);
 	}
 
 	[Fact]

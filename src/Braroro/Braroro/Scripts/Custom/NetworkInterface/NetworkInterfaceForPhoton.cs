@@ -218,10 +218,10 @@ public class NetworkInterfaceForPhoton : NetworkInterface, IPunCallbacks {
 		PhotonNetwork.offlineMode = false;
 		PhotonNetwork.playerName = PlayerData.Instance.NickName;
 		//add custom properties
-		PhotonNetwork.player.CustomProperties.Add("tank", PlayerData.Instance.TankConfig);
-		PhotonNetwork.player.CustomProperties.Add("s1", PlayerData.Instance.GetAttackSkill()?.id);
-		PhotonNetwork.player.CustomProperties.Add("s2", PlayerData.Instance.GetDefenseSkill()?.id);
-		PhotonNetwork.player.CustomProperties.Add("s3", PlayerData.Instance.GetUtilitySkill()?.id);
+		PhotonNetwork.player.CustomProperties["tank"] = PlayerData.Instance.TankConfig;
+		PhotonNetwork.player.CustomProperties["s1"] = PlayerData.Instance.GetAttackSkill()?.id;
+		PhotonNetwork.player.CustomProperties["s2"] = PlayerData.Instance.GetDefenseSkill()?.id;
+		PhotonNetwork.player.CustomProperties["s3"] = PlayerData.Instance.GetUtilitySkill()?.id;
 
 		PhotonNetwork.ConnectUsingSettings("0.1");
 		DisplayName = PhotonNetwork.playerName;
