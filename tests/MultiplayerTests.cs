@@ -189,8 +189,8 @@ public class MultiplayerTests : GameTest
 		Assert.Equal(MilitaryRankingEnum.GrandGeneral, Ranking.FromRatingToRank(2000, 1));
 		Assert.Equal(MilitaryRankingEnum.ColonelGeneral, Ranking.FromRatingToRank(2000, 2));
 		Assert.Equal(MilitaryRankingEnum.LieutenantGeneral, Ranking.FromRatingToRank(1700, 100));
-		Assert.Equal(MilitaryRankingEnum.Major, Ranking.FromRatingToRank(1700, 301));
-		Assert.Equal(MilitaryRankingEnum.SeniorColonel, Ranking.FromRatingToRank(1500, 10000));
+		Assert.Equal(MilitaryRankingEnum.SeniorColonel, Ranking.FromRatingToRank(1700, 301));
+		Assert.Equal(MilitaryRankingEnum.Major, Ranking.FromRatingToRank(1500, 10000));
 		Assert.Equal(MilitaryRankingEnum.Captain, Ranking.FromRatingToRank(1500, 10001));
 		Assert.Equal(MilitaryRankingEnum.Private, Ranking.FromRatingToRank(1100, 1));
 		Assert.Equal(MilitaryRankingEnum.Nobody, Ranking.FromRatingToRank(1099, 1));

@@ -25,7 +25,7 @@ public class Ranking {
 		{
 			if (topRankOrder <= 1000)
 			{
-				return MilitaryRankingEnum.Major;
+				return MilitaryRankingEnum.SeniorColonel;
 			}
 			else if (topRankOrder <= 3000)
 			{
@@ -33,7 +33,7 @@ public class Ranking {
 			}
 			else if (topRankOrder <= 10000)
 			{
-				return MilitaryRankingEnum.SeniorColonel;
+				return MilitaryRankingEnum.Major;
 			}
 		}
 		if (rating >= 1400)
