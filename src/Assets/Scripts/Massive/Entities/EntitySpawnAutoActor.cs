@@ -99,7 +99,8 @@ public class EntitySpawnAutoActor : EntitySpawnAuto {
 
         if (GameManager.instance.multiplayerMode) {
             if (config.actorType == ActorType.localCPUInsects ||
-                config.actorType == ActorType.localHuman) {
+                config.actorType == ActorType.localHuman ||
+                config.actorType == ActorType.localCPUTank) {
                 
                 lastSpawnedGO = PhotonNetwork.Instantiate(
                         prefabPath,
