@@ -4,6 +4,7 @@
 // command's second device, which sends to the Photon stand-in what its client sends.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using ExitGames.Client.Photon;
@@ -106,7 +107,7 @@ public static class MultiplayerScenes
 				break;
 			case "move":
 				if (a.Length < 3 || peerViews.Count < 2) throw new ArgumentException("peer move X Z, after 'peer ready'");
-				Move(new Vector3(float.Parse(a[1]), 0f, float.Parse(a[2])));
+				Move(new Vector3(float.Parse(a[1], CultureInfo.InvariantCulture), 0f, float.Parse(a[2], CultureInfo.InvariantCulture)));
 				break;
 			case "leave":
 				peer.LeaveRoom();

@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class ActorHumanRemote : ActorHuman
 {
-	private int horizontalInput;
+	private float horizontalInput;
 
-	private int verticalInput;
+	private float verticalInput;
 
 	public override void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
 	{
@@ -12,8 +12,8 @@ public class ActorHumanRemote : ActorHuman
 		{
 			if (stream.Count >= 2)
 			{
-				this.verticalInput = (int)(float)stream.ReceiveNext();
-				this.horizontalInput = (int)(float)stream.ReceiveNext();
+				this.verticalInput = (float)stream.ReceiveNext();
+				this.horizontalInput = (float)stream.ReceiveNext();
 			}
 		}
 	}

@@ -61,7 +61,7 @@ public partial class PhotonPositionInterpolation : Photon.MonoBehaviour, IPunObs
 	}
 
 	public void Update() {
-		if (photonView.isMine || !PhotonNetwork.inRoom)
+		if (photonView.isMine || !PhotonNetwork.inRoom || m_TimestampCount == 0)
 		{
 			return;
 		}
