@@ -75,12 +75,13 @@ public class ServicesTests : GameTest
 	}
 
 	[Fact]
-	public void AnEssentialDownloadRefusedIsAskedForAgainAtTheNextStart()
+	public void AnEssentialDownloadRefusedGoesOnAndIsAskedForAgainAtTheNextStart()
 	{
 		Essential("base", 2);
 		NewGame();
 		Assert.True(Engine.RunUntil(() => Player.Show().Contains("3.00 MB")), Player.Show());
 		Do("click Button2");
+		RunUntilScene("Prologue");
 		Start();
 		Do("click StartButton");
 		Assert.True(Engine.RunUntil(() => Player.Show().Contains("3.00 MB")), Player.Show());
@@ -99,6 +100,22 @@ public class ServicesTests : GameTest
 		RunUntilScene("Prologue", 8000);
 		Assert.Equal(new[] { "base", "base" }, UnityWebRequest.downloads);
 		Assert.Equal(2, PlayerPrefs.GetInt("bundle_versionbase"));
+	}
+
+	[Fact]
+	public void ADownloadRefusedWhenAskedAgainAfterATimeoutTellsItsCaller()
+	{
+		GameSparksServer.state.runningPromoEventIds.Add("spring_event");
+		AssetBundle.sizes["event_spring"] = 3000000;
+		Start();
+		UnityWebRequest.stallNext = 1;
+		Do(NewGameTaps);
+		Assert.True(Engine.RunUntil(() => Player.Show().Contains("3.00 MB")), Player.Show());
+		Do("click Button1");
+		// The download hangs until its 120 s are up; the retry asks again, and the login's banner load hears of the refusal.
+		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<DialogPopup>() != null, 8000), Player.Show());
+		Do("click Button2");
+		RunUntilScene("Prologue");
 	}
 
 	[Fact]

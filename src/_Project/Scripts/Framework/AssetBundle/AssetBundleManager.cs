@@ -390,7 +390,7 @@ public class AssetBundleManager : MonoBehaviour
 		if (shouldRedownload || hasTimedOut)
 		{
 			hasNewAssetBundle = true;
-			StartCoroutine(IERetryDownload(0.5f, bundleShortCode, OnBundleLoaded));
+			StartCoroutine(IERetryDownload(0.5f, bundleShortCode, OnBundleLoaded, waitingActionOnUserRefuse.ContainsKey(bundleShortCode) ? waitingActionOnUserRefuse[bundleShortCode] : null));
 		}
 		else
 		{
@@ -467,7 +467,7 @@ public class AssetBundleManager : MonoBehaviour
 		for (int i = 0; i < needToDownloadBundles.Count; i++)
 		{
 			isLoadingEssentialBundle = true;
-			LoadAssetBundle(needToDownloadBundles[i], (obj) => { isLoadingEssentialBundle = false; } );
+			LoadAssetBundle(needToDownloadBundles[i], (obj) => { isLoadingEssentialBundle = false; }, () => { isLoadingEssentialBundle = false; } );
 			while (isLoadingEssentialBundle)
 			{
 				int alreadyDownloadPercent = (100*i / needToDownloadBundles.Count);
