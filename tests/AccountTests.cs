@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -80,6 +81,29 @@ public class AccountTests : GameTest
 		Assert.NotNull(VirtualGoodDatabase.instance.GetVirtualGood("CONTINUE"));
 		Assert.Equal(7, Constants.maxStamina);
 		Assert.True(Engine.errors.Count == 0, string.Join("\n", Engine.errors));
+	}
+
+	[Fact]
+	public void ATakenNameFailsTheRegistrationAndClosesItsLoadingPopup()
+	{
+		Register("taken");
+		string error = null;
+		GameSparksManager.Register("taken", "pw", "Nick", "EN", (u, p, json, nick) => error = "OK", e => error = e);
+		ServerPopup loading = ServerPopup.lastCreatedPopup;
+		Assert.True(Engine.RunUntil(() => error != null));
+		Engine.Step();
+		Assert.Contains("TAKEN", error);
+		Assert.True(loading == null);
+	}
+
+	[Fact]
+	public void ConsumingMoreItemsThanThePlayerHoldsFails()
+	{
+		Register("consumer");
+		string result = null;
+		GameSparksManager.ConsumeItems(new List<KeyValuePair<string, int>> { new KeyValuePair<string, int>("CONTINUE", 1) }, () => result = "OK", e => result = e);
+		Assert.True(Engine.RunUntil(() => result != null));
+		Assert.NotEqual("OK", result);
 	}
 
 	[Fact]

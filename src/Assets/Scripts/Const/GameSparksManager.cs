@@ -143,6 +143,7 @@ public class GameSparksManager : MonoBehaviour
             }
             else
             {
+                Destroy(loading.gameObject);
                 HandleRegisterError(response, userName, password, displayName, languageSegment, OnSuccess, OnFailed);
             }
             instance.isSigningUp = false;
@@ -158,7 +159,7 @@ public class GameSparksManager : MonoBehaviour
         }
         else
         {
-            OnFailed("ConnectionError");
+            OnFailed(response.Errors.JSON);
         }
     }
 
@@ -1213,10 +1214,9 @@ public class GameSparksManager : MonoBehaviour
                     OnSuccess();
                 }
             }
-            else
+            else if (OnFailed != null)
             {
-                HandleErrorResponse(response, 
-                ()=> { instance.StartCoroutine(instance.IEConsumeItems(codesAndQuantities, OnSuccess, OnFailed, retryTimes + 1)); }, OnFailed, retryTimes);
+                OnFailed(resultGSD.JSON);
             }
         }
         else
@@ -1346,7 +1346,7 @@ public class GameSparksManager : MonoBehaviour
                 }
                 else
                 {
-                    HandleErrorResponse(response, null, OnFailed, retryTimes);
+                    HandleErrorResponse(response, () => { ListLeaderboard(OnSuccess, OnFailed, retryTimes + 1); }, OnFailed, retryTimes);
                 }
             });
     }
@@ -1365,7 +1365,7 @@ public class GameSparksManager : MonoBehaviour
                 }
                 else
                 {
-                    HandleErrorResponse(response, null, OnFailed, retryTimes);
+                    HandleErrorResponse(response, () => { LoadLeaderboard(eventName, tankType, OnSuccess, OnFailed, retryTimes + 1); }, OnFailed, retryTimes);
                 }
             });
     }
@@ -1384,7 +1384,7 @@ public class GameSparksManager : MonoBehaviour
                 }
                 else
                 {
-                    HandleErrorResponse(response, null, OnFailed, retryTimes);
+                    HandleErrorResponse(response, () => { LoadOwnLeaderboard(eventName, tankType, OnSuccess, OnFailed, retryTimes + 1); }, OnFailed, retryTimes);
                 }
             });
     }
