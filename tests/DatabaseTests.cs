@@ -80,6 +80,20 @@ public class DatabaseTests : IDisposable
 	}
 
 	[Fact]
+	public void AUnitSettingsCacheMissingABlockIsNotUsed()
+	{
+		UnitSettingsDatabase.instance.InitializeFromGSJsons_Tanks(new[] { "{\"id\":\"Tank_Cached\"}" });
+		Assert.False(UnitSettingsDatabase.instance.InitializeFromCache());
+	}
+
+	[Fact]
+	public void ASkillLevelIsReadPastALevelMissingFromTheData()
+	{
+		UnitSettingsDatabase.instance.InitializeFromJson("{\"skillgroups\":[{\"id\":\"gap\",\"levelsCount\":3}],\"skills\":[{\"id\":\"gap0\",\"costForNextLevel\":10},{\"id\":\"gap2\",\"costForNextLevel\":10}]}");
+		Assert.Equal(3, UnitSettingsDatabase.instance.GetSkillGroup("gap").GetSkillLevelFromEXP(15));
+	}
+
+	[Fact]
 	public void MissionsKeepTheirGroupAfterAReload()
 	{
 		MissionsDatabase.instance.InitializeFromJson();

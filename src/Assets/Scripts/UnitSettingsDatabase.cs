@@ -57,6 +57,7 @@ public class UnitSettingsDatabase
 			InitializeFromGSJsons_Skills(dat4.LoadFromBase64String<string[]>(), false);
 		}catch{
 			Debug.LogError("UnitSettingsDatabase ERROR, dat1: " + dat1 + ", dat2: " + dat2 + ", dat3: " + dat3 + ", dat4: " + dat4);
+			return false;
 		}
 		
 		PopulateAllDictionaries();

@@ -30,6 +30,9 @@ public class SkillGroupData
 		for( int i=0; i<levelsCount; i++ )
 		{
 			if( skillXp < levelStartXp ) return i;
+			if( SkillsReference[i] == null ) {
+				continue; // ignore for now
+			}
 			levelStartXp += SkillsReference[i].costForNextLevel;
 		}
 		return levelsCount;
