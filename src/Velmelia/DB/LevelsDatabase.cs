@@ -85,7 +85,7 @@ public class LevelsDatabase
 		levels_dict = new Dictionary<string, UnityLevelData> ();
 		try {
 			foreach (var item in levels) {
-				levels_dict.Add (item.id, item);
+				levels_dict[item.id] = item;
 			}
 		} catch {
 			Debug.LogWarning ("Initialization failed for LevelsDatabase. Check duplicate keys.");

@@ -396,7 +396,7 @@ public class Constants {
 		{
 			Display display = Display.displays[0];
 			Vector2 size = new Vector2(display.systemWidth, display.systemHeight);
-			if(size.x / size.y >= 1.78f)
+			if(size.x / size.y >= 1.77f)
 				return 0;
 			return 1;
 		}

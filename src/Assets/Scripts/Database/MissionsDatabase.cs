@@ -146,7 +146,7 @@ public class MissionsDatabase
 		{
 			// set the reference of the group on every mission in the mission database
 			for(int i = 0; i < groups.Length; i++)
-			{	for(int k = 0; k < groups[i].missionChains.Length; k++)
+			{	for(int k = 0; groups[i].missionChains != null && k < groups[i].missionChains.Length; k++)
 				{	for(int m = 0; m < groups[i].missionChains[k].Length; m++)
 					{
 						MissionConfigData mission;

@@ -87,7 +87,7 @@ public class StagesDatabase
 		try
 		{
 			foreach(StageData stageData in this.stages)
-				stages_dict.Add(stageData.id, stageData);
+				stages_dict[stageData.id] = stageData;
 		}
 		catch
 		{
