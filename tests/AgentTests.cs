@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using BehaviourMachine;
+using BehaviourMachine.Project;
 using UnityEngine;
 using Xunit;
 
@@ -180,6 +181,8 @@ public class AgentTests : GameTest
 		Assert.True(Engine.RunUntil(() => Tank.hp < hp, 300));
 		Assert.True(Engine.RunUntil(() => Machine(insect).enabledState.stateName == "KeepDistance", 50));
 		Assert.Equal(2, Machine(insect).sentEvents.Count(e => e == "JUST_ATTACK")); // once a bite
+		var charge = (Delegate)typeof(GenericWeaponController).GetField("onFireAnimSyncStart", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(insect.weapons[0]);
+		Assert.Single(charge.GetInvocationList()); // its model's charge too, not once for every bite so far
 	}
 
 	// --- Insects' damage and effects ---
@@ -214,6 +217,11 @@ public class AgentTests : GameTest
 		insect.Slow(1f, 0.5f);
 		Engine.Run(1);
 		Assert.Equal(pursue * 0.5f, AI(insect).GetFloatVar("pursue_speed_xz").Value, 3);
+		RunSeconds(1.2f);
+		Assert.Equal(pursue, AI(insect).GetFloatVar("pursue_speed_xz").Value, 3);
+		insect.Slow(1f, 0.5f);
+		RunSeconds(0.5f);
+		insect.Slow(1f, 0.5f); // a second slow while the first lasts: both end, and so do their slowings
 		RunSeconds(1.2f);
 		Assert.Equal(pursue, AI(insect).GetFloatVar("pursue_speed_xz").Value, 3);
 
@@ -257,7 +265,97 @@ public class AgentTests : GameTest
 		Assert.True(Vector2.Distance(new Vector2(insect.transform.position.x, insect.transform.position.z), new Vector2(Tank.transform.position.x, Tank.transform.position.z)) < 7f);
 	}
 
+	[Fact]
+	public void AnInsectShotByACPUTanksGunTakesItForItsTargetWithoutErrors()
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect();
+		GameObject cpu = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/CPUTank"), new Vector3(-60f, 0f, -60f), Quaternion.Euler(0f, 180f, 0f));
+		AgentNPC gun = cpu.GetComponentInChildren<AgentNPC>();
+		Engine.Run(1);
+		int errors = Engine.errors.Count;
+		gun.SendDamage(insect, "default_missiles0", 1f);
+		Engine.Run(10);
+		Assert.Same(gun.gameObject, AI(insect).GetGameObjectVar("tank_target").Value); // no tank: it is not in reach of one, nor walks to one
+		Assert.Equal(errors, Engine.errors.Count);
+	}
+
+	[Fact]
+	public void AnInsectSwitchedOffAndOnAgainMovesAgain()
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect();
+		insect.on = false;
+		Engine.Run(2);
+		insect.on = true;
+		Vector3 at = insect.transform.position;
+		RunSeconds(2f);
+		Assert.NotEqual(at, insect.transform.position);
+	}
+
+	[Theory]
+	[InlineData(typeof(Bug_IsReadyForNextAttackSoon)), InlineData(typeof(Bug_WalkAttack))]
+	public void ANodeStartedWhileItsTargetIsUnsetErrs(Type type)
+	{
+		StartInPrologue();
+		AgentInsect insect = FirstInsect(); // far from the tank: it has no target
+		var node = (ActionNode)typeof(BehaviourTree).GetMethod("AddNode").MakeGenericMethod(type).Invoke(insect.GetComponentInChildren<BehaviourTree>(), null);
+		node.Awake();
+		node.OnTick();
+		Assert.Equal(Status.Error, node.status);
+	}
+
 	// --- Flying, leaping and boss insects ---
+
+	/// A node of the insect's kind on its own (the insect's machine is off), after the tank.
+	static T Alone<T>(AgentInsect insect) where T : ActionNode, new()
+	{
+		Machine(insect).enabled = false;
+		AI(insect).GetGameObjectVar("tank_target").Value = Tank.gameObject;
+		T node = insect.GetComponentInChildren<BehaviourTree>().AddNode<T>();
+		return node;
+	}
+
+	static Status Tick(ActionNode node, int frames)
+	{
+		Engine.RunUntil(() => { node.OnTick(); return node.status != Status.Running; }, frames);
+		return node.status;
+	}
+
+	[Fact]
+	public void ALeapingInsectWhoseTankCamouflagesMidLeapLandsThenGivesUp()
+	{
+		StartInPrologue();
+		AgentInsect grasshopper = SpawnKind("0002grasshopper");
+		var nav = grasshopper.GetComponent<UnityEngine.AI.NavMeshAgent>();
+		var leap = Alone<Bug_NavLeapFollow>(grasshopper);
+		leap.target = AI(grasshopper).GetGameObjectVar("tank_target");
+		leap.xz_speed.Value = 4f; leap.y_speed.Value = 2f; leap.maxDuration.Value = 1.5f; leap.maxLeapHeight.Value = 5f;
+		leap.leapCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+		leap.Awake();
+		Tank.transform.position = grasshopper.transform.position + new Vector3(0f, 0f, 20f);
+		Assert.True(Engine.RunUntil(() => { leap.OnTick(); return nav.baseOffset > 1f; }, 50));
+		Tank.ActivateCamo(5f);
+		Assert.Equal(Status.Failure, Tick(leap, 100));
+		Assert.Equal(0f, nav.baseOffset);
+	}
+
+	[Fact]
+	public void AFlyingInsectHaltedNearATankItCannotSeeGivesUp()
+	{
+		StartInPrologue();
+		AgentInsect hornet = SpawnKind("0004hornet");
+		var fly = Alone<Bug_NavFlyFollow>(hornet);
+		fly.target = AI(hornet).GetGameObjectVar("tank_target");
+		fly.xz_speed.Value = 4f; fly.y_speed.Value = 2f; fly.followDistance.Value = 1f; fly.requireLineOfSight.Value = true;
+		fly.Awake();
+		Tank.transform.position = hornet.transform.position + new Vector3(0f, 0f, 10f);
+		GameObject cover = new GameObject("Cover"); // hides the tank from it, on the layer its sight checks
+		cover.layer = 13;
+		cover.transform.position = Tank.transform.position;
+		cover.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 6f);
+		Assert.Equal(Status.Failure, Tick(fly, 400));
+	}
 
 	/// In the prologue, the field spawner spawns this kind of insect; runs until it is there.
 	AgentInsect SpawnKind(string prefab)
@@ -386,6 +484,15 @@ public class AgentTests : GameTest
 		}
 		Assert.Equal(UnitSettingsDatabase.instance.enemies.Select(e => e.id).OrderBy(id => id), met.OrderBy(id => id));
 		Assert.NotNull(GameObject.Find("CPUTank"));
+	}
+
+	[Fact]
+	public void AStageLoadedAfterAnotherKnowsOnlyItsOwnTanks()
+	{
+		StartInPrologue();
+		GameManager.instance.LoadStage(StagesDatabase.instance.GetStage("stage_area1"), DifficultyLevel.Normal, new BoostItemData[0]);
+		Assert.True(Engine.RunUntil(() => Engine.activeScene == "Stage01" && Stage.instance != null && Tank != null), string.Join("\n", Engine.errors));
+		Assert.Equal(new Agent[] { Tank }, Agent.GetAllAgents(AgentType.Tank));
 	}
 
 	[Theory]

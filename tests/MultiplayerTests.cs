@@ -177,6 +177,16 @@ public class MultiplayerTests : GameTest
 	}
 
 	[Fact]
+	public void ThePeersTankKilledHereGoesAfterItsDeath()
+	{
+		StartMatchWithBob();
+		Do("peer ready");
+		AgentTank tank = (AgentTank)Stage.instance.Actors[1].mainAgent;
+		Stage.instance.localHumanActor.mainAgent.SendDamage(tank, "default_missiles0", tank.hp);
+		Assert.True(Engine.RunUntil(() => tank == null, 300), string.Join("\n", Engine.errors));
+	}
+
+	[Fact]
 	public void RatingAndLeaderboardPositionGiveTheMilitaryRank()
 	{
 		Assert.Equal(MilitaryRankingEnum.GrandGeneral, Ranking.FromRatingToRank(2000, 1));

@@ -2,9 +2,9 @@ using UnityEngine.AI;
 
 public static class NavMeshAgentExtensions
 {
-    /// True once the agent has no path left or is within its stopping distance of its destination.
+    /// True once the agent's path is computed and it has no path left or is within its stopping distance of its destination.
     public static bool HasReachedDestination(this NavMeshAgent agent)
     {
-        return agent.remainingDistance <= agent.stoppingDistance && agent.velocity.sqrMagnitude == 0f;
+        return !agent.pathPending && agent.remainingDistance <= agent.stoppingDistance && agent.velocity.sqrMagnitude == 0f;
     }
 }

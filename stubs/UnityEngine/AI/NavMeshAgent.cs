@@ -1,7 +1,7 @@
 // Part of the Unity engine stand-in: NavMeshAgent. No navmesh: the agent keeps to the level it walks on (its destination is the
 // point on that level under or over the one asked) and moves in a straight line toward it at its speed each fixed step (its
 // transform, baseOffset above it, or only nextPosition when updatePosition is off), stopping once within stoppingDistance (as
-// in Unity, a step inside it).
+// in Unity, a step inside it). A path is there as soon as its destination is set (never pending).
 namespace UnityEngine.AI
 {
 	public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
@@ -29,6 +29,7 @@ namespace UnityEngine.AI
 
 		public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
 		public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
+		public bool pathPending => false;
 		public Vector3 destination { get => hasPath ? m_Destination : (placed ? m_NextPosition : transform.position); set => SetDestination(value); }
 		public Vector3 nextPosition { get => placed ? m_NextPosition : transform.position; set { m_NextPosition = value; placed = true; } }
 		public float remainingDistance => hasPath ? Vector3.Distance(nextPosition, m_Destination) : 0f;

@@ -97,7 +97,7 @@ public class Agent : GameEntity, ITargettable, IDamager {
 
 		if( navAgent != null )
 			navAgent.enabled = false;
-		if( statemachine != null )
+		if( statemachine != null && statemachine.gameObject != gameObject )
 			statemachine.gameObject.SetActive( false );
 
 		Collider[] colliders = GetComponentsInChildren<Collider>();
@@ -160,13 +160,15 @@ public class Agent : GameEntity, ITargettable, IDamager {
 	protected void EnableAI()
 	{
 		_disableAI = Mathf.Max(0, _disableAI - 1);
-		this.statemachine.enabled = (_disableAI == 0);
+		if( statemachine != null )
+			this.statemachine.enabled = (_disableAI == 0);
 	}
 	
 	protected void DisableAI()
 	{
 		_disableAI ++;
-		this.statemachine.enabled = (_disableAI == 0);
+		if( statemachine != null )
+			this.statemachine.enabled = (_disableAI == 0);
 	}
 	
 	protected override void OnValueChanged(bool newValue)
@@ -191,6 +193,8 @@ public class Agent : GameEntity, ITargettable, IDamager {
 				{
 					PlaceAgentOnNavMesh( false );
 				}
+				if( navAgent.isOnNavMesh && navAgent.isStopped )
+					navAgent.isStopped = false;
 
 			}
 			else if( !newValue && navAgent.isOnNavMesh && !navAgent.isStopped )
@@ -822,6 +826,7 @@ public class Agent : GameEntity, ITargettable, IDamager {
 	{
 		allAgents.Clear();
 		allCreep.Clear();
+		allTank.Clear();
 	}
 
 	public static Agent AgentWithGUID( string guid )

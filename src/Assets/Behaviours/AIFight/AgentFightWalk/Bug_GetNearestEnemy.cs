@@ -70,6 +70,7 @@ namespace BehaviourMachine.Project
                 target.Value = m_TargetOfChoice.gameObject;
                 return Status.Success;
             }
+            target.Value = null;
             return Status.Failure;
         }
     }

@@ -154,7 +154,7 @@ namespace BehaviourMachine.Project
             }
 
             // Fail if the nav agent has stopped while we're near the yPos we want
-            if (navAgent.isStopped && nearYPos)
+            if ((navAgent.isStopped || navAgent.HasReachedDestination()) && nearYPos)
             {
                 return Status.Failure;
             }

@@ -186,7 +186,8 @@ namespace BehaviourMachine.Project
             if (BehaviorsHelper.CheckCamouflagedTarget(target.Value.GetComponent<AgentTank>()) == Status.Failure)
             {
                 navAgent.SetDestination(navAgent.transform.position);
-                return Status.Failure;
+                // Land first if we're in the air, then fail:
+                return OnNullTarget() == Status.Success ? Status.Failure : Status.Running;
             }
 
             cT += Time.deltaTime;

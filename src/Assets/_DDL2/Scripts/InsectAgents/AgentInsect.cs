@@ -334,9 +334,10 @@ public class AgentInsect : Agent
 		
 		yield return new WaitForSeconds(slowTime);
 
-		newPursueSpeed_xz = new ConcreteFloatVar(tempxz);
-		newPursueSpeed_y = new ConcreteFloatVar(tempy);
-		newWanderSpeed_xz = new ConcreteFloatVar(tempWanderxz);
+		// gives back what this slow took, so that a slow that overlaps it does not restore slowed speeds
+		newPursueSpeed_xz = new ConcreteFloatVar((float)blackboard.GetFloatVar("pursue_speed_xz") + tempxz * slowSpeed);
+		newPursueSpeed_y = new ConcreteFloatVar((float)blackboard.GetFloatVar("pursue_speed_y") + tempy * slowSpeed);
+		newWanderSpeed_xz = new ConcreteFloatVar((float)blackboard.GetFloatVar("wander_speed_xz") + tempWanderxz * slowSpeed);
 
 		ChangeBlackboardValue("pursue_speed_xz", newPursueSpeed_xz);
 		ChangeBlackboardValue("pursue_speed_y", newPursueSpeed_y);
@@ -479,14 +480,18 @@ public class AgentInsect : Agent
 		weapons[weaponIx].onReloadStart -= onReloadStart; // once a shot, not once for every shot so far
 		weapons[weaponIx].onReloadStart += onReloadStart;
 
+		weapons[weaponIx].onFireAnimSyncStart -= ChargeModelWhileAttack; // once a shot, as above
 		if (shouldChargeModelWhileAttack)
 		{
-			weapons[weaponIx].onFireAnimSyncStart += delegate(GameEntity sender, EntityEventArgs data) {
-						DoChargeModelForward (modelChargeWhileAttackDuration + data.floatParam);
-			};
+			weapons[weaponIx].onFireAnimSyncStart += ChargeModelWhileAttack;
 		}
 		
 		weapons[weaponIx].Fire(new ITargettable[]{target}, this.modelAnimator, null, "damage");
+	}
+
+	void ChargeModelWhileAttack(GameEntity sender, EntityEventArgs data)
+	{
+		DoChargeModelForward (modelChargeWhileAttackDuration + data.floatParam);
 	}
 
 	IEnumerator LockMovement(float duration)

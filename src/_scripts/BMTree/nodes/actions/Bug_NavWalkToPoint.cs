@@ -82,9 +82,9 @@ namespace BehaviourMachine.Project
                 return Status.Error;
             }
 
-            if (tankAgent == null) tankAgent = target.Value.GetComponent<AgentTank>();
+            if (tankAgent == null || tankAgent.gameObject != target.Value) tankAgent = target.Value.GetComponent<AgentTank>();
 
-            if (tankAgent.isCamouflaged)
+            if (tankAgent == null || tankAgent.isCamouflaged)
             {
                 navAgent.SetDestination(navAgent.transform.position);
                 return Status.Failure;

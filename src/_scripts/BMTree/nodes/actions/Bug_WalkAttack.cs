@@ -32,7 +32,7 @@ namespace BehaviourMachine.Project
 
         public override void Start()
         {
-            itarget = target.Value.GetComponent<ITargettable>();
+            itarget = target != null && target.Value != null ? target.Value.GetComponent<ITargettable>() : null;
 
             if (navAgent.enabled)
             {

@@ -50,7 +50,7 @@ namespace BehaviourMachine.Project
             }
             const int retryCount = 100;
             int tryCount = retryCount;
-            Vector3 dest = Vector3.zero;
+            Vector3 dest = point;
             while (tryCount-- > 0)
             {
                 Vector2 randCircle = Random.insideUnitCircle*range_xz; 

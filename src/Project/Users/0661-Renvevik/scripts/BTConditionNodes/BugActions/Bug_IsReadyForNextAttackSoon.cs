@@ -29,9 +29,10 @@ namespace BehaviourMachine.Project
 
         public override void Start ()
         {
-            if (tank_target != null && ! tank_target.isNone)
+            if (tank_target != null && ! tank_target.isNone && tank_target.Value != null)
             {
-                targetCollider = tank_target.Value.GetComponent<ITargettable>().GetHitBox();
+                ITargettable targettable = tank_target.Value.GetComponent<ITargettable>();
+                targetCollider = targettable != null ? targettable.GetHitBox() : null;
             }
 
             myAgent = base.self.GetComponentInParent<Agent>();

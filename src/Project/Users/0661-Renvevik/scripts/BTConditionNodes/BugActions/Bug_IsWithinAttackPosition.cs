@@ -33,6 +33,11 @@ namespace BehaviourMachine.Project
                 return Status.Error;
             }
 
+            if (targetAgent == null || targetAgent.gameObject != tank_target.Value)
+                targetAgent = tank_target.Value.GetComponent<AgentTank>();
+            if (targetAgent == null)
+                return Status.Failure;
+
             Vector3 closetPos = targetAgent.GetClosestPointOnBound(self.transform.position);
             closetPos += targetAgent.LastPos - targetAgent.transform.position;
 

@@ -12,7 +12,7 @@ namespace BehaviourMachine.Project
 
         [Tooltip("Blackboardのspeedと掛け合わせる")]
         public float speed;
-        private float rotationSpeed;
+        private float rotationSpeed = 360.0f;
         private float fixSpeed;
 
         private Animator animator;
