@@ -88,6 +88,18 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void HomeShowsTheFirstAreaWhenTheSavedOneIsNoLongerListed()
+	{
+		PlayerPrefs.SetInt("LastUISelectedAreaIX", 99); // saved before the stage list changed
+		PlayerPrefs.Save();
+		Start();
+		Do("click StartButton");
+		Assert.True(Engine.RunUntil(() => MenusManager.instance != null));
+		Assert.Contains("stageTitle \"Training Ground\"", Do("frames 20"));
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
 	public void GameStartRefusesBoostsBeyondThePlayersBoltsAndStartsTheChosenStage()
 	{
 		Do("click Canvas/Menus/home/mapContentTransform/Area1/toggle", "click constantBtnGameStart");

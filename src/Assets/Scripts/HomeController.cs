@@ -132,6 +132,9 @@ public class HomeController : NavigationPage {
 		_ignoreToggleChanges = true;
 		StageSelectListRow defaultStageRow = null;
 		StageSelectListRow[] rows = mapContentTransform.GetComponentsInChildren<StageSelectListRow>(true);
+		if (System.Array.Find(rows, r => r.areaIx == lastUISelectedAreaIX) == null) {
+			lastUISelectedAreaIX = -1;
+		}
 		for (int i = 0; i < rows.Length; i++) {
 			rows[i].UpdateDisplay(OnStageRowTapped);
 			if (lastUISelectedAreaIX == -1) {
