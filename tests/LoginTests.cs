@@ -66,6 +66,29 @@ public class LoginTests : GameTest
 	}
 
 	[Fact]
+	public void AWordListWithWindowsLineEndsAndAFinalNewlineRefusesItsWordsAndNoOthers()
+	{
+		string shipped = Resources.folder;
+		Resources.folder = Path.Combine(root, "Resources");
+		try
+		{
+			foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(file.Replace(shipped, Resources.folder)));
+				File.Copy(file, file.Replace(shipped, Resources.folder));
+			}
+			File.WriteAllText(Path.Combine(Resources.folder, "NGWords.txt"), "idiot\r\nadmin\r\n");
+			Start();
+			NewGame("idiot");
+			Assert.Contains(Language.Get("BadNickWordsMsg", "LoginScreen"), Do());
+			Start("B");
+			NewGame("Alice");
+			RunUntilScene("Prologue");
+		}
+		finally { Resources.folder = shipped; }
+	}
+
+	[Fact]
 	public void TwoFreshInstallsGetTheirOwnGeneratedNamesAndPasswords()
 	{
 		UnityEngine.Random.InitState(1); // as a new process finds it, before the start

@@ -33,7 +33,8 @@ public class LoginController : MonoBehaviour
         string[] lines = asset.text.Split ('\n');         
         foreach (var line in lines) 
         { 
-            ngWords.Add (line); 
+            if (line.Trim () != string.Empty) 
+                ngWords.Add (line.Trim ()); 
         }
         #endregion
 
