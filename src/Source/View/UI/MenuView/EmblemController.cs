@@ -29,6 +29,10 @@ public class EmblemController : NavigationPage
         areEmblemsLoading = false;
         downloadingBundle = false;
         ClearEmblemDisplay();
+        if (_emblemCellInstances != null)
+        {
+            _emblemCellInstances.Clear();
+        }
     }
 
     void ClearEmblemDisplay()
@@ -100,6 +104,7 @@ public class EmblemController : NavigationPage
                 }
             }
             string downloadingBundleStr = (string)bundlesToLoad[i].Clone();
+            downloadingBundle = true;
 
             AssetBundleManager.LoadAssetBundle(bundlesToLoad[i], (AssetBundle bundle)=>
                 {
