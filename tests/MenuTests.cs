@@ -212,6 +212,17 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void AChainWithEveryMissionCompletedShowsEachOneChecked()
+	{
+		typeof(PlayerDataBase).GetProperty("MissionResults", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(PlayerData.Instance,
+			new[] { "m_beginner_1", "m_beginner_2" }.Select(id => new MissionResults { id = id, isClear = true }).ToList());
+		Do("click selectMissionBtn");
+		MissionChainSelectRow row = UnityEngine.Object.FindObjectsOfType<MissionChainSelectRow>().Single(r => r.chainIx == 0);
+		Assert.Equal("m_beginner_2", row.activeMission.id);
+		Assert.All(row.GetComponentsInChildren<MissionSelectListBtn>(), b => Assert.True(b.checkMark.gameObject.activeSelf));
+	}
+
+	[Fact]
 	public void ARunningEventsMissionsAreShownFromItsBundleWithTheFirstNotCompletedOneActive()
 	{
 		GameManager.instance.runningPromoEventIds.Add("spring_event");

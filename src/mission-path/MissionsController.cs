@@ -197,7 +197,7 @@ public class MissionsController : NavigationPage
 			chainRow.onBtnTapCallback = OnMissionChainRowTapped;
 			chainRow.toggle.group = chainRowToggleGroup;
 			chainRow.SetGroupAndChainIx(group, c);
-			chainRow.SetActiveMissionByIx(firstIncompleteMissionIx);
+			chainRow.SetActiveMissionByIx(Mathf.Min(firstIncompleteMissionIx, chain.mission.Length - 1));
 			chainRow.currentMissionDescription.text = chainRow.activeMission.LocalizedDescription;
 			chainRow.currentMissionName.text = chainRow.activeMission.LocalizedName;
 			
@@ -264,7 +264,7 @@ public class MissionsController : NavigationPage
 			}
 		}
 		
-		return 0;
+		return chainData.Length;
 	}
 
 	void Clear()
