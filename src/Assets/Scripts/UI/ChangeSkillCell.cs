@@ -15,6 +15,7 @@ public class ChangeSkillCell : MonoBehaviour
     [NonSerialized]
     public SkillGroupData skillGroup;
     Action<ChangeSkillCell> _onBtnTap = null;
+    Action<ChangeSkillCell> _givenOnBtnTap = null; // kept for a refresh while _onBtnTap is off for a locked insect
 
     public Texture2D GetInsectThumbnail() {
         return (Texture2D)insectIcon.texture;
@@ -55,6 +56,7 @@ public class ChangeSkillCell : MonoBehaviour
             ShowSelectionIndicator ();
         }
         this.skillGroup = skillGroup;
+        _givenOnBtnTap = onBtnTap;
         int insectLevel = (int)PlayerData.Instance.GetInsectLevel (skillGroup.insectID);
         var skillData = PlayerData.Instance.GetRightSkillLevel(skillGroup);
         if (insectLevel == 0) {
@@ -93,6 +95,6 @@ public class ChangeSkillCell : MonoBehaviour
     }
 
     public void RefreshDispaly(bool isSelected) {
-        UpdateDisplay(skillGroup, _onBtnTap, isSelected);
+        UpdateDisplay(skillGroup, _givenOnBtnTap, isSelected);
     }
 }
