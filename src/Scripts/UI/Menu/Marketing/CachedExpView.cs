@@ -25,6 +25,7 @@ public class CachedExpView : MonoBehaviour
 
             if (slider != null)
                 slider.value = 0;
+            _lastseen = -1;
             return;
         }
         int nowexp = PlayerData.Instance.Exp;

@@ -89,6 +89,7 @@ public class CachedStaminaView : MonoBehaviour
             {
                 txt.text = string.Empty;
             }
+            _lastseen = -1;
         }
         else
         {

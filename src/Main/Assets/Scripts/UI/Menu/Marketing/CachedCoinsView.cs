@@ -42,6 +42,7 @@ public class CachedCoinsView : MonoBehaviour
             {
                 txt.text = string.Empty;
             }
+            _lastseen = -1;
             return;
         }
 
