@@ -233,6 +233,18 @@ public class ServicesTests : GameTest
 	}
 
 	[Fact]
+	public void TheLoadingWindowsMessageIsOnACanvasInAFont()
+	{
+		Start();
+		CustomDBServer.isMaintenancing = true;
+		SyncManager.instance.CheckInternetConnection(status => { });
+		Engine.Run(2);
+		Assert.Equal(Language.Get("ServerMaintenanceMsg", "CommonStrings"), LoadingWindow.instance.text.text);
+		Assert.NotNull(LoadingWindow.instance.text.canvas);
+		Assert.NotNull(LoadingWindow.instance.text.font);
+	}
+
+	[Fact]
 	public void ASyncIsNotStartedAgainWhileOneRuns()
 	{
 		Start();

@@ -47,6 +47,9 @@ namespace UnityEngine
 			return asset;
 		}
 
+		/// The engine's built-in assets (a font) are blank placeholders, as art with no file is.
+		public static T GetBuiltinResource<T>(string path) where T : Object => Load<T>(path);
+
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
 			string dir = Path.Combine(folder, path);

@@ -2,7 +2,8 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
-// The loading window with a message that SyncManager shows while it syncs and checks the connection; created on first use.
+// The loading window with a message that SyncManager shows while it syncs and checks the connection; created on first use, on a
+// canvas of its own over the others, with the built-in font.
 public class LoadingWindow : MonoBehaviour
 {
 	private static LoadingWindow _instance;
@@ -13,8 +14,12 @@ public class LoadingWindow : MonoBehaviour
 			if (_instance == null)
 			{
 				GameObject go = new GameObject("LoadingWindow");
+				Canvas canvas = go.AddComponent<Canvas>();
+				canvas.renderMode = RenderMode.ScreenSpaceOverlay;
+				canvas.sortingOrder = short.MaxValue;
 				_instance = go.AddComponent<LoadingWindow>();
 				_instance.text = go.AddComponent<Text>();
+				_instance.text.font = Resources.GetBuiltinResource<Font>("Arial.ttf");
 				DontDestroyOnLoad(go);
 			}
 			return _instance;
