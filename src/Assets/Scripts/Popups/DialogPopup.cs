@@ -33,6 +33,7 @@ public class DialogPopup : TankGamePopup {
     public static DialogPopup Create(string header, string body, string button1, string button2, bool autoDismiss = true, Action<DialogPopup> btn1callback = null, Action<DialogPopup> btn2callback = null) {
         var popup = Instantiate(Resources.Load<GameObject>("DialogPopup")).GetComponent<DialogPopup>();
         popup.Setup(header, body, button1, button2, autoDismiss, btn1callback, btn2callback);
+        lastCreatedPopup = popup;
 
         return popup;
     }

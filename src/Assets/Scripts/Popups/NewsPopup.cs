@@ -100,6 +100,7 @@ public class NewsPopup : TankGamePopup {
         if(www.isNetworkError || www.isHttpError) {
             ShowPanel(errorParentObject);
             errorText.text = www.error;
+            www.Dispose();
             retryButton.onClick.RemoveAllListeners();
             retryButton.onClick.AddListener(() => { StartCoroutine("DoLoadNews"); return; });
         }
@@ -107,6 +108,7 @@ public class NewsPopup : TankGamePopup {
             newsLoaded = true;
             ShowPanel(newsListParent);
             NewsEntryList[] newsEntries = JsonMapper.ToObject<NewsEntryList[]>(www.downloadHandler.text, false);
+            www.Dispose();
 
             for (int i = 0; i < newsEntries.Length; i++) {
                 var newRow = Instantiate(rowPrefab, grid.transform);

@@ -77,9 +77,9 @@ public class PremiumCurrencyPopup : TankGameCurrencyPopup {
         
         // cache prices
         foreach (var item in InAppPurchaseManager.AvailableProductList) {
-            int result;
+            double result;
 
-            if (!Int32.TryParse(item.price, out result)) { // The win store version returns a string with currency formatting included
+            if (!Double.TryParse(item.price, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out result)) { // The win store version returns a string with currency formatting included
                 localizedPricing[item.productId] = item.price;
             }
             else {  // The google play version returns a number and the playerIAP.currencyCode field has the corresponding currency code

@@ -615,7 +615,7 @@ public class GameUIWindow_StageClear : GameUIWindow
                 }
             }
         }
-        coinBaseline = stageCoinTotal / Stage.instance.XpPercentBoost;
+        coinBaseline = stageCoinTotal / percentCoinBoost;
         coinBonusThatWasFromBoosts = flatCoinBoost + (coinBaseline * percentCoinBoost - coinBaseline);
     }
 }

@@ -48,6 +48,7 @@ public class TankGameCurrencyPopup : TankGamePopup
                     if (good.PropertySet == null)
                     {
                         Debug.LogError("Misconfigured virtual good on GS. It is missing a property set. ShortCode: " + good.ShortCode);
+                        continue;
                     }
                     s.sortIx = good.PropertySet.GetGSData("dispIx").GetInt("dispIx").GetValueOrDefault();
                     sortList.Add(s);

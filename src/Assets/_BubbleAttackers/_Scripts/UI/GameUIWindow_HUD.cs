@@ -86,6 +86,7 @@ public class GameUIWindow_HUD : GameUIWindow
 
 	private bool missionComplete = false;
 	private int comboBonus = 0;
+	private int interstitialsShown = 0;
 
 	ITargettable nest;
 
@@ -458,10 +459,13 @@ public class GameUIWindow_HUD : GameUIWindow
 
 	IEnumerator DisplayInterstitial(string text, float time)
     {
+        int shown = ++interstitialsShown;
         interstitial.SetActive(false);
         interstitial.SetActive(true);
 		interstitialText.text = text;
 		yield return new WaitForSeconds(time);
+		if (shown != interstitialsShown) // a newer message shows now
+			yield break;
 		interstitial.SetActive(false);
 		if(insectIcon.gameObject == enabled)
 			insectIcon.gameObject.SetActive(false);
@@ -550,7 +554,7 @@ public class GameUIWindow_HUD : GameUIWindow
 	{
 		float progress = Mathf.Clamp01((float)_mission.properties[propIx].GetCurrentValue() / (float)_mission.properties[propIx].setupDat.targetValue);
 
-		if( progress == 1f)
+		if( progress == 1f && !missionComplete && System.Array.TrueForAll(_mission.properties, p => p.setupDat.displayType != MissionPropertyDisplayType.progressbar || p.GetCurrentValue() >= p.setupDat.targetValue))
         {
 			missionComplete = true;
 			StartCoroutine(DisplayInterstitial(

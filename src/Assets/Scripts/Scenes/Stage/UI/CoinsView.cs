@@ -6,7 +6,7 @@ public class CoinsView : MonoBehaviour
     [SerializeField]
     private Text txt;
 
-    private int _lastseen;
+    private int _lastseen = -1;
 
 
     void Update()
