@@ -88,6 +88,18 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void HomeShowsTheFirstAreaWhenTheSavedOneIsNoLongerListed()
+	{
+		PlayerPrefs.SetInt("LastUISelectedAreaIX", 99); // saved before the stage list changed
+		PlayerPrefs.Save();
+		Start();
+		Do("click StartButton");
+		Assert.True(Engine.RunUntil(() => MenusManager.instance != null));
+		Assert.Contains("stageTitle \"Training Ground\"", Do("frames 20"));
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
 	public void GameStartRefusesBoostsBeyondThePlayersBoltsAndStartsTheChosenStage()
 	{
 		Do("click Canvas/Menus/home/mapContentTransform/Area1/toggle", "click constantBtnGameStart");
@@ -197,6 +209,17 @@ public class MenuTests : GameTest
 		Engine.Run(5);
 		Assert.Same(row.activeMission, GameManager.instance.activeMissionConfigData);
 		Assert.Equal(row.activeMission.id, PlayerPrefs.GetString("ActiveMissionID"));
+	}
+
+	[Fact]
+	public void AChainWithEveryMissionCompletedShowsEachOneChecked()
+	{
+		typeof(PlayerDataBase).GetProperty("MissionResults", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(PlayerData.Instance,
+			new[] { "m_beginner_1", "m_beginner_2" }.Select(id => new MissionResults { id = id, isClear = true }).ToList());
+		Do("click selectMissionBtn");
+		MissionChainSelectRow row = UnityEngine.Object.FindObjectsOfType<MissionChainSelectRow>().Single(r => r.chainIx == 0);
+		Assert.Equal("m_beginner_2", row.activeMission.id);
+		Assert.All(row.GetComponentsInChildren<MissionSelectListBtn>(), b => Assert.True(b.checkMark.gameObject.activeSelf));
 	}
 
 	[Fact]
