@@ -452,6 +452,23 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void WeaponsTurnedOffByAMoltFireAgainAfterTheTankDiesAndContinues()
+	{
+		StartInPrologue();
+		GameManager.instance.LoadStage(StagesDatabase.instance.GetStage("stage_area1"), DifficultyLevel.Easy, null);
+		Assert.True(Engine.RunUntil(() => Engine.activeScene == "Stage01" && Stage.instance != null && Tank != null));
+		Tank.DisableWeapons(1f); // as the molt turns them off for its time
+		Tank.Damage(null, "test", 100000f);
+		Engine.Run(2);
+		PlayerData.Instance.PremiumCurrency = 15;
+		Command("click respawnBtn");
+		RunSeconds(2f);
+		GenericWeaponController missiles = Tank.GetDefaultMissileSkill().GetComponent<GenericWeaponController>();
+		Command("tap 30,-1,30");
+		Assert.True(Engine.RunUntil(() => !missiles.isReady, 100));
+	}
+
+	[Fact]
 	public void ADiveBombComesDownOnTheInsectBelowHurtsItAndTheTankDrivesOn()
 	{
 		Skill dive = StartWithSkill("divebomb0");

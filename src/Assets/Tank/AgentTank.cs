@@ -510,6 +510,7 @@ public class AgentTank : Agent
 	{
 		StopAllCoroutines();
 		_doingDelayedTeleport = false;
+		disableWeapons = false;
 		transform.localScale = Vector3.one;
 
 		//lose buff
@@ -570,6 +571,7 @@ public class AgentTank : Agent
 	{
 		StopAllCoroutines();
 		_doingDelayedTeleport = false;
+		disableWeapons = false;
 		transform.localScale = Vector3.one;
 
 		//reposition
