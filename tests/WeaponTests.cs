@@ -258,6 +258,20 @@ public class WeaponTests : GameTest
 		}
 	}
 
+	[Theory]
+	[InlineData(GenericWeaponController.GenericWeaponFireBehavior.Ballistic), InlineData(GenericWeaponController.GenericWeaponFireBehavior.BallisticGuided)]
+	public void AnArcingWeaponFiredWithNoTargetReloadsAndThenFiresAtOne(GenericWeaponController.GenericWeaponFireBehavior behaviour)
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		GenericWeaponController weapon = TankWeapon(behaviour, 10f, WeaponPrefabs.Guided);
+		float hp = insect.hp;
+		weapon.Fire(); // the message "Fire", as a tap on the ground sends it
+		RunSeconds(1f);
+		Assert.True(weapon.isReady);
+		weapon.Fire(new ITargettable[] { insect });
+		Assert.True(Engine.RunUntil(() => insect.hp < hp, 150));
+	}
+
 	[Fact]
 	public void InstantRaycastAndLightningHitWhatIsAheadAndChainLightningJumpsWithRisingDamage()
 	{

@@ -459,7 +459,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 				newFirePFXObj.transform.parent = cog;
 			}
 			
-			if (!string.IsNullOrEmpty(this.bulletPrefab)) {
+			if (!string.IsNullOrEmpty(this.bulletPrefab) && chain != null && chain.Length > 0) {	//	an arc needs a target
 				GameEntity.Instantiate( this.bulletPrefab, this.ownerEntity.owner, this.ownerEntity,
 					cog.position + cog.forward*this.spawnOffset, cog.rotation, this.ownerEntity.GUID, this.SourceSkill.id, this.owner.GetModifiedSendDamage(this.power), cog.position, chain[0].transform.position );
 			}
@@ -479,7 +479,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 				newFirePFXObj.transform.parent = cog;
 			}
 			
-			if (!string.IsNullOrEmpty(this.bulletPrefab)) {
+			if (!string.IsNullOrEmpty(this.bulletPrefab) && chain != null && chain.Length > 0) {
 				EntityProjectileBallisticGuided newGuidedProjectile = (EntityProjectileBallisticGuided)GameEntity.Instantiate( this.bulletPrefab, this.ownerEntity.owner, this.ownerEntity,
 					cog.position + cog.forward*this.spawnOffset, cog.rotation, this.ownerEntity.GUID, this.SourceSkill.id, this.owner.GetModifiedSendDamage(this.power), cog.position, chain[0].transform.position );
 					if (this.ownerEntity != null && this.ownerEntity is AgentInsectClimbing && newGuidedProjectile.alternativeCurves!=null && newGuidedProjectile.alternativeCurves.Length>0) {
