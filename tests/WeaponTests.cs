@@ -305,6 +305,20 @@ public class WeaponTests : GameTest
 	// --- Projectiles ---
 
 	[Fact]
+	public void ABulletWithDamageOverTimeAndNoBrokenObjectHurtsAndBurnsItsTarget()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		float hp = insect.hp;
+		Vector3 from = Tank.cannonFirePt.position, to = (insect.GetBullseyePt() - from).normalized;
+		EntityProjectile bullet = (EntityProjectile)GameEntity.Instantiate(WeaponPrefabs.Missile, Tank.owner, Tank, from + to * 3f, Quaternion.LookRotation(to), Tank.GUID, "default_missiles0", 10f, to);
+		bullet.fireDOT = true;
+		bullet.fireDamager = Resources.Load<GameObject>("effects/dot");
+		bullet.brokenObject = null;
+		Assert.True(Engine.RunUntil(() => insect.hp < hp, 100));
+		Assert.NotNull(insect.GetComponentInChildren<DOTRoundsDamager>());
+	}
+
+	[Fact]
 	public void ArtilleryDropsItsMissilesWithThePowerGivenAndEachGoesWhenItHits()
 	{
 		AgentInsect insect = StartFacingAnInsect();
