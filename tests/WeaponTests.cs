@@ -479,6 +479,25 @@ public class WeaponTests : GameTest
 		Assert.Equal(hp, Tank.hp, 1);
 	}
 
+	[Theory]
+	[InlineData(true, true, "", 0f)] // none at all
+	[InlineData(false, false, "", 70f)] // less a fixed value
+	[InlineData(false, true, "sting", 50f)] // halved, as one of its additional types
+	public void TheShellWithNoOneListeningCutsTheDamageAsItIsSet(bool takeNone, bool toPercentage, string type, float taken)
+	{
+		SkillShell shell = (SkillShell)StartWithSkill("shell0");
+		shell.TakeNoDamageAtAll = takeNone;
+		shell.reduceToPercentage = toPercentage;
+		shell.reduceValue = toPercentage ? 0.5f : 30f;
+		shell.damageTypeToReduce = type;
+		shell.reduceAllDamageTypes = type == "";
+		shell.AdditionalTypesToReduce = new[] { "crush" };
+		float hp = Tank.hp;
+		Assert.True(shell.Use());
+		Tank.Damage(Insects()[0], "crush0", 100f);
+		Assert.Equal(hp - taken, Tank.hp, 1);
+	}
+
 	[Fact]
 	public void WeaponsTurnedOffByAMoltFireAgainAfterTheTankDiesAndContinues()
 	{

@@ -86,6 +86,7 @@ public class SkillShell : Skill
 
             if (TakeNoDamageAtAll)
             {
+                if (OnDamagedReduced != null)
                 OnDamagedReduced(_tank, new EntityEventArgs(_tank, EFEvent.OnDamageReducedTo, null, null, 0, -damageAmount));
                 return -1e8f;
             }
@@ -103,6 +104,7 @@ public class SkillShell : Skill
             {
                 var newDmg = damageAmount - reduceValue;
                 var damageChange = newDmg - damageAmount;
+                if (OnDamagedReduced != null)
                 OnDamagedReduced(_tank, new EntityEventArgs(_tank, EFEvent.OnDamageReducedTo, null, null, 0, damageChange));
                 return (newDmg) - damageAmount;
             }
@@ -121,6 +123,7 @@ public class SkillShell : Skill
                     {
                         var newDmg = damageAmount * reduceValue;
                         var damageChange = newDmg - damageAmount;
+                        if (OnDamagedReduced != null)
                         OnDamagedReduced(_tank, new EntityEventArgs(_tank, EFEvent.OnDamageReducedTo, null, null, 0, damageChange));
 
                         return newDmg - damageAmount;
@@ -129,6 +132,7 @@ public class SkillShell : Skill
                     {
                         var newDmg = damageAmount - reduceValue;
                         var damageChange = newDmg - damageAmount;
+                        if (OnDamagedReduced != null)
                         OnDamagedReduced(_tank, new EntityEventArgs(_tank, EFEvent.OnDamageReducedTo, null, null, 0, damageChange));
                         return newDmg - damageAmount;
                     }
