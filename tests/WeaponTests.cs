@@ -90,6 +90,25 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void AnInsectUnderAHeldFingerThatDiesTakesItsLockOnReticleAway()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-45f, 0f, 0f));
+		AgentInsect insect = Still(Insects()[0]);
+		insect.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(new Vector3(-30f, 0f, -17f)); // where the camera sees it clear of the zones
+		TapToAttackControl area = Object.FindObjectOfType<TapToAttackControl>();
+		var finger = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = Stage.instance.gameCamera.WorldToScreenPoint(insect.GetComponent<Collider>().bounds.center) };
+		area.OnPointerDown(finger);
+		Engine.Run(1);
+		Assert.True(area.lockOnReticle.gameObject.activeSelf);
+
+		insect.Damage(Tank, "default_missiles0", 100000f);
+		Engine.Run(2);
+		Assert.False(area.lockOnReticle.gameObject.activeSelf);
+		Assert.DoesNotContain(Engine.errors, e => e.Contains("TapToAttackControl"));
+	}
+
+	[Fact]
 	public void DartsToggledInPlaceOfTheMissilesCaptureATappedInsect()
 	{
 		StartInPrologue();

@@ -51,6 +51,7 @@ public class TapToAttackControl : MonoBehaviour, IPointerDownHandler, IPointerUp
                 chainFireTargets.RemoveAt(i);
             }
         }
+        if (chainFireTargets.Count == 0) showLockOnReticle = false;
     }
 
     public void OnPointerClick(PointerEventData eventData)
@@ -271,7 +272,7 @@ public class TapToAttackControl : MonoBehaviour, IPointerDownHandler, IPointerUp
         {
             var player = (AgentTank)Stage.instance.localHumanActor.mainAgent;
             var skill = player.CurrentTapToFireWpn;
-            if (skill.canLockOn && skill != null)
+            if (skill != null && skill.canLockOn)
             {
                 var lockOnTarget = skill.GetLockedOnTarget();
                 if (lockOnTarget != null)
