@@ -499,6 +499,21 @@ public class WeaponTests : GameTest
 	}
 
 	[Theory]
+	[InlineData("superbomb0", 300f), InlineData("slash0", 200f), InlineData("divebomb0", 300f)]
+	public void AnAttackSkillHurtsAnInsectOfTwoCollidersOnce(string id, float power)
+	{
+		Skill skill = StartWithSkill(id);
+		AgentInsect insect = Still(Insects()[0]); // its body and its squish trigger
+		insect.squishable = false; // nor squished by the tank that comes down on it
+		insect.SetMaxHP(1000f);
+		insect.Heal(1000f);
+		MoveTo(Tank, insect.transform.position + new Vector3(0f, id == "divebomb0" ? 8f : 0f, -4f));
+		Assert.True(skill.Use());
+		RunSeconds(3f);
+		Assert.Equal(1000f - power, insect.hp);
+	}
+
+	[Theory]
 	[InlineData(true, true, "", 0f)] // none at all
 	[InlineData(false, false, "", 70f)] // less a fixed value
 	[InlineData(false, true, "sting", 50f)] // halved, as one of its additional types

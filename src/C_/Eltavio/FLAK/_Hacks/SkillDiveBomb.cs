@@ -93,12 +93,17 @@ public partial class SkillDiveBomb : Skill {
     public void DiveCrashZone(Vector3 center, float radius)
     {
         Collider[] hitColliders = Physics.OverlapSphere(center, radius);
+        System.Collections.Generic.List<GameObject> hurt = new System.Collections.Generic.List<GameObject>(); // a target with several colliders is hurt once
         int i = 0;
         while (i < hitColliders.Length)
         {
             GameObject go = hitColliders[i].attachedRigidbody != null ?
             hitColliders[i].attachedRigidbody.gameObject : hitColliders[i].gameObject;
-            DoDamage(go, transform.position, power);
+            if (!hurt.Contains(go))
+            {
+                hurt.Add(go);
+                DoDamage(go, transform.position, power);
+            }
 
             
             i++;

@@ -12,6 +12,7 @@ public class SkillSlash : Skill
     public Animator slash;
 
     float _slashTimeRemaining;
+    System.Collections.Generic.List<GameObject> _slashed = new System.Collections.Generic.List<GameObject>(); // what this slash has hurt, once each
     public override bool Use()
     {
         if (base.Use())
@@ -19,6 +20,7 @@ public class SkillSlash : Skill
             slashingBlades.SetActive(true);
 
             DamageCollider.enabled = true;
+            _slashed.Clear();
             _slashTimeRemaining = _skillDat.duration;
             slash.Play("Slash", -1, 0f);
 
@@ -67,6 +69,8 @@ public class SkillSlash : Skill
         {
             go = collision.gameObject;
         }
+        if (_slashed.Contains(go)) return;
+        _slashed.Add(go);
 
         var targettable = go.GetComponent<ITargettable>();
 

@@ -53,6 +53,7 @@ public class SkillSuperBomb : Skill
     void BombZone(Vector3 center, float radius)
     {
         Collider[] hitColliders = Physics.OverlapSphere(center, radius);
+        List<GameObject> hurt = new List<GameObject>(); // a target with several colliders is hurt once
 
         for (int i = 0; i < hitColliders.Length; i++)
         {
@@ -66,6 +67,8 @@ public class SkillSuperBomb : Skill
                 go = hitColliders[i].gameObject;
             }
 
+            if (hurt.Contains(go)) continue;
+            hurt.Add(go);
             DoDamage(go, transform.position, power);
         }
     }
