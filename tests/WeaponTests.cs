@@ -353,6 +353,18 @@ public class WeaponTests : GameTest
 		Assert.Empty(Object.FindObjectsOfType<ArtilleryDamager>());
 	}
 
+	[Fact]
+	public void AnArtilleryMissileThatHitsTheGroundBlastsAroundWhereItHit()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		insect.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(new Vector3(60f, 0f, 60f)); // far from the ground's centre
+		float hp = insect.hp;
+		GameObject missile = Resources.Load<GameObject>("bullets/artillery").GetComponent<ArtilleryStrike>().MissileToLaunch;
+		Object.Instantiate(missile, new Vector3(67f, 3f, 60f), Quaternion.identity).GetComponent<ArtilleryDamager>().Configure(Tank.GUID, "0029artillery_strike0", 30f);
+		RunSeconds(0.5f);
+		Assert.Equal(hp - 30f, insect.hp);
+	}
+
 	[Theory]
 	[InlineData("0029artillery_strike0", 1.6f, 200f)] // the signal, and its three missiles where it landed
 	[InlineData("0045time_bomb0", 3.2f, 100f)] // the bomb's blast once its fuse has burnt

@@ -31,12 +31,12 @@ public class ArtilleryDamager : MonoBehaviour {
 	}
 
 	void OnCollisionEnter(Collision collision) {
-		Explode(collision.transform.position, 10.0f);
+		Explode(transform.position, 10.0f);
 		OnHitObj();
 	}
 	
 	void OnTriggerEnter(Collider collision) {
-		Explode(collision.transform.position, 10.0f);
+		Explode(transform.position, 10.0f);
 		OnHitObj();
 	}
 	
