@@ -203,7 +203,7 @@ public class WeaponTests : GameTest
 	// --- Weapons ---
 
 	/// A weapon on the tank, fired from its cannon at what the turret faces, initialized as a skill initializes it.
-	GenericWeaponController TankWeapon(GenericWeaponController.GenericWeaponFireBehavior behaviour, float power, string bullet = null)
+	GenericWeaponController TankWeapon(GenericWeaponController.GenericWeaponFireBehavior behaviour, float power, string bullet = null, Transform firePoint = null)
 	{
 		GameObject go = new GameObject("Weapon");
 		go.transform.SetParent(Tank.transform, false);
@@ -215,7 +215,7 @@ public class WeaponTests : GameTest
 		weapon.bulletPrefab = bullet;
 		weapon.reloadTime = 0.5f;
 		weapon.instant_hitLayerMask = Physics.DefaultRaycastLayers & ~(1 << 15);
-		weapon.Initialize(Tank, UnitSettingsDatabase.instance.GetSkill("default_missiles0"), new[] { new WeaponFirePoint { transform = Tank.cannonFirePt } });
+		weapon.Initialize(Tank, UnitSettingsDatabase.instance.GetSkill("default_missiles0"), new[] { new WeaponFirePoint { transform = firePoint ?? Tank.cannonFirePt } });
 		Engine.Run(1);
 		return weapon;
 	}
@@ -319,6 +319,39 @@ public class WeaponTests : GameTest
 		Assert.True(Engine.RunUntil(() => nest.hp < nestHP, 100), insect.hp + " " + insectHP + " " + nest.hp + string.Join("\n", Engine.errors.Where(e => !e.Contains("Spotlight"))));
 		Assert.Equal(insectHP - 50f, insect.hp);
 		Assert.Equal(nestHP - 100f, nest.hp); // the second link hits harder
+	}
+
+	/// An instant shot from a point of the cannon's (its own direction turned by the angles given), with its effect.
+	GenericWeaponController InstantShot(Vector3 from, Vector3 angles)
+	{
+		Transform point = new GameObject("Point").transform;
+		point.SetParent(Tank.cannonFirePt, false);
+		point.localPosition = from;
+		point.localEulerAngles = angles;
+		GenericWeaponController weapon = TankWeapon(GenericWeaponController.GenericWeaponFireBehavior.InstantRaycast, 10f, null, point);
+		weapon.firePrefab = Resources.Load<GameObject>("effects/instantBullet");
+		weapon.Fire();
+		Engine.Run(2);
+		return weapon;
+	}
+
+	[Fact]
+	public void AnInstantShotThroughItsOwnerShowsItsHitOnTheTargetBeyond()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		float hp = insect.hp;
+		InstantShot(new Vector3(0f, 0f, -10f), Vector3.zero); // from behind the tank, through its body
+		Assert.Equal(hp - 10f, insect.hp);
+		Vector3 hit = Object.FindObjectOfType<InstantBulletParticlePair>().transform.Find("Hit").position;
+		Assert.True(Vector3.Distance(hit, insect.transform.position) < 2f, hit.ToString());
+	}
+
+	[Fact]
+	public void AnInstantShotThatMissesWithNoEffectOnMissLeavesNoEffectBehind()
+	{
+		StartFacingAnInsect();
+		InstantShot(Vector3.zero, new Vector3(-90f, 0f, 0f)); // at the sky
+		Assert.Empty(Tank.GetComponentsInChildren<InstantBulletParticlePair>(true));
 	}
 
 	// --- Projectiles ---

@@ -532,6 +532,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 			if (rcResult && hitTargettable == owner) {
 				rcResult = false;
 				int num = Physics.RaycastNonAlloc(shootRay, nonAllocRCHResult, this.instant_maxRange, this.instant_hitLayerMask.value);
+				System.Array.Sort(nonAllocRCHResult, 0, num, Comparer<RaycastHit>.Create((a, b) => a.distance.CompareTo(b.distance)));	//	its results come in no order: nearest first
 				for (int j=0; j<num; j++) {
 					if (nonAllocRCHResult[j].collider.attachedRigidbody != null) {
 						hitTargettable = nonAllocRCHResult[j].collider.attachedRigidbody.GetComponent<ITargettable>();
@@ -540,6 +541,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 					}
 					if (hitTargettable != owner) {
 						//	bypass ourself
+						hitInfo = nonAllocRCHResult[j];
 						rcResult = true;
 						break;
 					}
@@ -572,6 +574,8 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 						this.firePoints[i].animation.Play();
 					} 
 					Missed(newBulletAndFireObj, shootRay);
+				} else {
+					Destroy(newBulletAndFireObj.gameObject);	//	no effect is shown
 				}
 				if (this.onInstantRaycastMiss != null) {
 					this.onInstantRaycastMiss( ownerEntity, new EntityEventArgs( ownerEntity, EFEvent.Other ) );
