@@ -29,6 +29,7 @@ public partial class SwingMachine : MonoBehaviour
 
     private void OnAutoFire()
     {
+        StopCoroutine("OnDefaultUpdate");
         StartCoroutine("OnSwingUpdate");
     }
 
