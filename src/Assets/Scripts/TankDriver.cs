@@ -121,8 +121,8 @@ namespace com.ootii.Actors {
 
             skillHoverTime = hoverTime;
             skillHoverBobRate = hoverBobRate;
-            skillHoverBobMinimum = bobMaxHeight;
-            skillHoverBobMaximum = bobMinHeight;
+            skillHoverBobMinimum = bobMinHeight;
+            skillHoverBobMaximum = bobMaxHeight;
             skillHoverHeight = hoverHeight;
 
             mActorController.IsGravityEnabled = false;

@@ -164,7 +164,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		this.owner = owner;
 		ownerIsTank = (owner as AgentTank);
 		this._sourceSkill = skill;
-		if (this.firePoints != null) {
+		if (newFirePoints != null) {
 			this.firePoints = newFirePoints;
 		}
 		firePointsNode = new Transform[firePoints.Length];

@@ -71,6 +71,9 @@ public class ChainLightningWeaponController : GenericWeaponController {
 
                 firePrefabInst.FireFromLocalPosNoHit(firePos, Quaternion.FromToRotation(Vector3.forward, fireDir), ray.GetPoint(instant_maxRange / 3f));
             }
+            else {
+                Destroy(firePrefabInst.gameObject); // no effect is shown
+            }
 
             if (target != null && iTarget < target.Length - 1) {
                 firePos = target[iTarget].GetBullseyePt();
