@@ -578,6 +578,16 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void TheShellCutsTheDamageOfAShotWhoseShooterIsGone()
+	{
+		Skill shell = StartWithSkill("shell0");
+		float hp = Tank.hp;
+		Assert.True(shell.Use());
+		Tank.Damage(null, "spit0", 100f); // an insect's shot that lands after the insect was destroyed has no source
+		Assert.Equal(hp - 50f, Tank.hp, 1);
+	}
+
+	[Fact]
 	public void WeaponsTurnedOffByAMoltFireAgainAfterTheTankDiesAndContinues()
 	{
 		StartInPrologue();

@@ -572,6 +572,7 @@ public class AgentTank : Agent
 		StopAllCoroutines();
 		_doingDelayedTeleport = false;
 		disableWeapons = false;
+		isCamouflaged = false;
 		transform.localScale = Vector3.one;
 
 		//reposition

@@ -82,6 +82,7 @@ public class SkillShell : Skill
 
         if (sourceSkillID.Contains(damageTypeToReduce) || reduceAllDamageTypes)
         {
+            if (sourceEntity != null) // a shot whose shooter is gone has no one to hit back
             DoDamage(sourceEntity.gameObject, sourceEntity.transform.position, damageAmount);
 
             if (TakeNoDamageAtAll)
@@ -117,6 +118,7 @@ public class SkillShell : Skill
             {
                 if (sourceSkillID.Contains(AdditionalTypesToReduce[i]))
                 {
+                    if (sourceEntity != null)
                     DoDamage(sourceEntity.gameObject, sourceEntity.transform.position, damageAmount);
 
                     if (reduceToPercentage)
