@@ -544,15 +544,16 @@ public class WeaponTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("superbomb0", 300f), InlineData("slash0", 200f), InlineData("divebomb0", 300f)]
-	public void AnAttackSkillHurtsAnInsectOfTwoCollidersOnce(string id, float power)
+	[InlineData("superbomb0", 300f, 0f, -4f), InlineData("slash0", 200f, 0f, -4f), InlineData("divebomb0", 300f, 8f, -4f)]
+	[InlineData("ram0", 200f, 0f, -4f), InlineData("sting0", 200f, 0f, 8f)]
+	public void AnAttackSkillHurtsAnInsectOfTwoCollidersOnce(string id, float power, float above, float behind)
 	{
 		Skill skill = StartWithSkill(id);
 		AgentInsect insect = Still(Insects()[0]); // its body and its squish trigger
 		insect.squishable = false; // nor squished by the tank that comes down on it
 		insect.SetMaxHP(1000f);
 		insect.Heal(1000f);
-		MoveTo(Tank, insect.transform.position + new Vector3(0f, id == "divebomb0" ? 8f : 0f, -4f));
+		MoveTo(Tank, insect.transform.position + new Vector3(0f, above, behind));
 		Assert.True(skill.Use());
 		RunSeconds(3f);
 		Assert.Equal(1000f - power, insect.hp);

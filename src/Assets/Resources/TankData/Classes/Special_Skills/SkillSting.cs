@@ -17,6 +17,7 @@ public class SkillSting : Skill
     public Animator movement;
 
     float _stingTimeRemaining;
+    System.Collections.Generic.List<GameObject> _hit = new System.Collections.Generic.List<GameObject>(); // what this use has hurt, once each
 
     //event to inform other components of what the skill is going to do
     public event EntityEvent OnAboutToSting;
@@ -98,6 +99,7 @@ public class SkillSting : Skill
 
         _stingTimeRemaining = _skillDat.duration;
         ShieldCollider.enabled = true;
+        _hit.Clear();
         _TankDriver = _tank.GetComponent<TankDriver>();
         _TankDriver.Sting(_skillDat.duration);
     }
@@ -113,6 +115,8 @@ public class SkillSting : Skill
         {
             go = collision.gameObject;
         }
+        if (_hit.Contains(go)) return;
+        _hit.Add(go);
 
         var targettable = go.GetComponent<ITargettable>();
 

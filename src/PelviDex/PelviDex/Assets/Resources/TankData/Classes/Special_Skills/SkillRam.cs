@@ -13,12 +13,14 @@ public class SkillRam : Skill
     public BoxCollider RamCollider;
 
     float _ramTimeRemaining;
+    System.Collections.Generic.List<GameObject> _hit = new System.Collections.Generic.List<GameObject>(); // what this use has hurt, once each
 
     public override bool Use()
     {
         if (base.Use())
         {
             RamCollider.enabled = true;
+            _hit.Clear();
             _ramTimeRemaining = _skillDat.duration;
 
             _TankDriver = _tank.GetComponent<TankDriver>();
@@ -83,6 +85,8 @@ public class SkillRam : Skill
         {
             go = collision.gameObject;
         }
+        if (_hit.Contains(go)) return;
+        _hit.Add(go);
 
         var targettable = go.GetComponent<ITargettable>();
 
