@@ -90,6 +90,25 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void AnInsectUnderAHeldFingerThatDiesTakesItsLockOnReticleAway()
+	{
+		StartInPrologue();
+		MoveTo(Tank, new Vector3(-45f, 0f, 0f));
+		AgentInsect insect = Still(Insects()[0]);
+		insect.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(new Vector3(-30f, 0f, -17f)); // where the camera sees it clear of the zones
+		TapToAttackControl area = Object.FindObjectOfType<TapToAttackControl>();
+		var finger = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = Stage.instance.gameCamera.WorldToScreenPoint(insect.GetComponent<Collider>().bounds.center) };
+		area.OnPointerDown(finger);
+		Engine.Run(1);
+		Assert.True(area.lockOnReticle.gameObject.activeSelf);
+
+		insect.Damage(Tank, "default_missiles0", 100000f);
+		Engine.Run(2);
+		Assert.False(area.lockOnReticle.gameObject.activeSelf);
+		Assert.DoesNotContain(Engine.errors, e => e.Contains("TapToAttackControl"));
+	}
+
+	[Fact]
 	public void DartsToggledInPlaceOfTheMissilesCaptureATappedInsect()
 	{
 		StartInPrologue();
@@ -184,7 +203,7 @@ public class WeaponTests : GameTest
 	// --- Weapons ---
 
 	/// A weapon on the tank, fired from its cannon at what the turret faces, initialized as a skill initializes it.
-	GenericWeaponController TankWeapon(GenericWeaponController.GenericWeaponFireBehavior behaviour, float power, string bullet = null)
+	GenericWeaponController TankWeapon(GenericWeaponController.GenericWeaponFireBehavior behaviour, float power, string bullet = null, Transform firePoint = null)
 	{
 		GameObject go = new GameObject("Weapon");
 		go.transform.SetParent(Tank.transform, false);
@@ -196,7 +215,7 @@ public class WeaponTests : GameTest
 		weapon.bulletPrefab = bullet;
 		weapon.reloadTime = 0.5f;
 		weapon.instant_hitLayerMask = Physics.DefaultRaycastLayers & ~(1 << 15);
-		weapon.Initialize(Tank, UnitSettingsDatabase.instance.GetSkill("default_missiles0"), new[] { new WeaponFirePoint { transform = Tank.cannonFirePt } });
+		weapon.Initialize(Tank, UnitSettingsDatabase.instance.GetSkill("default_missiles0"), new[] { new WeaponFirePoint { transform = firePoint ?? Tank.cannonFirePt } });
 		Engine.Run(1);
 		return weapon;
 	}
@@ -258,6 +277,20 @@ public class WeaponTests : GameTest
 		}
 	}
 
+	[Theory]
+	[InlineData(GenericWeaponController.GenericWeaponFireBehavior.Ballistic), InlineData(GenericWeaponController.GenericWeaponFireBehavior.BallisticGuided)]
+	public void AnArcingWeaponFiredWithNoTargetReloadsAndThenFiresAtOne(GenericWeaponController.GenericWeaponFireBehavior behaviour)
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		GenericWeaponController weapon = TankWeapon(behaviour, 10f, WeaponPrefabs.Guided);
+		float hp = insect.hp;
+		weapon.Fire(); // the message "Fire", as a tap on the ground sends it
+		RunSeconds(1f);
+		Assert.True(weapon.isReady);
+		weapon.Fire(new ITargettable[] { insect });
+		Assert.True(Engine.RunUntil(() => insect.hp < hp, 150));
+	}
+
 	[Fact]
 	public void InstantRaycastAndLightningHitWhatIsAheadAndChainLightningJumpsWithRisingDamage()
 	{
@@ -288,7 +321,54 @@ public class WeaponTests : GameTest
 		Assert.Equal(nestHP - 100f, nest.hp); // the second link hits harder
 	}
 
+	/// An instant shot from a point of the cannon's (its own direction turned by the angles given), with its effect.
+	GenericWeaponController InstantShot(Vector3 from, Vector3 angles)
+	{
+		Transform point = new GameObject("Point").transform;
+		point.SetParent(Tank.cannonFirePt, false);
+		point.localPosition = from;
+		point.localEulerAngles = angles;
+		GenericWeaponController weapon = TankWeapon(GenericWeaponController.GenericWeaponFireBehavior.InstantRaycast, 10f, null, point);
+		weapon.firePrefab = Resources.Load<GameObject>("effects/instantBullet");
+		weapon.Fire();
+		Engine.Run(2);
+		return weapon;
+	}
+
+	[Fact]
+	public void AnInstantShotThroughItsOwnerShowsItsHitOnTheTargetBeyond()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		float hp = insect.hp;
+		InstantShot(new Vector3(0f, 0f, -10f), Vector3.zero); // from behind the tank, through its body
+		Assert.Equal(hp - 10f, insect.hp);
+		Vector3 hit = Object.FindObjectOfType<InstantBulletParticlePair>().transform.Find("Hit").position;
+		Assert.True(Vector3.Distance(hit, insect.transform.position) < 2f, hit.ToString());
+	}
+
+	[Fact]
+	public void AnInstantShotThatMissesWithNoEffectOnMissLeavesNoEffectBehind()
+	{
+		StartFacingAnInsect();
+		InstantShot(Vector3.zero, new Vector3(-90f, 0f, 0f)); // at the sky
+		Assert.Empty(Tank.GetComponentsInChildren<InstantBulletParticlePair>(true));
+	}
+
 	// --- Projectiles ---
+
+	[Fact]
+	public void ABulletWithDamageOverTimeAndNoBrokenObjectHurtsAndBurnsItsTarget()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		float hp = insect.hp;
+		Vector3 from = Tank.cannonFirePt.position, to = (insect.GetBullseyePt() - from).normalized;
+		EntityProjectile bullet = (EntityProjectile)GameEntity.Instantiate(WeaponPrefabs.Missile, Tank.owner, Tank, from + to * 3f, Quaternion.LookRotation(to), Tank.GUID, "default_missiles0", 10f, to);
+		bullet.fireDOT = true;
+		bullet.fireDamager = Resources.Load<GameObject>("effects/dot");
+		bullet.brokenObject = null;
+		Assert.True(Engine.RunUntil(() => insect.hp < hp, 100));
+		Assert.NotNull(insect.GetComponentInChildren<DOTRoundsDamager>());
+	}
 
 	[Fact]
 	public void ArtilleryDropsItsMissilesWithThePowerGivenAndEachGoesWhenItHits()
@@ -304,6 +384,18 @@ public class WeaponTests : GameTest
 		Engine.Run(30);
 		Assert.Equal(hp - 90f, insect.hp); // three missiles of the power given
 		Assert.Empty(Object.FindObjectsOfType<ArtilleryDamager>());
+	}
+
+	[Fact]
+	public void AnArtilleryMissileThatHitsTheGroundBlastsAroundWhereItHit()
+	{
+		AgentInsect insect = StartFacingAnInsect();
+		insect.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(new Vector3(60f, 0f, 60f)); // far from the ground's centre
+		float hp = insect.hp;
+		GameObject missile = Resources.Load<GameObject>("bullets/artillery").GetComponent<ArtilleryStrike>().MissileToLaunch;
+		Object.Instantiate(missile, new Vector3(67f, 3f, 60f), Quaternion.identity).GetComponent<ArtilleryDamager>().Configure(Tank.GUID, "0029artillery_strike0", 30f);
+		RunSeconds(0.5f);
+		Assert.Equal(hp - 30f, insect.hp);
 	}
 
 	[Theory]
@@ -449,6 +541,68 @@ public class WeaponTests : GameTest
 		Assert.True(Tank.AttackSkill().Use());
 		Tank.Damage(insect, "crush0", 100f);
 		Assert.Equal(hp, Tank.hp, 1);
+	}
+
+	[Theory]
+	[InlineData("superbomb0", 300f, 0f, -4f), InlineData("slash0", 200f, 0f, -4f), InlineData("divebomb0", 300f, 8f, -4f)]
+	[InlineData("ram0", 200f, 0f, -4f), InlineData("sting0", 200f, 0f, 8f)]
+	public void AnAttackSkillHurtsAnInsectOfTwoCollidersOnce(string id, float power, float above, float behind)
+	{
+		Skill skill = StartWithSkill(id);
+		AgentInsect insect = Still(Insects()[0]); // its body and its squish trigger
+		insect.squishable = false; // nor squished by the tank that comes down on it
+		insect.SetMaxHP(1000f);
+		insect.Heal(1000f);
+		MoveTo(Tank, insect.transform.position + new Vector3(0f, above, behind));
+		Assert.True(skill.Use());
+		RunSeconds(3f);
+		Assert.Equal(1000f - power, insect.hp);
+	}
+
+	[Theory]
+	[InlineData(true, true, "", 0f)] // none at all
+	[InlineData(false, false, "", 70f)] // less a fixed value
+	[InlineData(false, true, "sting", 50f)] // halved, as one of its additional types
+	public void TheShellWithNoOneListeningCutsTheDamageAsItIsSet(bool takeNone, bool toPercentage, string type, float taken)
+	{
+		SkillShell shell = (SkillShell)StartWithSkill("shell0");
+		shell.TakeNoDamageAtAll = takeNone;
+		shell.reduceToPercentage = toPercentage;
+		shell.reduceValue = toPercentage ? 0.5f : 30f;
+		shell.damageTypeToReduce = type;
+		shell.reduceAllDamageTypes = type == "";
+		shell.AdditionalTypesToReduce = new[] { "crush" };
+		float hp = Tank.hp;
+		Assert.True(shell.Use());
+		Tank.Damage(Insects()[0], "crush0", 100f);
+		Assert.Equal(hp - taken, Tank.hp, 1);
+	}
+
+	[Fact]
+	public void TheShellCutsTheDamageOfAShotWhoseShooterIsGone()
+	{
+		Skill shell = StartWithSkill("shell0");
+		float hp = Tank.hp;
+		Assert.True(shell.Use());
+		Tank.Damage(null, "spit0", 100f); // an insect's shot that lands after the insect was destroyed has no source
+		Assert.Equal(hp - 50f, Tank.hp, 1);
+	}
+
+	[Fact]
+	public void WeaponsTurnedOffByAMoltFireAgainAfterTheTankDiesAndContinues()
+	{
+		StartInPrologue();
+		GameManager.instance.LoadStage(StagesDatabase.instance.GetStage("stage_area1"), DifficultyLevel.Easy, null);
+		Assert.True(Engine.RunUntil(() => Engine.activeScene == "Stage01" && Stage.instance != null && Tank != null));
+		Tank.DisableWeapons(1f); // as the molt turns them off for its time
+		Tank.Damage(null, "test", 100000f);
+		Engine.Run(2);
+		PlayerData.Instance.PremiumCurrency = 15;
+		Command("click respawnBtn");
+		RunSeconds(2f);
+		GenericWeaponController missiles = Tank.GetDefaultMissileSkill().GetComponent<GenericWeaponController>();
+		Command("tap 30,-1,30");
+		Assert.True(Engine.RunUntil(() => !missiles.isReady, 100));
 	}
 
 	[Fact]

@@ -164,7 +164,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		this.owner = owner;
 		ownerIsTank = (owner as AgentTank);
 		this._sourceSkill = skill;
-		if (this.firePoints != null) {
+		if (newFirePoints != null) {
 			this.firePoints = newFirePoints;
 		}
 		firePointsNode = new Transform[firePoints.Length];
@@ -459,7 +459,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 				newFirePFXObj.transform.parent = cog;
 			}
 			
-			if (!string.IsNullOrEmpty(this.bulletPrefab)) {
+			if (!string.IsNullOrEmpty(this.bulletPrefab) && chain != null && chain.Length > 0) {	//	an arc needs a target
 				GameEntity.Instantiate( this.bulletPrefab, this.ownerEntity.owner, this.ownerEntity,
 					cog.position + cog.forward*this.spawnOffset, cog.rotation, this.ownerEntity.GUID, this.SourceSkill.id, this.owner.GetModifiedSendDamage(this.power), cog.position, chain[0].transform.position );
 			}
@@ -479,7 +479,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 				newFirePFXObj.transform.parent = cog;
 			}
 			
-			if (!string.IsNullOrEmpty(this.bulletPrefab)) {
+			if (!string.IsNullOrEmpty(this.bulletPrefab) && chain != null && chain.Length > 0) {
 				EntityProjectileBallisticGuided newGuidedProjectile = (EntityProjectileBallisticGuided)GameEntity.Instantiate( this.bulletPrefab, this.ownerEntity.owner, this.ownerEntity,
 					cog.position + cog.forward*this.spawnOffset, cog.rotation, this.ownerEntity.GUID, this.SourceSkill.id, this.owner.GetModifiedSendDamage(this.power), cog.position, chain[0].transform.position );
 					if (this.ownerEntity != null && this.ownerEntity is AgentInsectClimbing && newGuidedProjectile.alternativeCurves!=null && newGuidedProjectile.alternativeCurves.Length>0) {
@@ -532,6 +532,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 			if (rcResult && hitTargettable == owner) {
 				rcResult = false;
 				int num = Physics.RaycastNonAlloc(shootRay, nonAllocRCHResult, this.instant_maxRange, this.instant_hitLayerMask.value);
+				System.Array.Sort(nonAllocRCHResult, 0, num, Comparer<RaycastHit>.Create((a, b) => a.distance.CompareTo(b.distance)));	//	its results come in no order: nearest first
 				for (int j=0; j<num; j++) {
 					if (nonAllocRCHResult[j].collider.attachedRigidbody != null) {
 						hitTargettable = nonAllocRCHResult[j].collider.attachedRigidbody.GetComponent<ITargettable>();
@@ -540,6 +541,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 					}
 					if (hitTargettable != owner) {
 						//	bypass ourself
+						hitInfo = nonAllocRCHResult[j];
 						rcResult = true;
 						break;
 					}
@@ -572,6 +574,8 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 						this.firePoints[i].animation.Play();
 					} 
 					Missed(newBulletAndFireObj, shootRay);
+				} else {
+					Destroy(newBulletAndFireObj.gameObject);	//	no effect is shown
 				}
 				if (this.onInstantRaycastMiss != null) {
 					this.onInstantRaycastMiss( ownerEntity, new EntityEventArgs( ownerEntity, EFEvent.Other ) );

@@ -82,10 +82,12 @@ public class SkillShell : Skill
 
         if (sourceSkillID.Contains(damageTypeToReduce) || reduceAllDamageTypes)
         {
+            if (sourceEntity != null) // a shot whose shooter is gone has no one to hit back
             DoDamage(sourceEntity.gameObject, sourceEntity.transform.position, damageAmount);
 
             if (TakeNoDamageAtAll)
             {
+                if (OnDamagedReduced != null)
                 OnDamagedReduced(_tank, new EntityEventArgs(_tank, EFEvent.OnDamageReducedTo, null, null, 0, -damageAmount));
                 return -1e8f;
             }
@@ -103,6 +105,7 @@ public class SkillShell : Skill
             {
                 var newDmg = damageAmount - reduceValue;
                 var damageChange = newDmg - damageAmount;
+                if (OnDamagedReduced != null)
                 OnDamagedReduced(_tank, new EntityEventArgs(_tank, EFEvent.OnDamageReducedTo, null, null, 0, damageChange));
                 return (newDmg) - damageAmount;
             }
@@ -115,12 +118,14 @@ public class SkillShell : Skill
             {
                 if (sourceSkillID.Contains(AdditionalTypesToReduce[i]))
                 {
+                    if (sourceEntity != null)
                     DoDamage(sourceEntity.gameObject, sourceEntity.transform.position, damageAmount);
 
                     if (reduceToPercentage)
                     {
                         var newDmg = damageAmount * reduceValue;
                         var damageChange = newDmg - damageAmount;
+                        if (OnDamagedReduced != null)
                         OnDamagedReduced(_tank, new EntityEventArgs(_tank, EFEvent.OnDamageReducedTo, null, null, 0, damageChange));
 
                         return newDmg - damageAmount;
@@ -129,6 +134,7 @@ public class SkillShell : Skill
                     {
                         var newDmg = damageAmount - reduceValue;
                         var damageChange = newDmg - damageAmount;
+                        if (OnDamagedReduced != null)
                         OnDamagedReduced(_tank, new EntityEventArgs(_tank, EFEvent.OnDamageReducedTo, null, null, 0, damageChange));
                         return newDmg - damageAmount;
                     }
