@@ -326,16 +326,16 @@ public class NetworkInterfaceForPhoton : NetworkInterface, IPunCallbacks {
 	[PunRPC]
 	void RPC_stageLoaded() {
 		peerGamesReady++; // 1 because we dont count ourselves
-		//remote human count
-		int remoteHumanCount = 0;
+		//human count, ourselves included
+		int humanCount = 0;
 		foreach (StagePlayerConfigs config in GameManager.instance.activeStagePlayerConfig)
 		{
 			if (config.actorType == ActorType.localHuman || config.actorType == ActorType.remoteHuman)
 			{
-				remoteHumanCount++;
+				humanCount++;
 			}
 		}
-		if (peerGamesReady >= remoteHumanCount - 1)
+		if (peerGamesReady >= humanCount - 1)
 		{
 			InvokeOnPeerGamesReady();
 			Debug.Log("All peers ready.");

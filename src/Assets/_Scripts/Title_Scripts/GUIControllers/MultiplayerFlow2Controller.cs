@@ -81,9 +81,9 @@ public class MultiplayerFlow2Controller : NavigationPage
 
 	private LobbyMemberListRow CreateNewListRow()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(listRowPrefab);
-		gameObject.transform.SetParent(listParent, false);
-		return gameObject.GetComponent<LobbyMemberListRow>();
+		GameObject rowObject = UnityEngine.Object.Instantiate(listRowPrefab);
+		rowObject.transform.SetParent(listParent, false);
+		return rowObject.GetComponent<LobbyMemberListRow>();
 	}
 
 	private void RetireListRow(LobbyMemberListRow row)
