@@ -98,8 +98,7 @@ public class MultiplayerFlow2Controller : NavigationPage
 			listRows = new ListReusabeObjects<LobbyMemberListRow>(4, CreateNewListRow, RetireListRow);
 		}
 		listRows.RetireAllObjects();
-		NetworkLobbyMemberData[] array = lobbyData;
-		foreach (NetworkLobbyMemberData networkLobbyMemberData in array)
+		foreach (NetworkLobbyMemberData networkLobbyMemberData in lobbyData)
 		{
 			LobbyMemberListRow lobbyMemberListRow = listRows.NewReusableObject();
 			lobbyMemberListRow.label.text = networkLobbyMemberData.nickName;
