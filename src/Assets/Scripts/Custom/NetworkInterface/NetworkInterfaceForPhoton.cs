@@ -187,7 +187,7 @@ public class NetworkInterfaceForPhoton : NetworkInterface, IPunCallbacks {
 			this.OnCreateLobbyFinished += tempDelegate;
 		}
 		RoomOptions roomOptions = new RoomOptions();
-		roomOptions.MaxPlayers = 4; //Sync this with server value - Max Players Lobby
+		roomOptions.MaxPlayers = Constants.maxTankPlayers; //Sync this with server value - Max Players Lobby
 		roomOptions.CustomRoomProperties = new Hashtable();
 		roomOptions.CustomRoomProperties.Add("sID", stageData.id);
 		PhotonNetwork.CreateRoom(lobbyName, roomOptions, null);
