@@ -81,9 +81,9 @@ public class MultiplayerFlow2Controller : NavigationPage
 
 	private LobbyMemberListRow CreateNewListRow()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(listRowPrefab);
-		gameObject.transform.SetParent(listParent, false);
-		return gameObject.GetComponent<LobbyMemberListRow>();
+		GameObject rowObject = UnityEngine.Object.Instantiate(listRowPrefab);
+		rowObject.transform.SetParent(listParent, false);
+		return rowObject.GetComponent<LobbyMemberListRow>();
 	}
 
 	private void RetireListRow(LobbyMemberListRow row)
@@ -98,8 +98,7 @@ public class MultiplayerFlow2Controller : NavigationPage
 			listRows = new ListReusabeObjects<LobbyMemberListRow>(4, CreateNewListRow, RetireListRow);
 		}
 		listRows.RetireAllObjects();
-		NetworkLobbyMemberData[] array = lobbyData;
-		foreach (NetworkLobbyMemberData networkLobbyMemberData in array)
+		foreach (NetworkLobbyMemberData networkLobbyMemberData in lobbyData)
 		{
 			LobbyMemberListRow lobbyMemberListRow = listRows.NewReusableObject();
 			lobbyMemberListRow.label.text = networkLobbyMemberData.nickName;
