@@ -558,7 +558,7 @@ public class AgentInsect : Agent
 		{
 			if(!c.isTrigger)
 			{
-				c.gameObject.layer = 28;
+				c.gameObject.layer = Constants.layerDeadInsect;
 			}
 		}
 
@@ -692,28 +692,28 @@ public class AgentInsect : Agent
 		switch(this._insectSizeFromSpawner)
 		{
 		case InsectSizes.Small:
-			SizeScale = 0.5f;
-			HitPointsPercent = 0.5f;
+			SizeScale = SmallSizePct;
+			HitPointsPercent = SmallHitPointsPct;
 			SquishDamagePercent = SmallSquishDamagePct;
-			WeaponDamagePercent = 0.5f;
-			SpeedPercentage = 1.25f;
-			AttackSpeedPct = 0.75f;
+			WeaponDamagePercent = SmallWeaponDamagePct;
+			SpeedPercentage = SmallSpeedPct;
+			AttackSpeedPct = SmallAttackSpeedPct;
 			break;
 		case InsectSizes.Normal:
-			SizeScale = 1.0f;
-			HitPointsPercent = 1.0f;
-			SquishDamagePercent = 1.0f;
-			WeaponDamagePercent = 1.0f;
-			SpeedPercentage = 1.0f;
-			AttackSpeedPct = 1.0f;
+			SizeScale = NormalSizePct;
+			HitPointsPercent = NormalHitPointsPct;
+			SquishDamagePercent = NormalSquishDamagePct;
+			WeaponDamagePercent = NormalWeaponDamagePct;
+			SpeedPercentage = NormalSpeedPct;
+			AttackSpeedPct = NormalAttackSpeedPct;
 			break;
 		case InsectSizes.Large:
-			SizeScale = 2.0f;
-			HitPointsPercent = 2.0f;
-			SquishDamagePercent = 0.0f;
-			WeaponDamagePercent = 2.0f;
-			SpeedPercentage = 0.75f;
-			AttackSpeedPct = 1.5f;
+			SizeScale = LargeSizePct;
+			HitPointsPercent = LargeHitPointsPct;
+			SquishDamagePercent = LargeSquishDamagePct;
+			WeaponDamagePercent = LargeWeaponDamagePct;
+			SpeedPercentage = LargeSpeedPct;
+			AttackSpeedPct = LargeAttackSpeedPct;
 
 			break;
 		}
@@ -724,9 +724,9 @@ public class AgentInsect : Agent
 		switch(GameManager.instance.activeDifficultyLevel)
 		{
 		case DifficultyLevel.Easy:
-			this.HitPointsPercent *= 1.0f;
-			this.SquishDamagePercent *= 1.0f;
-			this.WeaponDamagePercent *= 1.0f;
+			this.HitPointsPercent *= EasyDiffHitPointsPct;
+			this.SquishDamagePercent *= EasyDiffSquishDamagePct;
+			this.WeaponDamagePercent *= EasyDiffWeaponDamagePct;
 			break;
 
 		case DifficultyLevel.Normal:

@@ -31,7 +31,7 @@ public class AgentInsectFlying : AgentInsect
 
 		fallFromSkyCollider.SetActive(true);
 		fallFromSkyCollider.GetComponent<Collider>().enabled = true;
-		fallFromSkyCollider.layer = 28;
+		fallFromSkyCollider.layer = Constants.layerDeadInsect;
 
 		GetRigidbody().isKinematic = false;
 		navAgent.enabled = false;
