@@ -182,7 +182,7 @@ public class AgentInsect : Agent
 
 		if (this.navAgent != null)
 		{
-			this.navAgent.radius *= NormalDiffSquishDamagePct;
+			this.navAgent.radius *= 0.8f;
 			this.navAgent.autoBraking = false;
 			PlaceAgentOnNavMesh();
 		}
