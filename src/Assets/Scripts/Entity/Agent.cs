@@ -220,7 +220,7 @@ public class Agent : GameEntity, ITargettable, IDamager {
 		}
 		else
 		{
-			GameObject xx = UnityEngine.Object.Instantiate( behaviourToInstantiate, transform.position, transform.rotation, this.transform ) as GameObject;
+			GameObject xx = UnityEngine.Object.Instantiate( behaviourToInstantiate, transform.position, transform.rotation, this.transform );
 			statemachine = xx.GetComponent<BehaviourMachine.StateMachine>(); 
 
 			BehaviourMachine.Blackboard bb0 = GetComponent<BehaviourMachine.Blackboard>();

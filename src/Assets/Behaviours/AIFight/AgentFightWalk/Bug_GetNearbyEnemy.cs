@@ -89,7 +89,7 @@ namespace BehaviourMachine.Project
 
             // If I still have an old target that is still within 66% of the radius, keep that old target
             if (storeGameObject == null || storeGameObject.Value == null
-            || Vector3.Distance(storeGameObject.Value.transform.position, ((Component)center).transform.position) > (float)radius * 0.66f)
+            || Vector3.Distance(storeGameObject.Value.transform.position, center.transform.position) > (float)radius * 0.66f)
             {
                 m_TargetOfChoice = Agent.GetClosestTargetInSight(
                     m_CenterTransform,

@@ -413,7 +413,7 @@ public class AgentInsect : Agent
 			_coinValue = ins.GetPlayerKillCoinValue(_insectSizeFromSpawner == InsectSizes.Unchanged ? DefaultSizeCategory : _insectSizeFromSpawner);
 		}
 
-		float varianceP = (0.05f) * (float)_pointValue;
+		float varianceP = (0.05f) * _pointValue;
 		int   varianceC = Mathf.RoundToInt((0.05f) * (float)_coinValue);
 
 		_pointValue = Random.Range(_pointValue - varianceP, _pointValue + varianceP);
