@@ -173,8 +173,7 @@ namespace BehaviourMachine.Project
 
             if (cT == 0f)
             {
-                Status status = StatusStart();
-                if (status == Status.Failure) return Status.Failure;
+                if (StatusStart() == Status.Failure) return Status.Failure;
             }
 
             // If our target is suddenly unfindable, just reset:

@@ -56,8 +56,7 @@ namespace BehaviourMachine.Project
                     }
                 }
 
-                var dist = thisAgent.Reach * 0.95f;
-                navAgent.stoppingDistance = dist;
+                navAgent.stoppingDistance = thisAgent.Reach * 0.95f;
                 navAgent.speed = speed.Value;
             }
             if (attackDistanceFV.Value < thisAgent.Reach + 4f) attackDistanceFV.Value = thisAgent.Reach + 4f;

@@ -48,8 +48,7 @@ namespace BehaviourMachine.Project
                 return Status.Error;
             }
 
-            Status status = BehaviorsHelper.CheckCamouflagedTarget(target.Value.GetComponent<AgentTank>());
-            if (status == Status.Failure)
+            if (BehaviorsHelper.CheckCamouflagedTarget(target.Value.GetComponent<AgentTank>()) == Status.Failure)
             {
                 return Status.Failure;
             }

@@ -75,9 +75,7 @@ namespace BehaviourMachine.Project
                 }
             }
 
-            int add = UnityEngine.Random.Range (0, nearList.Count);
-
-            return nearList [add];
+            return nearList [UnityEngine.Random.Range (0, nearList.Count)];
         }
 
         public int NearWaypointIndex (PathManager pathManager)

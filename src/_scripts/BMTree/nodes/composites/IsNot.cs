@@ -12,8 +12,7 @@ namespace BehaviourMachine.Project
 
             ActionNode child = children[0];
             child.OnTick();
-            var status = child.status;
-            switch (status)
+            switch (child.status)
             {
                 case Status.Success:
                     return Status.Failure;
