@@ -6,7 +6,7 @@ public class RandomChatBubbleItemListManager : MonoBehaviour {
     RandomChatBubbleItem[] chatData;
     float lastDataRecievedTime;
 
-    private static string NEWS_URL
+    private static string CHAT_DATA_URL
     {
         get
         {
@@ -22,7 +22,7 @@ public class RandomChatBubbleItemListManager : MonoBehaviour {
             yield break;
 
         gettingData = true;
-        WWW www = new WWW(NEWS_URL);
+        WWW www = new WWW(CHAT_DATA_URL);
         yield return www;
         gettingData = false;
 
@@ -99,22 +99,22 @@ public class RandomChatBubbleItemListManager : MonoBehaviour {
         return chatData[Random.Range(0, chatData.Length)];
     }
 
-    void OnDownloadItemsComplete(RandomChatBubbleItem[] newNewsData)
+    void OnDownloadItemsComplete(RandomChatBubbleItem[] newChatData)
     {
-        if (newNewsData == null)
+        if (newChatData == null)
             return;
         
         int count = 0;
-        for(int i = 0; i < newNewsData.Length; i++)
+        for(int i = 0; i < newChatData.Length; i++)
         {
-            RandomChatBubbleItem nd = newNewsData[i];
+            RandomChatBubbleItem nd = newChatData[i];
             if(System.DateTime.Now >= nd.startDateTime && System.DateTime.Now <= nd.endDateTime)
             {
                 count++;
             }
             else
             {
-                newNewsData[i] = null;
+                newChatData[i] = null;
             }
         }
 
@@ -123,9 +123,9 @@ public class RandomChatBubbleItemListManager : MonoBehaviour {
         
         chatData = new RandomChatBubbleItem[count];
         count = 0;
-        for (int i = 0; i < newNewsData.Length; i++)
+        for (int i = 0; i < newChatData.Length; i++)
         {
-            RandomChatBubbleItem nd = newNewsData[i];
+            RandomChatBubbleItem nd = newChatData[i];
             if(nd != null)
             {
                 chatData[count] = nd;

@@ -28,8 +28,8 @@ public class SyncManager : MonoBehaviour
 		{
 			if (_singleton == null)
 			{
-                var a = Instantiate(Resources.Load("DB/SyncManager")) as GameObject;
-				_singleton = a.GetComponent<SyncManager>();
+                var go = Instantiate(Resources.Load("DB/SyncManager")) as GameObject;
+				_singleton = go.GetComponent<SyncManager>();
 			}
 			return _singleton;
 		}
