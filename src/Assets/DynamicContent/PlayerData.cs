@@ -135,7 +135,6 @@ public class PlayerData : PlayerDataBase
         double start = levelStartXPTotal;
         double end = levelEndXPTotal;
 
-        int result = (int)start + (int)System.Math.Round(levelFraction * (end - start));
-        return result;
+        return (int)start + (int)System.Math.Round(levelFraction * (end - start));
     }
 }

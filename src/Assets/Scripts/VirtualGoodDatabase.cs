@@ -52,8 +52,7 @@ public class VirtualGoodDatabase {
 		
 		virtualGoods = jsonsArray.Select( virtualGoodJson => {
 			GSRequestData requestData = new GSRequestData(virtualGoodJson);
-			ListVirtualGoodsResponse._VirtualGood virtualGood = new ListVirtualGoodsResponse._VirtualGood((GSData)requestData);
-			return virtualGood;
+			return new ListVirtualGoodsResponse._VirtualGood(requestData);
 		}).ToArray();
 		
 		

@@ -125,13 +125,11 @@ public class UnityLevelData {
 
 	public string GetLocalizedLevelName()
 	{
-		string langCode = id+"Name";
-		return Language.Get(langCode, "LevelNames");
+		return Language.Get(id+"Name", "LevelNames");
 	}
 
 	public string GetLocalizedLevelDescription()
 	{
-		string langCode = id+"Desc";
-		return Language.Get(langCode, "LevelNames");
+		return Language.Get(id+"Desc", "LevelNames");
 	}
 }

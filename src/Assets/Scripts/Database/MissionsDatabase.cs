@@ -71,8 +71,7 @@ public class MissionsDatabase
 	{
 		if(saveInCache)
 		{
-			string s = PlayerPrefsExtend.SaveToBase64String(jsons);
-			PlayerPrefs.SetString("DB-Msn1", s);
+			PlayerPrefs.SetString("DB-Msn1", PlayerPrefsExtend.SaveToBase64String(jsons));
 			PlayerPrefs.Save();
 		}
 
@@ -83,8 +82,7 @@ public class MissionsDatabase
 	{
 		if(saveInCache)
 		{
-			string s = PlayerPrefsExtend.SaveToBase64String(jsons);
-			PlayerPrefs.SetString("DB-Msn2", s);
+			PlayerPrefs.SetString("DB-Msn2", PlayerPrefsExtend.SaveToBase64String(jsons));
 			PlayerPrefs.Save();
 		}
 

@@ -63,8 +63,7 @@ public class PromoEventsDatabase
 	{
 		if(saveInCache)
 		{
-			string s = PlayerPrefsExtend.SaveToBase64String(jsons);
-			PlayerPrefs.SetString("DB-PEvents", s);
+			PlayerPrefs.SetString("DB-PEvents", PlayerPrefsExtend.SaveToBase64String(jsons));
 			PlayerPrefs.Save();
 		}
 

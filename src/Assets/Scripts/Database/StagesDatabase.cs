@@ -69,8 +69,7 @@ public class StagesDatabase
 	{
 		if(saveInCache)
 		{
-			string s = PlayerPrefsExtend.SaveToBase64String(jsons);
-			PlayerPrefs.SetString("DB-Stages", s);
+			PlayerPrefs.SetString("DB-Stages", PlayerPrefsExtend.SaveToBase64String(jsons));
 			PlayerPrefs.Save();
 		}
 
@@ -220,13 +219,11 @@ public class StageData
 
 	public string GetLocalizedStageName()
 	{
-		string localized_id = id + "Name";
-		return Language.Get(localized_id, "StageNames");
+		return Language.Get(id + "Name", "StageNames");
 	}
 	public string GetLocalizedStageDescription()
 	{
-		string localized_id = id + "Desc";
-		return Language.Get(localized_id, "StageNames");
+		return Language.Get(id + "Desc", "StageNames");
 	}
 
 	public string GetLocalizedLevelName()

@@ -65,8 +65,7 @@ public class TankSkinDatabase
 	{
 		if(saveInCache)
 		{
-			string s = PlayerPrefsExtend.SaveToBase64String(jsons);
-			PlayerPrefs.SetString("DB-TS-1", s);
+			PlayerPrefs.SetString("DB-TS-1", PlayerPrefsExtend.SaveToBase64String(jsons));
 			PlayerPrefs.Save();
 		}
 

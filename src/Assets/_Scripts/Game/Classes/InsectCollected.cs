@@ -20,8 +20,7 @@ public class InsectCollected
         EnemyData data = UnitSettingsDatabase.instance.GetEnemy(this.id);
         if (data != null)
         {
-            var lerpValue = Mathf.Lerp(data.pScoreMod1, data.pScoreModMax, t);
-            return Mathf.FloorToInt(lerpValue*1000)/1000.0f;
+            return Mathf.FloorToInt(Mathf.Lerp(data.pScoreMod1, data.pScoreModMax, t)*1000)/1000.0f;
         }
 
         return 0;
