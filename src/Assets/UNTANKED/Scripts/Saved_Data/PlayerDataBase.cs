@@ -338,9 +338,7 @@ public abstract class PlayerDataBase
 
         double level = GetInsectLevel(insectID);
 
-        var maxInsectLevel = 50;
-
-        return (level < maxInsectLevel);
+        return (level < Constants.maxInsectLevel);
     }
 
     public int CapturedInsectCount()
@@ -473,11 +471,11 @@ public abstract class PlayerDataBase
     /// </summary>
     public PersonalHighscore[] GetHighscores(int areaIx)
     {
-        PersonalHighscore[] result = new PersonalHighscore[5];
+        PersonalHighscore[] result = new PersonalHighscore[Constants.difficultyLevels];
         for (int i = 0; i < actual_data.PersonalHighscores.Count; i++)
         {
             PersonalHighscore hs = actual_data.PersonalHighscores[i];
-            if (hs.mapAreaIx == areaIx && hs.difficulty >= 0 && hs.difficulty < 5)
+            if (hs.mapAreaIx == areaIx && hs.difficulty >= 0 && hs.difficulty < Constants.difficultyLevels)
             {
                 result[hs.difficulty] = hs;
             }
@@ -495,7 +493,7 @@ public abstract class PlayerDataBase
         {
             return true;
         }
-        int[] stars = new int[5];
+        int[] stars = new int[Constants.difficultyLevels];
         for (int i = 0; i < actual_data.PersonalHighscores.Count; i++)
         {
             if (actual_data.PersonalHighscores[i].mapAreaIx == areaIx)
@@ -506,7 +504,7 @@ public abstract class PlayerDataBase
 
         for (int i = 0; i < (int)difficulty; i++)
         {
-            if (stars[i] < 3)
+            if (stars[i] < Constants.starsToUnlockDifficulty)
             {
                 return false;
             }
@@ -520,12 +518,12 @@ public abstract class PlayerDataBase
         {
             return DifficultyLevel.Easy;
         }
-        int[] stars = new int[5];
+        int[] stars = new int[Constants.difficultyLevels];
         for (int i = 0; i < actual_data.PersonalHighscores.Count; i++)
         {
             if (actual_data.PersonalHighscores[i].mapAreaIx == areaIx)
             {
-                if (actual_data.PersonalHighscores[i].difficulty < 0 || actual_data.PersonalHighscores[i].difficulty >= 5)
+                if (actual_data.PersonalHighscores[i].difficulty < 0 || actual_data.PersonalHighscores[i].difficulty >= Constants.difficultyLevels)
                 {
                     Debug.LogError("Bad data in personal highscores table. PersonalHighscores[" + i + "].difficulty = " + actual_data.PersonalHighscores[i].difficulty);
                 }
@@ -535,9 +533,9 @@ public abstract class PlayerDataBase
                 }
             }
         }
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < Constants.difficultyLevels; i++)
         {
-            if (stars[i] < 3)
+            if (stars[i] < Constants.starsToUnlockDifficulty)
             {
                 return (DifficultyLevel)i;
             }

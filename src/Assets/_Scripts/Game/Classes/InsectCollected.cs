@@ -15,7 +15,7 @@ public class InsectCollected
     public float GetScoreBonus()
     {
         int level = (int)this.level;
-        float t = ((float)level) / 50.0f;
+        float t = ((float)level) / Constants.maxInsectLevel;
 
         EnemyData data = UnitSettingsDatabase.instance.GetEnemy(this.id);
         if (data != null)
