@@ -370,7 +370,7 @@ public class Constants {
 			expTable = new int[maxLevel];
 			for(int i=1; i <= maxLevel; i++)
 			{
-				expTable[i-1] = Mathf.RoundToInt(8 * i * (45 + 5f * i) * (1f - i/1500f) / tankAttackDistance) * baseScorePerPlay;
+				expTable[i-1] = Mathf.RoundToInt(8 * i * (45 + 5f * i) * (1f - i/1500f) / 100f) * 100;
 			}
 		}
 	}
