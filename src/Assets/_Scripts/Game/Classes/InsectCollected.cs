@@ -15,13 +15,12 @@ public class InsectCollected
     public float GetScoreBonus()
     {
         int level = (int)this.level;
-        float t = ((float)level) / 50.0f;
+        float t = ((float)level) / Constants.maxInsectLevel;
 
         EnemyData data = UnitSettingsDatabase.instance.GetEnemy(this.id);
         if (data != null)
         {
-            var lerpValue = Mathf.Lerp(data.pScoreMod1, data.pScoreModMax, t);
-            return Mathf.FloorToInt(lerpValue*1000)/1000.0f;
+            return Mathf.FloorToInt(Mathf.Lerp(data.pScoreMod1, data.pScoreModMax, t)*1000)/1000.0f;
         }
 
         return 0;
