@@ -78,7 +78,7 @@ namespace com.ootii.Actors {
         public float skillHoverBobRate = 1f;
         private float hoverBobStart = 0;
 
-        private float bSpeed;
+        private float boostSpeed;
         private Material leftTrackMaterial;
         private Material rightTrackMaterial;
 
@@ -158,7 +158,7 @@ namespace com.ootii.Actors {
                 resetMovementSpeed = _MovementSpeed;
             }
             _boostTimeRemaining = time;
-            bSpeed = resetMovementSpeed * boost;
+            boostSpeed = resetMovementSpeed * boost;
         }
         protected override void Update () {
             if (_flyTimeRemaining > 0) {
@@ -213,7 +213,7 @@ namespace com.ootii.Actors {
 
                 else if (_boostTimeRemaining > 0) {
                     _boostTimeRemaining -= Time.deltaTime;
-                    UpdateBoost (bSpeed);
+                    UpdateBoost (boostSpeed);
                     if (_boostTimeRemaining <= 0) {
                         _MovementSpeed = resetMovementSpeed;
                     }
@@ -226,13 +226,13 @@ namespace com.ootii.Actors {
             }
 
             float v = mInputSource.MovementY;
-            float calc;
+            float direction;
             if (v > 0) {
-                calc = 1;
+                direction = 1;
             } else {
-                calc = -1;
+                direction = -1;
             }
-            EnginePower = (Vector3.Project (mActorController.Velocity, transform.forward).magnitude * calc) / _MovementSpeed;
+            EnginePower = (Vector3.Project (mActorController.Velocity, transform.forward).magnitude * direction) / _MovementSpeed;
             TurningPower =  (mInputSource.MovementX * _RotationSpeed) / _RotationSpeed;
         }
 

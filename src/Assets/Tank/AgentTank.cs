@@ -438,7 +438,7 @@ public class AgentTank : Agent
 	IEnumerator DoSpin180()
 	{
 		ActorController spinActorController = GetComponent<ActorController>();
-		var fic = new WaitForFixedUpdate();
+		var waitForFixedUpdate = new WaitForFixedUpdate();
 		int currAngle = 0;
 		while (currAngle < 180)
 		{
@@ -450,7 +450,7 @@ public class AgentTank : Agent
 				spinActorController.SetRotation(transform.rotation);
 			}
 
-			yield return fic;
+			yield return waitForFixedUpdate;
 			currAngle += 30;
 		}
 	}

@@ -112,7 +112,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 			}
 			if (owner == null) {
 				owner = GetComponent<IDamager>();
-				ownerIsTank = (owner as AgentTank);
+				ownerTank = (owner as AgentTank);
 			}
 		}
 		if (this.GetComponent<AudioSource>() != null) {
@@ -162,7 +162,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 			return;
 		}
 		this.owner = owner;
-		ownerIsTank = (owner as AgentTank);
+		ownerTank = (owner as AgentTank);
 		this._sourceSkill = skill;
 		if (newFirePoints != null) {
 			this.firePoints = newFirePoints;
@@ -304,8 +304,8 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		}
 		yield return DoAnimSyncWait();
 		
-		if (ownerIsTank) {
-			ownerIsTank.OnWeaponFire(this);
+		if (ownerTank) {
+			ownerTank.OnWeaponFire(this);
 		}
 		
 		switch (firingBehavior) {
@@ -598,7 +598,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		fireObj.FireFromLocalPosNoHit(Vector3.zero, Quaternion.identity, shootRay.GetPoint(instant_maxRange/3f));
 	}
 
-	protected AgentTank ownerIsTank;
+	protected AgentTank ownerTank;
 
 	private void ApplyDOT(ITargettable target) {
 		if (DOTDamager != null){
@@ -624,9 +624,9 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 	private void Stun (ITargettable target)
 	{
 		if (target is AgentTank){
-			AgentTank ship = target as AgentTank;
+			AgentTank tank = target as AgentTank;
 			
-			ship.LoseControl(StunTime);
+			tank.LoseControl(StunTime);
 		}
 	}
 	

@@ -18,7 +18,7 @@ public class TapToAttackControl : MonoBehaviour, IPointerDownHandler, IPointerUp
     private ListITargettable chainFireTargets;
 
     private Plane[] testPlanes;
-    private readonly Quaternion[] testPlanesA = {
+    private readonly Quaternion[] testPlaneRotations = {
                                                     Quaternion.Euler(0, -80, 0),
                                                     Quaternion.Euler(0, 80, 0),
                                                     Quaternion.Euler(0, 0, -50),
@@ -255,8 +255,8 @@ public class TapToAttackControl : MonoBehaviour, IPointerDownHandler, IPointerUp
     private bool IsObjectInDirectionOfRay(Ray r, Bounds testBounds)
     {
         if (testPlanes == null) testPlanes = new Plane[2];
-        testPlanes[0] = new Plane(testPlanesA[0] * new Vector3(r.direction.x, 0, r.direction.z), r.origin);
-        testPlanes[1] = new Plane(testPlanesA[1] * new Vector3(r.direction.x, 0, r.direction.z), r.origin);
+        testPlanes[0] = new Plane(testPlaneRotations[0] * new Vector3(r.direction.x, 0, r.direction.z), r.origin);
+        testPlanes[1] = new Plane(testPlaneRotations[1] * new Vector3(r.direction.x, 0, r.direction.z), r.origin);
         return GeometryUtility.TestPlanesAABB(testPlanes, testBounds);
     }
 
