@@ -383,7 +383,7 @@ public class AgentTank : Agent
 			}
 		}
 
-		SkillTapToFire wpn = shouldUseMissiles ? (SkillTapToFire)defaultMissileSkill : defaultDartSkill;
+		SkillTapToFire wpn = shouldUseMissiles ? defaultMissileSkill : defaultDartSkill;
 		wpn.Tank_OnUpdateTurret(tapFireTurretCtrl);
 
 	}

@@ -388,7 +388,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		for (int i=0; i<this.firePointsNode.Length; i++) {
 			Transform cog = this.firePointsNode[i];
 			if (this.firePrefab) {
-				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation) as GameObject;
+				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation);
 				newFirePFXObj.transform.parent = cog;
 			}
 		}
@@ -414,7 +414,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		for (int i=0; i<this.firePointsNode.Length; i++) {
 			Transform cog = this.firePointsNode[i];
 			if (this.firePrefab) {
-				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation) as GameObject;
+				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation);
 				newFirePFXObj.transform.parent = cog;
 			}
 			
@@ -435,7 +435,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		for (int i=0; i<this.firePointsNode.Length; i++) {
 			Transform cog = this.firePointsNode[i];
 			if (this.firePrefab) {
-				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation) as GameObject;
+				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation);
 				newFirePFXObj.transform.parent = cog;
 			}
 			
@@ -455,7 +455,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		for (int i=0; i<this.firePointsNode.Length; i++) {
 			Transform cog = this.firePointsNode[i];
 			if (this.firePrefab) {
-				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation) as GameObject;
+				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation);
 				newFirePFXObj.transform.parent = cog;
 			}
 			
@@ -475,7 +475,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		for (int i=0; i<this.firePointsNode.Length; i++) {
 			Transform cog = this.firePointsNode[i];
 			if (this.firePrefab) {
-				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation) as GameObject;
+				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation);
 				newFirePFXObj.transform.parent = cog;
 			}
 			
@@ -605,7 +605,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 			if (target != owner) {
 				DOTRoundsDamager existingScript = target.transform.GetComponentInChildren<DOTRoundsDamager>();
 				if (existingScript == null){
-					GameObject gO = GameObject.Instantiate(DOTDamager, target.transform.position, target.transform.rotation) as GameObject;
+					GameObject gO = GameObject.Instantiate(DOTDamager, target.transform.position, target.transform.rotation);
 					gO.transform.parent = target.transform;
 					DOTRoundsDamager newScript = gO.GetComponent<DOTRoundsDamager>();
 					newScript.Configure(ownerEntity.GUID, SourceSkill.id, this.power, DOTDuration);

@@ -31,7 +31,7 @@ public partial class ArtilleryStrike : MonoBehaviour {
 		if (missilesLaunched < numberOfMissiles) {
 			power = theSignal.Power;
 			Vector3 offsetVector = new Vector3 (Random.Range(-3, 3), 0, Random.Range(-3, 3));
-			var newMissile = (GameObject)Instantiate (MissileToLaunch, aboveLocation + offsetVector, transform.rotation);
+			var newMissile = Instantiate (MissileToLaunch, aboveLocation + offsetVector, transform.rotation);
 			newMissile.GetComponent <ArtilleryDamager> ().Configure (firedByGUID, firedBySkill, power);
 			missilesLaunched += 1;
 			StartCoroutine (launchMissile (launchPace));

@@ -42,7 +42,7 @@ public class ChainLightningWeaponController : GenericWeaponController {
         for (int iTarget = 0; iTarget < (target == null ? 1 : target.Length); iTarget++) {
             Ray ray = new Ray(firePos + fireDir * spawnOffset, fireDir);
 
-            InstantBulletParticlePair firePrefabInst = (Instantiate(firePrefab) as GameObject).GetComponent<InstantBulletParticlePair>();
+            InstantBulletParticlePair firePrefabInst = Instantiate(firePrefab).GetComponent<InstantBulletParticlePair>();
             firePrefabInst.gameObject.SetActive(false);
             firePrefabInst.transform.position = Vector3.zero;       // effect suppose to follow up the GUN BARREL, not FIRE-POINT
             firePrefabInst.transform.rotation = Quaternion.identity;

@@ -265,7 +265,7 @@ public class EntityProjectile : GameEntity {
                 DOTRoundsDamager dotDamage = target.transform.GetComponentInChildren<DOTRoundsDamager>();
                 if (dotDamage == null)
                 {
-                    GameObject go = Instantiate(dotType, target.transform.position, target.transform.rotation * dotType.transform.rotation) as GameObject;
+                    GameObject go = Instantiate(dotType, target.transform.position, target.transform.rotation * dotType.transform.rotation);
                     go.transform.parent = target.transform;
                     DOTRoundsDamager dot = go.GetComponent<DOTRoundsDamager>();
                     dot.Configure(firedByGUID, firedBySkill, power, skillDOTDuration);
