@@ -99,9 +99,7 @@ public class DOTRoundsDamager : MonoBehaviour
     void DamageOverTime()
     {
 
-            Transform thisparent = transform.parent;
-
-            DoDamage(thisparent.gameObject);
+            DoDamage(transform.parent.gameObject);
     }
 
     void TurnOnFX(int size)

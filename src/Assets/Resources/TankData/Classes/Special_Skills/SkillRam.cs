@@ -49,8 +49,7 @@ public class SkillRam : Skill
         if (_ramTimeRemaining > 0)
         {
             //don't take damage during ram
-            var dmg = -1e10f;
-            return dmg;
+            return -1e10f;
         }
 
         return 0;

@@ -65,8 +65,7 @@ public class SkillSting : Skill
         if (_stingTimeRemaining > 0)
         {
             //don't take damage during sting
-            var dmg = -1e10f;
-            return dmg;
+            return -1e10f;
         }
 
         return 0;
