@@ -377,7 +377,7 @@ namespace com.ootii.Actors {
                         RaycastHit lHitInfo;
                         Vector3 lOrigin = transform.position + (transform.up * JumpToWallHeight);
                         if (RaycastExt.SafeRaycast (lOrigin, transform.forward, out lHitInfo, JumpToWallDistance, JumpToWallRaycastMask.value, null, null, true, false)) {
-                            if (lHitInfo.normal.y >= -0.001f && lHitInfo.transform.gameObject.layer == 13) {
+                            if (lHitInfo.normal.y >= -0.001f && lHitInfo.transform.gameObject.layer == JumpToWallLayer) {
                                 ////////////////////////////////////////////////////
                                 // jump
                                 ////////////////////////////////////////////////////

@@ -32,7 +32,7 @@ public class BombTimeView : MonoBehaviour {
 		Transform[] trans = this.gameObject.GetComponentsInChildren<Transform>(true);
 		foreach(Transform t in trans)
 		{
-			t.gameObject.layer = 16;
+			t.gameObject.layer = Constants.layerHealthBars;
 		}
 		maxTime = bomb.GetComponent<EntityProjectileBomb>().bombFuseTime;
 		time = maxTime;
