@@ -112,7 +112,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 			}
 			if (owner == null) {
 				owner = GetComponent<IDamager>();
-				ownerIsTank = (owner as AgentTank);
+				ownerTank = (owner as AgentTank);
 			}
 		}
 		if (this.GetComponent<AudioSource>() != null) {
@@ -162,7 +162,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 			return;
 		}
 		this.owner = owner;
-		ownerIsTank = (owner as AgentTank);
+		ownerTank = (owner as AgentTank);
 		this._sourceSkill = skill;
 		if (newFirePoints != null) {
 			this.firePoints = newFirePoints;
@@ -304,8 +304,8 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		}
 		yield return DoAnimSyncWait();
 		
-		if (ownerIsTank) {
-			ownerIsTank.OnWeaponFire(this);
+		if (ownerTank) {
+			ownerTank.OnWeaponFire(this);
 		}
 		
 		switch (firingBehavior) {
@@ -388,7 +388,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		for (int i=0; i<this.firePointsNode.Length; i++) {
 			Transform cog = this.firePointsNode[i];
 			if (this.firePrefab) {
-				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation) as GameObject;
+				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation);
 				newFirePFXObj.transform.parent = cog;
 			}
 		}
@@ -414,7 +414,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		for (int i=0; i<this.firePointsNode.Length; i++) {
 			Transform cog = this.firePointsNode[i];
 			if (this.firePrefab) {
-				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation) as GameObject;
+				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation);
 				newFirePFXObj.transform.parent = cog;
 			}
 			
@@ -435,7 +435,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		for (int i=0; i<this.firePointsNode.Length; i++) {
 			Transform cog = this.firePointsNode[i];
 			if (this.firePrefab) {
-				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation) as GameObject;
+				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation);
 				newFirePFXObj.transform.parent = cog;
 			}
 			
@@ -455,7 +455,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		for (int i=0; i<this.firePointsNode.Length; i++) {
 			Transform cog = this.firePointsNode[i];
 			if (this.firePrefab) {
-				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation) as GameObject;
+				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation);
 				newFirePFXObj.transform.parent = cog;
 			}
 			
@@ -475,7 +475,7 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		for (int i=0; i<this.firePointsNode.Length; i++) {
 			Transform cog = this.firePointsNode[i];
 			if (this.firePrefab) {
-				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation) as GameObject;
+				GameObject newFirePFXObj = GameObject.Instantiate(this.firePrefab, cog.position, cog.rotation);
 				newFirePFXObj.transform.parent = cog;
 			}
 			
@@ -598,14 +598,14 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 		fireObj.FireFromLocalPosNoHit(Vector3.zero, Quaternion.identity, shootRay.GetPoint(instant_maxRange/3f));
 	}
 
-	protected AgentTank ownerIsTank;
+	protected AgentTank ownerTank;
 
 	private void ApplyDOT(ITargettable target) {
 		if (DOTDamager != null){
 			if (target != owner) {
 				DOTRoundsDamager existingScript = target.transform.GetComponentInChildren<DOTRoundsDamager>();
 				if (existingScript == null){
-					GameObject gO = GameObject.Instantiate(DOTDamager, target.transform.position, target.transform.rotation) as GameObject;
+					GameObject gO = GameObject.Instantiate(DOTDamager, target.transform.position, target.transform.rotation);
 					gO.transform.parent = target.transform;
 					DOTRoundsDamager newScript = gO.GetComponent<DOTRoundsDamager>();
 					newScript.Configure(ownerEntity.GUID, SourceSkill.id, this.power, DOTDuration);
@@ -624,9 +624,9 @@ public class GenericWeaponController : MonoBehaviour, IWeaponController {
 	private void Stun (ITargettable target)
 	{
 		if (target is AgentTank){
-			AgentTank ship = target as AgentTank;
+			AgentTank tank = target as AgentTank;
 			
-			ship.LoseControl(StunTime);
+			tank.LoseControl(StunTime);
 		}
 	}
 	
