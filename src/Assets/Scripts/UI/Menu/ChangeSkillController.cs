@@ -228,10 +228,10 @@ public class ChangeSkillController : NavigationPage
         }
     }
 
-    private ChangeSkillCell AddCell(SkillGroupData enemyDat, GridLayoutGroup grid)
+    private ChangeSkillCell AddCell(SkillGroupData skillGroup, GridLayoutGroup grid)
     {
         ChangeSkillCell newCell = cellPool.NewReusableObject();
-        newCell.UpdateDisplay(enemyDat, OnListCellTap);
+        newCell.UpdateDisplay(skillGroup, OnListCellTap);
 
         newCell.transform.SetParent(grid.transform, false);
         newCell.gameObject.SetActive(true);

@@ -92,7 +92,7 @@ public class GameUIWindow_HUD : GameUIWindow
 
 	Mission _mission;
 
-	EnemyData isItRare;
+	EnemyData spawnedInsectData;
 	SkillGroupData skillGroup;
 
 	static UISound sound;
@@ -167,18 +167,18 @@ public class GameUIWindow_HUD : GameUIWindow
             if (data.floatParam >= 1)
             {
                 GameEntity receiver = GameEntity.EntityWithGUID(data.eventReceiverGUID);
-                float fSpeed = 2f;
+                float heightOffset = 2f;
                 if (receiver is AgentInsect)
                 {
                     InsectSizes scale = ((AgentInsect)receiver).InsectSize;
-                    if (scale == InsectSizes.Small) fSpeed = 2f;
-                    if (scale == InsectSizes.Normal) fSpeed = 3f;
-                    if (scale == InsectSizes.Large) fSpeed = 4f;
+                    if (scale == InsectSizes.Small) heightOffset = 2f;
+                    if (scale == InsectSizes.Normal) heightOffset = 3f;
+                    if (scale == InsectSizes.Large) heightOffset = 4f;
                 }
-                else fSpeed = 4f;
+                else heightOffset = 4f;
 
                 GameObject series = Instantiate(displayDamage, receiver.transform);
-                series.GetComponent<DamageView>().Configure(data.floatParam, fSpeed);
+                series.GetComponent<DamageView>().Configure(data.floatParam, heightOffset);
             }
         }
     }
@@ -484,22 +484,22 @@ public class GameUIWindow_HUD : GameUIWindow
 		string id = ((ITargettable)entity).GetUnitID();
 
 		EnemyData enemy = UnitSettingsDatabase.instance.GetEnemy(id);
-		SkillGroupData packaging = UnitSettingsDatabase.instance.GetSkillGroupByInsectID(id);
-		if (enemy == null || packaging == null)
+		SkillGroupData insectSkillGroup = UnitSettingsDatabase.instance.GetSkillGroupByInsectID(id);
+		if (enemy == null || insectSkillGroup == null)
 		{
 			Debug.LogError("Error in OnCaptureInsect, could not get enemy data and/or skill group data!");
 			return;
 		}
 
 		StartCoroutine(DisplayInterstitial(
-			string.Format(Language.Get("IntInsectCapture", LocalizationSheet.InGameGUI), packaging.LocalizedName)
+			string.Format(Language.Get("IntInsectCapture", LocalizationSheet.InGameGUI), insectSkillGroup.LocalizedName)
 			,5));
 		insectIcon.gameObject.SetActive(true);
 		skillIcon.gameObject.SetActive(true);
-		skillIcon.texture = Resources.Load<Texture2D>("skill_icons/" + packaging.id);
+		skillIcon.texture = Resources.Load<Texture2D>("skill_icons/" + insectSkillGroup.id);
 
 		if(skillIcon.texture == null) {
-			Debug.LogError("couldnt find icon for " + packaging.id);
+			Debug.LogError("couldnt find icon for " + insectSkillGroup.id);
 		}
 
 		insectIcon.texture = Resources.Load<Texture2D>("Museum/" + enemy.id);;
@@ -520,8 +520,8 @@ public class GameUIWindow_HUD : GameUIWindow
 		if(sender is AgentInsect)
         {
 
-			isItRare = UnitSettingsDatabase.instance.GetEnemy(sender.name.Substring(0, 4));
-			if (isItRare != null && isItRare.rarity >= 2)
+			spawnedInsectData = UnitSettingsDatabase.instance.GetEnemy(sender.name.Substring(0, 4));
+			if (spawnedInsectData != null && spawnedInsectData.rarity >= 2)
 			{
 				OnRareInsect();
 			}

@@ -71,8 +71,8 @@ public class BoostItemDisplay : MonoBehaviour
 	{
 		if (isOn)
 		{
-			var preGameManagerRef = FindObjectOfType<GameStartController>();
-			var boltsReqForBoosts = preGameManagerRef.GetSelectedBoostsTotalCoinCost();
+			var gameStartController = FindObjectOfType<GameStartController>();
+			var boltsReqForBoosts = gameStartController.GetSelectedBoostsTotalCoinCost();
 			var boltsPlayerHave = PlayerData.Instance.Coins;
 			if (boltsPlayerHave < boltsReqForBoosts)
 			{
@@ -92,18 +92,18 @@ public class BoostItemDisplay : MonoBehaviour
 		toggle.isOn = true;
 	}
 
-	public void UpdateDisplay(GameSparks.Api.Responses.ListVirtualGoodsResponse._VirtualGood jsonData)
+	public void UpdateDisplay(GameSparks.Api.Responses.ListVirtualGoodsResponse._VirtualGood virtualGood)
 	{
-		coinCost = (int)jsonData.Currency1Cost.GetValueOrDefault();
+		coinCost = (int)virtualGood.Currency1Cost.GetValueOrDefault();
 
-		nameTxt.text = jsonData.Name;
+		nameTxt.text = virtualGood.Name;
 
 		// check inventory to see if actually need to show a ticket
 		var inventory = PlayerData.Instance.GetInventory();
 		int ticketCount = 0;
-		if (inventory.ContainsKey(jsonData.ShortCode))
+		if (inventory.ContainsKey(virtualGood.ShortCode))
 		{
-			ticketCount = (int)inventory[jsonData.ShortCode];
+			ticketCount = (int)inventory[virtualGood.ShortCode];
 		}
 		if (ticketCount > 0)
 		{
@@ -126,7 +126,7 @@ public class BoostItemDisplay : MonoBehaviour
 
 		}
 		// icon
-		var psetData = jsonData.PropertySet.GetGSData("data");
+		var psetData = virtualGood.PropertySet.GetGSData("data");
 		var iconFN = "";
 		if (psetData.ContainsKey("icon"))
 		{
@@ -144,7 +144,7 @@ public class BoostItemDisplay : MonoBehaviour
 
 
 		// fill other fields
-		boostShortCode = jsonData.ShortCode;
+		boostShortCode = virtualGood.ShortCode;
 		boostType = StringToBoostType(psetData.GetString("boostType"));
 		boostValue = psetData.GetFloat("boostValue").GetValueOrDefault(0);
 	}

@@ -116,28 +116,28 @@ public class GarageController : NavigationPage
 
 	void UpdateSkillDisplay(Transform dispParent, SkillData skill)
 	{
-		var skillIconTransform = dispParent.Find("icon_skill").GetComponent<RawImage>();
-		var insectIconTransform = dispParent.Find("icon_insect").GetComponent<RawImage>();
+		var skillIcon = dispParent.Find("icon_skill").GetComponent<RawImage>();
+		var insectIcon = dispParent.Find("icon_insect").GetComponent<RawImage>();
 		var skillDetail = dispParent.Find("skill_detail").GetComponent<Text>();
 		var skillLevels = dispParent.Find("skill_levels").GetComponent<Text>();
 
 		if ((skill == null) || (skill.group == null)) // sometimes skill data not yet ready to use ?
 		{
-			skillIconTransform.gameObject.SetActive(false);
-			insectIconTransform.gameObject.SetActive(false);
+			skillIcon.gameObject.SetActive(false);
+			insectIcon.gameObject.SetActive(false);
 			skillLevels.gameObject.SetActive(false);
 			skillDetail.text = "NO SKILL";
 		}
 		else
 		{
-			skillIconTransform.gameObject.SetActive(true);
-			insectIconTransform.gameObject.SetActive(true);
+			skillIcon.gameObject.SetActive(true);
+			insectIcon.gameObject.SetActive(true);
 			skillLevels.gameObject.SetActive(true);
 
 			var maxInsectPossibleLevel = 50;
 			var insectLevel = PlayerData.Instance.GetInsectLevel(skill.group.insectID);
-			skillIconTransform.texture = Resources.Load<Texture2D>("skill_icons/" + skill.group.id);
-			insectIconTransform.texture = Resources.Load<Texture2D>("Museum/" + skill.group.insectID);
+			skillIcon.texture = Resources.Load<Texture2D>("skill_icons/" + skill.group.id);
+			insectIcon.texture = Resources.Load<Texture2D>("Museum/" + skill.group.insectID);
 			skillDetail.text = skill.group.LocalizedDescription;
 			skillLevels.text = "Skill: " + skill.GetHumanReadableLevel() + "/" + skill.group.levelsCount + "\n" +
 				"Insect: " + (int)insectLevel + "/" + maxInsectPossibleLevel;
