@@ -80,7 +80,7 @@ public class PromoEventsController : NavigationPage
 	{
 		while (cellList.Count < dataCount)
 		{
-			GameObject newCell = Instantiate(sampleCell.gameObject) as GameObject;
+			GameObject newCell = Instantiate(sampleCell.gameObject);
 			newCell.transform.SetParent(sampleCell.transform.parent);
 			newCell.transform.localScale = sampleCell.transform.localScale;
 			newCell.transform.localRotation = sampleCell.transform.localRotation;
