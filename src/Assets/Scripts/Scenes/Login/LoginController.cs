@@ -21,8 +21,7 @@ public class LoginController : MonoBehaviour
     GameObject transferingOutPopupObj = null;
 	bool HaveAccount () 
 	{
-        var value = PlayerData.Instance.HaveGamesparksAccount;
-        return value;
+        return PlayerData.Instance.HaveGamesparksAccount;
 	}
 
 	void Awake () 

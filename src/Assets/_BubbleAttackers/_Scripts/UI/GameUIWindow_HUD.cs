@@ -177,8 +177,7 @@ public class GameUIWindow_HUD : GameUIWindow
                 }
                 else heightOffset = 4f;
 
-                GameObject series = Instantiate(displayDamage, receiver.transform);
-                series.GetComponent<DamageView>().Configure(data.floatParam, heightOffset);
+                Instantiate(displayDamage, receiver.transform).GetComponent<DamageView>().Configure(data.floatParam, heightOffset);
             }
         }
     }

@@ -202,8 +202,7 @@ public class GarageController : NavigationPage
 		currentTarget = sender;
 		sender.Select();
 
-		TankBasicData tankStats = UnitSettingsDatabase.instance.GetTank(sender.name);
-		currentTank = tankStats;
+		currentTank = UnitSettingsDatabase.instance.GetTank(sender.name);
 
 		PlayerData.Instance.TankConfig = currentTank.id;
 		PlayerData.Instance.SaveToServer();

@@ -28,8 +28,7 @@ public class CollectionCell : MonoBehaviour
 
     public void UpdateDisplay(EnemyData enemyDat, System.Action<CollectionCell> onBtnTap)
     {
-        Button button = GetComponent<Button>();
-        button.onClick.RemoveAllListeners();
+        GetComponent<Button>().onClick.RemoveAllListeners();
 
         GetComponent<Button>().onClick.AddListener(OnButtonTapped);
 
