@@ -86,7 +86,7 @@ public class ChangeSkillCell : MonoBehaviour
             skillIcon.color = Color.white;
             if (levelTxt != null) {
                 levelTxt.text = "Skill: " + skillData.GetHumanReadableLevel() + "/" + skillData.group.levelsCount + 
-                    "\nInsect: " + insectLevel + "/" + 50;
+                    "\nInsect: " + insectLevel + "/" + Constants.maxInsectLevel;
             }
             if (nameTxt != null) {
                 nameTxt.text = skillGroup.LocalizedName;

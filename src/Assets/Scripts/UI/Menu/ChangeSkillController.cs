@@ -303,7 +303,7 @@ public class ChangeSkillController : NavigationPage
             currentInsectSkill.text = skillLvlToShow.GetLocalizedSkillDetail();
         }
 
-        insectLvl.text = string.Format(Language.Get("InsectLevelFormat", LocalizationSheet.MenuUnity), (int)increasingInsectLvl, 50);
+        insectLvl.text = string.Format(Language.Get("InsectLevelFormat", LocalizationSheet.MenuUnity), (int)increasingInsectLvl, Constants.maxInsectLevel);
         skillLvl.text = string.Format(Language.Get("SkillLevelFormat", LocalizationSheet.MenuUnity), skillLvlToShow.GetHumanReadableLevel(), skillLvlToShow.group.levelsCount);
 
         if (!shouldChangeSliderValueGradually)

@@ -520,7 +520,7 @@ public class GameUIWindow_HUD : GameUIWindow
         {
 
 			spawnedInsectData = UnitSettingsDatabase.instance.GetEnemy(sender.name.Substring(0, 4));
-			if (spawnedInsectData != null && spawnedInsectData.rarity >= 2)
+			if (spawnedInsectData != null && spawnedInsectData.rarity >= (int)InsectRarity.Rare)
 			{
 				OnRareInsect();
 			}

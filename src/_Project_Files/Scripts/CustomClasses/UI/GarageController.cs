@@ -134,13 +134,12 @@ public class GarageController : NavigationPage
 			insectIcon.gameObject.SetActive(true);
 			skillLevels.gameObject.SetActive(true);
 
-			var maxInsectPossibleLevel = 50;
 			var insectLevel = PlayerData.Instance.GetInsectLevel(skill.group.insectID);
 			skillIcon.texture = Resources.Load<Texture2D>("skill_icons/" + skill.group.id);
 			insectIcon.texture = Resources.Load<Texture2D>("Museum/" + skill.group.insectID);
 			skillDetail.text = skill.group.LocalizedDescription;
 			skillLevels.text = "Skill: " + skill.GetHumanReadableLevel() + "/" + skill.group.levelsCount + "\n" +
-				"Insect: " + (int)insectLevel + "/" + maxInsectPossibleLevel;
+				"Insect: " + (int)insectLevel + "/" + Constants.maxInsectLevel;
 		}
 	}
 

@@ -33,7 +33,7 @@ public class AgentHealthView : MonoBehaviour
         Transform[] childTransforms = this.gameObject.GetComponentsInChildren<Transform>(true);
         foreach (Transform child in childTransforms)
         {
-            child.gameObject.layer = 16; // set layer to ui so it gets rendered in the UI camera
+            child.gameObject.layer = Constants.layerHealthBars; // set layer to ui so it gets rendered in the UI camera
         }
     }
 
