@@ -228,10 +228,10 @@ public class ChangeSkillController : NavigationPage
         }
     }
 
-    private ChangeSkillCell AddCell(SkillGroupData enemyDat, GridLayoutGroup grid)
+    private ChangeSkillCell AddCell(SkillGroupData skillGroup, GridLayoutGroup grid)
     {
         ChangeSkillCell newCell = cellPool.NewReusableObject();
-        newCell.UpdateDisplay(enemyDat, OnListCellTap);
+        newCell.UpdateDisplay(skillGroup, OnListCellTap);
 
         newCell.transform.SetParent(grid.transform, false);
         newCell.gameObject.SetActive(true);
@@ -303,7 +303,7 @@ public class ChangeSkillController : NavigationPage
             currentInsectSkill.text = skillLvlToShow.GetLocalizedSkillDetail();
         }
 
-        insectLvl.text = string.Format(Language.Get("InsectLevelFormat", LocalizationSheet.MenuUnity), (int)increasingInsectLvl, 50);
+        insectLvl.text = string.Format(Language.Get("InsectLevelFormat", LocalizationSheet.MenuUnity), (int)increasingInsectLvl, Constants.maxInsectLevel);
         skillLvl.text = string.Format(Language.Get("SkillLevelFormat", LocalizationSheet.MenuUnity), skillLvlToShow.GetHumanReadableLevel(), skillLvlToShow.group.levelsCount);
 
         if (!shouldChangeSliderValueGradually)
