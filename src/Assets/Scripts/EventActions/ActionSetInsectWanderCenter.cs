@@ -7,10 +7,10 @@ public class ActionSetInsectWanderCenter : EventResponderAction
 
     public override void Act(ref EntityEventArgs args)
     {
-        GameEntity gamegameEntityTarget = GameEntity.EntityWithGUID(args.eventReceiverGUID);
-        if (gamegameEntityTarget != null && gamegameEntityTarget is Agent)
+        GameEntity gameEntityTarget = GameEntity.EntityWithGUID(args.eventReceiverGUID);
+        if (gameEntityTarget != null && gameEntityTarget is Agent)
         {
-            Agent insect = (Agent)gamegameEntityTarget;
+            Agent insect = (Agent)gameEntityTarget;
             insect.ChangeBlackboardValue("wander_center", new ConcreteVector3Var(newWanderCenter.position));
         }
     }

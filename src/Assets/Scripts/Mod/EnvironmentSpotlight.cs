@@ -5,7 +5,7 @@ public class EnvironmentSpotlight : MonoBehaviour {
     GameObject target;
     public float rate = 180f;
     public float maxAngle = 90f;
-    private float d = 0f;
+    private float currentAngle = 0f;
 	void Update () {
         if(target == null) {
             if (StageManager.instance!=null && Stage.instance.localHumanActor != null) {
@@ -21,8 +21,8 @@ public class EnvironmentSpotlight : MonoBehaviour {
                 angle *= -1;
             }
             newAngle = angle;
-            d = Mathf.MoveTowards(d, newAngle, rate * Time.deltaTime);
-            transform.localRotation = Quaternion.Euler(0, 0, d);
+            currentAngle = Mathf.MoveTowards(currentAngle, newAngle, rate * Time.deltaTime);
+            transform.localRotation = Quaternion.Euler(0, 0, currentAngle);
         }
 		
 	}

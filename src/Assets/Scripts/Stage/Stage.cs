@@ -314,7 +314,7 @@ public class Stage : MonoBehaviour
 		return highestPlayerKillCombo;
 	}
 
-	public Timer GetTimer3PlaytimeCountUp()
+	public Timer GetPlaytimeCountUp()
 	{
 		return playtimeCountUp;
 	}

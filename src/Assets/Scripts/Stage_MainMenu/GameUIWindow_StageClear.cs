@@ -372,7 +372,7 @@ public class GameUIWindow_StageClear : GameUIWindow
             break;
         }
 
-        float timeElapsed = Stage.instance.GetTimer3PlaytimeCountUp ().timeElapsed;
+        float timeElapsed = Stage.instance.GetPlaytimeCountUp ().timeElapsed;
 
         statTimeToClear.text = string.Format ("{0:0}", timeElapsed);
         statTotalScoreBonus.text = string.Format ("{0:P1}", Stage.instance.ScorePercentBoost - 1);

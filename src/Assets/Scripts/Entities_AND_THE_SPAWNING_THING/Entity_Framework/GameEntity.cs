@@ -200,7 +200,7 @@ public class GameEntity : Photon.MonoBehaviour // I would otherwise just use a r
     #endregion
 
     #region Instantiate callbacks
-    // entityXIX constitution: 
+    // instantiation data constitution: 
     //      [0] = unique GUID (First of this entity being owner of it),
     //      [1] = resourcepath
     //      [2] = ActorID of owner 

@@ -40,13 +40,13 @@ public class EntityTriggerNPCChatBubble : EntityTrigger {
 
     public WorldChatBubble CreateNewNPCWorldChatBubbleInstance() {
         WorldChatBubble wcb = null;
-        GameObject hsCopy = GameObject.Instantiate(chatBubblePrefab.gameObject);
-        wcb = hsCopy.GetComponent<WorldChatBubble>();
-        hsCopy.gameObject.layer = this.gameObject.layer;
-        hsCopy.transform.parent = this.transform;
-        hsCopy.transform.localPosition = Vector3.zero;
-        hsCopy.transform.localRotation = Quaternion.identity;
-        hsCopy.transform.localScale = Vector3.one;
+        GameObject bubbleCopy = GameObject.Instantiate(chatBubblePrefab.gameObject);
+        wcb = bubbleCopy.GetComponent<WorldChatBubble>();
+        bubbleCopy.gameObject.layer = this.gameObject.layer;
+        bubbleCopy.transform.parent = this.transform;
+        bubbleCopy.transform.localPosition = Vector3.zero;
+        bubbleCopy.transform.localRotation = Quaternion.identity;
+        bubbleCopy.transform.localScale = Vector3.one;
         return wcb;
     }
 
