@@ -391,7 +391,7 @@ public class GameEntity : Photon.MonoBehaviour // I would otherwise just use a r
         }
         else
         {
-            obj = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>(resourcePath), pos ?? Vector3.zero, rot ?? Quaternion.identity);
+            obj = GameObject.Instantiate(Resources.Load<GameObject>(resourcePath), pos ?? Vector3.zero, rot ?? Quaternion.identity);
             GameEntity ge = obj.GetComponent<GameEntity>();
             ge.SendMessage("OnNonPhotonInstantiate", instantiation, SendMessageOptions.DontRequireReceiver);
         }

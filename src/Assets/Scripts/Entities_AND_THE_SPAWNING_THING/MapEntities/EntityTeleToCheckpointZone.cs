@@ -26,7 +26,7 @@ public class EntityTeleToCheckpointZone : GameEntity
 
                 if (onPlayerEntered != null)
                 {
-                    onPlayerEntered(this, new EntityEventArgs((GameEntity)this, EFEvent.Other, playerTank)); 
+                    onPlayerEntered(this, new EntityEventArgs(this, EFEvent.Other, playerTank)); 
                 }
             }
         }
