@@ -117,8 +117,7 @@ public abstract class Actor : Photon.MonoBehaviour
 			this._tankConfig = "Tank_Type10";
 		}
 		entitiesRoot.SetActive(true);
-		GameEntity[] componentsInChildren = entitiesRoot.GetComponentsInChildren<GameEntity>(true);
-		foreach (GameEntity gameEntity in componentsInChildren)
+		foreach (GameEntity gameEntity in entitiesRoot.GetComponentsInChildren<GameEntity>(true))
 		{
 			gameEntity.SetOwner(this);
 		}

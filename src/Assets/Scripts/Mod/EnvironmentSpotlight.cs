@@ -12,7 +12,6 @@ public class EnvironmentSpotlight : MonoBehaviour {
                 target = Stage.instance.localHumanActor.mainAgent.gameObject;
             }
         } else {
-            float newAngle = 0f;            
             float angle = Vector2.Angle(target.transform.position - transform.position, Vector2.up * -1);
             if(angle > maxAngle) {
                 angle = 0f;
@@ -20,8 +19,7 @@ public class EnvironmentSpotlight : MonoBehaviour {
             if(target.transform.position.x < transform.position.x) {
                 angle *= -1;
             }
-            newAngle = angle;
-            currentAngle = Mathf.MoveTowards(currentAngle, newAngle, rate * Time.deltaTime);
+            currentAngle = Mathf.MoveTowards(currentAngle, angle, rate * Time.deltaTime);
             transform.localRotation = Quaternion.Euler(0, 0, currentAngle);
         }
 		
