@@ -29,7 +29,7 @@ public class ActionPlayEnvSound : EventResponderAction {
 
 		soundSrc.spatialBlend = 1f;
 		soundSrc.rolloffMode = AudioRolloffMode.Linear;
-		soundSrc.maxDistance = 50;
+		soundSrc.maxDistance = Constants.SoundSourceMaxDistance;
 		if (EnvSoundList != null)
 			soundSrc.clip = EnvSoundList.GetClip (sfx);
 		soundSrc.loop = false;
@@ -59,7 +59,7 @@ public class ActionPlayEnvSound : EventResponderAction {
 
 		soundSrc.spatialBlend = 1f;
 		soundSrc.rolloffMode = AudioRolloffMode.Linear;
-		soundSrc.maxDistance = 50;
+		soundSrc.maxDistance = Constants.SoundSourceMaxDistance;
 		if (EnvSoundList != null)
 			soundSrc.clip = EnvSoundList.GetClip (sfx);
 		soundSrc.loop = false;

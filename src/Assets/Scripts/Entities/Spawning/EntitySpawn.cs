@@ -41,7 +41,7 @@ public class EntitySpawn : GameEntity {
         }
         spawnedEntityGUIDs = new ListNonGeneric(maxCoexistingSpawns);
 
-        this.gameObject.layer = 15;
+        this.gameObject.layer = Constants.layerEntitiesNoRaycast;
         EntityEvents.OnEntityDestroyed += OnEntityDestroyed;
     }
 

@@ -124,7 +124,7 @@ public class GameEntity : Photon.MonoBehaviour // I would otherwise just use a r
     protected virtual void Awake()
     {
         // Entities are in the entities layer.
-        gameObject.layer = 14;
+        gameObject.layer = Constants.layerEntity;
 
         // Did this entity come from the level design?
         bool designTimeEntity = false;
@@ -474,7 +474,7 @@ public class EntityPickup : GameEntity
     {
         base.Start();
 
-        gameObject.layer = 15;
+        gameObject.layer = Constants.layerEntitiesNoRaycast;
 
         if (triggerCollider == null)
         {

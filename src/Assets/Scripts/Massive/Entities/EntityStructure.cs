@@ -49,7 +49,7 @@ public abstract class EntityStructure : GameEntity, ITargettable {
             _centerOffset = Vector3.zero;
         }
         base.Awake();
-        gameObject.layer = 13; // Targettable
+        gameObject.layer = Constants.layerStructures; // Targettable
     }
 
     #region ITargettable stuff

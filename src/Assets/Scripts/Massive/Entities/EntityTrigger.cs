@@ -5,6 +5,6 @@ public class EntityTrigger : GameEntity {
 
     protected override void Awake() {
         base.Awake();
-        gameObject.layer = 15; // Trigger
+        gameObject.layer = Constants.layerEntitiesNoRaycast; // Trigger
     }
 }
