@@ -5,14 +5,13 @@ public class EnvironmentSpotlight : MonoBehaviour {
     GameObject target;
     public float rate = 180f;
     public float maxAngle = 90f;
-    private float d = 0f;
+    private float currentAngle = 0f;
 	void Update () {
         if(target == null) {
             if (StageManager.instance!=null && Stage.instance.localHumanActor != null) {
                 target = Stage.instance.localHumanActor.mainAgent.gameObject;
             }
         } else {
-            float newAngle = 0f;            
             float angle = Vector2.Angle(target.transform.position - transform.position, Vector2.up * -1);
             if(angle > maxAngle) {
                 angle = 0f;
@@ -20,9 +19,8 @@ public class EnvironmentSpotlight : MonoBehaviour {
             if(target.transform.position.x < transform.position.x) {
                 angle *= -1;
             }
-            newAngle = angle;
-            d = Mathf.MoveTowards(d, newAngle, rate * Time.deltaTime);
-            transform.localRotation = Quaternion.Euler(0, 0, d);
+            currentAngle = Mathf.MoveTowards(currentAngle, angle, rate * Time.deltaTime);
+            transform.localRotation = Quaternion.Euler(0, 0, currentAngle);
         }
 		
 	}

@@ -124,7 +124,7 @@ public class GameEntity : Photon.MonoBehaviour // I would otherwise just use a r
     protected virtual void Awake()
     {
         // Entities are in the entities layer.
-        gameObject.layer = 14;
+        gameObject.layer = Constants.layerEntity;
 
         // Did this entity come from the level design?
         bool designTimeEntity = false;
@@ -200,7 +200,7 @@ public class GameEntity : Photon.MonoBehaviour // I would otherwise just use a r
     #endregion
 
     #region Instantiate callbacks
-    // entityXIX constitution: 
+    // instantiation data constitution: 
     //      [0] = unique GUID (First of this entity being owner of it),
     //      [1] = resourcepath
     //      [2] = ActorID of owner 
@@ -391,7 +391,7 @@ public class GameEntity : Photon.MonoBehaviour // I would otherwise just use a r
         }
         else
         {
-            obj = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>(resourcePath), pos ?? Vector3.zero, rot ?? Quaternion.identity);
+            obj = GameObject.Instantiate(Resources.Load<GameObject>(resourcePath), pos ?? Vector3.zero, rot ?? Quaternion.identity);
             GameEntity ge = obj.GetComponent<GameEntity>();
             ge.SendMessage("OnNonPhotonInstantiate", instantiation, SendMessageOptions.DontRequireReceiver);
         }
@@ -474,7 +474,7 @@ public class EntityPickup : GameEntity
     {
         base.Start();
 
-        gameObject.layer = 15;
+        gameObject.layer = Constants.layerEntitiesNoRaycast;
 
         if (triggerCollider == null)
         {
